@@ -1,0 +1,65 @@
+using System;
+using ParameterDispatcher.ParameterReader.Typedata.Interfaces;
+
+namespace ParameterDispatcher.ParameterReader.Typedata
+{
+    /// <summary>
+    /// Case that has string type as the controlling parameter.
+    /// </summary>
+    /// 
+    /// <seealso cref="ParameterDispatcher.ParameterReader.Typedata.Case" />
+    internal class StringCase : Case
+    {
+        private readonly ICondition<string> _condition;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="StringCase"/> class.
+        /// </summary>
+        /// <param name="condition">The condition to evaluate.</param>
+        /// <param name="invertCondition">
+        /// If set to <c>true</c> invert condition.
+        /// </param>
+        /// <exception cref="System.ArgumentNullException">If <paramref name="condition"/> is null.</exception>
+        public StringCase(ICondition<string> condition, bool invertCondition = false)
+            : base(invertCondition)
+        {
+            if (condition == null)
+            {
+                throw new ArgumentNullException("condition");
+            }
+
+            this._condition = condition;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="StringCase"/> class.
+        /// </summary>
+        /// <param name="expression">The expression.</param>
+        /// <param name="invertCondition">
+        /// If set to <c>true</c> invert condition.
+        /// </param>
+        public StringCase(IConditionExpression expression, bool invertCondition = false)
+            : base(expression, invertCondition)
+        {
+            // The base constructor has already rejected a null expression. An empty Operator or
+            // Value throws in Condition<string>.
+            this._condition = new Condition<string>(expression.Operator, expression.Value);
+        }
+
+        /// <summary>
+        /// Evaluates the typed condition.
+        /// </summary>
+        /// <param name="value">The value to be evaluated.</param>
+        /// <returns>
+        /// <c>true</c> if the condition is satisfied; otherwise <c>false</c>.
+        /// </returns>
+        protected override bool EvaluateTypedCondition(object value)
+        {
+            // Strings pass through unchanged. Other values go through ToString, which uses the
+            // current culture for numbers, so 1.5 may become "1,5". A null value throws
+            // NullReferenceException here.
+            var castValue = value as string ?? value.ToString();
+            return this._condition.Evaluate(castValue);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
+{
+    /// <summary>
+    /// Raises ShowProgressEvent when progress is to be shown.
+    /// </summary>
+    public interface IProgressPresenter
+    {
+        event EventHandler<ShowProgressEventArgs> ShowProgressEvent;    }
+}
