@@ -1,0 +1,89 @@
+// Stand-in for the PCM host's in-memory project: navigator structure objects with their Dso, the navigator and
+// the kernel (data location, frame version, tools and services by name). Filled by PCMHost and the tests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+
+namespace DRAVEVIO.PCM.Host
+{
+    public class PCMObjectTypeInfo : IPCMObjectType
+    {
+        public PCMObjectTypeInfo(string name, DataStructureObjectType type) { Name = name; Type = type; Description = name; }
+        public string Name { get; }
+        public DataStructureObjectType Type { get; }
+        public string Description { get; set; }
+    }
+
+    public class NavigatorStructureObject : IPCMNavigatorStructureObject
+    {
+        readonly List<NavigatorStructureObject> children = new List<NavigatorStructureObject>();
+
+        public NavigatorStructureObject(PCMKernel kernel, string caption, DataStructureObjectType type, NavigatorStructureObject parent = null)
+        {
+            Kernel = kernel; Caption = caption; Parent = parent;
+            Dso = new DataStructureObject(type);
+            Dso.SetPropertyValue("Caption", caption);
+            PCMObjectType = new PCMObjectTypeInfo(type.ToString(), type);
+            StructureType = parent?.StructureType ?? DataStructureType.FUNC_STRUCTURE;
+            parent?.children.Add(this);
+            kernel.Register(this);
+        }
+
+        public NavigatorStructureObject Parent { get; }
+        public string Caption { get; set; }
+        public Guid GuidValue { get { return Dso.GuidValue; } }
+        public DataStructureObject Dso { get; }
+        public PCMKernel Kernel { get; }
+        IPCMKernel IPCMNavigatorStructureObject.Kernel { get { return Kernel; } }
+        public IPCMObjectType PCMObjectType { get; set; }
+        public DataStructureType StructureType { get; set; }
+        public IPCMNavigatorStructureObject GetParent() { return Parent; }
+        public IPCMNavigatorStructureObject GetParent(DataStructureObjectType type)
+        {
+            for (var p = Parent; p != null; p = p.Parent) if (p.Dso.DataStructureObjectType == type) return p;
+            return null;
+        }
+        public IPCMNavigatorStructureObject[] GetAllNodesOnObject() { return children.ToArray(); }
+    }
+
+    public class NavigatorStructure : IPCMNavigatorStructure
+    {
+        readonly PCMKernel kernel;
+        public NavigatorStructure(PCMKernel kernel, DataStructureType type) { this.kernel = kernel; StructureType = type; }
+        public DataStructureType StructureType { get; }
+        public IPCMNavigatorStructureObject GetObject(Guid guid) { return kernel.Objects.FirstOrDefault(o => o.GuidValue == guid); }
+    }
+
+    public class PCMKernel : IPCMKernel, IPCMNavigator
+    {
+        readonly Dictionary<string, IPCMTool> services = new Dictionary<string, IPCMTool>();
+        readonly Dictionary<string, IPCMTool> tools = new Dictionary<string, IPCMTool>();
+        readonly Dictionary<string, IPCMTool> objectTypes = new Dictionary<string, IPCMTool>();
+        internal readonly List<NavigatorStructureObject> Objects = new List<NavigatorStructureObject>();
+
+        public PCMKernel(string dataLocation) { PCMDataLocation = dataLocation; }
+
+        public string PCMDataLocation { get; set; }
+        public Version PCMFrameVersion { get; set; } = new Version(2, 12);
+        public bool DebugModeEnabled { get; set; }
+        public IPCMNavigator Navigator { get { return this; } }
+
+        internal void Register(NavigatorStructureObject nso) { Objects.Add(nso); }
+        public void AddServiceTool(string name, IPCMTool tool) { services[name] = tool; }
+        public void AddToolDescriptorInstance(string name, IPCMTool tool) { tools[name] = tool; }
+        public void AddObjectTypeDescriptorInstance(string name, IPCMTool tool) { objectTypes[name] = tool; }
+        public IPCMTool GetServiceTool(string name) { IPCMTool t; return services.TryGetValue(name, out t) ? t : null; }
+        public IPCMTool GetToolDescriptorInstance(string name) { IPCMTool t; return tools.TryGetValue(name, out t) ? t : null; }
+        public IPCMTool GetObjectTypeDescriptorInstance(string name) { IPCMTool t; return objectTypes.TryGetValue(name, out t) ? t : null; }
+
+        public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, DataStructureType.FUNC_STRUCTURE); } }
+        public IPCMNavigatorStructure[] GetStructures()
+        {
+            return Objects.Select(o => o.StructureType).Distinct().Select(t => (IPCMNavigatorStructure)new NavigatorStructure(this, t)).ToArray();
+        }
+        public IPCMNavigatorStructure GetStructure(DataStructureType type) { return new NavigatorStructure(this, type); }
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in for the PCM host's navigator and kernel interfaces (DRAVEVIO.PCM.PCMInterfaces).
+using System;
+using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
+
+namespace DRAVEVIO.PCM.PCMInterfaces
+{
+    /// <summary>A tool or service the host hands out by name.</summary>
+    public interface IPCMTool { }
+
+    /// <summary>The plug-in object type of a navigator object (the package class the host created for it).</summary>
+    public interface IPCMObjectType
+    {
+        string Name { get; }
+        DataStructureObjectType Type { get; }
+        string Description { get; }
+    }
+
+    public interface IPCMNavigatorStructureObject
+    {
+        string Caption { get; }
+        Guid GuidValue { get; }
+        DataStructureObject Dso { get; }
+        IPCMKernel Kernel { get; }
+        IPCMObjectType PCMObjectType { get; }
+        DataStructureType StructureType { get; }
+        IPCMNavigatorStructureObject GetParent();
+        IPCMNavigatorStructureObject GetParent(DataStructureObjectType type);
+        IPCMNavigatorStructureObject[] GetAllNodesOnObject();
+    }
+
+    public interface IPCMNavigatorStructure
+    {
+        DataStructureType StructureType { get; }
+        IPCMNavigatorStructureObject GetObject(Guid guid);
+    }
+
+    public interface IPCMNavigator
+    {
+        IPCMNavigatorStructure ActiveStructure { get; }
+        IPCMNavigatorStructure[] GetStructures();
+        IPCMNavigatorStructure GetStructure(DataStructureType type);
+    }
+
+    public interface IPCMKernel
+    {
+        string PCMDataLocation { get; }
+        Version PCMFrameVersion { get; }
+        bool DebugModeEnabled { get; }
+        IPCMNavigator Navigator { get; }
+        IPCMTool GetServiceTool(string name);
+        IPCMTool GetToolDescriptorInstance(string name);
+        IPCMTool GetObjectTypeDescriptorInstance(string name);
+    }
+}
