@@ -3,7 +3,6 @@ using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.Resources.ResourceHandling;
 using DRAVEVIO.PCM.Utility;
 
 

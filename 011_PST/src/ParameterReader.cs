@@ -8,8 +8,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using System.Collections;
 using System.Resources;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.ProjectDataServer.DAA;
 using System.Globalization;
 
 namespace PST

@@ -55,6 +55,7 @@ namespace DRAVEVIO.PCM.Host
         public NavigatorStructure(PCMKernel kernel, DataStructureType type) { this.kernel = kernel; StructureType = type; }
         public DataStructureType StructureType { get; }
         public IPCMNavigatorStructureObject GetObject(Guid guid) { return kernel.Objects.FirstOrDefault(o => o.GuidValue == guid); }
+        public IPCMNavigatorStructureObject GetObject(DataStructureObject dso) { return GetObject(dso.GuidValue); }
     }
 
     public class PCMKernel : IPCMKernel, IPCMNavigator

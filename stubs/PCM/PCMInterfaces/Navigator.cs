@@ -33,6 +33,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
     {
         DataStructureType StructureType { get; }
         IPCMNavigatorStructureObject GetObject(Guid guid);
+        IPCMNavigatorStructureObject GetObject(DataStructureObject dso);
     }
 
     public interface IPCMNavigator
