@@ -256,8 +256,10 @@ namespace PST
             // The fragment is parsed as element content, so it may hold several sibling conditions
             // without a single root.
             XmlTextReader xmlTextReader = new XmlTextReader(xmlFrag, XmlNodeType.Element, new XmlParserContext(null, null, null, XmlSpace.None));
-            while (xmlTextReader.Read())
+            bool atNextNode = false;
+            while (atNextNode || xmlTextReader.Read())
             {
+                atNextNode = false;
                 // Only start tags named commonSA:Condition are handled; closing tags and other
                 // elements are passed over.
                 if (xmlTextReader.Prefix.Equals("commonSA") && xmlTextReader.LocalName.Equals("Condition") && xmlTextReader.NodeType != XmlNodeType.EndElement)
@@ -288,9 +290,10 @@ namespace PST
                         hashtable.Add("ChildNodes", arrayList);
                         this.complexConditionTable.Add(num, hashtable);
                         // ReadInnerXml returns this node's contents for the recursive call and
-                        // moves the reader past the node, so its children are not read twice at
-                        // this level.
+                        // moves the reader onto the node after it, so its children are not read
+                        // twice at this level and the loop goes on from there without reading on.
                         this.BuildComplexConditionTable(nso, xmlTextReader.ReadInnerXml());
+                        atNextNode = true;
                         ++this.condsDone;
                     }
                     else

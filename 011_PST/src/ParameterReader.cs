@@ -460,8 +460,10 @@ namespace PST
                 // skipped rather than evaluated again.
                 bool cond = false;
                 int conCount = 0;
-                while (reader.Read())
+                bool atNextNode = false;
+                while (atNextNode || reader.Read())
                 {
+                    atNextNode = false;
                     if (reader.NodeType != XmlNodeType.EndElement)
                         switch (getXMLNodeName(reader))
                         {
@@ -551,6 +553,8 @@ namespace PST
                                                     reader.ReadInnerXml(), 
                                                     parameterDataServer, 
                                                     accountEditedParameters);
+                                                // ReadInnerXml left the reader on the node after the condition.
+                                                atNextNode = true;
                                             }
                                         }
                                         catch (Exception exception)

@@ -1,6 +1,11 @@
-// PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor).
+// PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST).
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Xml;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRCommDispatcherTiger;
 
@@ -27,6 +32,41 @@ namespace PCMHost
             Console.WriteLine("Order code version: " + d.GetOrderCodeVersion(revision));
             Console.WriteLine("Current version: " + d.CurrentVersion + " (" + string.Join(", ", d.ProductTypes) + ")");
             if (args.Length > 1) Console.WriteLine("Data version of " + args[1] + ": " + d.GetDataVersion(args[1]));
+        }
+    
+
+        [Command("pst-menu", "<commonSA xml>   011 PST: parameter menu of the function the file describes")]
+        static void PstMenu(string[] args)
+        {
+            var doc = new XmlDocument();
+            doc.Load(Arg(args, 0, "commonSA xml"));
+            PrintMenu(new PST.MenuBuilder().GetMenu(doc, null), "");
+        }
+
+        static void PrintMenu(IParameterMenu menu, string indent)
+        {
+            Console.WriteLine(indent + menu.Caption + " [" + menu.Name + "]" + (menu.LinkedParameter != null ? " -> " + menu.LinkedParameter : ""));
+            foreach (IParameterMenu m in menu.Menus) PrintMenu(m, indent + "  ");
+        }
+
+        [Command("pst-parameters", "<commonSA xml> [name=value ...]   011 PST: type data of each commonSA:Parameter, cases resolved on the values")]
+        static void PstParameters(string[] args)
+        {
+            var doc = new XmlDocument();
+            doc.Load(Arg(args, 0, "commonSA xml"));
+            var ied = NewIed("IED1", "RIO600");
+            var function = new NavigatorStructureObject(ied.Kernel, "Function", DataStructureObjectType.Function, ied);
+            var server = new ParameterDataServer();
+            foreach (string a in args.Skip(1)) server.Add(function, a.Substring(0, a.IndexOf('=')), a.Substring(a.IndexOf('=') + 1));
+            foreach (XmlElement p in doc.GetElementsByTagName("commonSA:Parameter"))
+                try
+                {
+                    var d = new PST.ParameterData(p.GetAttribute("cases"), p.OuterXml, null, function, server);
+                    Console.WriteLine(d.NativeName + ": " + d.Caption + ", " + d.Type + " " + d.MinimumValue + ".." + d.MaximumValue + " step " + d.Step + " " + d.Format + " " + d.Unit
+                        + ", " + d.Category + ", default " + d.DefaultValue + ", access " + string.Join(" ", d.Access.Select(x => x.Category + ":" + x.Access + (x.Visible ? "" : "(hidden)")))
+                        + string.Concat(d.ValueChoice.Select(c => ", " + c.Value + "=" + c.Name)));
+                }
+                catch (Exception e) { Console.WriteLine(p.GetAttribute("name") + ": error: " + e.Message); }
         }
     }
 }
