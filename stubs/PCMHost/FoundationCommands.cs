@@ -1,4 +1,5 @@
-// PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST).
+// PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST,
+// 012 REF615R property descriptor).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -8,6 +9,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRCommDispatcherTiger;
+using Tiger = DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 
 namespace PCMHost
 {
@@ -67,6 +69,18 @@ namespace PCMHost
                         + string.Concat(d.ValueChoice.Select(c => ", " + c.Value + "=" + c.Name)));
                 }
                 catch (Exception e) { Console.WriteLine(p.GetAttribute("name") + ": error: " + e.Message); }
+        }
+
+        [Command("tiger-versions", "<revision> [data version]   012 Tiger descriptor found by its [PropertyDescriptor] mark: versions of a revision")]
+        static void TigerVersions(string[] args)
+        {
+            Type type = typeof(Tiger.IPropertyDescriptor).Assembly.GetTypes().First(t => t.IsDefined(typeof(Tiger.PropertyDescriptorAttribute), false));
+            var d = (Tiger.IPropertyDescriptor)Activator.CreateInstance(type);
+            string revision = Arg(args, 0, "revision");
+            Console.WriteLine(d.IedTypeName + (d.IsAnsi() ? " (ANSI)" : "") + ", default order code '" + d.DefaultOrderCode + "', revision " + d.GetDefaultRevision());
+            Console.WriteLine("IED version: " + d.GetIedVersion(revision) + ", ConnPack version: " + d.GetConnPackVersion(revision) + ", order code version: " + d.GetOrderCodeVersion(revision));
+            Console.WriteLine("Current version: " + d.CurrentVersion + " (" + string.Join(", ", d.ProductTypes) + ")");
+            if (args.Length > 1) Console.WriteLine("Data version of " + args[1] + ": " + d.GetDataVersion(args[1]));
         }
     }
 }
