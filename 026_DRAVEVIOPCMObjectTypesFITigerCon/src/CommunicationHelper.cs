@@ -7,8 +7,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Communication.CommunicationManager.Interface;
-using DRAVEVIO.PCM.Utility.Diagnostics;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.IO;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper;
@@ -29,7 +27,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         {
             None = 0,
             IP = 1,
-            MMS = 2
+            MMS = 2,
+            Unknown = None,
+            TCPIP_OR_SPA_OR_OPC = IP,
+            AOU = IP,
+            Ftp = IP,
+            OPC = IP,
+            IEC61850 = MMS
+        }
+
+        public enum LDeviceArea
+        {
+            LDOMAIN = 1
         }
 
         const string Username = "ADMINISTRATOR";
@@ -450,7 +459,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 // The remote path is split on backslashes, and each part but the last becomes its
                 // own directory change. For example, "C:\config\configsum.xml" changes to "C:",
                 // then "config", then reads "configsum.xml".
-                char[] separators = { Path.DirectorySeparatorChar };
+                char[] separators = { '\\' };
                 string[] stringArr = remoteFilePath.Split(separators);
 
                 // A path without a directory part cannot be walked this way and is rejected.
@@ -510,7 +519,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     string remoteFileName = namePair[0];
                     string localFileName = namePair[1];
 
-                    char[] separators = { Path.DirectorySeparatorChar };
+                    char[] separators = { '\\' };
                     string[] stringArr = remoteFileName.Split(separators);
 
                     if (stringArr.Length < 2)
@@ -729,7 +738,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             bool ret = false;
             try
             {
-                char[] separators = { Path.DirectorySeparatorChar };
+                char[] separators = { '\\' };
                 string[] stringArr = remoteFilePath.Split(separators);
 
                 if (stringArr.Length < 2)
@@ -813,7 +822,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     string remoteFileName = namePair[0];
                     string localFileName = namePair[1];
 
-                    char[] separators = { Path.DirectorySeparatorChar };
+                    char[] separators = { '\\' };
                     string[] stringArr = remoteFileName.Split(separators);
 
                     if (stringArr.Length < 2)
@@ -858,7 +867,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 // connected are kept in FTPSessionUserName and FTPSessionPassword. If the address
                 // cannot be read, an empty string is passed.
                 ret = _ftpHelper.CreateAndConnect(iedNavigatorStructureObject, GetIPAddress(iedNavigatorStructureObject),
-                     ref username, ref password, dispatcher, false);
+                     ref username, ref password, dispatcher, silentMode);
 
                 if (ret)
                 {

@@ -34,7 +34,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         {
             OK = 1,
             Failed = 2,
-            Completed = 3
+            Completed = 3,
+            Done = Completed,
+            Fail = Failed,
+            UploadCompleted = Completed,
+            UploadMaintained = 4
         }
 
         /// <summary>

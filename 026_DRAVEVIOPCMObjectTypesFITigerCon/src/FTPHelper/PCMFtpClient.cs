@@ -528,14 +528,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
             IPCMNavigatorStructureObject nso,
             ref string userName,
             ref string passWord,
-            PropertyDefinitionsTiger.ConPackUtilities.ConnPackDispatcher dispatcher)
+            ConPackUtilities.ConnPackDispatcher dispatcher)
         {
             // Creates the property table on first use so the lookups below have a table to read.
             if (!nso.Dso.HasPropertyTable(@"PD_IEDValue"))
                 nso.Dso.CreatePropertyTable(@"PD_IEDValue");
 
             // The dispatcher is a flag set, and only the EVT bit is tested here.
-            if ((dispatcher & PropertyDefinitionsTiger.ConPackUtilities.ConnPackDispatcher.EVT) == PropertyDefinitionsTiger.ConPackUtilities.ConnPackDispatcher.EVT)
+            if ((dispatcher & ConPackUtilities.ConnPackDispatcher.EVT) == ConPackUtilities.ConnPackDispatcher.EVT)
             {
                 if (nso.Dso.HasProperty(@"EVTUsername", @"PD_IEDValue") && nso.Dso.HasProperty(@"EVTPassword", @"PD_IEDValue"))
                 {
@@ -732,7 +732,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
         /// <returns>
         /// returns true if it is connected false on failure.
         /// </returns>
-        public override bool CreateAndConnect(IPCMNavigatorStructureObject nso, string host, ref string userName, ref string passWord, PropertyDefinitionsTiger.ConPackUtilities.ConnPackDispatcher dispatcher, bool displayInvalidCredentialsMessage)
+        public override bool CreateAndConnect(IPCMNavigatorStructureObject nso, string host, ref string userName, ref string passWord, ConPackUtilities.ConnPackDispatcher dispatcher, bool displayInvalidCredentialsMessage)
         {
             this.ThrowIfDisposed();
             var authenticate = false;
@@ -788,7 +788,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                     }
                 }
 
-                if (!authenticate)
+                if (!authenticate && this._ftps != null)
                 {
                     this._ftps.CertificateValidationEvent -= new CertificateValidationEventHandler(_ftp_CertificateValidationEvent);
                     // Disposing and clearing the client makes the next call build a fresh client

@@ -449,9 +449,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                         
                         IEDUMDialogResult dr;
                         if (!relogFromScratch)
-                            dr = iedum.GetUser(iedNavigatorStructureObject.Dso.GuidValue.ToString(), LoginType.OpenProject, ref iedUser, false);
+                            dr = iedum.GetUser(iedNavigatorStructureObject.Dso.GuidValue.ToString(), LoginType.OpenProject, out iedUser, false);
                         else
-                            dr = iedum.GetUser(iedNavigatorStructureObject.Dso.GuidValue.ToString(), LoginType.RenewCertificate, ref iedUser, false);
+                            dr = iedum.GetUser(iedNavigatorStructureObject.Dso.GuidValue.ToString(), LoginType.RenewCertificate, out iedUser, false);
 
                         if (dr == IEDUMDialogResult.Ok)
                         {

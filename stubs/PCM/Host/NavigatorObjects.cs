@@ -83,7 +83,7 @@ namespace DRAVEVIO.PCM.Host
         public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, DataStructureType.FUNC_STRUCTURE); } }
         public IPCMNavigatorStructure[] GetStructures()
         {
-            return Objects.Select(o => o.StructureType).Distinct().Select(t => (IPCMNavigatorStructure)new NavigatorStructure(this, t)).ToArray();
+            return Objects.Select(o => o.StructureType).Concat(Objects.SelectMany(o => o.Dso.DataStructureTypeCollection.OfType<DataStructureType>())).Distinct().Select(t => (IPCMNavigatorStructure)new NavigatorStructure(this, t)).ToArray();
         }
         public IPCMNavigatorStructure GetStructure(DataStructureType type) { return new NavigatorStructure(this, type); }
     }
