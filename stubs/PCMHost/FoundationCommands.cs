@@ -1,5 +1,5 @@
 // PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST,
-// 012 REF615R property descriptor).
+// 012 REF615R property descriptor, 017 GDE tools).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -9,6 +9,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRCommDispatcherTiger;
+using DRAVEVIO.PCM.Tools.GDEv2;
 using Tiger = DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 
 namespace PCMHost
@@ -81,6 +82,13 @@ namespace PCMHost
             Console.WriteLine("IED version: " + d.GetIedVersion(revision) + ", ConnPack version: " + d.GetConnPackVersion(revision) + ", order code version: " + d.GetOrderCodeVersion(revision));
             Console.WriteLine("Current version: " + d.CurrentVersion + " (" + string.Join(", ", d.ProductTypes) + ")");
             if (args.Length > 1) Console.WriteLine("Data version of " + args[1] + ": " + d.GetDataVersion(args[1]));
+        }
+
+        [Command("gde-property-types", "<type name> ...   017 GDEv2Tools: widget property type of each name")]
+        static void GdePropertyTypes(string[] args)
+        {
+            Arg(args, 0, "type name");
+            foreach (string name in args) Console.WriteLine(name + " -> " + GDEv2Tools.StringToPropertyType(name));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.GDEv2;
-using DRAVEVIO.PCM.GlobalEnum;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Tools.GDEInterfaces.GDECapability
 {
