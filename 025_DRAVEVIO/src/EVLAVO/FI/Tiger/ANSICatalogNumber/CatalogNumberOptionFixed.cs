@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Xml;
 
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     /// <summary>
     /// Catalog-number option with exactly one code; the code is always reported as selected and the

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Xml;
 
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     /// <summary>
     /// Catalog-number option chosen from a list of codes that all have the same length; that length

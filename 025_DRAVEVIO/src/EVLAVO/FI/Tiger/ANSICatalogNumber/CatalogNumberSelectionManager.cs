@@ -10,7 +10,7 @@ using System.Reflection;
 using System.IO;
 using System.IO.Compression;
 
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     public class CatalogNumberSelectionManager
     {

@@ -1,9 +1,8 @@
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     using System;
     using System.Collections.Generic;
     using System.Text;
-    using DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber;
 
     /// <summary>
     /// Context used in catalog number validation.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Diagnostics;
 
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     internal class PlusCodeBuilder
     {

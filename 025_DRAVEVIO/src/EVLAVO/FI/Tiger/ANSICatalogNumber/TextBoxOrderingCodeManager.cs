@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber;
 using System.Drawing;
 
-namespace DRAVEVIO.EVLAVO.FI.Tiger.ANSICatalogNumber
+namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 {
     /// <summary>
     /// Ordering Code Manager that uses a collection of text box to display the catalog number. It handles drawing 

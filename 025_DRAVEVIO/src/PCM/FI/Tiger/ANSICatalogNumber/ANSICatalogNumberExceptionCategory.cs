@@ -9,6 +9,6 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
     public enum ANSICatalogNumberExceptionCategory
     {
         Debug, Error, Exception, Fatal, Message,
-        Undefined, Warning
+        Undefined, Warning, Configuration, ConfigurationFileNotFound
     }
 }

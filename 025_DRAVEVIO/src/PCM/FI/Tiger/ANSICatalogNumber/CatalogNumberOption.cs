@@ -1,4 +1,3 @@
-using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber.PrintForm;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;

@@ -610,9 +610,9 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             {
                 StringBuilder builder = new StringBuilder();
 
-                foreach (RelayTypeField field in m_relayTypeFieldList)
+                foreach (RelayTypeField @field in m_relayTypeFieldList)
                 {
-                    builder.Append(field.Value);
+                    builder.Append(@field.Value);
                 }
 
                 foreach (CatalogNumberOption option in m_optionsList)
@@ -630,11 +630,11 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 {                    
                     StringBuilder builder = new StringBuilder(value);                    
 
-                    foreach (RelayTypeField field in m_relayTypeFieldList)
+                    foreach (RelayTypeField @field in m_relayTypeFieldList)
                     {
                         // Field values are read from the full, unstripped catalog number, so
                         // GetValue is expected to locate its own position in it.
-                        field.SetValue(field.GetValue(value));
+                        @field.SetValue(@field.GetValue(value));
                     }
 
                     // Strips a prefix as long as the relay type name. The value must therefore

@@ -8,6 +8,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
 		Valid,
 		InvalidCombination,
 		OptionNotAvailable,
+		InvalidCatalogNumber,
 		Error
 	}
 }

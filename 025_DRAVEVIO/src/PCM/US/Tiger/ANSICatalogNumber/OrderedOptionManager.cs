@@ -124,6 +124,31 @@ namespace DRAVEVIO.PCM.US.Tiger.ANSICatalogNumber
 		}
 		#endregion		
 
+		/// <summary>
+		/// Called when a relay type field changes: the relay whose basic type matches the shown
+		/// fields becomes the current one.
+		/// </summary>
+		internal override void RelayCodeChanged()
+		{
+			System.Text.StringBuilder matchString = new System.Text.StringBuilder();
+			foreach ( ComboBoxOptionControl control in _offlineControlList )
+			{
+				matchString.Append( control.Value );
+			}
+			foreach ( RelayType relay in RelayList )
+			{
+				if ( relay.IsMatchOfBasicRelayType( matchString.ToString() ) )
+				{
+					if ( Relay != relay )
+					{
+						Relay = relay;
+						NotifyOrderingCodeChanged( relay.CatalogNumber );
+					}
+					break;
+				}
+			}
+		}
+
 		#region Display Control (List )handling
 		private void AddControls()
 		{

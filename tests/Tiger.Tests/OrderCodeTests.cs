@@ -1,0 +1,45 @@
+using System.Windows.Forms;
+using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    [Collection("OrderCode")]
+    public class OrderCodeTests
+    {
+        static OrderingCodeSelectionManager Load(ComboBoxOptionManager options)
+        {
+            return new OrderingCodeSelectionManager("REF615", new TextBoxOrderingCodeManager(new Panel()), options, null);
+        }
+
+        [Fact]
+        public void ValidCodeGivesRelayOptionsAndLogicalNodes()
+        {
+            using (var m = Load(new ComboBoxOptionManager(new GroupBox())))
+            {
+                Assert.True(m.IsOrderingCodeValid("HBFAAE1C"));
+                m.OrderingCode = "HBFAAE1C";
+                Assert.Equal("STDAF", m.SelectedRelay.ID);
+                Assert.Equal("EF21", m.SelectedRelay.PlusCode);
+                Assert.Equal("AD_STD.XML", m.SelectedConfigurationFile);
+                Assert.Equal(new[] { "LD0.LLN0", "LD0.LPHD1", "LD0.PHLPTOC1", "LD0.EFLPTOC1" }, m.SelectedRelay.CompleteLogicalNodeNameList);
+            }
+        }
+
+        [Fact]
+        public void DisabledOptionAndOtherIedTypeAreRefused()
+        {
+            var options = new ComboBoxOptionManager(new GroupBox());
+            using (var m = Load(options))
+            {
+                Assert.False(m.IsOrderingCodeValid("HBFADN1C"));
+                RelayType relay = options.RelayList.Find(r => r.IsMatchOfBasicRelayType("HBFADN1C"));
+                Assert.Equal(ValidationState.OptionNotAvailable, relay.ValidateCatalogNumber("HBFADN1C", new CatalogNumberTextFormatter()));
+                Assert.Equal("Option not currently available", relay.Options[0].ErrorText);
+                // HBTA is a relay of another IED type (id ending in AT), so it is not offered for REF615.
+                Assert.False(m.IsOrderingCodeValid("HBTAA1C"));
+                Assert.Equal(2, options.RelayList.Count);
+            }
+        }
+    }
+}
