@@ -1,5 +1,5 @@
 // Stand-in for the IED device's FTP side: a real FTP server (Debian's python3-pyftpdlib) serving a local folder
-// on this machine (127.0.0.x, port 21), with the device's one user. The device's drive C: is the folder "C:".
+// on this machine (127.0.0.x, port 21; Debian's /usr/bin/python3), with the device's one user. The device's drive C: is the folder "C:".
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -24,7 +24,7 @@ namespace DRAVEVIO.PCM.Device
             {
                 var server = new FtpDeviceServer { Address = "127.0.0." + i, Root = root };
                 if (Answers(server.Address)) continue;
-                server.process = Process.Start(new ProcessStartInfo("python3",
+                server.process = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
                     "-m pyftpdlib -i " + server.Address + " -p 21 -w -d \"" + root + "\" -u \"" + userName + "\" -P \"" + password + "\"")
                 { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
                 server.process.ErrorDataReceived += (s, e) => { };
