@@ -89,10 +89,12 @@ namespace DRAVEVIO.FI.Tiger.AutoSynchronizerTool.Progress_dialog
                 // Any value above 100 is clamped to 100. For example 130 becomes 100, and 140
                 // after that raises nothing more.
                 case "ProgressPercentage":
-                    if ((_operation.ProgressPercentage > 100) &&
-                        (ProgressPercentage != 100))
+                    if (_operation.ProgressPercentage > 100)
                     {
-                        ProgressPercentage = 100;
+                        if (ProgressPercentage != 100)
+                        {
+                            ProgressPercentage = 100;
+                        }
                     }
                     else if ((_operation.ProgressPercentage != 0) && (IsIndeterminate == true))
                     {

@@ -1,14 +1,18 @@
 // PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST,
-// 012 REF615R property descriptor, 017 GDE tools).
+// 012 REF615R property descriptor, 017 GDE tools, 027 progress dialog).
 using System;
 using System.Globalization;
+using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRCommDispatcherTiger;
+using DRAVEVIO.FI.Tiger.AutoSynchronizerTool.Progress_dialog;
 using DRAVEVIO.PCM.Tools.GDEv2;
 using Tiger = DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 
@@ -89,6 +93,41 @@ namespace PCMHost
         {
             Arg(args, 0, "type name");
             foreach (string name in args) Console.WriteLine(name + " -> " + GDEv2Tools.StringToPropertyType(name));
+        }
+
+        [Command("progress", "<status text> <percentage> ...   027 ProgressViewModel: dialog state while an operation reports these values")]
+        static void Progress(string[] args)
+        {
+            var closeRequested = new ManualResetEventSlim();
+            var vm = new ProgressViewModel(new StepsOperation(Arg(args, 0, "status text"), args.Skip(1).Select(int.Parse).ToArray()));
+            vm.PropertyChanged += (s, e) => Console.WriteLine(e.PropertyName + ": " + typeof(ProgressViewModel).GetProperty(e.PropertyName).GetValue(vm));
+            vm.RequestClose += (s, e) => { Console.WriteLine("close requested, close allowed: " + vm.CloseCommand.CanExecute(null)); closeRequested.Set(); };
+            Console.WriteLine("StatusInformation: " + vm.StatusInformation + ", IsIndeterminate: " + vm.IsIndeterminate + ", CanCancel: " + vm.CanCancel);
+            vm.StartOperation();
+            closeRequested.Wait();
+            vm.CloseCommand.Execute(null);
+        }
+
+        /// <summary>The caller's long-running job that 027's dialog tracks: reports the given percentages, then completes.</summary>
+        class StepsOperation : IProgressOperation
+        {
+            readonly int[] steps;
+            public StepsOperation(string status, int[] steps) { StatusInformation = status; this.steps = steps; }
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event EventHandler Completed;
+            public string StatusInformation { get; }
+            public bool CanCancel { get { return false; } }
+            public int ProgressPercentage { get; private set; }
+            public void StartAsync()
+            {
+                Task.Run(() =>
+                {
+                    foreach (int p in steps) { ProgressPercentage = p; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ProgressPercentage")); }
+                    Completed?.Invoke(this, EventArgs.Empty);
+                });
+            }
+            public void Cancel() { }
+            public void Dispose() { Console.WriteLine("operation disposed"); }
         }
     }
 }
