@@ -1,0 +1,26 @@
+// Stand-in for the PCM host's configuration wizard frame interface (DRAVEVIO.PCM.PCMConfigurationWizard): the host
+// wizard that shows a package's pages and owns the Back/Next/Finish/Cancel buttons.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using Crownwood.DotNetMagic.Controls;
+
+namespace DRAVEVIO.PCM.PCMConfigurationWizard
+{
+    public interface IPCMConfigurationWizardControl
+    {
+        event CancelEventHandler NextClick;
+        event CancelEventHandler BackClick;
+        event EventHandler FinishClick;
+        event EventHandler CancelClick;
+        event WizardControl.WizardHandler WizardPageEnter;
+        Status EnableNextButton { get; set; }
+        Status EnableBackButton { get; set; }
+        Status EnableCancelButton { get; set; }
+        Status ShowNextButton { get; set; }
+        Status ShowFinishButton { get; set; }
+        Image Picture { get; set; }
+        Panel TrailerPanel { get; }
+    }
+}
