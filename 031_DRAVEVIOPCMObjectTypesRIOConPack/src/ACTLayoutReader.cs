@@ -1,12 +1,11 @@
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
     using DRAVEVIO.PCM.PCMInterfaces;
+    using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeDataDefinitions.IED;
     using DRAVEVIO.PCM.Tools.ACTInterfaces;
     using DRAVEVIO.PCM.Utility.Exceptions;
-    using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -1014,7 +1013,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// To get localized strings. 
         /// Object is initialized only once when any localized string is accessed.
         /// </summary>
-        static readonly ResourceManager ResManager = new ResourceManager("DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Dyn_ConPackUtilities", Assembly.GetExecutingAssembly());
+        static readonly ResourceManager ResManager = new ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", Assembly.GetExecutingAssembly());
 
         #endregion ResourceManager
 

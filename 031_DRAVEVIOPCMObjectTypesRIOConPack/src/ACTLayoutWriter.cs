@@ -8,9 +8,7 @@ using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Connection;
 using System.Resources;
 using System.Reflection; 
 #endregion
@@ -33,7 +31,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// </summary>
         private int symbolId;
         private readonly bool isCFBSupported;
-        private static readonly System.Resources.ResourceManager ResManager = new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Dyn_ConPackUtilities", System.Reflection.Assembly.GetExecutingAssembly());
+        private static readonly System.Resources.ResourceManager ResManager = new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", System.Reflection.Assembly.GetExecutingAssembly());
 
         private IACTGraphicalConfigurationEditor configEditor = null;
         private readonly IPCMNavigatorStructureObject nso = null;

@@ -14,11 +14,9 @@ using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Tools.IEDUM.BusinessObjects;
-using DRAVEVIO.PCM.Tools.IEDUM;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.IO;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {

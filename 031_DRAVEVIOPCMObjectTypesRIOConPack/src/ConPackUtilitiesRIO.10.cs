@@ -9,21 +9,12 @@ using System.Xml.Serialization;
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
     using DRAVEVIO.PCM.PCMInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.PCMInterfaces.CDSKernelInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.SettingFiles;
-    using DRAVEVIO.PCM.RIO.PropertyDefinitions;
-    using DRAVEVIO.SA.VisualData.DataPacking;
-    using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.DataAccessInterface;
-    using DRAVEVIO.PCM.Tools.ACTInterfaces;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
     using System.Diagnostics;
 
-    using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.IEDSpecifics;
 
     /// <summary>
     /// Class to enable utilities inside server for importing/exporting data.

@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DRAVEVIO.PCM.ACTInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.PTC;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 

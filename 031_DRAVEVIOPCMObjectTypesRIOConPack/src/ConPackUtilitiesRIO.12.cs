@@ -3,64 +3,21 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.Tools;
-using DRAVEVIO.PCM.DataServer.Common.Utilities;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Tools.ACT.Toolbox;
-using ACT = DRAVEVIO.PCM.Tools.ACT.Toolbox;
 
-using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Exceptions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.Common;
-using DRAVEVIO.PCM.PCMInterfaces.Data.DataEntityInstanceInterface;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ParameterData;
-using DRAVEVIO.PCM.Server.DataEntityInstanceDataServer.Tools.Validation;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.TypeData;
-using ACTErrors = DRAVEVIO.PCM.Tools.ACT.Toolbox.Errors;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.ProjectDataQueriesInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.ProjectDataService;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ProjectDataService;
 
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.BayDataDescriptions;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.RenameElement;
-using DRAVEVIO.PCM.ObjectTypes.IL;
-using IEDUM.HWConfiguration;
 
-using DRAVEVIO.PCM.SCL.Util;
 
-using DRAVEVIO.PCM.SCLHandlerCommon.ProtocolInterface;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.CommunicationBetweenIEDs.GSEControlBlock;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.CommunicationBetweenIEDs.InputReference;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.CommunicationBetweenIEDs.SMVControlBlock;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.Datatypes;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.LogicalDeviceModel;
-using DRAVEVIO.PCM.SCLHandlerCommon.Protocols.IEC61850.Datatypes.EnumerationTypes.ReportType;
-using DRAVEVIO.PCM.SCLHandlerCommon.Tools.SCLImportExport;
 
-using PropertyDefinitions = DRAVEVIO.PCM.RIO.PropertyDefinitions;
-using ICSharpCode.SharpZipLib.Zip;
 
-using DRAVEVIO.PCM.Import.ImportDataTypes;
 
-using DRAVEVIO.PCM.ObjectTypes.RIO.Tools;
-using DRAVEVIO.PCM.NET.PCM.MEW.MewRIO;
 
-using DRAVEVIO.PCM.ObjectTypes.HUTConfig;
 
-using DRAVEVIO.PCM.ObjectTypes.IED.Tools;
-using DRAVEVIO.PCM.ObjectTypes.NSM.Tools;
-using static DRAVEVIO.PCM.ObjectTypes.NSM.Tools.ValidationTools;
 
-using DRAVEVIO.PCM.ObjectTypes.IED.Tools.MergingHotRod;
 using Conpack = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

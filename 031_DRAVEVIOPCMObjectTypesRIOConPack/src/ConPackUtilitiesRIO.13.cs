@@ -1,28 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Reporting.Interfaces;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
-using DRAVEVIO.PCM.DynamicData;
-using DRAVEVIO.PCM.Handler.IEDUM;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.LMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.ParameterDataServer.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.ParameterDataServer.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.SCL;
-using DRAVEVIO.PCM.PCMInterfaces.SCL.Tools;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PropertyDefinitions.RIO.ConPackUtilities.ConnectionPackage;
-using DRAVEVIO.PCM.SCLDynamoPluginCommon.HelperFunctions;
-using DRAVEVIO.PCM.StandardBlocksSupport;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.PPF;
-using ICSharpCode.SharpZipLib.Zip;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {

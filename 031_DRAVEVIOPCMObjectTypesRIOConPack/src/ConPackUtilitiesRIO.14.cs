@@ -2,23 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Resources;
-using DRAVEVIO.PCM.DSI.PackTransfer;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.PCMManager.Actions;
-using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.Repository;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.CommunicationInterface;
-using DRAVEVIO.PCM.PCMInterfaces.ProjectDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-using DRAVEVIO.PCM.PropertyDefinitions;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using ICSharpCode.SharpZipLib.Zip;
-using Reporting.Interfaces;
-using Reporting.Interfaces.ConfCompare;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {

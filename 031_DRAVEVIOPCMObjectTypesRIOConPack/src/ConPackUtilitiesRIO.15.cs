@@ -1,10 +1,8 @@
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
     using DRAVEVIO.PCM.PCMInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.CDL;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.PCMInterfaces.Reporting;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
     using System;

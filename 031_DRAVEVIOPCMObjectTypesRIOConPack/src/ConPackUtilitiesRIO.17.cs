@@ -8,25 +8,17 @@ using System.Resources;
 using System.Runtime.InteropServices;
 
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
-    public class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
+    public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
     {
-        private const string DEFAULT_IED_NAME = "BAY1";
 
-        public static OrderNumber OrderNumber;
 
         //Resource manager is used to get the strings from the resource file
-        internal static ResourceManager localizationResourceManager;
+        internal static ResourceManager localizationResourceManager = new ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", typeof(ConPackUtilitiesRIO).Assembly);
 
         private void UpdateSNTPIEDSection(ref IPCMNavigatorStructureObject nso, ref XmlDocument xTargetDoc, ref string strCompleteFilePath)
         {

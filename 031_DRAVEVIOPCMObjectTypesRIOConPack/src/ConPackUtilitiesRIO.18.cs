@@ -10,17 +10,10 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Collections.Generic;
 
-using DRAVEVIO.PCM.ACT.Tools.ProgressNotifier;
-using DRAVEVIO.PCM.BasicObjectType;
-using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.ObjectCommonUtilities;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dialogs;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
-using ICSharpCode.SharpZipLib.Zip;
 
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
 
 
 #endregion

@@ -4,7 +4,6 @@ using System.IO;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.ProjectDataServerInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.Windows.Forms;
@@ -13,12 +12,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Resources;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.EditorLauncher;
-using DRAVEVIO.PCM.PCMInterfaces.Reports;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.BulkAPI;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.Reporting.Interfaces.Report;
 using System.CodeDom;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
@@ -409,7 +403,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
                 if (adFilePath == null)
                 {
-                    adFileLocation = this.GetADFilePath(nso);
+                    adFileLocation = GetADFilePath(nso);
                 }
                 else
                 {
@@ -513,7 +507,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Create function blocks and data bindings
                 //function names
 
-                List<string> conversionList = GetConversionFunctions(this.GetADFilePath(nso));
+                List<string> conversionList = GetConversionFunctions(GetADFilePath(nso));
                 // fileLocation is used here and not the temporary copy, whose datasets have
                 // already been removed.
                 FillFunctionInfoFromFile(fileLocation, ref fbOrderList, ref wrkShtOrderList, ref descCntList, ref fbInputOrderList, ref fbOutputOrderList, ref finalCells, ref finalCellDescs);
@@ -610,7 +604,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
                 if (adFilePath == null)
                 {
-                    adFileLocation = this.GetADFilePath(nso);
+                    adFileLocation = GetADFilePath(nso);
                 }
                 else
                 {
@@ -717,7 +711,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Create function blocks and data bindings
                 //function names
 
-                List<string> conversionList = GetConversionFunctions(this.GetADFilePath(nso));
+                List<string> conversionList = GetConversionFunctions(GetADFilePath(nso));
 
                 OnReportProgressEvent(9, 11);
 

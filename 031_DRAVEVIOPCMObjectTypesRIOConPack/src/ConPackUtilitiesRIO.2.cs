@@ -1,11 +1,5 @@
-using DRAVEVIO.PCM.EngTool.IEDUM;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.SCLDataAccess.PcmDataAccess;
-using DRAVEVIO.PCM.SCLHandlerCommon.ModelLabelFileData;
-using DRAVEVIO.PCM.SCLHandlerCommon.ModelLabelUtilities;
-using DRAVEVIO.PCM.Utility;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System;
@@ -230,7 +224,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     // Any failure for one source aborts the whole call. The source name becomes
                     // the new exception's message, no connections are made for any source, and
                     // MakeConnections is never reached.
-                    Message message = new PCMToolMessage(String.Format("CreateConnectionsWithTACT error: {0}", sourceName), Category.Exception);
+                    PCMToolMessage message = new PCMToolMessage(String.Format("CreateConnectionsWithTACT error: {0}", sourceName), Category.Exception);
                     throw new Exception(sourceName, ex);
                 }
             }
@@ -575,7 +569,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
 				catch (Exception ex)
 				{
-					Message message = new PCMToolMessage(String.Format("CreateConnectionsWithTACT error: {0}", sourceName), Category.Exception);
+					PCMToolMessage message = new PCMToolMessage(String.Format("CreateConnectionsWithTACT error: {0}", sourceName), Category.Exception);
 					throw new Exception(sourceName, ex);
 				}
 			}

@@ -5,43 +5,17 @@ using System.Linq;
 using System.Resources;
 using System.Text;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.ACTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ExtendedPCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces.InstanceData.DataMappingData;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.ReportingInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-using DRAVEVIO.PCM.UtilityFunctions;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
-using DRAVEVIO.PCM.PCMInterfaces.Tools;
-using DRAVEVIO.PCM.RIOData.RIOProtocolData;
-using DRAVEVIO.PCM.Settings;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.DataProviderForImportAndExport.SCLDataTypes;
-using ICSharpCode.SharpZipLib.Zip;
-using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.StructureTypes;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.InformationTypes;
-using DRAVEVIO.PCM.CommandLines;
-using Communication.ProcessManager;
-using Communication.CommonDefinitions;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.InformationTypes.IEDInformation;
-using DRAVEVIO.PCM.Communication.LNFDMapping;
-using DRAVEVIO.PCM.Communication.LNFDMapping.FDInformation;
-using DRAVEVIO.PCM.LoggingUtilities;
-using Reporting.Interfaces;
-using DRAVEVIO.PCM.SCLParser;
 using System.Data;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
     using SignalGoID = System.String;
-    using CommandLines;
 
     public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DRAVEVIO.PCM.PCMInterfaces.ProjectDataServerInterfaces;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
@@ -9,36 +8,19 @@ using System.Runtime.Serialization.Json;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Wizard.UI.Pages;
-using DRAVEVIO.PCM.Kernel;
-using DRAVEVIO.PCM.SCLDataServer;
-using DRAVEVIO.PCM.Tools.ACT;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using System.Linq;
-using DRAVEVIO.PCM.ParameterDataServer;
-using DRAVEVIO.PCM.Tools.IEDUM.Utility;
-using DRAVEVIO.PCM.PCMInterfaces.ParameterDataServerInterfaces;
-using DRAVEVIO.PCM.ACTInterfaces;
 using System.Linq.Expressions;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 using System.Security.Principal;
-using DRAVEVIO.PCM.Reporting.Interfaces;
 using System.Xml.XPath;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Wizard.UI.Pages.Common.BaseControls;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.Bus.CS;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.Data.EnumTypes;
 
 using System.Xml.Linq;
 using System.Runtime.InteropServices.ComTypes;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 
@@ -65,7 +47,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             Version currentConpackRev = new Version(1, 0);
             // GetIEDVersion must return a string Version.Parse accepts (at least major.minor),
             // otherwise this throws before the try block and skips the error message below.
-            Version conpackVersion = Version.Parse(this.GetIEDVersion(nso));
+            Version conpackVersion = Version.Parse(GetIEDVersion(nso));
             Dictionary<string, int> modulesInfo = new Dictionary<string, int>();
             Dictionary<string, int> modulesPosInfo = new Dictionary<string, int>();
             Dictionary<string, List<string>> gooseInputName = new Dictionary<string, List<string>>();

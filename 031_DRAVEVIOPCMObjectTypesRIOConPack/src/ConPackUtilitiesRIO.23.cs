@@ -2,41 +2,23 @@ using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
 #pragma warning disable CA1416 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
     using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-    using Layout;
-    using MemberMapppingTool;
     using ObjectTypes.RIO.PropertyDefinitions;
     using PCMInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
     using DRAVEVIO.PCM.Data.EnumTypes;
-    using PCMInterfaces.Data.DocumentDataTypeInterfaces;
-    using PCMInterfaces.Tools.IEDUM;
-    using PCMInterfaces.Tools.Localizer;
     using Properties;
-    using SclHandler.Utils.Exceptions;
     using System.Collections;
     using System.Data;
     using System.Resources;
     using System.Windows.Forms;
-    using TypeSystems;
     using Utils.Extensions;
-    using Utils.Resources;
-    using Utils.SignatureFile;
-    using Utils.Helpers;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDConfigurator;
-    using Utils.Helpers.OptionalApplication;
-    using ICSharpCode.SharpZipLib.Zip;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-    using SclHandler.Services.Mapping.ObjectTypeConverters;
-    using Utils.Drawing;
     using DRAVEVIO.PCM.Utility.Exceptions;
-    using Utils.Services;
     public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
     {
         private static Dictionary<string, string> GetAvailableParameterSettings(IPCMNavigatorStructureObject nso)

@@ -10,13 +10,9 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.LoggingUtilities;
 using System.Data;
 using System.Xml.Linq;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Communication.Resources;
 using System.ComponentModel;
-using Reporting = DRAVEVIO.PCM.Reporting;
 
 using System.Resources;
 

@@ -7,25 +7,14 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 
-using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Licensing;
-using DRAVEVIO.PCM.Common;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PropertyDefinitions;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.Utility.Tools;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Configuration;
 
-using DRAVEVIO.PCM.Data.DataHandlers.IEDDataLibrary;
 
-using DRAVEVIO.PCM.Reporting.Interfaces;
-using Reporting.Interfaces;
 using DRAVEVIO.PCM.Data.EnumTypes;
 
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.LoggingUtilities;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Diagnostics.Contracts;

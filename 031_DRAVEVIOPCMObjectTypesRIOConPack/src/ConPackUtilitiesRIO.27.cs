@@ -1,16 +1,7 @@
-using DRAVEVIO.PCM.Data.ParameterDataServer;
-using DRAVEVIO.PCM.Localization;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Abstract;
-using DRAVEVIO.PCM.PCMInterfaces.Localization.LocaleDataStructures;
-using DRAVEVIO.PCM.PCMInterfaces.Update;
-using DRAVEVIO.PCM.PCMInterfaces.UsertControl;
-using DRAVEVIO.PCM.SCLHandlerCommon.XMLHandling;
-using DRAVEVIO.PCM.Utilities.IEDUM;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +13,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.Communication;
-using Xml2CSharp;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities {
 	public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher,

@@ -3,33 +3,9 @@ using System.Xml;
 using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.InstanceData.IEC61850;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.CDS;
-using DRAVEVIO.PCM.Utility.DialogHandler;
-using DRAVEVIO.PCM.ProjectHandling.DataAccess.IEDUM;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Actions;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Types;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.ActionHandlers;
-using DRAVEVIO.PCM.Tools.ParameterInterfaces;
-using DRAVEVIO.PCM.ToolSet.Dialog.FileHandling;
-using DRAVEVIO.PCM.PlugIn;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Types.SCL;
-using DRAVEVIO.PCM.ToolSet.User;
-using DRAVEVIO.PCM.ToolSet.Dialog;
-using DRAVEVIO.PCM.ToolSet.GraphicsIcons;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
-using DRAVEVIO.PCM.ProjectHandling.DataAccess.ProjectDataServer;
-using DRAVEVIO.PCM.ProjectHandling.Utilities.ProjectInformation;
-using DRAVEVIO.PCM.Tools.ACTInterfaces.Types.SCL.Variables;
-using DRAVEVIO.PCM.ObjectTypes.CommunicationServer;
-using DRAVEVIO.PCM.ProjectHandling.ProjectManager;
-using DRAVEVIO.PCM.Properties;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities {
@@ -39,7 +15,6 @@ public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposa
     /// Name of the logic POU that holds generated gate blocks. The user-block search below skips
     /// this POU, and ExhaustiveLogicalFunctionSearch looks only inside it.
     /// </summary>
-    private const string MAGIC_LOGIC_POU_NUMBER = "21aa82fc-e737-4e55-9221-b3abbd8f3659";
 
     public ISignal FindGooseLogicalSignal(
         IApplication appl,

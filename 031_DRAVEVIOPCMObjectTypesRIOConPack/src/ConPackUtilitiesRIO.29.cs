@@ -10,17 +10,11 @@ using System.Threading;
 
 using System.Xml.Linq;
 
-using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyNameLibrary;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.FileManagement;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServerInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer.Integration;
-using DRAVEVIO.PCM.Reporting.Interfaces;
 
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

@@ -1,28 +1,9 @@
-using DRAVEVIO.CreateMasterDB;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.DeviceManager.RIO.ConPackInterops;
-using DRAVEVIO.PCM.Downloader;
-using DRAVEVIO.PCM.Downloader.Interfaces;
-using DRAVEVIO.PCM.IEDUploaderDownloader.RIO.IEDUploaderAccess;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.DrillingInterfaces.EnumTypes;
-using DRAVEVIO.PCM.PCMInterfaces.IEDCompareInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.WindowInterface;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.HMIHandler.HMIRelatedServices.RIO;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.Properties;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.SCLDs;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using ICSharpCode.SharpZipLib.Zip;
-using InterOpCOM;
-using RelayEditor;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +13,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
-using CommunicationServer;
 
 
 

@@ -10,11 +10,6 @@ using System.Xml.XPath;
 
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.Utility;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 

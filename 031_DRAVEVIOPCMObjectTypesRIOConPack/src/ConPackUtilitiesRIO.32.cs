@@ -18,12 +18,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.Reporting.Interfaces;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Data.ExtensionMethods;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
-using DRAVEVIO.PCM.Communication.CommunicationManager;
-using DRAVEVIO.PCM.LoggingUtilities;
 
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
@@ -638,7 +633,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 // The result is written to a new file next to the exported one, named from the
                 // object's Guid and the parent IED's caption. The exported file itself is not
                 // changed. If an error occurs, updatedConfFile stays empty.
-                updatedConfFile = Path.Combine(Path.GetDirectoryName(exportedCIDFile), nso.GuidValue.ToString() + "_" + this.GetParentNso(nso, DataStructureObjectType.IED).Caption + "_tmp.CID");
+                updatedConfFile = Path.Combine(Path.GetDirectoryName(exportedCIDFile), nso.GuidValue.ToString() + "_" + GetParentNso(nso, DataStructureObjectType.IED).Caption + "_tmp.CID");
                 cidXMLFile.Save(updatedConfFile);
             }
             catch (Exception exp)

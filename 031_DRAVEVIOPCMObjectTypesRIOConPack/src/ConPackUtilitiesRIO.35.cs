@@ -6,36 +6,17 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
-using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
-using DRAVEVIO.PCM.Data.DataAccess;
-using DRAVEVIO.PCM.Data.DataAccess.DataAccessObject;
-using DRAVEVIO.PCM.Data.DataAccess.DataStructureObject;
-using DRAVEVIO.PCM.Data.DataAccess.Interfaces.DataAccessObject;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Data.Interfaces.PCMInterface;
-using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
-using DRAVEVIO.PCM.PCMInterfaces.DataInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.DataInterfaces.SCL.SCLConstants;
-using DRAVEVIO.PCM.PCMInterfaces.GDEInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.UtilityInterfaces.Enums;
-using DRAVEVIO.PCM.PCMInterfaces.UtilityInterfaces.Objects;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using ICSharpCode.SharpZipLib.Zip;
-using PCMInterfaces.CDSInterfaces.InstanceData;
-using IEDData = DRAVEVIO.PCM.PCMInterfaces.DataInterfaces.IIED;
 using IIED = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED;
-using IControlBlockChannel = DRAVEVIO.PCM.Data.DataAccess.DataAccessObject.IControlBlockChannel;
-using PCMObject = DRAVEVIO.PCM.Data.Interfaces.PCMInterface.PCMObject;
-using SubstationVoltageLevelObject = DRAVEVIO.PCM.Data.EnumTypes.SubstationVoltageLevelObject;
 using System.IO;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
@@ -362,7 +343,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 ZipOutputStream zipFile = null;
                 // Any existing archive is replaced, not appended to.
                 if (File.Exists(stZipPath)) File.Delete(stZipPath);
-                ICSharpCode.SharpZipLib.Checksums.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+                ICSharpCode.SharpZipLib.Checksum.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksum.Crc32();
                 zipFile = new ZipOutputStream(File.Create(stZipPath));
                 // Level 6 is a mid setting on SharpZipLib's 0–9 compression scale.
                 zipFile.SetLevel(6);

@@ -166,7 +166,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 string tmp_ret_val = explanation_str + " " + localizationResourceManager.GetString("SLD_is_duplicate");
                                 // In batch mode each finding is also raised as a separate warning,
                                 // because no dialog will show it.
-                                if (this.IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
+                                if (IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
                                 ret_val += tmp_ret_val;
                             }                        
                         }
@@ -185,7 +185,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     string explanation_str = fromDisplayNode.Caption.Text;
                     if (explanation_str == "") explanation_str = (fromDisplayNode as ICDSObject).Name;//if Caption is empty then Name is used
                     string tmp_ret_val = explanation_str + " " + localizationResourceManager.GetString("SLD_is_missing_connection");
-                    if (this.IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
+                    if (IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
                     ret_val += tmp_ret_val;
                 }
                 else if (numberOfLinks > max_conns) //SLD description is not fullfil max. number of connections
@@ -193,7 +193,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     string explanation_str = fromDisplayNode.Caption.Text;
                     if (explanation_str == "") explanation_str = (fromDisplayNode as ICDSObject).Name;//if Caption is empty then Name is used
                     string tmp_ret_val = explanation_str + " " + localizationResourceManager.GetString("SLD_is_wrongly_connected");
-                    if (this.IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
+                    if (IsCRWOngoing(nso)) new PCMToolMessage(tmp_ret_val, Category.Warning);
                     ret_val += tmp_ret_val;
                 }
             }
@@ -203,7 +203,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             // the only way to get false.
             if (ret_val != "")
             {
-                if (!this.IsCRWOngoing(nso)) // In batch mode no SLD supervision is conducted
+                if (!IsCRWOngoing(nso)) // In batch mode no SLD supervision is conducted
                 {   
                     ret_val += localizationResourceManager.GetString("SLD_continue");
                     DialogResult result = MessageBox.Show(ret_val, localizationResourceManager.GetString("SLD_error"), MessageBoxButtons.OKCancel);

@@ -4,16 +4,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities {
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.IO;
-    using DRAVEVIO.PCM.LoggingUtilities;
     using DRAVEVIO.PCM.PCMInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
-    using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-    using DRAVEVIO.PCM.RIO.PropertyDefinitions;
-    using DRAVEVIO.PCM.SCLHandlerCommon;
-    using DRAVEVIO.PCM.Tools.ACTInterfaces;
 
     public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable {
 

@@ -1,20 +1,9 @@
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.Data.AnalogCalibrationParameter;
-using DRAVEVIO.PCM.InstanceData;
-using DRAVEVIO.PCM.InstanceData.CalibrationParameter;
-using DRAVEVIO.PCM.ModelInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.ResourceManager;
-using DRAVEVIO.PCM.ParameterDataClientAPI;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces.AnalogCalibrationParameters;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.RIO.Properties;
-using DRAVEVIO.PCM.SCLHandlerCommon;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.Logging.Context;
 
 using System;
 using System.Collections.Generic;

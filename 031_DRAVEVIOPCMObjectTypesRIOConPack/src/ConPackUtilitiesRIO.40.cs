@@ -15,16 +15,7 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Collections;
-using DRAVEVIO.PCM.PCMInterfaces.Localizer;
-using DRAVEVIO.PCM.PCMInterfaces.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Progress;
-using DRAVEVIO.PCM.PCMInterfaces.Nsd;
-using DRAVEVIO.PCM.PCMInterfaces.Nsd.Types;
-using DRAVEVIO.PCM.PCMInterfaces.ACTInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Enums;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
-using ICSharpCode.SharpZipLib.Zip;
 using DRAVEVIO.PCM.Utility.Logging;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

@@ -1,21 +1,6 @@
-using DRAVEVIO.IEC61850.Emu.Client.SCL;
-using DRAVEVIO.IEC61850.Emu.Client.SCL.Tools;
-using DRAVEVIO.PCM.FunctionDesignDataServer;
-using DRAVEVIO.PCM.ModuleConfigurationBuilder;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Extensions;
-using DRAVEVIO.PCM.PCMInterfaces.LanguageSupport;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.ToolsInterface;
-using DRAVEVIO.PCM.Reporting.LibraryFramework.DataContract;
-using DRAVEVIO.PCM.Reporting.LibraryFramework.InputFormat;
-using DRAVEVIO.PCM.Reporting.LibraryFramework.Type.KeyValue;
-using DRAVEVIO.PCM.Reporting.LibraryFramework.TypeConverter;
-using DRAVEVIO.PCM.Reporting.ReportModel;
-using SimpleReport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,9 +12,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
     public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
     {
         //UniqueId for Magic-Logic POU, if POU number changes we need to change this value as well
-        private const string MAGIC_LOGIC_POU_NUMBER = "21aa82fc-e737-4e55-9221-b3abbd8f3659";
 
-        private Version _kernelVersion;
 
         private List<OP> GetGOOSECALLFromApplication(IPCMNavigatorStructureObject nso)
         {
@@ -51,7 +34,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 .Where(b => b.gooseDA.GetTargetObjects().Length > 0)
                 .Select(b => new
                 {
-                    Source = b.b.b.gooseIED.IEDName + b.b.b.gooseLD.LDInst + "." + b.b.gooseLN.LNName + "." + b.gooseDO.DOIName + "." + b.gooseDA.DAIName,
+                    Source = b.b.b.b.gooseIED.IEDName + b.b.b.b.gooseLD.LDInst + "." + b.b.b.gooseLN.LNName + "." + b.b.gooseDO.DOIName + "." + b.gooseDA.DAIName,
                     Targets = b.gooseDA.GetTargetObjects().Select(conn =>
                     {
                         // GOOSE targets are always named from the input side, so a logic target

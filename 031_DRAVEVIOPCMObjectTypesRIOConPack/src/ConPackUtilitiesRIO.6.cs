@@ -6,11 +6,9 @@ using System.Windows.Forms;
 using System.Xml;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using Reporting.Interfaces;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using XMLHandler = DRAVEVIO.PCM.ObjectTypes.RIO.Helper.Helper;
 using System.Resources;
 using System.Linq;
 

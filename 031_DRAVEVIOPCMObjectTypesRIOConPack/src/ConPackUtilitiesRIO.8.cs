@@ -9,22 +9,14 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 
-using DRAVEVIO.PCM.Tools.ACT.Interfaces;
-using DRAVEVIO.PCM.RIO.ObjectTypes;
-using DRAVEVIO.PCM.RIO.Definitions;
 
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.ContextInterface;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using ICDSTD = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 
 using System.Resources;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using System.Net.NetworkInformation;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using IConfigX;
 using System.Data;
 using DRAVEVIO.PCM.Utility.Logging;
 using IPs = System.Net;

@@ -9,17 +9,9 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.DataServers;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
 
-using DRAVEVIO.PCM.ObjectTypes;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms;
-using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.Utility.ToolCallbacks.ToolFunctionManager;
-using DRAVEVIO.PCM.Utility.ToolCallbacks;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 

@@ -21,13 +21,10 @@ using System.Drawing.Drawing2D;
 
 using DRAVEVIO.PCM.PCMInterfaces;
 
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 
-using DRAVEVIO.PCM.PCMInterfaces.ContextPack;
 
 
 using System.Xml;
@@ -39,18 +36,10 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 
 using DRAVEVIO.PCM.Utility.Logging;
 
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Exporter;
 
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Physicals;
 
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.GenerateLookup;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.GenerateNHMI2;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.GenerateIEDFactory;
-using DRAVEVIO.PCM.PCMInterfaces.Architectures.RIO.Physicals;
 
-using DRAVEVIO.PCM.PCMInterfaces.Architectures.RIO.Functions;
 
-using DRAVEVIO.PCM.PCMInterfaces.Architectures.RIO.Carriers;
 
 
 

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System.Reflection;
 
 using System.IO;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

@@ -3,14 +3,11 @@ using System.Windows.Forms;
 using System.Threading;
 using System.IO;
 using System.ComponentModel;
-using DRAVEVIO.PCM.Utility.WinControls;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.PCMInterfaces;
 using System.Resources;
 using System.Reflection;
 using System.IO.Ports;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 using DRAVEVIO.PCM.Communication;
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
@@ -139,7 +136,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Get Active IP address
                 ConPackUtilitiesRIO conpackUtilities = new ConPackUtilitiesRIO();
 
-                CommunicationHelper commHelper = new CommunicationHelper();
+                CommunicationHelper commHelper = new CommunicationHelper(iedNso);
                 // Checked again here because the device may have gone offline since initialize
                 // read its files.
                 if (commHelper.IsDeviceOnline(iedNso) == false)
@@ -430,7 +427,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             string comIPName = "";
             string username = ConPackUtilitiesRIO.FTP_USER_NAME;
             string password = ConPackUtilitiesRIO.FTP_PASSWORD;
-            CommunicationHelper commHelper = new CommunicationHelper();
+            CommunicationHelper commHelper = new CommunicationHelper(nso);
             this.iedNso = nso;
             DialogResult isSetIP = DialogResult.Cancel;
             bool ret = false;

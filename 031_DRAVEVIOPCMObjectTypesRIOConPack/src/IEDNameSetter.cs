@@ -1,4 +1,3 @@
-using DRAVEVIO.PCM.CommunicationServiceLib;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -62,8 +61,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 			StartPosition = FormStartPosition.CenterParent;
 			InitializeComponent();
 			conpackUtilities = new ConPackUtilitiesRIO();
-			//Delete password and username from references table
-			conpackUtilities.RemoveIedUserPassword(iedNso, _tableName, _userNameProp, _passwdProp);
 		}
 
 		/// <summary>
@@ -76,6 +73,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 		{
 			commHelper = new CommunicationHelper(nso);
 			iedNso = nso;
+			//Delete password and username from references table
+			conpackUtilities.RemoveIedUserPassword(iedNso, _tableName, _userNameProp, _passwdProp);
 			string iedName = "";
 			DialogResult result = DialogResult.Cancel;
 			bool operationSuccessful = false;

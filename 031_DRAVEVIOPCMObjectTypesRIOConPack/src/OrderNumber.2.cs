@@ -8,22 +8,10 @@ using System.Resources;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
-using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Plugins.Tools.IEDUM;
-using DRAVEVIO.PCM.PCMInterfaces.Setting;
-using DRAVEVIO.PCM.PropertyDefinitions.Tools.IEDUM.CommonTypes;
-using DRAVEVIO.PCM.PropertyDefinitions.Tools.IEDUM.RIO;
-using DRAVEVIO.PCM.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.ToolInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.Xml.Linq;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.SCLHandlerCommon.SCLOperations;
-using IdentificationData = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.IdentificationData;
 
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 

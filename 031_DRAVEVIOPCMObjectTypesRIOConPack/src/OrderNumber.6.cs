@@ -1,8 +1,4 @@
 using System;
-using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
-using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System.Collections.Generic;

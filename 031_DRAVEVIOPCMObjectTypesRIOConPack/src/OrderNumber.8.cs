@@ -5,14 +5,11 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ACT;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.Properties;
-using DRAVEVIO.PCM.Utility;
+using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using ConPackUtilities;
-using Dyn_BasicUnit = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_BasicUnit;
 using Dyn_ConPackUtilities = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities

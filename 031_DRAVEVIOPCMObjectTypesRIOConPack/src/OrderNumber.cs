@@ -1,4 +1,3 @@
-using DRAVEVIO.PCM.PCMInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections;

@@ -3,9 +3,6 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Collections.Generic;
 using System.Resources;
-using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.Utility.Logging;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {

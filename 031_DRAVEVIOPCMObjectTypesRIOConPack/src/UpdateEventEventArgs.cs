@@ -1,5 +1,3 @@
-using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.Logging;
 using System;
 using System.Windows.Forms;
 

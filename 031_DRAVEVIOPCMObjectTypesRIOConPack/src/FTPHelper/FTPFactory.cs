@@ -1,7 +1,5 @@
 using System.Resources;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.PcmFtpClientleProcess;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.RIOFtpClientFileProcess;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
 {

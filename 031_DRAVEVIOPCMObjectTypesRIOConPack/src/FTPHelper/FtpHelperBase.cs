@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Logging;
-using DRAVEVIO.PCM.PCMInterfaces.UserMessage;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces.Datatypes;
-using DRAVEVIO.PCM.CDSDataServer.Data.CommElementPortData;
-using Tools.IEDUM;
-using DRAVEVIO.PCM.RIO.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
 {

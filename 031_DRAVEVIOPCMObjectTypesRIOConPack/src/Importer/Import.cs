@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
-using DRAVEVIO.PCM.Reporting;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Importer
 {
@@ -64,7 +63,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Importer
                 // A failure here only shows a message; the import continues with the previous
                 // iedType and iedRevision values.
                 iedType = nso.Dso.GetPropertyValue("IEDType").ToString();
-                iedRevision = nso.Dso.GetPropertyValue("RevisionTiger").ToString();
+                iedRevision = nso.Dso.GetPropertyValue("RevisionRIO").ToString();
             }
             catch (Exception ex)
             {

@@ -16,6 +16,19 @@ namespace DRAVEVIO.PCM.Host
     {
         readonly Dictionary<Guid, CdsIED> ieds = new Dictionary<Guid, CdsIED>();
 
+        /// <summary>The type system all IEDs of the project use; PCMHost and the tests fill it.</summary>
+        public CdsTypeSystem TypeSystem { get; } = new CdsTypeSystem();
+
+        /// <summary>How often the model of each IED object was stored.</summary>
+        public Dictionary<Guid, int> StoreCount { get; } = new Dictionary<Guid, int>();
+
+        public ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso) { return TypeSystem; }
+        public void Store(IPCMNavigatorStructureObject nso) { Store(nso, null); }
+        public void Store(IPCMNavigatorStructureObject nso, object context)
+        {
+            int n; StoreCount.TryGetValue(nso.GuidValue, out n); StoreCount[nso.GuidValue] = n + 1;
+        }
+
         /// <summary>The model of the IED object (created on first use).</summary>
         public CdsIED GetIED(IPCMNavigatorStructureObject iedNso)
         {
@@ -52,13 +65,22 @@ namespace DRAVEVIO.PCM.Host
         public CdsHousing HousingObject { get; set; }
         public IApplication[] Applications { get { return ApplicationList.ToArray(); } }
         public IHousing Housing { get { return HousingObject; } }
+        public IDisplay LHMIDisplay { get; set; }
+        public DateTime LastModification { get; set; }
+        public CdsType Type { get; set; }
+        public ICDSTypeDescriptor GetTypeDescriptor() { return Type; }
         public IFunctionBlock[] GetFunctions(IApplication application)
         {
             return application.Tasks.SelectMany(t => t.POUs).SelectMany(p => p.FunctionBlocks).ToArray();
         }
+        public IApplication CreateApplication(string name) { return AddApplication(name); }
+        public void RemoveApplication(IApplication application) { ApplicationList.Remove(application as CdsApplication); }
+        public IHousing CreateHousing(ICDSTypeDescriptor type) { return HousingObject = new CdsHousing { Name = type.Name }; }
+        public void RemoveHousing(IHousing housing) { if (HousingObject == housing) HousingObject = null; }
+        public IDisplay CreateDisplay(IDisplayType type) { throw new NotSupportedException("The in-memory model has no LHMI display."); }
 
-        public CdsApplication AddApplication(string name) { var a = new CdsApplication { Name = name }; ApplicationList.Add(a); return a; }
-        public CdsHardwareModule AddHardwareModule(string name, string slot, CdsType type)
+        public CdsApplication AddApplication(string name) { var a = new CdsApplication(this) { Name = name }; ApplicationList.Add(a); return a; }
+        public CdsHardwareModule AddHardwareModule(string name, int slot, CdsType type)
         {
             if (HousingObject == null) HousingObject = new CdsHousing { Name = "Housing" };
             var m = new CdsHardwareModule(type) { Name = name, SlotIdentifier = slot };
@@ -69,48 +91,143 @@ namespace DRAVEVIO.PCM.Host
 
     public class CdsApplication : CdsObject, IApplication
     {
+        public CdsApplication(IIED ied) { IED = ied; }
         public List<CdsTask> TaskList { get; } = new List<CdsTask>();
+        public List<CdsWorksheet> WorksheetList { get; } = new List<CdsWorksheet>();
         public ITask[] Tasks { get { return TaskList.ToArray(); } }
-        public CdsTask AddTask(string name) { var t = new CdsTask { Name = name }; TaskList.Add(t); return t; }
+        public IWorksheet[] Worksheets { get { return WorksheetList.ToArray(); } }
+        public IIED IED { get; }
+        public ITask CreateTask(string name) { return AddTask(name); }
+        public IWorksheet CreateWorksheet(string name) { var w = new CdsWorksheet { Name = name }; WorksheetList.Add(w); return w; }
+        public CdsTask AddTask(string name) { var t = new CdsTask(this) { Name = name }; TaskList.Add(t); return t; }
+    }
+
+    public class CdsWorksheet : CdsObject, IWorksheet
+    {
+        public List<IFunctionBlock> FunctionBlockList { get; } = new List<IFunctionBlock>();
+        public IFunctionBlock[] FunctionBlocks { get { return FunctionBlockList.ToArray(); } }
+        public void Connect(IFunctionBlock block) { if (!FunctionBlockList.Contains(block)) FunctionBlockList.Add(block); }
     }
 
     public class CdsTask : CdsObject, ITask
     {
+        public CdsTask(IApplication application) { Application = application; }
         public List<CdsPOU> POUList { get; } = new List<CdsPOU>();
         public IProgramOrganizationalUnit[] POUs { get { return POUList.ToArray(); } }
-        public CdsPOU AddPOU(string name) { var p = new CdsPOU { Name = name }; POUList.Add(p); return p; }
+        public double CycleTimeMs { get; set; }
+        public bool IsTimeDriven { get; set; }
+        public IApplication Application { get; }
+        public IProgramOrganizationalUnit CreatePOU(string name) { return AddPOU(name); }
+        public CdsPOU AddPOU(string name) { var p = new CdsPOU(this) { Name = name }; POUList.Add(p); return p; }
     }
 
     public class CdsPOU : CdsObject, IProgramOrganizationalUnit
     {
+        public CdsPOU(ITask task) { Task = task; }
         public List<CdsFunctionBlock> FunctionBlockList { get; } = new List<CdsFunctionBlock>();
         public IFunctionBlock[] FunctionBlocks { get { return FunctionBlockList.ToArray(); } }
-        public CdsFunctionBlock AddFunctionBlock(string name, CdsType type) { var f = new CdsFunctionBlock(type) { Name = name }; FunctionBlockList.Add(f); return f; }
+        public ITask Task { get; }
+        public IFunctionBlock CreateFunctionBlock(IFunctionBlockType type) { return AddFunctionBlock(type.Name, (CdsType)type); }
+        public void RemoveFunctionBlock(IFunctionBlock block) { block.DisconnectAll(); FunctionBlockList.Remove(block as CdsFunctionBlock); }
+        public CdsFunctionBlock AddFunctionBlock(string name, CdsType type)
+        {
+            var f = new CdsFunctionBlock(type, this) { Name = name, InstanceNumber = FunctionBlockList.Count(b => b.GetTypeDescriptor() == type) + 1 };
+            FunctionBlockList.Add(f);
+            return f;
+        }
     }
 
-    public class CdsFunctionBlock : CdsObject, IFunctionBlock
+    /// <summary>A model object that takes part in connections (source → target), kept on both ends.</summary>
+    public class CdsConnectable : CdsObject, IConnectableObject
+    {
+        readonly List<IConnectableObject> sources = new List<IConnectableObject>();
+        readonly List<IConnectableObject> targets = new List<IConnectableObject>();
+        public PCMLockType InstanceLock { get; set; }
+        public void Connect(IConnectableObject obj)
+        {
+            if (targets.Contains(obj)) return;
+            targets.Add(obj);
+            (obj as CdsConnectable)?.sources.Add(this);
+        }
+        public void Disconnect(IConnectableObject obj)
+        {
+            if (targets.Remove(obj)) (obj as CdsConnectable)?.sources.Remove(this);
+            else if (sources.Remove(obj)) (obj as CdsConnectable)?.targets.Remove(this);
+        }
+        public void DisconnectAll() { foreach (var o in sources.Concat(targets).ToList()) Disconnect(o); }
+        public IConnectableObject[] GetSourceObjects() { return sources.ToArray(); }
+        public IConnectableObject[] GetTargetObjects() { return targets.ToArray(); }
+        public bool IsConnected() { return sources.Count + targets.Count > 0; }
+        public bool IsConnectedTo(Guid objectId)
+        {
+            return sources.Concat(targets).Any(o => (o as ICDSObject)?.ObjectId == objectId);
+        }
+    }
+
+    public class CdsFunctionBlock : CdsConnectable, IFunctionBlock
     {
         readonly CdsType type;
-        public CdsFunctionBlock(CdsType type) { this.type = type; }
+        readonly List<CdsSignal> signals;
+        public CdsFunctionBlock(CdsType type, IProgramOrganizationalUnit pou = null)
+        {
+            this.type = type; POU = pou;
+            signals = type.Signals.Select(s => new CdsSignal(s, this)).ToList();
+        }
+        public int InstanceNumber { get; set; }
+        public PCMDataVisibility Visibility { get; set; }
+        public IProgramOrganizationalUnit POU { get; }
+        public int ExecutionOrder { get; set; }
         public IFunctionBlockType GetTypeDescriptor() { return type; }
+        public ISignal[] GetSignals(Direction direction) { return signals.Where(s => (s.Type.Direction & direction) != 0).ToArray(); }
+    }
+
+    public class CdsSignal : CdsConnectable, ISignal
+    {
+        public CdsSignal(CdsType type, IFunctionBlock block) { Type = type; FBlock = block; Name = type.Name; Visibility = type.Visibility; }
+        public CdsType Type { get; }
+        public IFunctionBlock FBlock { get; }
+        public PCMDataVisibility Visibility { get; set; }
+        public int ExecutionOrder { get; set; }
+        public ISignalType GetTypeDescriptor() { return Type; }
+    }
+
+    public class CdsChannel : CdsConnectable, IChannel
+    {
+        public CdsChannel(CdsType type, IHardwareModule module) { Type = type; HWModule = module; Name = type.Name; }
+        public CdsType Type { get; }
+        public IHardwareModule HWModule { get; }
+        public IChannelType GetTypeDescriptor() { return Type; }
     }
 
     public class CdsHousing : CdsObject, IHousing
     {
         public List<CdsHardwareModule> Modules { get; } = new List<CdsHardwareModule>();
         public IHardwareModule[] HardwareModules { get { return Modules.ToArray(); } }
+        public IHardwareModule CreateHardwareModule(IHardwareModuleType type)
+        {
+            var m = new CdsHardwareModule((CdsType)type) { Name = type.Name };
+            Modules.Add(m);
+            return m;
+        }
+        public void RemoveHardwareModule(IHardwareModule module) { Modules.Remove(module as CdsHardwareModule); }
     }
 
     public class CdsHardwareModule : CdsObject, IHardwareModule
     {
         readonly CdsType type;
-        public CdsHardwareModule(CdsType type) { this.type = type; }
-        public string SlotIdentifier { get; set; }
+        readonly List<CdsChannel> channels;
+        public CdsHardwareModule(CdsType type) { this.type = type; channels = type.Signals.Select(s => new CdsChannel(s, this)).ToList(); }
+        public int SlotIdentifier { get; set; }
+        public string ModuleIdentifier { get; set; }
         public IHardwareModuleType GetTypeDescriptor() { return type; }
+        public IChannel[] GetChannels(Direction direction) { return channels.Where(c => (c.Type.Direction & direction) != 0).ToArray(); }
     }
 
-    /// <summary>A type descriptor of the model (function block, hardware module, signal or channel type).</summary>
-    public class CdsType : IFunctionBlockType, IHardwareModuleType, ISignalType, IChannelType
+    /// <summary>
+    /// A type descriptor of the model (IED, function block, hardware module, signal or channel type). Signals of a
+    /// function block type (channels of a module type) are types themselves, with their direction.
+    /// </summary>
+    public class CdsType : ICDSTypeDescriptor, IFunctionBlockType, IHardwareModuleType, ISignalType, IChannelType
     {
         public CdsType(string name, string internalTypeName, bool isSystemFunction = false, LogicType logicType = LogicType.Application)
         {
@@ -120,5 +237,51 @@ namespace DRAVEVIO.PCM.Host
         public string InternalTypeName { get; }
         public bool IsSystemFunction { get; }
         public LogicType LogicType { get; }
+        public string Description { get; set; }
+        public Guid TypeObjectId { get; } = Guid.NewGuid();
+        public ICDSTypeData TypeData { get; set; }
+        public string CategoryName { get; set; }
+        public string StructurePath { get; set; }
+        public string VariantName { get; set; }
+        public int Type { get; set; }
+        public IFunctionBlockType FunctionType { get; set; }
+        public PCMDataVisibility Visibility { get; set; }
+        public Direction Direction { get; set; }
+        public List<CdsType> Signals { get; } = new List<CdsType>();
+        public List<IFBCreationRule> CreationRules { get; } = new List<IFBCreationRule>();
+        public IFBCreationRule[] GetCreationRules() { return CreationRules.ToArray(); }
+        public ISignalType[] GetSignalTypeDescriptors(Direction direction) { return Signals.Where(s => (s.Direction & direction) != 0).ToArray(); }
+    }
+
+    /// <summary>The type lists of the model and lookups by id (list position) or name.</summary>
+    public class CdsTypeSystem : ICDSTypeSystem, ICDSTypeData, ITypeEnumList
+    {
+        class TypeList : ITypeEnumList
+        {
+            public readonly List<CdsType> Types = new List<CdsType>();
+            public EnumElement[] Enums { get { return Types.Select((t, i) => new EnumElement(i, t.InternalTypeName)).ToArray(); } }
+        }
+        readonly TypeList functionTypes = new TypeList(), moduleTypes = new TypeList(), housingTypes = new TypeList();
+
+        public void AddFunctionType(CdsType type) { functionTypes.Types.Add(type); }
+        public void AddHardwareModuleType(CdsType type) { moduleTypes.Types.Add(type); }
+        public void AddHousingType(CdsType type) { housingTypes.Types.Add(type); }
+
+        public ICDSTypeData TypeData { get { return this; } }
+        public ITypeEnumList FunctionTypeEnums { get { return functionTypes; } }
+        public ITypeEnumList HwModuleTypeEnums { get { return moduleTypes; } }
+        public ITypeEnumList HousingTypeEnums { get { return housingTypes; } }
+        public ITypeEnumList DisplayTypeEnums { get { return this; } }
+        public EnumElement[] Enums { get { return new EnumElement[0]; } }
+        public IDictionary<int, IFunctionBlockType> FunctionBlockTypes
+        {
+            get { return functionTypes.Types.Select((t, i) => new { t, i }).ToDictionary(x => x.i, x => (IFunctionBlockType)x.t); }
+        }
+        public IFunctionBlockType LookupFBTypeDescriptor(int id) { return id >= 0 && id < functionTypes.Types.Count ? functionTypes.Types[id] : null; }
+        public IHardwareModuleType LookupHwModTypeDescriptor(int id) { return id >= 0 && id < moduleTypes.Types.Count ? moduleTypes.Types[id] : null; }
+        public IHardwareModuleType LookupHwModTypeDescriptor(string name) { return moduleTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
+        public ICDSTypeDescriptor LookupHousingTypeDescriptor(string name) { return housingTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
+        public IDisplayType LookupDisplayTypeDescriptor(string name) { return null; }
+        public IDisplayNodeType LookupDNodeTypeDescriptor(LHMINodeType type) { return null; }
     }
 }

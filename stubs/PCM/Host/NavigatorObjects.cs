@@ -70,6 +70,9 @@ namespace DRAVEVIO.PCM.Host
         public string PCMDataLocation { get; set; }
         public Version PCMFrameVersion { get; set; } = new Version(2, 12);
         public bool DebugModeEnabled { get; set; }
+        public string ProductID { get; set; } = "PCM600";
+        public Version ProductVersion { get; set; } = new Version(2, 12);
+        public int ProductBuildNumber { get; set; }
         public IPCMNavigator Navigator { get { return this; } }
 
         internal void Register(NavigatorStructureObject nso) { Objects.Add(nso); }

@@ -48,6 +48,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         string PCMDataLocation { get; }
         Version PCMFrameVersion { get; }
         bool DebugModeEnabled { get; }
+        string ProductID { get; }
+        Version ProductVersion { get; }
+        int ProductBuildNumber { get; }
         IPCMNavigator Navigator { get; }
         IPCMTool GetServiceTool(string name);
         IPCMTool GetToolDescriptorInstance(string name);

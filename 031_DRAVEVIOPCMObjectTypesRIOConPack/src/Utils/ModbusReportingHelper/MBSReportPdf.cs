@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
 using Reporting.Interfaces;
-using DRAVEVIO.PCM.Reporting.Interfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper
 {

@@ -24,7 +24,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
         public IFtpClient GetFtpClient() { return new FtpClient(); }
     }
 
-    public enum JobStatus { StillWorking, Done, Failure, Aborted }
+    public enum JobStatus { StillWorking, InProgress = StillWorking, Done, Completed = Done, Failure, Failed = Failure, Aborted, Timeout }
 
     public class FileReadyEventArgs : EventArgs
     {
@@ -56,7 +56,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
 
     public class CertificateValidationEventArgs : EventArgs
     {
-        public X509Certificate Certificate { get; set; }
+        public X509Certificate2 Certificate { get; set; }
         public X509Chain Chain { get; set; }
         public SslPolicyErrors PolicyErrors { get; set; }
         public bool Valid { get; set; }

@@ -41,47 +41,108 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
     {
         IApplication[] Applications { get; }
         IHousing Housing { get; }
+        IDisplay LHMIDisplay { get; }
+        DateTime LastModification { get; set; }
+        ICDSTypeDescriptor GetTypeDescriptor();
         IFunctionBlock[] GetFunctions(IApplication application);
+        IApplication CreateApplication(string name);
+        void RemoveApplication(IApplication application);
+        IHousing CreateHousing(ICDSTypeDescriptor type);
+        void RemoveHousing(IHousing housing);
+        IDisplay CreateDisplay(IDisplayType type);
     }
 
     public interface IApplication : ICDSObject
     {
         ITask[] Tasks { get; }
+        IWorksheet[] Worksheets { get; }
+        IIED IED { get; }
+        ITask CreateTask(string name);
+        IWorksheet CreateWorksheet(string name);
+    }
+
+    public interface IApplication_v2 : IApplication
+    {
+        IFunctionBlock CreateCFB(string name, string typeId);
     }
 
     public interface ITask : ICDSObject
     {
         IProgramOrganizationalUnit[] POUs { get; }
+        double CycleTimeMs { get; set; }
+        bool IsTimeDriven { get; set; }
+        IApplication Application { get; }
+        IProgramOrganizationalUnit CreatePOU(string name);
     }
 
     public interface IProgramOrganizationalUnit : ICDSObject
     {
         IFunctionBlock[] FunctionBlocks { get; }
+        ITask Task { get; }
+        IFunctionBlock CreateFunctionBlock(IFunctionBlockType type);
+        void RemoveFunctionBlock(IFunctionBlock block);
     }
 
-    public interface IFunctionBlock : ICDSObject
+    public interface IBlock : ICDSObject { }
+
+    public interface IFunctionBlock : IBlock, IConnectableObject
     {
+        int InstanceNumber { get; set; }
+        PCMDataVisibility Visibility { get; set; }
+        IProgramOrganizationalUnit POU { get; }
+        int ExecutionOrder { get; set; }
         IFunctionBlockType GetTypeDescriptor();
+        ISignal[] GetSignals(Direction direction);
+    }
+
+    public interface ICompositeFunctionBlock_v2 : IFunctionBlock
+    {
+        Guid InstanceId { get; set; }
+        System.Collections.Generic.IDictionary<Guid, string> Elements { get; }
+    }
+
+    public interface IWorksheet : ICDSObject
+    {
+        IFunctionBlock[] FunctionBlocks { get; }
+        void Connect(IFunctionBlock block);
+    }
+
+    public interface IWorksheet_v2 : IWorksheet
+    {
+        int WorksheetOrder { get; set; }
     }
 
     public interface IHousing : ICDSObject
     {
         IHardwareModule[] HardwareModules { get; }
+        IHardwareModule CreateHardwareModule(IHardwareModuleType type);
+        void RemoveHardwareModule(IHardwareModule module);
     }
 
     public interface IHardwareModule : ICDSObject
     {
-        string SlotIdentifier { get; }
+        int SlotIdentifier { get; set; }
+        string ModuleIdentifier { get; set; }
         IHardwareModuleType GetTypeDescriptor();
+        IChannel[] GetChannels(Direction direction);
     }
 
     public interface ISignal : ICDSObject, IConnectableObject
     {
+        IFunctionBlock FBlock { get; }
+        PCMDataVisibility Visibility { get; set; }
+        int ExecutionOrder { get; set; }
         ISignalType GetTypeDescriptor();
+    }
+
+    public interface ISignal_v3 : ISignal
+    {
+        bool IsInverted { get; set; }
     }
 
     public interface IChannel : ICDSObject, IConnectableObject
     {
+        IHardwareModule HWModule { get; }
         IChannelType GetTypeDescriptor();
     }
 

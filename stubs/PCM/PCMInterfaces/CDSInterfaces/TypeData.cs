@@ -1,41 +1,161 @@
 // Stand-in for the PCM host's CDS type data interfaces and enums (DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData):
 // type descriptors of function blocks, hardware modules, signals, channels and LHMI displays; enums with every spelling used.
 using System;
+using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 {
+    public interface ICDSTypeDescriptor
+    {
+        string Name { get; }
+        string InternalTypeName { get; }
+        string Description { get; }
+        Guid TypeObjectId { get; }
+        ICDSTypeData TypeData { get; }
+    }
+
+    /// <summary>The type lists of a CDS type system.</summary>
+    public interface ICDSTypeData
+    {
+        ITypeEnumList FunctionTypeEnums { get; }
+        ITypeEnumList HwModuleTypeEnums { get; }
+        ITypeEnumList HousingTypeEnums { get; }
+        ITypeEnumList DisplayTypeEnums { get; }
+        IDictionary<int, IFunctionBlockType> FunctionBlockTypes { get; }
+    }
+
+    public interface ITypeEnumList
+    {
+        EnumElement[] Enums { get; }
+    }
+
+    /// <summary>One entry of a CDS type list: its id and its name.</summary>
+    public class EnumElement
+    {
+        public EnumElement(int id, string value) { Id = id; Value = value; }
+        public int Id { get; }
+        public string Value { get; }
+    }
+
     public interface IFunctionBlockType
     {
         string Name { get; }
         string InternalTypeName { get; }
+        string Description { get; }
+        Guid TypeObjectId { get; }
         bool IsSystemFunction { get; }
         LogicType LogicType { get; }
+        string CategoryName { get; }
+        string StructurePath { get; }
+        IFBCreationRule[] GetCreationRules();
+        ISignalType[] GetSignalTypeDescriptors(Direction direction);
+    }
+
+    public interface IFBCreationRule
+    {
+        double CycleTimeMs { get; }
+        bool IsTimeDriven { get; }
+        PIDFnInstance[] GetPIDInstanceList();
+    }
+
+    /// <summary>An instance a creation rule allows, and whether it is fixed.</summary>
+    public class PIDFnInstance
+    {
+        public PIDFnInstance(int instanceNumber, bool fixedInstance) { InstanceNumber = instanceNumber; FixedInstance = fixedInstance; }
+        public int InstanceNumber { get; }
+        public bool FixedInstance { get; }
     }
 
     public interface IHardwareModuleType
     {
         string Name { get; }
         string InternalTypeName { get; }
+        Guid TypeObjectId { get; }
+        string VariantName { get; }
+        int Type { get; }
+        IFunctionBlockType FunctionType { get; }
     }
 
     public interface ISignalType
     {
         string Name { get; }
         string InternalTypeName { get; }
+        string Description { get; }
+        Guid TypeObjectId { get; }
+        PCMDataVisibility Visibility { get; }
     }
 
     public interface IChannelType
     {
         string Name { get; }
         string InternalTypeName { get; }
+        Guid TypeObjectId { get; }
     }
 
     public interface IDisplayType
     {
         string Name { get; }
         int NoOfLEDs { get; }
+        int SymbolSize { get; }
+        int DisplayWidth { get; }
+        int DisplayHeight { get; }
+        int CharacterWidth { get; }
+        int CharacterHeight { get; }
+        IDisplayFontType[] DisplayFontTypes { get; }
     }
+
+    public interface IDisplayFontType { }
+
+    /// <summary>Signal directions, used as flags; every spelling the packages use.</summary>
+    [Flags]
+    public enum Direction
+    {
+        Input = 1, INPUT = 1, In = 1, IN = 1, incoming = 1, TARGET = 1, Target = 1,
+        Output = 2, OUTPUT = 2, Out = 2, OUT = 2, outgoing = 2, Outputs = 2, SOURCE = 2, Source = 2,
+        InputOutput = 3, Any = 3, External = 4
+    }
+
+    /// <summary>Signal directions as numbers.</summary>
+    public static class DirectionType
+    {
+        public const int IN = (int)Direction.Input;
+        public const int OUT = (int)Direction.Output;
+    }
+
+    [Flags]
+    public enum PCMDataVisibility
+    {
+        None = 0, PCM_READ = 1, PCM_WRITE = 2, PCM_READWRITE = 3, InTypicalDrawing = 4, InInstanceDrawing = 8,
+        GOOSE = 16, SMV = 32, PCMDataVisible_Attributes = 64
+    }
+
+    /// <summary>Visibility bits of a function.</summary>
+    public static class FunctionVisibility
+    {
+        public const PCMDataVisibility Visible = PCMDataVisibility.InInstanceDrawing;
+        public const PCMDataVisibility VisibleAlias = PCMDataVisibility.InTypicalDrawing;
+    }
+
+    /// <summary>Visibility bits of a function block.</summary>
+    public static class FunctionBlockVisibility
+    {
+        public const PCMDataVisibility USER = PCMDataVisibility.PCM_READWRITE;
+    }
+
+    /// <summary>Visibility bits of a signal.</summary>
+    public static class SignalVisibility
+    {
+        public const PCMDataVisibility DisplayNode = (PCMDataVisibility)128;
+    }
+
+    /// <summary>Logic type a function block type has when it has none.</summary>
+    public static class CDLogicType
+    {
+        public const LogicType Undefined = LogicType.NONE;
+    }
+
+    public enum LogicFunctionType { None = -1 }
 
     public interface IDisplayNodeType
     {
@@ -53,8 +173,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 
     public enum LogicType
     {
-        AND, And, AndGate, Application, COMPARISON, DELAY, Default, Generic, LOGICALNEG, NEG, NEGATION, NONE, NOT,
-        NO_LOGIC, NoLogicType, NotGate, OR, OrGate, Other, TYPE_NONE, Timer, Undefined, Unknown, XOR, XorGate, none
+        AND, And, AndGate, Application, COMPARISON, DELAY, Default, Generic, LOGICALNEG, NEG, NEGATION, NOT,
+        NO_LOGIC, NoLogicType, NotGate, OR, OrGate, Other, Timer, Undefined, Unknown, XOR, XorGate,
+        NONE = -1, none = -1, TYPE_NONE = -1
     }
 
     public enum LHMINodeType

@@ -16,14 +16,14 @@ namespace DRAVEVIO.PCM.Tools.IEDUM.BusinessObjects
 
     public interface IUser
     {
-        string Name { get; }
+        string Name { get; set; }
         Password Password { get; }
     }
 
     public class User : IUser
     {
         public User(string name, string password) { Name = name; Password = new Password(password); }
-        public string Name { get; }
+        public string Name { get; set; }
         public Password Password { get; }
     }
 }

@@ -1,0 +1,16 @@
+// Stand-in for a hardware channel on an ACT page (DRAVEVIO.PCM.Tools.ACTInterfaces).
+using System;
+using System.Collections.Generic;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+
+namespace DRAVEVIO.PCM.Tools.ACTInterfaces
+{
+    public interface IACTGHardwareChannel
+    {
+        Guid SymbolId { get; }
+        IChannel CdsChannel { get; }
+        double X { get; }
+        double Y { get; }
+    }
+}
