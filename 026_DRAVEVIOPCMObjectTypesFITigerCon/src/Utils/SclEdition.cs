@@ -1,0 +1,21 @@
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
+{
+    /// <summary>
+    /// The IEC 61850 SCL edition of the project (PCM) or of the device (IED), stored on the
+    /// substation unit (see PCMNavigatorStructureObjectExtensions.GetSclEdition).
+    /// </summary>
+    public partial class SclEdition
+    {
+        public const string PCM_61850_SCL_EDITION_PROPERTY = "SclVersion";
+        public const string IED_61850_SCL_EDITION = "IED_61850_SCL_EDITION";
+        public const string PCM_61850_SCL_EDITION = "PCM_61850_SCL_EDITION";
+
+        public enum Scl61850Editions
+        {
+            Unknown, Edition1, Edition2, None, Undetermined,
+            unknown = Unknown, edition1 = Edition1, Edition_1 = Edition1, edition2 = Edition2, Edition_2 = Edition2
+        }
+        public static readonly string[] Scl61850EditionDescriptions = new string[] { "Ed 1", "Ed 2" };
+        public enum Of { PCM, IED, ICD, CT, Ied, IEDNso, IedConfigurationTool, IedLevelSclEdition, StationLevelSclEdition }
+    }
+}
