@@ -1,10 +1,7 @@
 using System;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.SCLHandlerCommon;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.LoggingUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {

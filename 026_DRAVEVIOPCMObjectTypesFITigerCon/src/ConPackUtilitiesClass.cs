@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using DRAVEVIO.FI.PropertyDefinitionsTiger;
+using System.Windows.Forms;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
@@ -543,6 +543,44 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         #endregion State flags
+
+        #region SCL export
+
+        /// <summary>
+        /// Exports the SCL of the IED that owns nso to cidFileName through the host's SCL handler.
+        /// A failure is shown in a message box when showMessage is set, else only logged.
+        /// </summary>
+        public static bool ExportCIDFileFromPCM(IPCMNavigatorStructureObject nso, string cidFileName, bool progressDlg, bool showMessage)
+        {
+            IPCMNavigatorStructureObject parentNso = GetParentNso(nso, DataStructureObjectType.IED);
+            string error = null;
+            IPCMSCLHandler sclHandler = nso.Kernel.GetToolDescriptorInstance("SCLHandler") as IPCMSCLHandler;
+            if (sclHandler == null)
+            {
+                error = Dyn_ConPackUtilities.sclHandlerNotFound;
+            }
+            else
+            {
+                try
+                {
+                    if (sclHandler.ExportSCL(parentNso, cidFileName))
+                        return true;
+                    error = cidFileName;
+                }
+                catch (Exception ex)
+                {
+                    error = Helper.GetInnerErrors(ex);
+                }
+            }
+
+            if (showMessage)
+                MessageBox.Show(Dyn_ConPackUtilities.operationWasCanceled + "\n\n" + error, Dyn_ConPackUtilities.export, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else
+                new PCMToolMessage(string.Format("ExportCIDFileFromPCM : {0}", error), Category.Error);
+            return false;
+        }
+
+        #endregion SCL export
 
         #region LN FD mappings
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.CDSLib.TypeData;
-using DRAVEVIO.PCM.CDSLib.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
@@ -315,6 +313,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         /// <summary>
         /// Contains the lock state of the display node
         /// </summary>
+        // A display node has no source objects; the interface asks for the member.
+        IConnectableObject[] IConnectableObject.GetSourceObjects()
+        {
+            return null;
+        }
+
         PCMLockType IConnectableObject.InstanceLock { get; set; }
 
         bool IConnectableObject.IsConnected()

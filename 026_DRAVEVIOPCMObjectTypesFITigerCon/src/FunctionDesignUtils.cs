@@ -287,7 +287,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
                 // each appended child brings its whole subtree with it.
                 foreach (var menuItem in menuItemsInTarget) {
                     var menuId = (string)menuItem.Attribute("id");
-                    var childMenuIdsInTarget = menuItem.Elements(_commonSa + "Menu").Select(m => (string)m.Attribute("id")).ToHashSet();
+                    var childMenuIdsInTarget = CollectionExtensions.ToHashSet(menuItem.Elements(_commonSa + "Menu").Select(m => (string)m.Attribute("id")));
 
                     var differingMenus = _findDifferingMenus(targetMenus, menuId, childMenuIdsInTarget);
 

@@ -1,7 +1,6 @@
 using System;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.ACTInterfaces;
 using System.Diagnostics;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities

@@ -5,17 +5,10 @@ using System.Diagnostics;
 using System.IO.Compression;
 using System.Xml;
 using System.Xml.Serialization;
-using DRAVEVIO.PCM.Application;
 using DRAVEVIO.PCM.ConnPackUtil;
-using DRAVEVIO.PCM.DataServer;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.EnumTypes;
-using DRAVEVIO.PCM.General;
-using DRAVEVIO.PCM.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.Tools;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.Tools.CRW;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Tasks;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
