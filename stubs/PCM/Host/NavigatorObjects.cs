@@ -73,6 +73,10 @@ namespace DRAVEVIO.PCM.Host
         public string ProductID { get; set; } = "PCM600";
         public Version ProductVersion { get; set; } = new Version(2, 12);
         public int ProductBuildNumber { get; set; }
+        public string ProductFamilyCode { get; set; } = "PCM600";
+        readonly Dictionary<string, ConnPackInfo> connPacks = new Dictionary<string, ConnPackInfo>();
+        public void AddConnPackInfo(string objectTypeName, ConnPackInfo info) { connPacks[objectTypeName] = info; }
+        public ConnPackInfo GetConnPackInfo(IPCMObjectType objectType) { ConnPackInfo i; return connPacks.TryGetValue(objectType.Name, out i) ? i : null; }
         public IPCMNavigator Navigator { get { return this; } }
 
         internal void Register(NavigatorStructureObject nso) { Objects.Add(nso); }

@@ -55,5 +55,15 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         IPCMTool GetServiceTool(string name);
         IPCMTool GetToolDescriptorInstance(string name);
         IPCMTool GetObjectTypeDescriptorInstance(string name);
+        string ProductFamilyCode { get; }
+        ConnPackInfo GetConnPackInfo(IPCMObjectType objectType);
+    }
+
+    /// <summary>Where the connectivity package of an object type is installed, and its version.</summary>
+    public class ConnPackInfo
+    {
+        public ConnPackInfo(string path, Version version) { Path = path; Version = version; }
+        public string Path { get; }
+        public Version Version { get; }
     }
 }

@@ -8,6 +8,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
         public PCMParameterDescription(string name, object value) { Name = name; Value = value; }
         public string Name { get; set; }
         public object Value { get; set; }
+        public ParameterJobStatus Status { get; set; }
+        public string Description { get; set; }
         public override string ToString() { return Name + "=" + Value; }
     }
 
@@ -20,7 +22,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
         {
             Status = status; FunctionalConstrait = functionalConstraint;
         }
-        public ParameterJobStatus Status { get; set; }
         public string FunctionalConstrait { get; set; }
     }
 
@@ -31,6 +32,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
         LoadFailed, uploading
     }
 
+    public delegate void ParameterJobReadyEventHandler(ParameterJobStatus status, PCMParameterDescription[] description);
+    public delegate void ParameterJobStatusEventHandler(ParameterJobStatus status, PCMParameterDescription[] description, int index, int count);
+
     public enum ParameterJobControl { None, ReportProgress, SyncNoSubstitution }
 
     public enum ReservationStatus { AlwaysAvailable, Refused, Offline, TypeNotSupported }
@@ -40,6 +44,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
         public PCMReservationInfo(ReservationStatus status) { Status = status; }
         public ReservationStatus Status { get; }
     }
+
+    /// <summary>Thrown by a dispatcher's BeginSession when the session cannot start.</summary>
+    public class BeginSessionCancelledException : System.Exception { }
 
     public enum IEDStatus { Unknown, Offline, Starting, Online, Ready, Reserved, Download, Updating }
 }
