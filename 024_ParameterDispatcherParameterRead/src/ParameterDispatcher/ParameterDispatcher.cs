@@ -570,6 +570,7 @@ namespace ParameterDispatcher
                     else
                     {
                         readPerDic[desc.Name] = 1;
+                        readWriteOrderDic.Add(readOrder, paramCountDic[desc.Name]);
                     }
                 }
                 else
@@ -588,6 +589,7 @@ namespace ParameterDispatcher
                     else
                     {
                         readPerDic[name] = 1;
+                        readWriteOrderDic.Add(readOrder, paramCountDic[name]);
                     }
                 }
                 else
@@ -3730,6 +3732,7 @@ namespace ParameterDispatcher
             this.readAllParameters.AddRange(sg4Parameters);
             this.readAllParameters.AddRange(sg5Parameters);
             this.readAllParameters.AddRange(sg6Parameters);
+            this.readSGParameters = this.readAllParameters.GetRange(IEC61850desc.Count, this.readAllParameters.Count - IEC61850desc.Count).ConvertAll(d => d.Name);
 
             // Populate readPerDic (param count dictionary) 
             foreach (string paramName in paramCountDic2.Keys)
@@ -3753,6 +3756,7 @@ namespace ParameterDispatcher
                     else
                     {
                         readPerDic[desc.Name] = 1;
+                        readWriteOrderDic.Add(readOrder, paramCountDic[desc.Name]);
                     }
                 }
                 else
@@ -3771,6 +3775,7 @@ namespace ParameterDispatcher
                     else
                     {
                         readPerDic[name] = 1;
+                        readWriteOrderDic.Add(readOrder, paramCountDic[name]);
                     }
                 }
                 else

@@ -1,12 +1,12 @@
-// Stand-in for the PCM host's object type kinds of navigator objects (DRAVEVIO.PCM.PCMInterfaces.PCMNSOObjectTypes),
-// given as values of the object type's Type.
+// Stand-in for the PCM host's object type kinds of navigator objects (DRAVEVIO.PCM.PCMInterfaces.PCMNSOObjectTypes):
+// the two kinds of function objects that carry parameters, given as the object type's Type (AG and UDP objects).
 using DRAVEVIO.PCM.Data.EnumTypes;
 
 namespace DRAVEVIO.PCM.PCMInterfaces
 {
     public static class PCMNSOObjectTypes
     {
-        public const DataStructureObjectType Channel = DataStructureObjectType.Channel;
-        public const DataStructureObjectType SubDeviceSoftware = DataStructureObjectType.SubDeviceSoftware;
+        public const DataStructureObjectType Channel = DataStructureObjectType.AG;
+        public const DataStructureObjectType SubDeviceSoftware = DataStructureObjectType.UDP;
     }
 }

@@ -5,13 +5,13 @@ namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
     /// <summary>
     /// Interface for mileventone specific definition form cases.
     /// </summary>
-    public interface IMetaCase
+    public interface IMetaCase : IMetaParameterType
     {
         /// <summary>
         /// Condition text is not read by the shown COM600 creator; case selection there depends
         /// only on access visibility.
         /// </summary>
-        string Condition { get; set; }
+        IMetaCondition Condition { get; set; }
         string Alias { get; set; }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
     /// <summary>
     /// Interface for definition form function block parameter.
     /// </summary>
-    public interface IMetaParameter
+    public interface IMetaParameter : IMetaParameterType
     {
         #region Common Properties
 
@@ -114,11 +114,9 @@ namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
         /// </summary>
         IEnumerable<IMetaCase> Cases { get; }
 
-		/// <summary>
-		/// Shown code does not read this property; it is settable so a resolved model can be
-		/// attached to the parameter.
-		/// </summary>
-		ModelledParameter ModelledParameter { get; set; }
+		string Name { get; }
+		string DefaultValue { get; }
+		IParameterMetadata Parent { get; }
 
         #endregion // Common Properties
     }

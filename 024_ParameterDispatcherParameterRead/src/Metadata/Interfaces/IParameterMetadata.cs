@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ParameterDispatcher.ParameterReader.Metadata;
 
 namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
 {
@@ -39,5 +40,11 @@ namespace ParameterDispatcher.ParameterReader.Metadata.Interfaces
         /// Containings parameters.
         /// </summary>
         ICollection<IMetaParameter> Parameters { get; }
+
+        string FunctionNsoId { get; }
+        IMetaMenu Menu { get; }
+        IMetaFunctionGroup FunctionGroup { get; }
+        MetaFunctionData FunctionData { get; }
+        IMetaFunctionRule FunctionOnOffRule { get; }
     }
 }

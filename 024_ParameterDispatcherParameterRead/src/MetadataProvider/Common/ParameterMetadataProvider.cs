@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using ParameterDispatcher.ParameterReader.Exceptions;
-using ParameterDispatcher.ParameterReader.Logging;
 using ParameterDispatcher.ParameterReader.Metadata;
 using ParameterDispatcher.ParameterReader.Metadata.Interfaces;
 using ParameterDispatcher.ParameterReader.Utilities;
@@ -30,7 +29,7 @@ namespace ParameterDispatcher.ParameterReader.MetadataProvider.Common
 			if (iedNso == null)
 				throw new ArgumentNullException("iedNso");
 			// Only navigator objects whose data structure type is 400 are accepted as an IED.
-			if (iedNso.Dso.DataStructureObjectType != 400)
+			if ((int)iedNso.Dso.DataStructureObjectType != 400)
 				throw new ArgumentException("Argument is not IED nso");
 			_iedNso = iedNso;
 			_functionIdManager = new FunctionIdManager(_iedNso);

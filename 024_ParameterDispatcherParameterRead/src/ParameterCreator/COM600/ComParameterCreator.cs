@@ -1,23 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRAVEVIO.FI.ConPackUtilitiesTiger.Utils.ParameterManipulator;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Types;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.Localization;
 using DRAVEVIO.PCM.Utility.Logging;
 using ParameterDispatcher.ParameterReader.Metadata.Interfaces;
-using ParameterDispatcher.ParameterReader.AccessStructureCreator;
 using ParameterDispatcher.ParameterReader.ParameterCache;
 using ParameterDispatcher.ParameterReader.ParameterCreator.Common;
 using ParameterDispatcher.ParameterReader.Typedata;
 using ParameterDispatcher.ParameterReader.Utilities;
-using PCMS.Utilities.Assert;
 
 namespace ParameterDispatcher.ParameterReader.ParameterCreator.COM600
 {

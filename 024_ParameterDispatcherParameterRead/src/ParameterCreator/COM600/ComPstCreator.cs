@@ -1,5 +1,4 @@
 using System;
-using DRAVEVIO.FI.ConPackUtilitiesTiger.Utils.ObjectProperties;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces;

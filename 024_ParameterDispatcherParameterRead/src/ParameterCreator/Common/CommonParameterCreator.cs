@@ -11,7 +11,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using ParameterDispatcher.ParameterReader.Metadata.Interfaces;
-using ParameterDispatcher.ParameterReader.ParameterCreator.Common.Tools;
 using ParameterDispatcher.ParameterReader.Typedata;
 using ParameterDispatcher.ParameterReader.Typedata.Interfaces;
 

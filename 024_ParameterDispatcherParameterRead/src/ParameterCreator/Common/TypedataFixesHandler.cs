@@ -1,4 +1,3 @@
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.PCMInterfaces;
 using ParameterDispatcher.ParameterReader.TypedataFixes;

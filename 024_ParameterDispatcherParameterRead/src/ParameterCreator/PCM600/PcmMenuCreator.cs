@@ -25,7 +25,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.PCM600
         public PcmMenuCreator(IPCMNavigatorStructureObject nso, ConPackUtil.IResourceManagerProvider resourcesProvider)
             : base(nso, resourcesProvider)
         {
-            Utils.ThrowIfRunningUnsupportedProduct(nso, ParameterType.PCM600.ToString());
+            Utils.ThrowIfRunningUnsupportedProduct(nso, "PCM600");
         }
         #endregion
 
@@ -290,7 +290,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.PCM600
         {
             // A parameter is a setting-group parameter if its own values or any of its cases have
             // the "settingGroup" data category.
-            var hash = metadata.Parameters.Where(e => (e.Values != null && e.Values.DataCategory == "settingGroup") || (!e.Cases.IsEmpty() && e.Cases.Any(c => c.Values.DataCategory == "settingGroup"))).Select(e => e.Name).ToHashSet();
+            var hash = CollectionExtensions.ToHashSet(metadata.Parameters.Where(e => (e.Values != null && e.Values.DataCategory == "settingGroup") || (!e.Cases.IsEmpty() && e.Cases.Any(c => c.Values.DataCategory == "settingGroup"))).Select(e => e.Name));
             return hash;
         }
     }

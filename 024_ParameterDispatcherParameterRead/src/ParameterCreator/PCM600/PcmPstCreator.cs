@@ -6,7 +6,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using ParameterDispatcher.ParameterReader.Exceptions;
 using ParameterDispatcher.ParameterReader.ParameterCache;
-using ParameterDispatcher.ParameterReader.MetadataProvider.Interfaces;
 using ParameterDispatcher.ParameterReader.MetadataProvider.PCM600;
 using ParameterDispatcher.ParameterReader.Metadata.Interfaces;
 using ParameterDispatcher.ParameterReader.ParameterCreator.Common;

@@ -1,6 +1,8 @@
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions
 {
     using System;
+    using System.Collections.Generic;
+    using System.Linq;
     using DRAVEVIO.PCM.Data;
     using DRAVEVIO.PCM.Data.EnumTypes;
     using DRAVEVIO.PCM.PCMInterfaces;
@@ -20,6 +22,24 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions
                 nso = nso.GetParent();
             }
             return nso;
+        }
+
+        /// <summary>
+        /// All nodes below nso of the given type, depth first in their order.
+        /// </summary>
+        public static IEnumerable<IPCMNavigatorStructureObject> Descendants(this IPCMNavigatorStructureObject nso, DataStructureObjectType type)
+        {
+            if (nso == null) throw new ArgumentNullException("nso");
+            var nodes = new Stack<IPCMNavigatorStructureObject>(new[] { nso });
+            while (nodes.Any())
+            {
+                IPCMNavigatorStructureObject node = nodes.Pop();
+                if (node != nso && type.HasFlag(node.GetDSOType())) yield return node;
+                IPCMNavigatorStructureObject[] childNodes = node.GetAllNodesOnObject();
+                if (childNodes == null) continue;
+                for (int i = childNodes.Length - 1; i >= 0; i--)
+                    nodes.Push(childNodes[i]);
+            }
         }
 
         public static DataStructureObjectType GetDSOType(this IPCMNavigatorStructureObject nso)

@@ -1,0 +1,8 @@
+namespace ParameterDispatcher.ParameterReader.Metadata
+{
+    public enum MetaConditionType
+    {
+        Leaf,
+        Node
+    }
+}

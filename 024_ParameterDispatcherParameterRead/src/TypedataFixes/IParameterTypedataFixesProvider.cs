@@ -1,0 +1,9 @@
+using DRAVEVIO.PCM.PCMInterfaces;
+
+namespace ParameterDispatcher.ParameterReader.TypedataFixes
+{
+    public interface IParameterTypedataFixesProvider
+    {
+        IParameterTypedataFixes GetParameterFixes(IPCMNavigatorStructureObject nso);
+    }
+}

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using ParameterDispatcher.ParameterReader.ParameterFactory;
+using ParameterDispatcher.ParameterReader.Typedata;
+using PCMHost;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    public class ParameterReaderTests
+    {
+        const string Scl = "Data/TigerParameters.scd";
+
+        [Fact]
+        public void MenuAndTypeDataFromScl()
+        {
+            var ied = TigerProject.NewIed(Scl, "HBFHACAANNA1BE1NNE");
+            var function = TigerProject.Functions(ied).First(f => f.Caption == "PHLPTOC1");
+
+            IParameterMenu settings = PcmFactory.CreateParameterMenu(function).Menus.Single();
+            Assert.Equal(new[] { "Operation", "settingGroup 1", "settingGroup 2", "settingGroup 3", "settingGroup 4", "settingGroup 5", "settingGroup 6" },
+                settings.Menus.Select(m => m.Name));
+            Assert.Equal(new[] { "LD0.PHLPTOC1.StrVal_SG_6", "LD0.PHLPTOC1.TypCrv_SG_6", "LD0.PHLPTOC1.OpDlTmms_SG_6" }, settings.Menus[6].Menus.Select(m => m.LinkedParameter));
+
+            var types = PcmFactory.CreateParameterTypeData(function).Cast<ParameterTypeData>().ToList();
+            Assert.Equal(19, types.Count);
+            ParameterTypeData delay = types.Single(t => t.NativeName == "LD0.PHLPTOC1.OpDlTmms_SG_2");
+            Assert.Equal(ParameterFunction.SettingGroup, delay.Category);
+            // The function on/off rule of the tACT section (highest priority), the curve of the same group (normal).
+            Assert.Equal(new[] { "Highest: LD0.PHLPTOC1.Op", "Normal: LD0.PHLPTOC1.TypCrv_SG_2" },
+                delay.ConditionResolver.ControllingParametersByPriority.OrderBy(g => g.Key).SelectMany(g => g.Select(p => g.Key + ": " + p.Name)));
+            ParameterTypeData start = types.Single(t => t.NativeName == "LD0.PHLPTOC1.StrVal_SG_1");
+            Assert.Equal(new[] { 0.1, 40, 0.01 }, new[] { start.MinimumValue, start.MaximumValue, start.Step });
+            Assert.True(start.Lockable);
+
+            var sgcb = TigerProject.Functions(ied).First(f => f.Caption == "Setting groups");
+            Assert.Equal(new[] { "LD0.LLN0.SGCB.NumOfSG", "LD0.LLN0.SGCB.ActSG" }, PcmFactory.CreateParameterTypeData(sgcb).Select(t => t.NativeName));
+        }
+    }
+}
