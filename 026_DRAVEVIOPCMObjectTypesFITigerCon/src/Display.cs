@@ -34,6 +34,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             // The type is read at once, so a null displayType throws NullReferenceException here
             // before any field is set.
             _displayType = displayType;
+            _sidisplaytype = displayType;
             Name = displayType.Name;
             // One LED per NoOfLEDs; the array is fixed here and later changes to the type do not
             // resize it.
@@ -113,8 +114,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         /// <summary>
-        /// This field is separate from _displayType; GetTypeDescriptor returns the constructor
-        /// value, not what DisplayType holds.
+        /// Starts as the constructor's type. It is separate from _displayType: GetTypeDescriptor
+        /// keeps returning the constructor value even after DisplayType is set to another type.
         /// </summary>
         private IDisplayType _sidisplaytype;
         /// <summary>

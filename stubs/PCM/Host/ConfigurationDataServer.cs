@@ -253,6 +253,20 @@ namespace DRAVEVIO.PCM.Host
         public ISignalType[] GetSignalTypeDescriptors(Direction direction) { return Signals.Where(s => (s.Direction & direction) != 0).ToArray(); }
     }
 
+    /// <summary>An LHMI display type of the model.</summary>
+    public class CdsDisplayType : IDisplayType
+    {
+        public CdsDisplayType(string name, int noOfLEDs) { Name = name; NoOfLEDs = noOfLEDs; }
+        public string Name { get; }
+        public int NoOfLEDs { get; }
+        public int SymbolSize { get; set; }
+        public int DisplayWidth { get; set; }
+        public int DisplayHeight { get; set; }
+        public int CharacterWidth { get; set; }
+        public int CharacterHeight { get; set; }
+        public IDisplayFontType[] DisplayFontTypes { get; set; } = new IDisplayFontType[0];
+    }
+
     /// <summary>The type lists of the model and lookups by id (list position) or name.</summary>
     public class CdsTypeSystem : ICDSTypeSystem, ICDSTypeData, ITypeEnumList
     {

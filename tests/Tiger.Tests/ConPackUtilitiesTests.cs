@@ -1,0 +1,156 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using System.Xml;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    public class ConPackUtilitiesTests
+    {
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "026", name); }
+
+        static string Copy(string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + Path.GetExtension(name));
+            File.Copy(Data(name), path);
+            return path;
+        }
+
+        static int Count(string file, string localName)
+        {
+            var d = new XmlDocument(); d.Load(file);
+            return d.GetElementsByTagName(localName, "*").Count;
+        }
+
+        static NavigatorStructureObject NewIed(string orderCode, SclEdition.Scl61850Editions edition)
+        {
+            var kernel = new PCMKernel(Path.GetTempPath());
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.AddToolDescriptorInstance("SCLHandler", new SCLHandler());
+            var application = new NavigatorStructureObject(kernel, "Application", DataStructureObjectType.Application);
+            var unit = new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit, application);
+            var ied = new NavigatorStructureObject(kernel, "REF1", DataStructureObjectType.IED, unit);
+            ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
+            ied.Dso.SetPropertyValue("IEDType", "REF615R");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.SetSclEdition(edition);
+            return ied;
+        }
+
+        [Fact]
+        public void SclReaderStreamsDevicesBlocksAndCommonSaObjects()
+        {
+            var reader = new SclReader(Data("station.cid"));
+            Assert.Equal(new[] { "LD0" }, reader.FindLogicalDevices().Select(d => d.DocumentElement.GetAttribute("inst")));
+            Assert.Equal(new[] { "LD0.PHLPTOC1", "LD0.PHHPTOC1" }, reader.FindFunctionBlocks().Select(d => d.DocumentElement.GetAttribute("FD")));
+            Assert.Equal(2, reader.FindCommonSaFunctions().Count());
+            Assert.Equal(2, reader.FindCommonSaFunctionGroups().Count());
+        }
+
+        [Fact]
+        public void MergeJoinsNumberedFunctionDesignIntoFirst()
+        {
+            string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
+            FunctionDesignUtils.MergeFunctionDesigns(Data("station.cid"), output);
+            var function = new SclReader(output).FindCommonSaFunctions().Single();
+            Assert.Equal("PHLPTOC1", function.DocumentElement.FirstChild.InnerText);
+            Assert.Equal(2, function.GetElementsByTagName("Parameter", "*").Count);
+            Assert.Equal(new[] { "M1", "M2", "M3" }, function.GetElementsByTagName("Menu", "*").Cast<XmlElement>().Select(m => m.GetAttribute("id")));
+            Assert.Equal(1, Count(output, "Component"));
+        }
+
+        [Fact]
+        public void SignatureIsValidOnlyForUnchangedFile()
+        {
+            Assert.True(FileSignature.IsSignatureValid(Data("signed.xml")));
+            string changed = Copy("signed.xml");
+            File.WriteAllText(changed, File.ReadAllText(changed).Replace("id=\"1\"", "id=\"2\""));
+            Assert.True(FileSignature.ContainsSignature(changed));
+            Assert.False(FileSignature.IsSignatureValid(changed));
+            var e = Assert.Throws<CryptographicException>(() => FileSignature.IsSignatureValid(Data("station.cid")));
+            Assert.Equal("The file contains no signature.", e.Message);
+        }
+
+        [Fact]
+        public void DisplayCopyRepointsLinksToCopiedNodesInTabOrder()
+        {
+            var display = new Display(new CdsDisplayType("LHMI", 2));
+            Assert.Equal("LHMI", display.DisplayType.Name);
+            var container = display.CreatePage(1).CreateContainer();
+            var nodeType = new DisplayNodeType(null, Guid.NewGuid().ToString(), "Button", "", LHMINodeType.Button, true);
+            var first = container.CreateNode(nodeType);
+            var second = container.CreateNode(nodeType);
+            first.TabOrder = 2; second.TabOrder = 1;
+            first.CreateLink(second, 0, 0, 5, 5, 1);
+
+            var nodes = display.CopyIDisplayPages(display.Pages)[0].Containers[0].Nodes;
+            Assert.Equal(new[] { 1, 2 }, nodes.Select(n => n.TabOrder));
+            Assert.Same(nodes[0], nodes[1].Links.Single().Destination);
+            Assert.NotSame(second, nodes[0]);
+        }
+
+        [Fact]
+        public void ParameterNamesFollowEditionAndIedVersion()
+        {
+            Assert.IsType<ParameterNamesEd2>(ParameterNamesFactory.GetParameterNamesInstance(NewIed("E", SclEdition.Scl61850Editions.Edition2), SclEdition.Of.PCM));
+            var ed1 = ParameterNamesFactory.GetParameterNamesInstance(NewIed("E", SclEdition.Scl61850Editions.Edition1), SclEdition.Of.PCM);
+            Assert.Equal("LD0.LLN0.NamPlt.eIp", ed1.IPAddress);
+            var unknown = ParameterNamesFactory.GetParameterNamesInstance(NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1), SclEdition.Of.PCM);
+            Assert.Throws<MemberAccessException>(() => unknown.IPAddress);
+        }
+
+        [Fact]
+        public void CleanupRemovesUnusedFcdasEmptiedDataSetsAndTheirReports()
+        {
+            string file = Copy("station.cid");
+            SclFileCleanupUtil.RemoveUnusedEntries(NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1), file);
+            Assert.Equal(1, Count(file, "FCDA"));
+            Assert.Equal(1, Count(file, "DataSet"));
+            Assert.Equal(1, Count(file, "ReportControl"));
+        }
+
+        [Fact]
+        public void ValidatorReportsFunctionWhoseLnIsMissingFromCid()
+        {
+            var ied = NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1);
+            ((SCLHandler)ied.Kernel.GetToolDescriptorInstance("SCLHandler")).ImportSCL(ied, Data("station.cid"));
+            ied.Dso.SetPropertyValue("LDFDMappings", "TigerOrderOptions", "LD0.PHLPTOC1@LD0.PHLPTOC~LD0.PHHPTOC2@LD0.PHHPTOC~LD0.PTRC1@LD0.PTRC");
+            ied.SetPropertyValue("ADModulesFileLocation", typeof(string), Path.Combine(ConPackUtilities.GetDescriptionFileDirectory(ied), "AD_modules.xml"));
+            var pou = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied).AddApplication("Main").AddTask("T").AddPOU("P");
+            pou.AddFunctionBlock("PHLPTOC1", new CdsType("PHLPTOC", "LD0.PHLPTOC"));
+            pou.AddFunctionBlock("PHHPTOC1", new CdsType("PHHPTOC", "LD0.PHHPTOC"));
+            pou.AddFunctionBlock("PTRC1", new CdsType("PTRC", "LD0.PTRC"));
+
+            string message;
+            Assert.True(new SclValidator(ied).SclMissingLnInstances(ied, out message));
+            // PHHPTOC2 is an edition 2 (2007) node in AD_modules.xml, so an edition 1 project does not miss it.
+            Assert.EndsWith("\n\nPTRC1", message);
+        }
+
+        [Fact]
+        public void DialogsOpen()
+        {
+            string[] headers = { "Function", "Instance" };
+            var rows = new ArrayList { new[] { "PHLPTOC", "1" } };
+            using (var list = new DlgList("Functions", ref headers, ref rows))
+            using (var password = new PasswordDialog())
+            {
+                list.Show(); password.Show();
+                Assert.True(list.Visible && password.Visible);
+                Assert.Single(list.Controls.OfType<ListView>().Single().Items);
+            }
+        }
+    }
+}
