@@ -241,7 +241,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             }
                             else
                             {
-                                dataSetElement = new XElement("DataSet", new XAttribute("name", newDS));
+                                dataSetElement = new XElement(xns + "DataSet", new XAttribute("name", newDS));
 
                                 int bdsCount = (from x in dataSets where x.Key.Contains("BinaryDs_") select x).Count();
                                 // Health FCDAs (LPHD and LLN0) are taken only from the source
@@ -296,7 +296,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 // ever captured, the foreach throws and the outer catch ends the split.
                 if (!dataSets.Keys.Contains("BinaryDs_1"))
                 {
-                    dataSetElement = new XElement("DataSet", new XAttribute("name", "BinaryDs_1"));
+                    dataSetElement = new XElement(xns + "DataSet", new XAttribute("name", "BinaryDs_1"));
                     foreach(var val in healthElements)
                     {
                         dataSetElement.Add(val); 
@@ -533,7 +533,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             }
                             else
                             {
-                                dataSetElement = new XElement("DataSet", new XAttribute("name", newDS));
+                                dataSetElement = new XElement(xns + "DataSet", new XAttribute("name", newDS));
 
                                 int bdsCount = (from x in newDataSets where x.Key.Contains("BinaryDs_") select x).Count();
                                 // Health FCDAs are captured only when the caller passed an empty
@@ -585,7 +585,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 {
                     if (!newDataSets.Keys.Contains("BinaryDs_1"))
                     {
-                		dataSetElement = new XElement("DataSet", new XAttribute("name", "BinaryDs_1"));
+                		dataSetElement = new XElement(xns + "DataSet", new XAttribute("name", "BinaryDs_1"));
                 		foreach(var val in healthElements)
                 		{
                     		dataSetElement.Add(val); 

@@ -28,9 +28,8 @@ namespace PCMHost
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
             {
                 string file = new AssemblyName(e.Name).Name + ".dll";
-                foreach (string dir in Directory.GetDirectories(PackagesFolder))
-                    if (File.Exists(Path.Combine(dir, file))) return Assembly.LoadFrom(Path.Combine(dir, file));
-                return null;
+                string path = Directory.GetFiles(PackagesFolder, file, SearchOption.AllDirectories).FirstOrDefault();
+                return path == null ? null : Assembly.LoadFrom(path);
             };
             return Run(args);
         }

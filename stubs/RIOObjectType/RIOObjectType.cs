@@ -1,0 +1,28 @@
+// Stand-in for the RIO object type (034 ObjectTypeRIO, not yet in the build), the class the host creates for a RIO IED
+// and registers as its object type descriptor. Like ObjectTypeRIO it names the IED type and hands out the package's
+// property descriptor (035). The host installs this assembly beside the package assembly (<package>/PCMFrame/CD_assemblies),
+// so code that finds the package data from the object type's assembly finds it where the package is installed.
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
+using DRAVEVIO.PCM.PCMInterfaces;
+
+namespace DRAVEVIO.PCM.Host
+{
+    public class RIOObjectType : IPCMObjectType, IPCMTool, IPropertyDescriptorBroker
+    {
+        readonly IPropertyDescriptor descriptor = new PropertyDescriptorsRIO();
+
+        public string Name { get { return "RIO600"; } }
+        public DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
+        public string Description { get { return "RIO600"; } }
+        public IPropertyDescriptor GetDescriptor() { return descriptor; }
+
+        /// <summary>Makes nso a RIO IED of this object type, as the host does when it creates one.</summary>
+        public static void Assign(NavigatorStructureObject ied)
+        {
+            var type = new RIOObjectType();
+            ied.PCMObjectType = type;
+            ied.Kernel.AddObjectTypeDescriptorInstance(type.Name, type);
+        }
+    }
+}
