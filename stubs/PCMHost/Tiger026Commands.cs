@@ -19,7 +19,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        /// <summary>A Tiger IED (REF615R object type) in a project: Application → Unit → IED, with the CDS and SCL handler.</summary>
+        /// <summary>A Tiger IED (REF615R object type, application design AD_STD.XML) in a project: Application → Unit → IED, with the CDS and SCL handler.</summary>
         static NavigatorStructureObject NewTigerIed(string orderCode, SclEdition.Scl61850Editions edition)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
@@ -31,6 +31,7 @@ namespace PCMHost
             ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "AD_STD.XML");
             ied.SetSclEdition(edition);
             return ied;
         }

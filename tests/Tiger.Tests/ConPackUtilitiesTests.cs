@@ -45,6 +45,7 @@ namespace Tiger.Tests
             ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "AD_STD.XML");
             ied.SetSclEdition(edition);
             return ied;
         }
