@@ -10,7 +10,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        const string TigerOrderCode = "HBFHACAANNA11G1AE";
+        const string TigerOrderCode = "HBFHACAANNA1BE1NNC";
 
         [Command("tiger-parameter-menu", "<scl file> [order code]   024: parameter menu and type data of each function, setting group type data")]
         static void TigerParameterMenu(string[] args)

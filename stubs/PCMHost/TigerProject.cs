@@ -1,59 +1,52 @@
-// Stand-in for the Tiger IED object type (absent from the packages) and for the host's project of a Tiger IED: the
-// object type hands out the IED's property descriptor, parameter cache and localization resources as the package
-// code casts it; the project has the IED, a function group object and a function object per commonSA function of
-// the IED's SCL file, and that file installed where the package looks for the IED's output SCL.
+// Stand-in for the host's project of a Tiger IED: the IED (object type TigerObjectType, REF615R descriptor; its output
+// SCL kept in the project data) below a bay and a substation unit (SCL editions), a function group object
+// and a function object per commonSA function of the IED's SCL file, and that file installed where the package looks
+// for the IED's output SCL; the host's parameter data server holds the functions' parameters; the IED's device is
+// filled from a device file; a parameter dispatcher job is started and waited for as the host's tool does.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Resources;
+using System.Threading;
 using System.Xml.Linq;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
-using ParameterDispatcher.ParameterReader.ParameterCache;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using ParameterDispatcher.ParameterReader.ParameterFactory;
 
 namespace PCMHost
 {
-    public class TigerIedObjectType : PCMObjectTypeInfo, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling
-    {
-        readonly Dictionary<IPCMNavigatorStructureObject, IParameterCache> caches = new Dictionary<IPCMNavigatorStructureObject, IParameterCache>();
-
-        public TigerIedObjectType() : base("REF615R", DataStructureObjectType.IED) { }
-
-        public IPropertyDescriptor GetDescriptor() { return new PropertyDescriptorsREF615RA(); }
-
-        public IParameterCache GetParameterCache(IPCMNavigatorStructureObject iedNso)
-        {
-            IParameterCache cache;
-            if (!caches.TryGetValue(iedNso, out cache)) caches[iedNso] = cache = new ParameterCache(iedNso);
-            return cache;
-        }
-
-        public void ReleaseTypedataReferences(IPCMNavigatorStructureObject nso) { caches.Remove(nso); }
-
-        /// <summary>No localization resources are installed: texts show their ids.</summary>
-        public ResourceManager GetApplicationDesignResources(IPCMNavigatorStructureObject iedNso) { return null; }
-        public ResourceManager TigerObjectResources { get { return null; } }
-    }
-
     public static class TigerProject
     {
         static readonly XNamespace CommonSA = "commonSA.dravevio.com";
 
-        public static NavigatorStructureObject NewIed(string sclFile, string orderCode)
+        public static NavigatorStructureObject NewIed(string orderCode)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
-            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay);
-            var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerIedObjectType() };
+            var station = new NavigatorStructureObject(kernel, "Station", DataStructureObjectType.SubStationUnit);
+            station.Dso.SetPropertyValue(SclEdition.PCM_61850_SCL_EDITION, "Edition2");
+            station.Dso.SetPropertyValue(SclEdition.IED_61850_SCL_EDITION, "Edition2");
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station);
+            var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA()) };
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("guidPairs", "");
+            ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
+            ied.Dso.SetPropertyValue("ADFileLocation", ConPackUtilities.TIGER_CONF, Path.Combine(kernel.PCMDataLocation, "4.0", ied.Caption + ".scd"));
+            return ied;
+        }
+
+        public static NavigatorStructureObject NewIed(string sclFile, string orderCode)
+        {
+            var ied = NewIed(orderCode);
+            var kernel = ied.Kernel;
             var objects = XDocument.Load(sclFile).Descendants(CommonSA + "Object").ToList();
             foreach (var function in objects.Where(o => (string)o.Attribute("type") == "Function"))
             {
@@ -74,6 +67,56 @@ namespace PCMHost
         public static IEnumerable<IPCMNavigatorStructureObject> Functions(IPCMNavigatorStructureObject ied)
         {
             return ied.GetAllNodesOnObject().SelectMany(g => g.GetAllNodesOnObject());
+        }
+
+        /// <summary>The IED's device, from lines "name=value" (a parameter) and "@status=Offline" (its status).</summary>
+        public static IedDevice AttachDevice(IPCMNavigatorStructureObject ied, string deviceFile)
+        {
+            var device = IedDevice.Attach(ied);
+            foreach (var line in File.ReadAllLines(deviceFile).Where(l => l.Contains("=") && !l.StartsWith("#")))
+            {
+                string name = line.Substring(0, line.IndexOf('=')).Trim(), value = line.Substring(line.IndexOf('=') + 1).Trim();
+                if (name == "@status") device.Status = (IEDStatus)Enum.Parse(typeof(IEDStatus), value);
+                else device[name] = value;
+            }
+            return device;
+        }
+
+        /// <summary>The host's parameter data server with the parameters of the IED's functions at their defaults.</summary>
+        public static List<IEditedParameter> AddParameters(IPCMNavigatorStructureObject ied)
+        {
+            var server = new ParameterDataServer();
+            ((PCMKernel)ied.Kernel).AddServiceTool("ParameterDataServer", server);
+            var parameters = new List<IEditedParameter>();
+            foreach (var function in Functions(ied))
+                foreach (var typeData in PcmFactory.CreateParameterTypeData(function) ?? new IParameterTypeData[0])
+                {
+                    server.Add(function, typeData.NativeName, typeData.DefaultValue, typeData);
+                    parameters.Add(server.GetEditedParameter(function, typeData.NativeName));
+                }
+            foreach (var parameter in parameters) parameter.TypeData.Parameter = parameter;
+            return parameters;
+        }
+
+        /// <summary>Starts a read or write job with the parameters' names and values and waits until it is ready.</summary>
+        public static PCMParameterDescription[] RunJob(DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher_v11 dispatcher, bool write, IEnumerable<IEditedParameter> parameters, out ParameterJobStatus status)
+        {
+            var list = parameters.ToArray();
+            var descriptions = list.Select(p => new PCMParameterDescription(p.TypeData.NativeName, write ? p.GetValue() : null)).ToArray();
+            var ready = new ManualResetEvent(false);
+            PCMParameterDescription[] result = null;
+            ParameterJobStatus jobStatus = ParameterJobStatus.Unspecified;
+            ParameterJobReadyEventHandler onReady = (s, d) => { jobStatus = s; result = d; ready.Set(); };
+            ParameterJobStatusEventHandler onStatus = (s, d, i, n) => { };
+            dispatcher.ParameterJobReadyEvent += onReady;
+            dispatcher.ParameterJobStatusEvent += onStatus;
+            if (write) dispatcher.StartParameterWriteJob(descriptions, ParameterJobControl.ReportProgress, list);
+            else dispatcher.StartParameterReadJob(descriptions, ParameterJobControl.ReportProgress, list);
+            ready.WaitOne(TimeSpan.FromSeconds(60));
+            dispatcher.ParameterJobReadyEvent -= onReady;
+            dispatcher.ParameterJobStatusEvent -= onStatus;
+            status = jobStatus;
+            return result;
         }
     }
 }

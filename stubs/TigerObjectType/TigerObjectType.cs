@@ -1,15 +1,22 @@
-// Stand-in for the object type the host creates for a Tiger IED: its name and structure type, and the property
-// descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA). Its assembly is
-// installed in the Tiger package folder.
+// Stand-in for the object type the host creates for a Tiger IED: its name and structure type, the property
+// descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA), the parameter cache
+// of each IED (released on request) and no localization resources (texts show their ids). Its assembly is installed
+// in the Tiger package folder.
+using System.Collections.Generic;
+using System.Resources;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
+using ParameterDispatcher.ParameterReader.ParameterCache;
 
 namespace DRAVEVIO.PCM.Host
 {
-    public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker
+    public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling
     {
         readonly IPropertyDescriptor descriptor;
+        readonly Dictionary<IPCMNavigatorStructureObject, IParameterCache> caches = new Dictionary<IPCMNavigatorStructureObject, IParameterCache>();
 
         public TigerObjectType(string name, IPropertyDescriptor descriptor)
         {
@@ -20,5 +27,17 @@ namespace DRAVEVIO.PCM.Host
         public DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
         public string Description { get; }
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
+
+        public IParameterCache GetParameterCache(IPCMNavigatorStructureObject iedNso)
+        {
+            IParameterCache cache;
+            if (!caches.TryGetValue(iedNso, out cache)) caches[iedNso] = cache = new ParameterCache(iedNso);
+            return cache;
+        }
+
+        public void ReleaseTypedataReferences(IPCMNavigatorStructureObject nso) { caches.Remove(nso); }
+
+        public ResourceManager GetApplicationDesignResources(IPCMNavigatorStructureObject iedNso) { return null; }
+        public ResourceManager TigerObjectResources { get { return null; } }
     }
 }

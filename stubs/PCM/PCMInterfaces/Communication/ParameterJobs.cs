@@ -28,8 +28,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
     public enum ParameterJobStatus
     {
         Unspecified, Pending, InProgress, Executing, Processing, Progress, Requested, Ready, WriteReady, Successful, Success,
-        Completed, Normal, Failed, Aborted, Timeout, Stopped, Skipped, Disturb, CommunicationError, ErrorTransmission,
-        LoadFailed, uploading
+        Normal, Failed, Aborted, Timeout, Stopped, Skipped, Disturb, CommunicationError, ErrorTransmission,
+        LoadFailed, uploading,
+        Completed = Successful
     }
 
     public delegate void ParameterJobReadyEventHandler(ParameterJobStatus status, PCMParameterDescription[] description);
