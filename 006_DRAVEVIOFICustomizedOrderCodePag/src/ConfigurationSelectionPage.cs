@@ -7,6 +7,7 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using Utils = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 
 namespace DRAVEVIO.FI.CustomizedOrderCodePages

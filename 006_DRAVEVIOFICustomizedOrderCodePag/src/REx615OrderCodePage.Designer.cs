@@ -6,6 +6,7 @@ namespace DRAVEVIO.FI.CustomizedOrderCodePages
     using System.Windows.Forms;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
+    using DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard;
     
     
     public class REx615OrderCodePage : WizardDialog

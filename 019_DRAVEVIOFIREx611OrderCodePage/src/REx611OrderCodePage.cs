@@ -190,11 +190,14 @@ namespace DRAVEVIO.FI.REx611OrderCodePage
                 this._strProductType = products[0];
 
                 string strOrderCodeFileName;
-                // The connectivity package root is two folders above the folder holding the IED
-                // object type assembly, e.g. an assembly in P\a\b\x.dll gives P. If no parent IED
-                // node exists, GetParentIEDNso returns null and this line throws into the catch.
+                // The connectivity package root is the folder holding the IED object type
+                // assembly, or two folders above it when it sits in PCMFrame\<bin>, e.g. an
+                // assembly in P\PCMFrame\b\x.dll gives P. If no parent IED node exists,
+                // GetParentIEDNso returns null and this line throws into the catch.
                 string strAssemblyLocation = this.NSO.Kernel.GetObjectTypeDescriptorInstance(this.GetParentIEDNso(this.NSO).PCMObjectType.Name).GetType().Assembly.Location;
-                string connectivity_package_path = Directory.GetParent(strAssemblyLocation).Parent.Parent.FullName;
+                string connectivity_package_path = Directory.GetParent(strAssemblyLocation).FullName;
+                if (string.Compare(Directory.GetParent(connectivity_package_path).Name, "PCMFrame", StringComparison.InvariantCultureIgnoreCase) == 0)
+                    connectivity_package_path = Directory.GetParent(connectivity_package_path).Parent.FullName;
                 strOrderCodeFileName = Path.Combine(connectivity_package_path, _strProductType + ".xml");
                 XMLDocumentParse(strOrderCodeFileName, connectivity_package_path);
             }

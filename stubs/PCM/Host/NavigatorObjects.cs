@@ -62,7 +62,7 @@ namespace DRAVEVIO.PCM.Host
     {
         readonly Dictionary<string, IPCMTool> services = new Dictionary<string, IPCMTool>();
         readonly Dictionary<string, IPCMTool> tools = new Dictionary<string, IPCMTool>();
-        readonly Dictionary<string, IPCMTool> objectTypes = new Dictionary<string, IPCMTool>();
+        readonly Dictionary<string, object> objectTypes = new Dictionary<string, object>();
         internal readonly List<NavigatorStructureObject> Objects = new List<NavigatorStructureObject>();
 
         public PCMKernel(string dataLocation) { PCMDataLocation = dataLocation; }
@@ -71,6 +71,7 @@ namespace DRAVEVIO.PCM.Host
         public Version PCMFrameVersion { get; set; } = new Version(2, 12);
         public bool DebugModeEnabled { get; set; }
         public string ProductID { get; set; } = "PCM600";
+        public string ProductIdentityCode { get; set; } = "PCM600";
         public Version ProductVersion { get; set; } = new Version(2, 12);
         public int ProductBuildNumber { get; set; }
         public string ProductFamilyCode { get; set; } = "PCM600";
@@ -82,10 +83,10 @@ namespace DRAVEVIO.PCM.Host
         internal void Register(NavigatorStructureObject nso) { Objects.Add(nso); }
         public void AddServiceTool(string name, IPCMTool tool) { services[name] = tool; }
         public void AddToolDescriptorInstance(string name, IPCMTool tool) { tools[name] = tool; }
-        public void AddObjectTypeDescriptorInstance(string name, IPCMTool tool) { objectTypes[name] = tool; }
+        public void AddObjectTypeDescriptorInstance(string name, object type) { objectTypes[name] = type; }
         public IPCMTool GetServiceTool(string name) { IPCMTool t; return services.TryGetValue(name, out t) ? t : null; }
         public IPCMTool GetToolDescriptorInstance(string name) { IPCMTool t; return tools.TryGetValue(name, out t) ? t : null; }
-        public IPCMTool GetObjectTypeDescriptorInstance(string name) { IPCMTool t; return objectTypes.TryGetValue(name, out t) ? t : null; }
+        public object GetObjectTypeDescriptorInstance(string name) { object t; return objectTypes.TryGetValue(name, out t) ? t : null; }
 
         public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, DataStructureType.FUNC_STRUCTURE); } }
         public IPCMNavigatorStructure[] GetStructures()

@@ -49,12 +49,13 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         Version PCMFrameVersion { get; }
         bool DebugModeEnabled { get; }
         string ProductID { get; }
+        string ProductIdentityCode { get; }
         Version ProductVersion { get; }
         int ProductBuildNumber { get; }
         IPCMNavigator Navigator { get; }
         IPCMTool GetServiceTool(string name);
         IPCMTool GetToolDescriptorInstance(string name);
-        IPCMTool GetObjectTypeDescriptorInstance(string name);
+        object GetObjectTypeDescriptorInstance(string name);
         string ProductFamilyCode { get; }
         ConnPackInfo GetConnPackInfo(IPCMObjectType objectType);
     }
