@@ -1,7 +1,14 @@
 // PCMHost commands for the order-code model and pages (025, 006, 019, 002).
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
+using DRAVEVIO.FI.CustomizedOrderCodePages;
+using DRAVEVIO.FI.REx611OrderCodePage;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 
 namespace PCMHost
 {
@@ -26,5 +33,87 @@ namespace PCMHost
                 Console.WriteLine("LN: " + string.Join(", ", m.SelectedRelay.CompleteLogicalNodeNameList));
             }
         }
+
+        [Command("ordercode-615", "<digit>=<code> ...   006 REx615 order-code page: digits chosen, events the page raises")]
+        static void OrderCode615(string[] args)
+        {
+            using (var page = new REx615OrderCodePage(NewTigerIed("IED1", "REF615"), new HelpProvider()))
+            {
+                page.GenerateOrderCodeForREx615 += (s, e) => Console.WriteLine("GenerateOrderCodeForREx615 raised by " + page.btnOrderCodeGenerate.Text);
+                foreach (string arg in args)
+                {
+                    string[] digit = arg.Split('=');
+                    var combo = (ComboBox)typeof(REx615OrderCodePage).GetField("cmb" + digit[0]).GetValue(page);
+                    var forward = typeof(REx615OrderCodePage).GetEvent("combo" + digit[0] + "_SelectedIndexChanged");
+                    Action<object, EventArgs> print = (s, e) => Console.WriteLine(forward.Name + ": " + ((ComboBox)s).Text);
+                    forward.AddEventHandler(page, Delegate.CreateDelegate(forward.EventHandlerType, print.Target, print.Method));
+                    combo.Items.Add(digit[1]);
+                    combo.SelectedIndex = combo.Items.Count - 1;
+                }
+                page.Show();
+                page.btnOrderCodeGenerate.PerformClick();
+            }
+        }
+
+        [Command("ordercode-configtype", "<Factory|Empty|Example> [product identity code]   006 configuration-selection page: TIGER_CONFEX/ConfType")]
+        static void OrderCodeConfigType(string[] args)
+        {
+            var ied = NewTigerIed("IED1", "REF615");
+            if (args.Length > 1) ied.Kernel.ProductIdentityCode = args[1];
+            var page = new ConfigurationSelectionPage(ied, new HelpProvider());
+            using (var frame = new ConfigurationWizardFrame(page.wizardPageConfigurationSelection, new Crownwood.DotNetMagic.Controls.WizardPage()))
+            {
+                page.ParentWizard = frame;
+                frame.Show();
+                Console.WriteLine("on entering: ConfType = " + ied.Dso.GetPropertyValue("ConfType", "TIGER_CONFEX"));
+                RadioButton choice = Arg(args, 0, "configuration type") == "Empty" ? page.rdbEmptyConfig : args[0] == "Example" ? page.rdbExampleConfig : page.rdbFactoryConfig;
+                if (!choice.Enabled) Console.WriteLine(args[0] + " is not offered for " + ied.Kernel.ProductIdentityCode);
+                else choice.Checked = true;
+                Console.WriteLine("ConfType = " + ied.Dso.GetPropertyValue("ConfType", "TIGER_CONFEX") + ", Next enabled: " + frame.wizardControl.NextButton.Enabled);
+            }
+        }
+
+        [Command("ordercode-611", "[code of each digit ...]   019 REx611 order-code page: digits from <ProductType>.xml, typed codes described")]
+        static void OrderCode611(string[] args)
+        {
+            using (var page = new REx611OrderCodePage(NewTigerIed("IED1", "REF615"), new HelpProvider()))
+            {
+                TextBox[] texts = { page.txtProduct, page.txtMounting, page.txtStandard, page.txtFunctionalApp, page.txtAIO, page.txtCommEthernet,
+                    page.txtCommProtocol, page.txtLanguage, page.txtOption_1, page.txtOption_2, page.txtPowerSupply, page.txtReserved, page.txtVersion };
+                ComboBox[] combos = { page.comboBoxProduct, page.comboBoxCase, page.comboBoxStandard, page.comboBoxConfiguration, page.comboBoxAIMIo, page.comboBoxCommModule,
+                    page.comboBoxComProtocol, page.comboBoxLanguage, page.comboBoxOption1, page.comboBoxOption2, page.comboBoxPowerSupply, page.comboBoxReserved, page.comboBoxVersion };
+                Label[] labels = { page.labelProductDescription, page.labelCaseDescription, page.labelStandardDescription, page.labelConfigurationDescription,
+                    page.labelAIMIoDescription, page.labelCommModuleDescription, page.labelComProtocolDescription, page.labelLanguageDescription, page.labelOption1Description,
+                    page.labelOption2Description, page.labelPowerSupplyDescription, page.labelReservedDescription, page.labelVersionDescription };
+                for (int i = 0; i < texts.Length; i++)
+                {
+                    if (i < args.Length) texts[i].Text = args[i];
+                    Console.WriteLine(texts[i].Name + " [" + string.Join(" ", combos[i].Items.Cast<object>()) + "] " + texts[i].Text + " " + labels[i].Text);
+                }
+            }
+        }
+
+        /// <summary>A Tiger IED whose object type hands out the package's property descriptor of the IED type.</summary>
+        static NavigatorStructureObject NewTigerIed(string caption, string iedType)
+        {
+            var ied = NewIed(caption, iedType);
+            var descriptor = (IPropertyDescriptor)Activator.CreateInstance(typeof(IPropertyDescriptor).Assembly.GetTypes().First(t => t.IsDefined(typeof(PropertyDescriptorAttribute), false)));
+            ied.PCMObjectType = new TigerIedObjectType(iedType, descriptor);
+            ied.Kernel.AddObjectTypeDescriptorInstance(iedType, descriptor);
+            ied.Dso.SetPropertyValue("ConPackRevision", descriptor.CurrentVersion);
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            return ied;
+        }
+    }
+
+    /// <summary>The host's object type of a Tiger IED: the package's property descriptor and the order code the wizard sets.</summary>
+    public class TigerIedObjectType : PCMObjectTypeInfo, IPropertyDescriptorBroker
+    {
+        readonly IPropertyDescriptor descriptor;
+        public TigerIedObjectType(string name, IPropertyDescriptor descriptor) : base(name, DataStructureObjectType.IED) { this.descriptor = descriptor; }
+        public IPropertyDescriptor GetDescriptor() { return descriptor; }
+        public string OrderCode { get; set; }
+        public string ProductTypeCode { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace DRAVEVIO.PCM.Host
         public ConfigurationWizardFrame(params WizardPage[] pages)
         {
             Text = "Configuration Wizard";
+            Picture = new Bitmap(48, 48);
             wizardControl.WizardPages.AddRange(pages);
         }
 
