@@ -98,22 +98,12 @@ namespace PCMHost
         {
             var ied = NewIed(caption, iedType);
             var descriptor = (IPropertyDescriptor)Activator.CreateInstance(typeof(IPropertyDescriptor).Assembly.GetTypes().First(t => t.IsDefined(typeof(PropertyDescriptorAttribute), false)));
-            ied.PCMObjectType = new TigerIedObjectType(iedType, descriptor);
-            ied.Kernel.AddObjectTypeDescriptorInstance(iedType, descriptor);
+            ied.PCMObjectType = new TigerObjectType(iedType, descriptor);
+            ied.Kernel.AddObjectTypeDescriptorInstance(iedType, ied.PCMObjectType);
             ied.Dso.SetPropertyValue("ConPackRevision", descriptor.CurrentVersion);
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
             return ied;
         }
-    }
-
-    /// <summary>The host's object type of a Tiger IED: the package's property descriptor and the order code the wizard sets.</summary>
-    public class TigerIedObjectType : PCMObjectTypeInfo, IPropertyDescriptorBroker
-    {
-        readonly IPropertyDescriptor descriptor;
-        public TigerIedObjectType(string name, IPropertyDescriptor descriptor) : base(name, DataStructureObjectType.IED) { this.descriptor = descriptor; }
-        public IPropertyDescriptor GetDescriptor() { return descriptor; }
-        public string OrderCode { get; set; }
-        public string ProductTypeCode { get; set; }
     }
 }

@@ -13,22 +13,13 @@ namespace Tiger.Tests
     [Collection("OrderCode")]
     public class OrderCodePageTests
     {
-        /// <summary>The host's object type of a Tiger IED: hands out the package's descriptor of the IED type.</summary>
-        public class TigerIedObjectType : PCMObjectTypeInfo, IPropertyDescriptorBroker
-        {
-            public TigerIedObjectType() : base("REF615", DataStructureObjectType.IED) { }
-            public IPropertyDescriptor GetDescriptor() { return new PropertyDescriptorsREF615RA(); }
-            public string OrderCode { get; set; }
-            public string ProductTypeCode { get; set; }
-        }
-
         internal static NavigatorStructureObject NewIed(string productIdentityCode = "PCM600")
         {
             var kernel = new PCMKernel(System.IO.Path.GetTempPath()) { ProductIdentityCode = productIdentityCode };
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay);
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerIedObjectType() };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
             ied.Dso.SetPropertyValue("IEDType", "REF615");
-            kernel.AddObjectTypeDescriptorInstance("REF615", new PropertyDescriptorsREF615RA());
+            kernel.AddObjectTypeDescriptorInstance("REF615", ied.PCMObjectType);
             kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
             return ied;
         }
