@@ -1,19 +1,24 @@
 // Stand-in for the object type the host creates for a Tiger IED: its name and structure type, the property
 // descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA), the parameter cache
-// of each IED (released on request) and no localization resources (texts show their ids). Its assembly is installed
+// of each IED (released on request), no localization resources (texts show their ids), and the package's
+// dispatchers as the host asks the object type for them (SMT and SCL capability). Its assembly is installed
 // in the Tiger package folder.
 using System.Collections.Generic;
 using System.Resources;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
 using ParameterDispatcher.ParameterReader.ParameterCache;
 
 namespace DRAVEVIO.PCM.Host
 {
-    public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling
+    public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling,
+        IPCMSMTCapabilityBroker, ISCLCapabilityTypeDataBroker
     {
         readonly IPropertyDescriptor descriptor;
         readonly Dictionary<IPCMNavigatorStructureObject, IParameterCache> caches = new Dictionary<IPCMNavigatorStructureObject, IParameterCache>();
@@ -39,5 +44,8 @@ namespace DRAVEVIO.PCM.Host
 
         public ResourceManager GetApplicationDesignResources(IPCMNavigatorStructureObject iedNso) { return null; }
         public ResourceManager TigerObjectResources { get { return null; } }
+
+        public IPCMSMTCapability PCMCapability() { return new SMTCapabilityTiger(); }
+        public ISCLCapabilityTypeData GetSCLCapabiltyTypeData(IPCMNavigatorStructureObject nso) { return new SCLCapability_v3(nso); }
     }
 }

@@ -95,6 +95,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
         ISignal[] GetSignals(Direction direction);
     }
 
+    public interface ICompositeFunctionBlock : IFunctionBlock { }
+
     public interface ICompositeFunctionBlock_v2 : IFunctionBlock
     {
         Guid InstanceId { get; set; }
