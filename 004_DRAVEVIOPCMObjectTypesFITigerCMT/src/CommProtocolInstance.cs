@@ -1,6 +1,5 @@
 using System;
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CMT
 {

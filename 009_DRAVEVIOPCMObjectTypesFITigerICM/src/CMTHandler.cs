@@ -9,14 +9,11 @@ using System.IO;
 using System.Xml.XPath;
 using Dyn_ICMDispatcher = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM.Dynamical_GenerationResources.Dyn_ICMDispatcher;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Convert.IEC61850.Core;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.SCLHandlerCommon;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.ExtensionMethods;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
 {
@@ -724,7 +721,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
                 }
             }
 
-            splitSignalName = signalName.ToString().Split('.').Reverse().ToArray();
+            splitSignalName = signalName.ToString().Split('.').AsEnumerable().Reverse().ToArray();
             // The name is built from the attribute outward, e.g. "f.mag.AHRmic.MMXU1.Aggregated",
             // and the reverse turns it into "Aggregated.MMXU1.AHRmic.mag.f". An element whose
             // sAddr carries no known tag yields an empty name.

@@ -41,6 +41,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
             get { return ResourceManager.GetString("MissingImplementation", resourceCulture); }
         }
 
+        internal static string MissingInterface {
+            get { return ResourceManager.GetString("MissingInterface", resourceCulture); }
+        }
+
         internal static string NoSignature {
             get { return ResourceManager.GetString("NoSignature", resourceCulture); }
         }

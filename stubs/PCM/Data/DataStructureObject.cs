@@ -76,6 +76,11 @@ namespace DRAVEVIO.PCM.Data
             var bag = Table(table);
             if (!bag.Properties.Exists(p => p.Name == spec.Name)) bag.Properties.Add(spec);
         }
+        public void CreatePropertySpec(PropertySpec spec, string table, object value)
+        {
+            CreatePropertySpec(spec, table);
+            SetPropertyValue(spec.Name, table, value);
+        }
         public void DeletePropertySpec(string name) { DeletePropertySpec(name, DefaultTable); }
         public void DeletePropertySpec(string name, string table)
         {

@@ -251,6 +251,7 @@ namespace DRAVEVIO.PCM.Host
         public List<IFBCreationRule> CreationRules { get; } = new List<IFBCreationRule>();
         public IFBCreationRule[] GetCreationRules() { return CreationRules.ToArray(); }
         public ISignalType[] GetSignalTypeDescriptors(Direction direction) { return Signals.Where(s => (s.Direction & direction) != 0).ToArray(); }
+        public ISignalType[] SignalTypeDescriptors { get { return Signals.ToArray(); } }
     }
 
     /// <summary>An LHMI display type of the model.</summary>

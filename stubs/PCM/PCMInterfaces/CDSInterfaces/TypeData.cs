@@ -50,6 +50,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string StructurePath { get; }
         IFBCreationRule[] GetCreationRules();
         ISignalType[] GetSignalTypeDescriptors(Direction direction);
+        ISignalType[] SignalTypeDescriptors { get; }
     }
 
     public interface IFBCreationRule
@@ -147,6 +148,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public static class SignalVisibility
     {
         public const PCMDataVisibility DisplayNode = (PCMDataVisibility)128;
+        public const PCMDataVisibility NotVisible = PCMDataVisibility.None;
+        public const PCMDataVisibility ShowInExplorer = (PCMDataVisibility)256;
     }
 
     /// <summary>Logic type a function block type has when it has none.</summary>
