@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Xml;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACT;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CMT;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM;
+using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
+using DRAVEVIO.PCM.Tools.LCT;
+using EventDispatcher;
+using PCMHost;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    public class TigerHelpersTests
+    {
+        const string OrderCode = "HBFHACAANNA1BE1NNC";
+
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "helpers", name); }
+
+        [Fact]
+        public void ActDispatcherSupportsCompositeBlocksFromFrame29()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            ((PCMKernel)ied.Kernel).PCMFrameVersion = new Version(2, 8);
+            IPCMACTDispatcher_v2 dispatcher = new ACTDispatcher_V2(ied);
+            Assert.False(dispatcher.IsCompositeFunctionblockSupported);
+            ((PCMKernel)ied.Kernel).PCMFrameVersion = new Version(2, 9);
+            Assert.True(dispatcher.IsCompositeFunctionblockSupported);
+        }
+
+        [Fact]
+        public void CmtProtocolInstanceSplitsShortAddress()
+        {
+            var instance = new CommProtocolInstance(CMTProtocolEnum.MODBUS, "MBS1", "1", "");
+            Assert.Equal(new[] { "MBS", "MBS1", "CDC" }, new[] { instance.ShortAddressId, instance.GetFullShortAddressId(), instance.PropertyId });
+        }
+
+        [Fact]
+        public void EventSignalGuidAndAlarmFromTypeData()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            string ad = ConPackUtilities.GetADFilePath(ied);
+            Directory.CreateDirectory(Path.GetDirectoryName(ad));
+            File.Copy(Data("AD.xml"), ad, true);
+            var messages = new ResourceManager("EventDispatcher.Dyn_EventDispatcher", typeof(ConPackUtilities).Assembly);
+            EventDispatcherUtils.LoadTypeDataAndResources(ied, messages, out XmlDocument typeData, out ResourceManager texts);
+            Assert.Equal(new Guid("5C0A3B10-1F2E-4D5C-8B7A-000000000102"), EventDispatcherUtils.GetEventSignalGuid(ref typeData, "LD0.PHLPTOC1.Op.general"));
+            Assert.True(EventDispatcherUtils.IsAnAlarm(ref typeData, "LD0.PHLPTOC1.Op.general"));
+            Assert.False(EventDispatcherUtils.IsAnAlarm(ref typeData, "LD0.PHLPTOC1.Str.general"));
+        }
+
+        [Fact]
+        public void EventTimeToUtcInsideDaylightSavingWindow()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            int year = DateTime.Now.Year;
+            var dst = new object[] { 120, "3:0", "25.3.", 60, "4:0", "25.10.", 0, 0, 0, 0, true }.Select(v => new PCMParameterDescription("p", v)).ToArray();
+            Assert.Equal(new DateTime(year, 7, 1, 11, 0, 0), EventDispatcherUtils.ConvertToUTC(ied, dst, new Version(6, 1), new DateTime(year, 7, 1, 14, 0, 0)));
+            Assert.Equal(new DateTime(year, 12, 1, 12, 0, 0), EventDispatcherUtils.ConvertToUTC(ied, dst, new Version(6, 1), new DateTime(year, 12, 1, 14, 0, 0)));
+            Assert.Equal("L1,N", EventDispatcherUtils.ParsePhasesIEC("0100100000"));
+        }
+
+        [Fact]
+        public void CmtMappingsMigratedByRulesAndUnmappedModbusTakenOutOfUse()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            CMTHandler.SaveOriginalIedVersionInfo(ied, "5.0");
+            Directory.CreateDirectory(Path.GetDirectoryName(CMTHandler.GetCidFilePath(ied)));
+            CMTHandler.CacheProtocolMappingSignalIds(ied);
+            var translation = CMTHandler.SignalNameTranslation(ied, new Dictionary<Guid, Guid>());
+            string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
+            File.Copy(Data("cmt-new.cid"), output);
+            new CMTHandler().HandleCMTMappings(ied, Data("cmt-old.cid"), output, Data("cmt-rules.xml"), translation);
+            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,-5" },
+                XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value));
+        }
+
+        [Fact]
+        public void LctBrokerHandsOutNewDispatcher()
+        {
+            ILCTDispatcherBroker broker = new LCTDispatcherBroker();
+            ILCTDispatcher dispatcher = broker.GetLCTDispatcher();
+            Assert.IsType<LCTDispatcher>(dispatcher);
+            Assert.NotSame(dispatcher, broker.GetLCTDispatcher());
+        }
+    }
+}
