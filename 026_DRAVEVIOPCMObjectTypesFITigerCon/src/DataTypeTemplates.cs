@@ -11,7 +11,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         /// (GetADFilePath): LN (by LDevice inst and prefix+lnClass+inst) → LNodeType → DO → DOType → DA.
         /// Keys have the form "ld.lnName.DO" and "ld.lnName.DO.DA".
         /// </summary>
-        public static class DataTypeTemplates
+        public static partial class DataTypeTemplates
         {
             private const string SclNamespace = "http://www.iec.ch/61850/2003/SCL";
 

@@ -160,6 +160,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions
             if (stationUnit != null)
                 stationUnit.SetPropertyValue(sclEditionProperty, typeof(string), scl61850Edition.ToString());
         }
+
+        /// <summary>
+        /// True when the substation unit's edition (PCM or IED) is stored as Edition2 (ported from RIO).
+        /// </summary>
+        public static bool IsSclEdition2(this IPCMNavigatorStructureObject nso, SclEdition.Of sclEditionOf = SclEdition.Of.PCM)
+        {
+            string sclEditionProperty = sclEditionOf == SclEdition.Of.IED ? SclEdition.IED_61850_SCL_EDITION : SclEdition.PCM_61850_SCL_EDITION;
+            IPCMNavigatorStructureObject stationUnit = nso.GetParent(DataStructureObjectType.SubStationUnit);
+            object propertyVal;
+            if (stationUnit != null && stationUnit.TryGetPropertyValue(sclEditionProperty, out propertyVal) && Enum.IsDefined(typeof(SclEdition.Scl61850Editions), propertyVal))
+            {
+                return (SclEdition.Scl61850Editions)Enum.Parse(typeof(SclEdition.Scl61850Editions), propertyVal.ToString(), true) == SclEdition.Scl61850Editions.Edition2;
+            }
+            return false;
+        }
         #endregion
     }
 }
