@@ -16,27 +16,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
     public partial class CDSTypeDataDispatcher : IPCMCDSTypeData
     {
 
-        private string _fnBlockName;
-        private string _name;
-        private int _dataType;
-        private string _description;
-        private int _displayOrder;
-        private String _formatCaption;
-        private int _type;
-        private int _unitType;
-        private int _visibility;
-        private String _defaultValue;
-        private bool _isConnectionMandatory;
-        private int[] _allowedDataTypes;
-        Guid _signalObjOid;
-        private Direction _signalDirection;
-        private Quantity _signalQuantity;
-        private PCMDataVisibility _signalPcmDataVisibility;
-        private List<Dictionary<string, string>> structureNumbering;
-        private List<Dictionary<string, string>> funcStructureNumbering;
-        private int signalTypeCounter;
-        private string iedName;
-        private string _connpackVersion;
 
         /// <summary>
         /// Gives a structure path a numbered form, where the index is per depth level and per

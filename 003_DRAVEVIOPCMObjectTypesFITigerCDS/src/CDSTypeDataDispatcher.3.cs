@@ -797,7 +797,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                             }
                             // The ANSI resources are used only for ANSI IEDs whose version is not
                             // A, B, C or D; all other cases use the default resources.
-                            GetSystemFunctionDetails(tempSysFuncNode, funcNameForConversion, ((this.IsAnsi(iedNso) && !iedVersion.Equals("A") && !iedVersion.Equals("B") && !iedVersion.Equals("C") && !iedVersion.Equals("D"))) ? resManager_ANSI : resManager, ref sysFunctionsDic, ref sysFuncIntTypeNameDic, ref sysSignalsDic, ref sysFbRevisionDic);
+                            GetSystemFunctionDetails(tempSysFuncNode, funcNameForConversion, ((IsAnsi(iedNso) && !iedVersion.Equals("A") && !iedVersion.Equals("B") && !iedVersion.Equals("C") && !iedVersion.Equals("D"))) ? resManager_ANSI : resManager, ref sysFunctionsDic, ref sysFuncIntTypeNameDic, ref sysSignalsDic, ref sysFbRevisionDic);
                             if (!isF1NameIndexUnderConfigrationWithID)
                             {
                                 continue;

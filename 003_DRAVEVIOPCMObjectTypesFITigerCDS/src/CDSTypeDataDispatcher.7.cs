@@ -13,7 +13,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-using DRAVEVIO.FI.PropertiesDefinitions.Tiger;
 
 #endregion Using Directives
 

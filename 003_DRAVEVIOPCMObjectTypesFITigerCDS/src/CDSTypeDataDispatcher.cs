@@ -2,15 +2,9 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml;
-using DRAVEVIO.PCM.FunctionBlock;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.KernelSupportServices.DataBrokerServices;
-using DRAVEVIO.FI.ExceptionUtilities;
-using DRAVEVIO.FI.PropertyDefinitionsTiger;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.ConstantsForLogging;
 using System.Xml.XPath;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
@@ -510,7 +504,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 		/// </summary>
 		private static IPropertyDescriptor GetPropertyDescriptor(IPCMNavigatorStructureObject nso)
 		{
-			while (nso.PCMObjectType.Type != (int)ObjectType.IED)
+			while (nso.PCMObjectType.Type != ObjectType.IED)
 			{
 				nso = nso.GetParent();
 				if (nso == null)

@@ -1,7 +1,6 @@
 using System;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.DataTypes.Connectivity;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 {

@@ -1,15 +1,11 @@
+using TypeData = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using System;
 using System.ComponentModel;
 using System.Collections;
-using DRAVEVIO.PCM.LoggingUtilities;
 
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.ProjectDataServer;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CPI;
-using DRAVEVIO.FI.ConPackUtilitiesTiger;
-using DRAVEVIO.PCM.Utilities;
 
 #pragma warning disable 0170
 

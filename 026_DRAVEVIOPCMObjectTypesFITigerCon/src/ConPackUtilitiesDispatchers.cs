@@ -7,6 +7,7 @@ using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
@@ -114,11 +115,181 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             public static void UnloadCache(IPCMNavigatorStructureObject nso)
             {
             }
+
+            /// <summary>The desc of the DA given as "ld.lnName.DO.DA" in the templates; empty when unknown.</summary>
+            public static string GetDescriptionFromDAForCMTSignal(string daKey, IPCMNavigatorStructureObject nso)
+            {
+                int lastDot = daKey.LastIndexOf('.');
+                string daName = daKey.Substring(lastDot + 1);
+                foreach (XmlElement da in GetDaNodes(daKey.Substring(0, lastDot), nso))
+                {
+                    if (da.GetAttribute("name") == daName)
+                        return da.GetAttribute("desc");
+                }
+                return string.Empty;
+            }
         }
 
         #endregion File locations
 
         #region Type data
+
+        /// <summary>
+        /// The standard of the IED's configuration culture (Localizer tool): "ANSI", "IEC" or "IEC61850";
+        /// "IEC" when the culture names none or cannot be read.
+        /// </summary>
+        public static string GetStandard(IPCMNavigatorStructureObject nso)
+        {
+            try
+            {
+                IIEDConfigurationLocalization ieddLocalizer = (IIEDConfigurationLocalization)nso.Kernel.GetToolDescriptorInstance("Localizer");
+                Terminology? terminologyCulture = ieddLocalizer.GetCurrentIEDConfigurationCulture(GetParentIEDNso(nso)).Terminology;
+                if (terminologyCulture == Terminology.ANSI)
+                    return "ANSI";
+                if (terminologyCulture == Terminology.IEC61850)
+                    return "IEC61850";
+            }
+            catch (Exception exceptLoc)
+            {
+                new PCMToolMessage(string.Format("GetStandard : {0}", exceptLoc.Message), Category.Error);
+            }
+            return "IEC";
+        }
+
+        /// <summary>Application configuration (ACT) needs frame 2.8 or later and an order code version other than XA, XB, XC.</summary>
+        public static bool IsACTAvailable(IPCMNavigatorStructureObject nso)
+        {
+            var orderCode = string.Empty;
+            if ((nso.Kernel.PCMFrameVersion.Major == 2 && nso.Kernel.PCMFrameVersion.Minor >= 8) || nso.Kernel.PCMFrameVersion.Major > 2)
+            {
+                try
+                {
+                    orderCode = GetOrderCodeVersion(nso);
+                }
+                catch (Exception e)
+                {
+                    new PCMToolMessage(String.Format("IsACTAvailable : {0}", e.Message), Category.Trace);
+                }
+                return !orderCode.Equals("XA", StringComparison.InvariantCultureIgnoreCase)
+                    && !orderCode.Equals("XB", StringComparison.InvariantCultureIgnoreCase)
+                    && !orderCode.Equals("XC", StringComparison.InvariantCultureIgnoreCase);
+            }
+            return false;
+        }
+
+        /// <summary>The instance number at the end of a function block name ("PTOC_3" gives 3), else 0.</summary>
+        public static int GetFbInstNo(string fbName)
+        {
+            int instNo = 0;
+            try
+            {
+                int tmp = 0;
+                for (int i = fbName.Length; i > 0; i--)
+                {
+                    if (!Int32.TryParse(fbName.Substring(i - 1), out tmp))
+                        break;
+                    if (tmp > 0)
+                        instNo = tmp;
+                }
+            }
+            catch (Exception e)
+            {
+                new PCMToolMessage(string.Format("GetFbInstNo : {0}", e.Message), Category.Error);
+            }
+            return instNo;
+        }
+
+        /// <summary>
+        /// "ld.lnName.DO.DA" names of the elements with a Modbus, IEC 60870-5-103 or DNP address (sAddr);
+        /// null when the file has no sAddr at all.
+        /// </summary>
+        public static List<string> GetSignalNamesWithProtocolsAddr(string fileLocation)
+        {
+            List<string> signalNames = null;
+            XmlDocument scl = new XmlDocument();
+            scl.XmlResolver = null;
+            scl.Load(fileLocation);
+            XmlNodeList node = XMLHandler.GetXPathNodes(scl, "//*[@sAddr]");
+            if (node.Count > 0)
+                signalNames = new List<string>();
+            foreach (XmlNode n in node)
+            {
+                string signalName = "";
+                string sAddr = n.Attributes["sAddr"].Value;
+                if (n.Attributes["name"] != null && (sAddr.Contains("MBS") || sAddr.Contains("I3C") || sAddr.Contains("DNP")))
+                {
+                    foreach (XmlNode ancestor in (n as XmlElement).SelectNodes("ancestor::*"))
+                    {
+                        XmlElement a = (XmlElement)ancestor;
+                        if (a.LocalName == "LDevice")
+                            signalName = a.GetAttribute("inst") + ".";
+                        else if (a.LocalName == "LN0" || a.LocalName == "LN")
+                            signalName += a.GetAttribute("prefix") + a.GetAttribute("lnClass") + a.GetAttribute("inst") + ".";
+                        else if (a.LocalName == "DOI" || a.LocalName == "DAI" || a.LocalName == "SDI")
+                            signalName = signalName + a.GetAttribute("name") + ".";
+                    }
+                    signalName += n.Attributes["name"].Value;
+                }
+                if (signalName != "")
+                    signalNames.Add(signalName);
+            }
+            return signalNames;
+        }
+
+        /// <summary>The functions the order code makes mandatory ("MandatoryFDs" of TigerOrderOptions, "~" separated).</summary>
+        public static List<string> GetMandatoryFunctionsFromPDS(IPCMNavigatorStructureObject nso)
+        {
+            List<string> l_mandatory_fds = new List<string>();
+            try
+            {
+                if (nso.Dso.HasPropertyTable("TigerOrderOptions") && nso.Dso.HasProperty("MandatoryFDs", "TigerOrderOptions"))
+                {
+                    foreach (string strMandatoryFD in nso.Dso.GetPropertyValue("MandatoryFDs", "TigerOrderOptions").ToString().Split('~'))
+                    {
+                        if (!strMandatoryFD.Trim().Equals(string.Empty))
+                            l_mandatory_fds.Add(strMandatoryFD);
+                    }
+                }
+            }
+            catch (Exception exceptionLocal)
+            {
+                new PCMToolMessage(string.Format("Error in fetching mandatory FDs. Message : {0}", exceptionLocal.Message), Category.Warning);
+            }
+            return l_mandatory_fds;
+        }
+
+        /// <summary>Function name → function type guid, from ACT\TempGuidStorage.xml (first entry of a name wins).</summary>
+        public static Dictionary<string, Guid> GetFunctionGuidToTypeNameMapping(IPCMNavigatorStructureObject IEDnso)
+        {
+            Dictionary<string, Guid> returnGuidTable = new Dictionary<string, Guid>();
+            XmlDocument tempDoc = new XmlDocument();
+            tempDoc.Load(new ConfigurationFileManager(IEDnso).GetConfigurationFilePath(ConfigurationFile.TempGuids));
+            foreach (XmlNode tempNode in XMLHandler.GetXPathNodes(tempDoc, "/Tempo/Functions/*"))
+            {
+                if (!returnGuidTable.ContainsKey(tempNode.Attributes["name"].Value))
+                    returnGuidTable.Add(tempNode.Attributes["name"].Value, new Guid(tempNode.InnerXml));
+            }
+            return returnGuidTable;
+        }
+
+        /// <summary>
+        /// Execution group (task) id → value from AppIdTypes.xml in the given folder, and the parent of each
+        /// group that names one; empty when the file is missing.
+        /// </summary>
+        public static Dictionary<string, double> GetExecutionGroups(string typeDefPath, ref Dictionary<string, string> appIDParentAppIdMapping)
+        {
+            Dictionary<string, double> taskExecOrderMapping = new Dictionary<string, double>();
+            string typesFileXmlPath = Path.Combine(typeDefPath, "AppIdTypes.xml");
+            if (!File.Exists(typesFileXmlPath))
+                return taskExecOrderMapping;
+            foreach (XmlNode node in XMLHandler.GetXPathNodes(typesFileXmlPath, "/EnumDefinition/EnumNode"))
+            {
+                taskExecOrderMapping.Add(node.Attributes["TypeId"].Value, Double.Parse(node.Attributes["Value"].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.InvariantInfo));
+                if (node.Attributes["ParentTypeId"] != null)
+                    appIDParentAppIdMapping.Add(node.Attributes["TypeId"].Value, node.Attributes["ParentTypeId"].Value);
+            }
+            return taskExecOrderMapping;
+        }
 
         /// <summary>
         /// Types of the tACT section with a child of view "ACT", except the basic gates and DELAY.

@@ -238,6 +238,7 @@ namespace DRAVEVIO.PCM.Host
         public bool IsSystemFunction { get; }
         public LogicType LogicType { get; }
         public string Description { get; set; }
+        public HWModuleGroup Group { get; set; }
         public Guid TypeObjectId { get; } = Guid.NewGuid();
         public ICDSTypeData TypeData { get; set; }
         public string CategoryName { get; set; }
@@ -247,6 +248,15 @@ namespace DRAVEVIO.PCM.Host
         public IFunctionBlockType FunctionType { get; set; }
         public PCMDataVisibility Visibility { get; set; }
         public Direction Direction { get; set; }
+        public int DataType { get; set; }
+        public string Version { get; set; }
+        public IChannelType[] AnalogInputChannelTypeDescriptors { get { return Channels(true, Direction.Input); } }
+        public IChannelType[] AnalogOutputChannelTypeDescriptors { get { return Channels(true, Direction.Output); } }
+        public IChannelType[] BinaryInputChannelTypeDescriptors { get { return Channels(false, Direction.Input); } }
+        public IChannelType[] BinaryOutputChannelTypeDescriptors { get { return Channels(false, Direction.Output); } }
+        /// <summary>Analog (else binary), for channels.</summary>
+        public bool IsAnalog { get; set; }
+        IChannelType[] Channels(bool analog, Direction direction) { return Signals.Where(s => s.IsAnalog == analog && (s.Direction & direction) != 0).ToArray(); }
         public List<CdsType> Signals { get; } = new List<CdsType>();
         public List<IFBCreationRule> CreationRules { get; } = new List<IFBCreationRule>();
         public IFBCreationRule[] GetCreationRules() { return CreationRules.ToArray(); }
@@ -268,13 +278,24 @@ namespace DRAVEVIO.PCM.Host
         public IDisplayFontType[] DisplayFontTypes { get; set; } = new IDisplayFontType[0];
     }
 
-    /// <summary>The type lists of the model and lookups by id (list position) or name.</summary>
-    public class CdsTypeSystem : ICDSTypeSystem, ICDSTypeData, ITypeEnumList
+    /// <summary>A type list: its elements and the lookups by text, object id and index.</summary>
+    public abstract class TypeEnumList : ITypeEnumList
     {
-        class TypeList : ITypeEnumList
+        public abstract EnumElement[] Enums { get; }
+        public int GetIndex(string name) { var e = Enums.FirstOrDefault(x => x.Value == name); return e == null ? -1 : e.Index; }
+        public int GetIndex(Guid objectId) { return Enums.First(x => x.Id == objectId).Index; }
+        public Guid GetObjectId(int enumIndex) { return Enums.First(x => x.Index == enumIndex).Id; }
+        public string GetTextValue(int enumIndex) { return Enums.First(x => x.Index == enumIndex).Value; }
+        public string GetTextValue(Guid objectId) { return Enums.First(x => x.Id == objectId).Value; }
+    }
+
+    /// <summary>The type lists of the model and lookups by id (list position) or name.</summary>
+    public class CdsTypeSystem : TypeEnumList, ICDSTypeSystem, ICDSTypeData
+    {
+        class TypeList : TypeEnumList
         {
             public readonly List<CdsType> Types = new List<CdsType>();
-            public EnumElement[] Enums { get { return Types.Select((t, i) => new EnumElement(i, t.InternalTypeName)).ToArray(); } }
+            public override EnumElement[] Enums { get { return Types.Select((t, i) => new EnumElement(t.TypeObjectId, i, t.InternalTypeName)).ToArray(); } }
         }
         readonly TypeList functionTypes = new TypeList(), moduleTypes = new TypeList(), housingTypes = new TypeList();
 
@@ -287,13 +308,15 @@ namespace DRAVEVIO.PCM.Host
         public ITypeEnumList HwModuleTypeEnums { get { return moduleTypes; } }
         public ITypeEnumList HousingTypeEnums { get { return housingTypes; } }
         public ITypeEnumList DisplayTypeEnums { get { return this; } }
-        public EnumElement[] Enums { get { return new EnumElement[0]; } }
+        public override EnumElement[] Enums { get { return new EnumElement[0]; } }
         public IDictionary<int, IFunctionBlockType> FunctionBlockTypes
         {
             get { return functionTypes.Types.Select((t, i) => new { t, i }).ToDictionary(x => x.i, x => (IFunctionBlockType)x.t); }
         }
         public IFunctionBlockType LookupFBTypeDescriptor(int id) { return id >= 0 && id < functionTypes.Types.Count ? functionTypes.Types[id] : null; }
         public IHardwareModuleType LookupHwModTypeDescriptor(int id) { return id >= 0 && id < moduleTypes.Types.Count ? moduleTypes.Types[id] : null; }
+        public IFunctionBlockType LookupFBTypeDescriptor(Guid id) { return functionTypes.Types.FirstOrDefault(t => t.TypeObjectId == id); }
+        public IHardwareModuleType LookupHwModTypeDescriptor(Guid id) { return moduleTypes.Types.FirstOrDefault(t => t.TypeObjectId == id); }
         public IHardwareModuleType LookupHwModTypeDescriptor(string name) { return moduleTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
         public ICDSTypeDescriptor LookupHousingTypeDescriptor(string name) { return housingTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
         public IDisplayType LookupDisplayTypeDescriptor(string name) { return null; }

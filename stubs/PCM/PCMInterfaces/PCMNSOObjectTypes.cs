@@ -9,4 +9,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         public const DataStructureObjectType Channel = DataStructureObjectType.AG;
         public const DataStructureObjectType SubDeviceSoftware = DataStructureObjectType.UDP;
     }
+
+    /// <summary>The object type kind of an IED object.</summary>
+    public static class ObjectType
+    {
+        public const DataStructureObjectType IED = DataStructureObjectType.IED;
+    }
 }

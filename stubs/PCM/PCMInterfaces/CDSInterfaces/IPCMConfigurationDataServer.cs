@@ -1,5 +1,6 @@
 // Stand-in for the PCM host's configuration data server interface (DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces),
 // the "ConfigurationDataServer" service tool that hands out the CDS instance model of an IED.
+using System;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 
@@ -23,7 +24,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
     {
         ICDSTypeData TypeData { get; }
         IFunctionBlockType LookupFBTypeDescriptor(int id);
+        IFunctionBlockType LookupFBTypeDescriptor(Guid id);
         IHardwareModuleType LookupHwModTypeDescriptor(int id);
+        IHardwareModuleType LookupHwModTypeDescriptor(Guid id);
         IHardwareModuleType LookupHwModTypeDescriptor(string name);
         ICDSTypeDescriptor LookupHousingTypeDescriptor(string name);
         IDisplayType LookupDisplayTypeDescriptor(string name);

@@ -28,13 +28,19 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public interface ITypeEnumList
     {
         EnumElement[] Enums { get; }
+        int GetIndex(string name);
+        int GetIndex(Guid objectId);
+        Guid GetObjectId(int enumIndex);
+        string GetTextValue(int enumIndex);
+        string GetTextValue(Guid objectId);
     }
 
-    /// <summary>One entry of a CDS type list: its id and its name.</summary>
+    /// <summary>One entry of a CDS type list: its object id, its index and its name.</summary>
     public class EnumElement
     {
-        public EnumElement(int id, string value) { Id = id; Value = value; }
-        public int Id { get; }
+        public EnumElement(Guid id, int index, string value) { Id = id; Index = index; Value = value; }
+        public Guid Id { get; }
+        public int Index { get; }
         public string Value { get; }
     }
 
@@ -46,6 +52,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         Guid TypeObjectId { get; }
         bool IsSystemFunction { get; }
         LogicType LogicType { get; }
+        int Type { get; }
+        string Version { get; }
         string CategoryName { get; }
         string StructurePath { get; }
         IFBCreationRule[] GetCreationRules();
@@ -64,7 +72,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public class PIDFnInstance
     {
         public PIDFnInstance(int instanceNumber, bool fixedInstance) { InstanceNumber = instanceNumber; FixedInstance = fixedInstance; }
+        public PIDFnInstance(int instanceNumber, int executionOrder, bool fixedInstance) : this(instanceNumber, fixedInstance) { ExecutionOrder = executionOrder; }
         public int InstanceNumber { get; }
+        public int ExecutionOrder { get; }
         public bool FixedInstance { get; }
     }
 
@@ -76,6 +86,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string VariantName { get; }
         int Type { get; }
         IFunctionBlockType FunctionType { get; }
+        HWModuleGroup Group { get; }
+        IChannelType[] AnalogInputChannelTypeDescriptors { get; }
+        IChannelType[] AnalogOutputChannelTypeDescriptors { get; }
+        IChannelType[] BinaryInputChannelTypeDescriptors { get; }
+        IChannelType[] BinaryOutputChannelTypeDescriptors { get; }
     }
 
     public interface ISignalType
@@ -85,6 +100,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string Description { get; }
         Guid TypeObjectId { get; }
         PCMDataVisibility Visibility { get; }
+        Direction Direction { get; }
     }
 
     public interface IChannelType
@@ -92,6 +108,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string Name { get; }
         string InternalTypeName { get; }
         Guid TypeObjectId { get; }
+        Direction Direction { get; }
+        int DataType { get; }
     }
 
     public interface IDisplayType
@@ -106,7 +124,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         IDisplayFontType[] DisplayFontTypes { get; }
     }
 
-    public interface IDisplayFontType { }
+    public interface IDisplayFontType
+    {
+        LHMIFontType Type { get; }
+    }
 
     /// <summary>Signal directions, used as flags; every spelling the packages use.</summary>
     [Flags]
@@ -114,7 +135,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     {
         Input = 1, INPUT = 1, In = 1, IN = 1, incoming = 1, TARGET = 1, Target = 1,
         Output = 2, OUTPUT = 2, Out = 2, OUT = 2, outgoing = 2, Outputs = 2, SOURCE = 2, Source = 2,
-        InputOutput = 3, Any = 3, External = 4
+        InputOutput = 3, Any = 3, External = 4,
+        DIRECTION_INPUT = 1, DIR_INPUT = 1, Destination = 1, DIRECTION_OUTPUT = 2, DIR_OUTPUT = 2,
+        Input_output = 3, DIR_INPUT_AND_OUTPUT = 3
     }
 
     /// <summary>Signal directions as numbers.</summary>
@@ -128,7 +151,62 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public enum PCMDataVisibility
     {
         None = 0, PCM_READ = 1, PCM_WRITE = 2, PCM_READWRITE = 3, InTypicalDrawing = 4, InInstanceDrawing = 8,
-        GOOSE = 16, SMV = 32, PCMDataVisible_Attributes = 64
+        GOOSE = 16, SMV = 32, PCMDataVisible_Attributes = 64,
+        // the tool visibility bits (0x3FF = all of them)
+        VISIBILITY_CONFIGURATION_TOOL = 1, VISIBILITY_DTT = 2, VISIBILITY_SAMPLE_CHART = 4, VISIBILITY_LOGIC_DIAGRAM = 8,
+        VISIBILITY_GRAPHICAL_DISPLAY = 16, VISIBILITY_NAMEPLATE = 32, VISIBILITY_SPECTOOL = 64, ShowAll = 0x3FF,
+        NoVisibility = 0, Hidden = 1 << 10, SubstitutedData = 1 << 11, Online = 1 << 12, Standard = 1 << 13,
+        NotVisible = 1 << 14, INVISIBLE = 1 << 15, Editable = 1 << 16, InternalData = 1 << 17,
+        SimpleFunctionConnection = 1 << 18, NonSpecific = 1 << 19, HiddenFromUI = 1 << 20, GDE = 1 << 21,
+        ProjectDT = 1 << 22, TypeLibraryVisible = 1 << 23, NetVisibleIn = 1 << 24, NetVisibleOut = 1 << 25,
+        DoNotUseForMonitoringAndControl = 1 << 26, CPSAvailable = 1 << 27, CPSRelated = 1 << 28,
+        FlexObjectBrowse = 1 << 29, SettingData = 1 << 30, ToolVisibleData = unchecked((int)0x80000000),
+        WebServices = 1 << 9
+    }
+
+    /// <summary>Signal visibility as 32 bits (ISignalType_v3 and later).</summary>
+    [Flags]
+    public enum Visibility32_v1 { inLHMI = 1 << 8 }
+
+    [Flags]
+    public enum Visibility32_v2 { inLHMI = 1 << 8 }
+
+    public enum PCMDataDirection { DATA_TYPE_BOOL }
+
+    public enum HWModuleGroup { DI_DO }
+
+    public enum LHMIFontType { }
+
+    public enum ACTSymbolStandard { }
+
+    public interface IIEDType
+    {
+        System.Drawing.Bitmap IedBitmap { get; }
+    }
+
+    public interface IFunctionBlockType_v2 : IFunctionBlockType
+    {
+        string ANSIName { get; }
+        string IECName { get; }
+    }
+
+    public interface ISignalType_v3 : ISignalType
+    {
+        Guid UserDefinedNameRef { get; }
+        int GridVisibility { get; }
+    }
+
+    public interface ISlotConfigurationDescriptor
+    {
+        bool HasFixedPosition { get; }
+        int Position { get; }
+        bool IsOptional { get; }
+    }
+
+    public interface IHousingType
+    {
+        int NumberOfSlots { get; }
+        IHardwareModuleType[] ModuleTypes { get; }
     }
 
     /// <summary>Visibility bits of a function.</summary>

@@ -1,5 +1,58 @@
-// Stand-in for the PCM host's CDS type data provider interface (DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS); declaration only.
+// Stand-in for the PCM host's CDS type data provider interfaces (DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS): what a
+// package's CDS type data dispatcher hands the configuration data server (type lists, type tables, IED type), the
+// object type broker that creates it, and the CDS signal quantity enum; declarations only.
+using System.Collections;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+
 namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
 {
-    public interface IPCMCDSTypeData { }
+    public enum Quantity
+    {
+        Any, Digital, DigitalStatus, Analog, Logic, Measurement, PhaseAngle, Supervision, SystemSignal, Value, Virtual, None, Sampled
+    }
+
+    public interface IPCMCDSTypeData
+    {
+        bool InitializeTypeData(IPCMNavigatorStructureObject nso);
+        ITypeEnumList AnalogInputTypeEnums { get; }
+        ITypeEnumList ChannelTypeEnums { get; }
+        ITypeEnumList ColourTypeEnums { get; }
+        ITypeEnumList ConnectionTypeEnums { get; }
+        ITypeEnumList DataTypeEnums { get; }
+        ITypeEnumList DeviceTypeEnums { get; }
+        ITypeEnumList DisplayNodeTypeEnums { get; }
+        ITypeEnumList DisplayPageTypeEnums { get; }
+        Hashtable DisplayTypes { get; }
+        ITypeEnumList FontSizeEnums { get; }
+        Hashtable FunctionBlockTypes { get; }
+        Hashtable HardwareModuleTypes { get; }
+        ITypeEnumList FunctionCatEnums { get; }
+        ITypeEnumList FunctionTypeEnums { get; }
+        ITypeEnumList HwModuleTypeEnums { get; }
+        ITypeEnumList LabelPositionTypeEnums { get; }
+        ITypeEnumList LEDModeEnums { get; }
+        ITypeEnumList SignalTypeEnums { get; }
+        ITypeEnumList TransformerTypeEnums { get; }
+        ITypeEnumList DisplayTypeEnums { get; }
+        ITypeEnumList VariableTypeEnums { get; }
+        ITypeEnumList UnitTypeEnums { get; }
+        Hashtable VariableTypes { get; }
+        int ExecutionOrderCapability { get; }
+        IIEDType IEDTypeDescriptor { get; }
+        ITypeEnumList HousingTypeEnums { get; }
+        Hashtable HousingTypes { get; }
+        ITypeEnumList HwModuleGroupEnums { get; }
+        ITypeEnumList DisplayFontTypeEnums { get; }
+    }
+
+    public interface IPCMCDSTypeData_v3 : IPCMCDSTypeData
+    {
+        Hashtable UserDefinedNameTypes { get; }
+        int ExtendedExecutionOrderCapability { get; }
+    }
+
+    public interface IPCMCDSTypeDataBroker
+    {
+        IPCMCDSTypeData GetCDSTypeData(IPCMNavigatorStructureObject nso);
+    }
 }
