@@ -7,7 +7,6 @@ using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
@@ -133,28 +132,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         #endregion File locations
 
         #region Type data
-
-        /// <summary>
-        /// The standard of the IED's configuration culture (Localizer tool): "ANSI", "IEC" or "IEC61850";
-        /// "IEC" when the culture names none or cannot be read.
-        /// </summary>
-        public static string GetStandard(IPCMNavigatorStructureObject nso)
-        {
-            try
-            {
-                IIEDConfigurationLocalization ieddLocalizer = (IIEDConfigurationLocalization)nso.Kernel.GetToolDescriptorInstance("Localizer");
-                Terminology? terminologyCulture = ieddLocalizer.GetCurrentIEDConfigurationCulture(GetParentIEDNso(nso)).Terminology;
-                if (terminologyCulture == Terminology.ANSI)
-                    return "ANSI";
-                if (terminologyCulture == Terminology.IEC61850)
-                    return "IEC61850";
-            }
-            catch (Exception exceptLoc)
-            {
-                new PCMToolMessage(string.Format("GetStandard : {0}", exceptLoc.Message), Category.Error);
-            }
-            return "IEC";
-        }
 
         /// <summary>Application configuration (ACT) needs frame 2.8 or later and an order code version other than XA, XB, XC.</summary>
         public static bool IsACTAvailable(IPCMNavigatorStructureObject nso)
