@@ -697,11 +697,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
       // The estimations file is looked up next to the assembly that defines the object type.
       path = Path.GetDirectoryName(Assembly.GetAssembly(nso.PCMObjectType.GetType()).Location);
       // When that assembly's parent folder is PCMFrame, the file is taken from two levels up
-      // instead. Otherwise the returned path is just the assembly folder, which File.Exists
-      // reports as missing.
+      // instead; otherwise from the assembly folder itself.
       if (string.Compare(Directory.GetParent(path).Name, "PCMFrame", StringComparison.InvariantCultureIgnoreCase) == 0)
       {
         path = Path.Combine(Directory.GetParent(path).Parent.FullName, "LoadEstimations.xml");
+      }
+      else
+      {
+        path = Path.Combine(path, "LoadEstimations.xml");
       }
 
       return path;
