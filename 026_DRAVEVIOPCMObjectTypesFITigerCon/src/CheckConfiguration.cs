@@ -11,7 +11,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
   using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Properties;
   using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
-  using CommunicationServer;
   using System;
   using System.Collections.Generic;
   using System.IO;

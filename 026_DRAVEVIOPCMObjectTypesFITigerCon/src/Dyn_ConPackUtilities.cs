@@ -59,5 +59,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
         internal static string sclHandlerNotFound {
             get { return ResourceManager.GetString("sclHandlerNotFound", resourceCulture); }
         }
+
+        internal static string CertificateValid {
+            get { return ResourceManager.GetString("CertificateValid", resourceCulture); }
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DRAVEVIO.PCM.PCMInterfaces.ConfigTool.CSD.Communication.CommunicationDataManagement.FTP;
 using DRAVEVIO.PCM.PCMInterfaces;
 using System.Resources;
 

@@ -3,7 +3,7 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using System.Globalization;
 using DRAVEVIO.PCM.PCMInterfaces;
-using ReferenceTigerT.Common;
+using DSOType = DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
 {

@@ -18,6 +18,4 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
         IEC103113Communication, IEC61850Communication, IEDParameterDataHierarchy, IEDSCL_STRUCTURE, LocalSCLLibrary,
         NetworkObject, Parameter, PlantStructure, Protocol, SCL, SwitchgearIED
     }
-
-    public enum Connection { DialUp = 1, Dialup = DialUp }
 }

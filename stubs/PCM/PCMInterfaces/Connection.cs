@@ -1,5 +1,5 @@
 // Stand-in for the PCM host's connection kinds of an IED (DRAVEVIO.PCM.PCMInterfaces.Connection).
 namespace DRAVEVIO.PCM.PCMInterfaces
 {
-    public enum Connection { Direct, DialUp }
+    public enum Connection { Direct, DialUp, Dialup = DialUp }
 }

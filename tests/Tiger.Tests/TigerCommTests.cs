@@ -1,0 +1,156 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    /// <summary>026 CommunicationHelper against the device stand-in (parameters in memory, FTP served on this machine).</summary>
+    [Collection("TigerComm")]
+    public class TigerCommTests : IDisposable
+    {
+        const string User = "ADMINISTRATOR", Password = "PASSWORD_PLACEHOLDER";
+        readonly string temp = Path.Combine(Path.GetTempPath(), "TigerComm-" + Guid.NewGuid().ToString("N"));
+        IedDevice device;
+
+        NavigatorStructureObject Ied(string address = "127.0.0.1")
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay));
+            ied.Dso.SetPropertyValue("IP", address);
+            ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XG");
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
+            kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            device = IedDevice.Attach(ied);
+            device["LD0.LLN0.SGCB.EditSG"] = "0";
+            device["LD0.LLN0.SGCB.CnfEdit"] = "0";
+            return ied;
+        }
+
+        public void Dispose() { if (Directory.Exists(temp)) Directory.Delete(temp, true); }
+
+        [Fact]
+        public void ParametersWrittenAreReadBack()
+        {
+            var ied = Ied();
+            using (var comm = new CommunicationHelper(ied))
+            {
+                Assert.True(comm.IsDeviceOnline(ied, CommunicationHelper.CommunicationProtocol.IEC61850));
+                Assert.True(comm.BeginSession(ied));
+                Assert.True(comm.WriteParameter(ied, new List<PCMParameterDescription> { new PCMParameterDescription("LD0.LLN0.SGCB.EditSG", "3") }, 3));
+                var read = comm.ReadParameter(ied, new List<string> { "LD0.LLN0.SGCB.EditSG", "LD0.LLN0.SGCB.CnfEdit" }, 3);
+                Assert.Equal(new object[] { "3", "0" }, read.Select(d => d.Value).ToArray());
+                Assert.ThrowsAny<Exception>(() => comm.ReadParameter(ied, new List<string> { "LD0.LLN0.Unknown.stVal" }, 1));
+                comm.EndSession();
+            }
+        }
+
+        [Fact]
+        public void OfflineDeviceGivesTheDeviceOfflineMessage()
+        {
+            var ied = Ied();
+            device.Status = IEDStatus.Offline;
+            using (var comm = new CommunicationHelper(ied))
+            {
+                Assert.False(comm.IsDeviceOnline(ied, CommunicationHelper.CommunicationProtocol.IEC61850));
+                var e = Assert.ThrowsAny<Exception>(() => comm.BeginSession(ied));
+                Assert.StartsWith(Dyn("deviceOffline"), e.Message);
+            }
+        }
+
+        static string Dyn(string key)
+        {
+            return new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Dyn_ConPackUtilities", typeof(CommunicationHelper).Assembly).GetString(key);
+        }
+
+        [Theory]
+        [InlineData(2, 12)] // TigerFtpClient (own FTP on sockets)
+        [InlineData(3, 2)]  // PCMFtpClient (the host's IFtpClient)
+        public void ConfigurationIsWrittenGzippedAndReadBack(int major, int minor)
+        {
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), User, Password))
+            {
+                var ied = Ied(ftp.Address);
+                ied.Kernel.PCMFrameVersion = new Version(major, minor);
+                string conf = Path.Combine(temp, "conf.xml"), back = Path.Combine(temp, "read", "conf.xml");
+                File.WriteAllText(conf, "<SCL version=\"2007\"><Header id=\"t\"/></SCL>");
+                using (var comm = new CommunicationHelper(ied))
+                {
+                    Assert.True(comm.WriteFileToIED(ied, conf));
+                    Assert.Equal(0x1f, File.ReadAllBytes(Path.Combine(ftp.DriveC, "conf.xml.gz"))[0]);
+                    Assert.Equal(32, ((string)ied.Dso.GetPropertyValue("ACT", "CRW")).Length);
+                    Assert.True(comm.ReadFileFromIED(ied, back));
+                    Assert.Equal(File.ReadAllText(conf), File.ReadAllText(back));
+                    Assert.False(comm.TempOldConfFileVersion);
+                }
+            }
+        }
+
+        [Fact]
+        public void DirectoryFilesWithFilteredExtensionsAreRead()
+        {
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), User, Password))
+            {
+                File.WriteAllText(Path.Combine(ftp.DriveC, "report01.cfg"), "cfg");
+                File.WriteAllText(Path.Combine(ftp.DriveC, "report01.dat"), "dat");
+                File.WriteAllText(Path.Combine(ftp.DriveC, "A.CFG"), "short");
+                var ied = Ied(ftp.Address);
+                Directory.CreateDirectory(Path.Combine(temp, "read"));
+                List<string> files;
+                using (var comm = new CommunicationHelper(ied))
+                    Assert.Equal(1, comm.ReadDirectoryFromIED("C:", Path.Combine(temp, "read"), User, Password, ftp.Address, new Hashtable { { ".CFG", 1 } }, "X_", "_1", ied, out files));
+                Assert.Equal("cfg", File.ReadAllText(Assert.Single(files)));
+                Assert.Equal("X_REPORT01_1.CFG", Path.GetFileName(files[0]));
+            }
+        }
+
+        [Fact]
+        public void FtpModeIsKeptPerIed()
+        {
+            var ied = Ied();
+            Assert.Equal(FTPSecurityMode.Automatic, FTPMode.GetMode(ied, true));
+            FTPMode.SetMode(ied, FTPSecurityMode.Explicit);
+            Assert.Equal(FTPSecurityMode.Explicit, FTPMode.GetMode(ied, false));
+            Assert.Equal("Not an IED NSO.\r\nParameter name: iedNso".Split('\r')[0], Assert.Throws<ArgumentException>(() => FTPMode.GetMode(ied.Parent, false)).Message.Split('\n')[0].TrimEnd('\r'));
+        }
+
+        [Fact]
+        public void SettingRightsCommitAndNominalModeAreWritten()
+        {
+            var ied = Ied();
+            device["LD0.MMSLPRT1.UnitMod.setVal"] = "1";
+            device["LD0.MMSLPRT1.SetCnfMod.Oper.ctlVal"] = "0";
+            using (var comm = new CommunicationHelper(ied))
+            {
+                comm.BeginSession(ied);
+                Assert.True(comm.ReserveSettingRights(ied));
+                Assert.Equal(1, device["LD0.LLN0.SGCB.EditSG"]);
+                Assert.True(comm.ReleaseOrCommitSettingRights(ied, true));
+                Assert.Equal(1, device["LD0.LLN0.SGCB.CnfEdit"]);
+                Assert.True(comm.SetIedInNominalMode(ied));
+                Assert.Equal(2, device["LD0.MMSLPRT1.UnitMod.setVal"]);
+                Assert.Equal(1, device["LD0.MMSLPRT1.SetCnfMod.Oper.ctlVal"]);
+                comm.EndSession();
+            }
+        }
+
+        [Fact]
+        public void RebootWritesResetAndWaitsForTheDevice()
+        {
+            var ied = Ied();
+            device["LD0.LDEV1.WrmStrCmd.Oper.ctlVal"] = "0";
+            using (var comm = new CommunicationHelper(ied))
+                Assert.True(comm.RebootDevice(ied, 3));
+            Assert.Equal(1, device["LD0.LDEV1.WrmStrCmd.Oper.ctlVal"]);
+        }
+    }
+}
