@@ -24,7 +24,8 @@ namespace PCMHost
         /// parameter, "@status=Offline" the device status, "@Name=value" a property of the IED object.</summary>
         static NavigatorStructureObject DeviceIed(string deviceFile, string address = "127.0.0.1")
         {
-            var ied = NewIed("IED1", "REF615");
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay));
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());

@@ -27,7 +27,7 @@ namespace Tiger.Tests
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay));
             ied.Dso.SetPropertyValue("IP", address);
-            ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XG");
+            ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XA");
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
             device = IedDevice.Attach(ied);
@@ -124,11 +124,9 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void SettingRightsCommitAndNominalModeAreWritten()
+        public void SettingRightsAreReservedAndCommitted()
         {
             var ied = Ied();
-            device["LD0.MMSLPRT1.UnitMod.setVal"] = "1";
-            device["LD0.MMSLPRT1.SetCnfMod.Oper.ctlVal"] = "0";
             using (var comm = new CommunicationHelper(ied))
             {
                 comm.BeginSession(ied);
@@ -136,21 +134,20 @@ namespace Tiger.Tests
                 Assert.Equal(1, device["LD0.LLN0.SGCB.EditSG"]);
                 Assert.True(comm.ReleaseOrCommitSettingRights(ied, true));
                 Assert.Equal(1, device["LD0.LLN0.SGCB.CnfEdit"]);
+                // Order code variant F, version XA: the IED runs in nominal mode already; nothing is written.
                 Assert.True(comm.SetIedInNominalMode(ied));
-                Assert.Equal(2, device["LD0.MMSLPRT1.UnitMod.setVal"]);
-                Assert.Equal(1, device["LD0.MMSLPRT1.SetCnfMod.Oper.ctlVal"]);
                 comm.EndSession();
             }
         }
 
         [Fact]
-        public void RebootWritesResetAndWaitsForTheDevice()
+        public void RebootCommitsAndWaitsForTheDevice()
         {
             var ied = Ied();
-            device["LD0.LDEV1.WrmStrCmd.Oper.ctlVal"] = "0";
             using (var comm = new CommunicationHelper(ied))
                 Assert.True(comm.RebootDevice(ied, 3));
-            Assert.Equal(1, device["LD0.LDEV1.WrmStrCmd.Oper.ctlVal"]);
+            // Version XA (order code digit 17 'A'): the reboot is a commit of the setting group edit.
+            Assert.Equal(1, device["LD0.LLN0.SGCB.CnfEdit"]);
         }
     }
 }

@@ -111,8 +111,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
         TcpClient control;
         StreamReader reader;
         Stream stream;
-        Thread job;
-        volatile bool cancel;
+        volatile bool cancel, busy;
 
         public event EventHandler<StatusEventArgs> StatusEvent;
         public event EventHandler<ListReadyEventArgs> ListReadyEvent;
@@ -146,7 +145,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
 
         public void Disconnect()
         {
-            if (job != null && job.IsAlive) throw new TransferException("A transfer is running.");
+            if (busy) throw new TransferException("A transfer is running.");
             if (control != null) Command("QUIT");
             ForceDisconnect();
         }
@@ -184,6 +183,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
                     for (string line; (line = lines.ReadLine()) != null;)
                         if (line.Length > 0) names.Add(new FtpItem(line));
                 Expect(Reply(), 226, 250);
+                busy = false;
                 ListReadyEvent?.Invoke(this, new ListReadyEventArgs(JobStatus.Done, names.ToArray()));
             }, status => ListReadyEvent?.Invoke(this, new ListReadyEventArgs(status, null)));
         }
@@ -199,6 +199,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
                 using (var file = File.Create(local))
                     Copy(data, file, size);
                 Expect(Reply(), 226, 250);
+                busy = false;
                 ReadReadyEvent?.Invoke(this, new FileReadyEventArgs(JobStatus.Done));
             }, status => ReadReadyEvent?.Invoke(this, new FileReadyEventArgs(status)));
         }
@@ -213,20 +214,22 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
                         Copy(file, data, file.Length);
                 }
                 Expect(Reply(), 226, 250);
+                busy = false;
                 WriteReadyEvent?.Invoke(this, new FileReadyEventArgs(JobStatus.Done));
             }, status => WriteReadyEvent?.Invoke(this, new FileReadyEventArgs(status)));
         }
 
-        /// <summary>Runs a transfer job on a worker thread; a failure or cancel ends it with that status.</summary>
+        /// <summary>Runs a transfer job on a worker thread; a failure or cancel ends it with that status. The job
+        /// counts as running (Disconnect refuses) until just before its ready event.</summary>
         void Run(Action work, Action<JobStatus> failed)
         {
             cancel = false;
-            job = new Thread(() =>
+            busy = true;
+            new Thread(() =>
             {
                 try { work(); }
-                catch (Exception) { failed(cancel ? JobStatus.Aborted : JobStatus.Failure); }
-            }) { IsBackground = true };
-            job.Start();
+                catch (Exception) { busy = false; failed(cancel ? JobStatus.Aborted : JobStatus.Failure); }
+            }) { IsBackground = true }.Start();
         }
 
         void Copy(Stream from, Stream to, long size)
