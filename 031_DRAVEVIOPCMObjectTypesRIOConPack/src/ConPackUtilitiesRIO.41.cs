@@ -42,6 +42,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         public const string FTP_USER_NAME = "ftpuser";
         public const string FTP_PASSWORD = "ftpuser";
 
+        /// <summary>
+        /// Set when a step of a common read/write run fails (e.g. the parameter file could not be made), so the
+        /// transaction dispatcher skips its write; the transaction dispatcher clears it.
+        /// </summary>
+        public static bool EndCRWProcess;
+
         /// <summary>Order code version letter last read from an order code (see GetOrderCodeVersion).</summary>
         public static string OrderCodeVersion = "";
 

@@ -288,7 +288,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
 
                     // tmpStr receives the local path of the downloaded HWCompos file. The finally
                     // block deletes that file.
-                    result = connUtility.DownloadHWComposFile(_NSO, ref tmpStr);
+                    result = connUtility.DownloadHWComposFile(_NSO, out tmpStr);
                     if (result)
                     {
                         // The result variable is reused here. From this line on, true means a
@@ -310,7 +310,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                     }
                                     // The read continues when the technical key matches, or when
                                     // no tag was returned at all.
-                                    if (!connUtility.IsTechnicalKeyMismatch(_NSO, ref strTag) || (string.Compare(strTag, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0))
+                                    if (!connUtility.IsTechnicalKeyMismatch(_NSO, out strTag) || (string.Compare(strTag, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0))
                                     {
                                         try
                                         {
@@ -542,7 +542,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                                             // temporary copy has already been removed.
                                                             if (!File.Exists(tmpStr))
                                                             {
-                                                                connUtility.DownloadHWComposFile(_NSO, ref tmpStr);
+                                                                connUtility.DownloadHWComposFile(_NSO, out tmpStr);
                                                             }
                                                             ReadModuleSpecificParameter(ref count, descriptionList, desc, tmpStr);
                                                         }
@@ -956,7 +956,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                             bool? isDeviceOnline = comHelper.IsDeviceOnline(_NSO);
                             if (!ConPackUtilitiesRIO.AllowConfigurationWriteToLocalDisk(_NSO) && isDeviceOnline.HasValue && isDeviceOnline.Value && !ConPackUtilitiesRIO.IsCRWOngoing(_NSO))
                             {
-                                connUtility.DownloadHWComposFile(_NSO, ref remoteFile);
+                                connUtility.DownloadHWComposFile(_NSO, out remoteFile);
                                 // Despite its name, orderCodeMatched receives the module mismatch
                                 // result. The device-edit branch runs only when that result is
                                 // false.
@@ -972,7 +972,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                 {
                                     if (!connUtility.IsOrderCodeMismatch(_NSO))
                                     {
-                                        if (!connUtility.IsTechnicalKeyMismatch(_NSO, ref strTag) || (string.Compare(strTag, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0))
+                                        if (!connUtility.IsTechnicalKeyMismatch(_NSO, out strTag) || (string.Compare(strTag, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0))
                                         {
                                             try
                                             {
@@ -1254,7 +1254,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                             catch
                             {
                                 result = false;
-                                new PCMToolMessage(resourceManager.GetString("Changed value may/may not be refelected on IED"), DRAVEVIO.PCM.Utility.Logging.Category.Error);
+                                new PCMToolMessage(resourceManager.GetString("ChangedValueNotReflect"), DRAVEVIO.PCM.Utility.Logging.Category.Error);
                             }
                             finally
                             {
@@ -1730,7 +1730,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
 
                     if (comHelper.IsDeviceOnline(_NSO).Value && iedVer >= new Version(1, 7))
                     {
-                        connUtility.DownloadHWComposFile(_NSO, ref tmpStr);
+                        connUtility.DownloadHWComposFile(_NSO, out tmpStr);
                         macAddr = connUtility.GetMacAddressFrmHWCompos(_NSO, tmpStr);
                     }
                     else

@@ -20,6 +20,7 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.Utility;
+using Logging = DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
 
@@ -200,7 +201,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
                             // Without the hardware composition file the device has no usable
                             // configuration. Devices below 1.2 get a different message, and the
                             // read is aborted by the throw.
-                            if (conpackUtilities.DownloadHWComposFile(nso, ref tempFile))
+                            if (conpackUtilities.DownloadHWComposFile(nso, out tempFile))
                             {
                                 if (!conpackUtilities.IsModuleMismatch(tempFile))
                                 {
@@ -660,7 +661,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
                                     // which the utility handles on its own.
                                     communicator.FTPClose();
                                 }
-                                conpackUtilities.DownloadHWComposFile(nso, ref hwComposFile);
+                                conpackUtilities.DownloadHWComposFile(nso, out hwComposFile);
                                 bool resultModuleMismatch = conpackUtilities.IsModuleMismatch(hwComposFile);
                                 orderCodePcm = conpackUtilities.GetOrderCodeFrmHWCompos(nso, hwComposFile);
                                 if (String.Compare(orderCodePcm, string.Empty, StringComparison.InvariantCultureIgnoreCase) != 0)
@@ -1062,7 +1063,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
             var bOnline = communicator.IsDeviceOnline(nso);
             if (bOnline == true)
             {
-                conpackUtilities.DownloadHWComposFile(nso, ref tempFilename);
+                conpackUtilities.DownloadHWComposFile(nso, out tempFilename);
             }
             // A zip failure still counts as a successful commit. Only the success message is
             // skipped.

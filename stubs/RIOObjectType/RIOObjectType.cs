@@ -8,7 +8,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.Host
 {
-    public class RIOObjectType : IPCMObjectType, IPCMTool, IPropertyDescriptorBroker
+    public class RIOObjectType : IPCMObjectType, IPropertyDescriptorBroker
     {
         readonly IPropertyDescriptor descriptor = new PropertyDescriptorsRIO();
 

@@ -92,6 +92,8 @@ namespace DRAVEVIO.PCM.Communication
     /// <summary>The host's communication management service; records the OPC servers it restarted.</summary>
     public class PCMCommManagementService : IPCMTool
     {
+        public string Caption { get { return "PCMCommManagementService"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         public List<IPCMNavigatorStructureObject> Restarted { get; } = new List<IPCMNavigatorStructureObject>();
         public void RestartOPCServer(IPCMNavigatorStructureObject opcServer) { Restarted.Add(opcServer); }
     }

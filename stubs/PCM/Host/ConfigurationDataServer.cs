@@ -14,6 +14,8 @@ namespace DRAVEVIO.PCM.Host
 {
     public class ConfigurationDataServer : IPCMConfigurationDataServer
     {
+        public string Caption { get { return "ConfigurationDataServer"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, CdsIED> ieds = new Dictionary<Guid, CdsIED>();
 
         /// <summary>The type system all IEDs of the project use; PCMHost and the tests fill it.</summary>

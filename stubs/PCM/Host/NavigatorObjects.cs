@@ -88,6 +88,12 @@ namespace DRAVEVIO.PCM.Host
         public IPCMTool GetToolDescriptorInstance(string name) { IPCMTool t; return tools.TryGetValue(name, out t) ? t : null; }
         public object GetObjectTypeDescriptorInstance(string name) { object t; return objectTypes.TryGetValue(name, out t) ? t : null; }
 
+        readonly Dictionary<IPCMNavigatorStructureObject, List<IPCMTool>> running = new Dictionary<IPCMNavigatorStructureObject, List<IPCMTool>>();
+        /// <summary>Opens a tool on an object (the user started it there); CloseTool ends it.</summary>
+        public void OpenTool(IPCMNavigatorStructureObject nso, IPCMTool tool) { if (!running.ContainsKey(nso)) running[nso] = new List<IPCMTool>(); running[nso].Add(tool); }
+        public void CloseTool(IPCMNavigatorStructureObject nso, IPCMTool tool) { if (running.ContainsKey(nso)) running[nso].Remove(tool); }
+        public IPCMTool[] GetRunningTools(IPCMNavigatorStructureObject nso) { return running.ContainsKey(nso) ? running[nso].ToArray() : new IPCMTool[0]; }
+
         public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, DataStructureType.FUNC_STRUCTURE); } }
         public IPCMNavigatorStructure[] GetStructures()
         {

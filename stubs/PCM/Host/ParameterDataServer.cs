@@ -11,6 +11,8 @@ namespace DRAVEVIO.PCM.Host
 {
     public class ParameterDataServer : IParameterDataServer, IPCMTool
     {
+        public string Caption { get { return "ParameterDataServer"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<IPCMNavigatorStructureObject, List<StoredParameter>> parameters = new Dictionary<IPCMNavigatorStructureObject, List<StoredParameter>>();
 
         /// <summary>Adds a parameter to a navigator object; its stored and edited values start at <paramref name="value"/>.</summary>

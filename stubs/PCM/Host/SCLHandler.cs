@@ -9,6 +9,8 @@ namespace DRAVEVIO.PCM.Host
 {
     public class SCLHandler : IPCMSCLHandler
     {
+        public string Caption { get { return "SCLHandler"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, string> sclByIed = new Dictionary<Guid, string>();
 
         public bool ImportSCL(IPCMNavigatorStructureObject nso, string fileName)

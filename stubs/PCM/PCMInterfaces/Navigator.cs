@@ -6,7 +6,13 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 namespace DRAVEVIO.PCM.PCMInterfaces
 {
     /// <summary>A tool or service the host hands out by name.</summary>
-    public interface IPCMTool { }
+    public interface IPCMTool
+    {
+        string Caption { get; }
+        PCMToolType Type { get; }
+    }
+
+    public enum PCMToolType { Service, LocalTool, BaseEngineering, Object }
 
     /// <summary>The plug-in object type of a navigator object (the package class the host created for it).</summary>
     public interface IPCMObjectType
@@ -14,6 +20,14 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         string Name { get; }
         DataStructureObjectType Type { get; }
         string Description { get; }
+    }
+
+    public interface IPCMObjectType_v2 : IPCMObjectType { }
+
+    public interface IPCMObjectType_v3 : IPCMObjectType_v2
+    {
+        /// <summary>The names of the tools the object type offers for the object.</summary>
+        string[] GetObjectTools(IPCMNavigatorStructureObject nso);
     }
 
     public interface IPCMNavigatorStructureObject
@@ -54,6 +68,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         int ProductBuildNumber { get; }
         IPCMNavigator Navigator { get; }
         IPCMTool GetServiceTool(string name);
+        /// <summary>The tools open on the object.</summary>
+        IPCMTool[] GetRunningTools(IPCMNavigatorStructureObject nso);
         IPCMTool GetToolDescriptorInstance(string name);
         object GetObjectTypeDescriptorInstance(string name);
         string ProductFamilyCode { get; }

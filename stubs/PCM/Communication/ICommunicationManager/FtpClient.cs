@@ -21,6 +21,8 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
     /// <summary>The host's "CommunicationManager" service tool.</summary>
     public class CommunicationManager : ICommunicationManager, IPCMTool
     {
+        public string Caption { get { return "CommunicationManager"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         public IFtpClient GetFtpClient() { return new FtpClient(); }
     }
 

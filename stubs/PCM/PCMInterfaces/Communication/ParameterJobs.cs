@@ -42,8 +42,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 
     public class PCMReservationInfo
     {
+        public PCMReservationInfo() { }
         public PCMReservationInfo(ReservationStatus status) { Status = status; }
-        public ReservationStatus Status { get; }
+        public ReservationStatus Status { get; set; }
     }
 
     /// <summary>Thrown by a dispatcher's BeginSession when the session cannot start.</summary>

@@ -46,6 +46,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
     /// <summary>The host's "IEDUMServiceTool": the users stored per IED (by its guid).</summary>
     public class IEDUMServiceTool : IIEDUMServiceTool
     {
+        public string Caption { get { return "IEDUMServiceTool"; } }
+        public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, IUser> users = new Dictionary<Guid, IUser>();
 
         public void StoreUser(Guid iedGuid, string name, string password) { users[iedGuid] = new User(name, password); }
