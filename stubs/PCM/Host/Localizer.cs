@@ -7,6 +7,8 @@ namespace DRAVEVIO.PCM.Host
 {
     public class Localizer : IIEDConfigurationLocalization
     {
+        public string Caption { get { return "Localizer"; } }
+        public PCMToolType Type { get { return PCMToolType.Service; } }
         public CultureInfo Culture { get; set; } = CultureInfo.CurrentUICulture;
         public PCMCultureInfo GetCurrentIEDConfigurationCulture(IPCMNavigatorStructureObject nso) { return new PCMCultureInfo(Culture, null); }
     }

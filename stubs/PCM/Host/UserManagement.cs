@@ -6,6 +6,8 @@ namespace DRAVEVIO.PCM.Host
 {
     public class UserManagement : IPCMUserManagement
     {
+        public string Caption { get { return "UMS"; } }
+        public PCMToolType Type { get { return PCMToolType.Service; } }
         public CultureInfo Culture { get; set; } = CultureInfo.CurrentUICulture;
         public CultureInfo GetCurrentCulture() { return Culture; }
     }
