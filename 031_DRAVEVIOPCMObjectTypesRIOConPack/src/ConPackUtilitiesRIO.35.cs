@@ -246,7 +246,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                    DirectoryInfo newPath = new DirectoryInfo(zipdirectory);
                    // The zip path is built from the parent folder and the substation folder name,
                    // for example C:\exp\S1 gives C:\exp\S1.zip.
-                   string filepath = newPath.Parent.FullName + "\\" + newPath.Name + ".zip";
+                   string filepath = System.IO.Path.Combine(newPath.Parent.FullName, newPath.Name + ".zip");
                    
                    // An existing archive is unpacked into the staging folder first, so files of
                    // IEDs exported earlier go into the new archive too. UnZipFiles does not
@@ -455,10 +455,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     // Any entry whose path contains ".ini" anywhere is not extracted.
                     if (theEntry.Name.IndexOf(".ini") < 0)
                     {
-                        string fullName = directoryName + "\\" + theEntry.Name;
+                        string fullName = directoryName + System.IO.Path.DirectorySeparatorChar + theEntry.Name;
                         // A space that follows a separator is dropped, so "dir\ a.xml" becomes
                         // "dir\a.xml".
-                        fullName = fullName.Replace("\\ ", "\\");
+                        fullName = fullName.Replace(System.IO.Path.DirectorySeparatorChar + " ", System.IO.Path.DirectorySeparatorChar.ToString());
                         // Entries whose resolved path falls outside the output folder, such as
                         // "..\x.xml", are skipped.
                         if (!IsPathInsideFolder(fullName, directoryName))
@@ -501,7 +501,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         {
             // The trailing separator stops a sibling folder from matching. Otherwise C:\out would
             // also accept C:\out2\a.xml.
-            string basePath = System.IO.Path.GetFullPath(folder + "\\");
+            string basePath = System.IO.Path.GetFullPath(folder + System.IO.Path.DirectorySeparatorChar);
             string fullPath = System.IO.Path.GetFullPath(path);
             return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }

@@ -1,0 +1,87 @@
+// PCMHost commands for the RIO utilities jobs of 031 that need the configuration data, the device or a dialog. The IED is
+// a RIO600 object (RIO object type stand-in) in a project Substation1 > Bay > IED, with the host's configuration data
+// server, SCL handler and reporting service registered in its kernel.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+
+namespace PCMHost
+{
+    public static partial class Program
+    {
+        /// <summary>A RIO600 IED in a project of its own (data location in a new temp folder).</summary>
+        public static NavigatorStructureObject NewRioProjectIed(string caption, string orderCode)
+        {
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.AddServiceTool("ReportingServiceTool", new ReportingService());
+            kernel.AddToolDescriptorInstance("SCLHandler", new SCLHandler());
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project);
+            var ied = new NavigatorStructureObject(kernel, caption, DataStructureObjectType.IED, bay);
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", caption);
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            RIOObjectType.Assign(ied);
+            return ied;
+        }
+
+        const string RioCode = "---AA-LAGBA-CA-------------------------";
+
+        [Command("rio-export-zip", "<export folder> <file> ...   031 J12: the IED's configuration files zipped per substation, then unzipped")]
+        static void RioExportZip(string[] args)
+        {
+            string export = Path.GetFullPath(Arg(args, 0, "export folder"));
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            ied.SetPropertyValue(ConPackUtilitiesRIO.EXPORTCONFIGDIRECTORYPROPERTY, typeof(string), export);
+            string folder = ConPackUtilitiesRIO.GetADFileDirectory(ied);
+            Directory.CreateDirectory(folder);
+            foreach (string file in args.Skip(1)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+            Console.WriteLine("zipped: " + ConPackUtilitiesRIO.ZipCompress(ied));
+            string zip = Path.Combine(export, "Substation1.zip"), unzipped = Path.Combine(export, "unzipped");
+            ConPackUtilitiesRIO.UnZipFiles(zip, unzipped, null, false);
+            foreach (string file in Directory.GetFiles(unzipped, "*", SearchOption.AllDirectories))
+                Console.WriteLine(zip + ": " + file.Substring(unzipped.Length + 1) + " (" + new FileInfo(file).Length + " bytes)");
+        }
+
+        [Command("rio-import-export", "<SCL file> <exported file>   031 J12: ImportFile then ExportFile of a switchgear IED through the host's SCL handler")]
+        static void RioImportExport(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            ied.StructureType = DataStructureType.SwitchgearIED;
+            Console.WriteLine("imported: " + ConPackUtilitiesRIO.ImportFile(ied, Path.GetFullPath(Arg(args, 0, "SCL file")), false));
+            Console.WriteLine("exported: " + ConPackUtilitiesRIO.ExportFile(ied, Path.GetFullPath(Arg(args, 1, "exported file")), false));
+            var exported = System.Xml.Linq.XDocument.Load(args[1]).Descendants().First(e => e.Name.LocalName == "IED");
+            Console.WriteLine("exported IED: " + (string)exported.Attribute("name") + ", type " + (string)exported.Attribute("type"));
+        }
+
+        [Command("rio-modbus-report", "<type data file> <csv|pdf> <report file> <module>=<position> ...   031 J13: Modbus point list")]
+        static void RioModbusReport(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            ied.Dso.SetPropertyValue("ModulesPosInformation", args.Skip(3).Select(a => a.Split('=')).ToDictionary(a => a[0], a => int.Parse(a[1])));
+            string report = Path.GetFullPath(Arg(args, 2, "report file"));
+            IMBSReport helper = MBSReportFactory.GetMBSReportHelper(Arg(args, 1, "csv|pdf"));
+            Console.WriteLine("saved: " + helper.SaveReport(ied, report, Path.GetFullPath(Arg(args, 0, "type data file"))));
+            if (File.Exists(report)) Console.Write(File.ReadAllText(report));
+            foreach (var shown in ((ReportingService)ied.Kernel.GetServiceTool("ReportingServiceTool")).Shown)
+            {
+                Console.WriteLine("report shown: " + shown.Name);
+                foreach (object part in shown.Content)
+                {
+                    var table = part as DataTable;
+                    if (table == null) { Console.WriteLine("-- page break --"); continue; }
+                    Console.WriteLine(string.Join(" | ", table.Columns.Cast<DataColumn>().Select(c => c.ColumnName.Trim())));
+                    foreach (DataRow row in table.Rows) Console.WriteLine(string.Join(" | ", row.ItemArray.Select(v => v.ToString().Trim())));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+using Xunit;
+
+namespace RIO.Tests
+{
+    /// <summary>031 jobs on the configuration data, the device and dialogs (J3, J4, J6–J13).</summary>
+    public class ConPackUtilitiesRIOJobsTests
+    {
+        const string Code = "---AA-LAGBA-CA-------------------------";
+        readonly string temp = Path.Combine(Path.GetTempPath(), "RIOJobs_" + Guid.NewGuid().ToString("N"));
+
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "031", name); }
+
+        /// <summary>A RIO600 IED in a project Substation1 > Bay > IED with the host's services.</summary>
+        NavigatorStructureObject NewIed(string name = "RIO1")
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.AddServiceTool("ReportingServiceTool", new ReportingService());
+            kernel.AddToolDescriptorInstance("SCLHandler", new SCLHandler());
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var ied = new NavigatorStructureObject(kernel, name, DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", name);
+            ied.Dso.SetPropertyValue("OrderCode", Code);
+            RIOObjectType.Assign(ied);
+            return ied;
+        }
+
+        [Fact]
+        public void ConfigurationFilesOfAnIedAreZippedPerSubstationAndUnzipped()
+        {
+            var ied = NewIed();
+            string export = Path.Combine(temp, "export");
+            ied.SetPropertyValue(ConPackUtilitiesRIO.EXPORTCONFIGDIRECTORYPROPERTY, typeof(string), export);
+            string folder = ConPackUtilitiesRIO.GetADFileDirectory(ied);
+            Directory.CreateDirectory(folder);
+            File.Copy(Data("RioConf.xml"), Path.Combine(folder, "RioConf.xml"), true);
+            Assert.True(ConPackUtilitiesRIO.ZipCompress(ied));
+            Assert.False(File.Exists(Path.Combine(folder, "RioConf.xml")));
+            ConPackUtilitiesRIO.UnZipFiles(Path.Combine(export, "Substation1.zip"), Path.Combine(temp, "out"), null, false);
+            Assert.Equal(File.ReadAllText(Data("RioConf.xml")), File.ReadAllText(Path.Combine(temp, "out", "RIO1_RIO1", "RioConf.xml")));
+        }
+
+        [Fact]
+        public void ModbusPointListCountsPositionsAfterThePowerSupply()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("ModulesPosInformation", new Dictionary<string, int> { { "LD0.PSM1", 1 }, { "LD0.BIO2", 3 }, { "LD0.RTD1", 4 }, { "LD0.BIO1", 2 } });
+            string csv = Path.Combine(temp, "points.csv");
+            Directory.CreateDirectory(temp);
+            Assert.True(MBSReportFactory.GetMBSReportHelper("Csv files (*.csv)|*.csv").SaveReport(ied, csv, Data("MbsTypes.xml")));
+            string[] lines = File.ReadAllLines(csv);
+            Assert.Contains("LD0.BIO2, Binary inputs, 200, LD0.BIO2.Ind1, Input 1, 1, R", lines);
+            Assert.Contains("LD0.RTD1, RTD inputs, '300.0', Tmp1, Temperature, 2, R", lines);
+
+            Assert.True(MBSReportFactory.GetMBSReportHelper("Pdf").SaveReport(ied, null, Data("MbsTypes.xml")));
+            var report = ((ReportingService)ied.Kernel.GetServiceTool("ReportingServiceTool")).Shown.Single();
+            DataTable oneX = report.Content.OfType<DataTable>().First(t => t.Columns.Contains("Signal Name") && t.Rows.Count == 4);
+            Assert.Equal("LD0.BIO1.Ind1", oneX.Rows[1]["Signal Name"]);
+        }
+    }
+}
