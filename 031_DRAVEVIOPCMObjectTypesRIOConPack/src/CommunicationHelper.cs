@@ -1234,9 +1234,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             bool error = false;
             try
             {
-                // The path is split on the local directory separator. On Windows that is '\\', and
-                // the last part is used as the remote file name.
-                string[] files = remoteFilePath.Split(System.IO.Path.DirectorySeparatorChar);
+                // The path is split on the device's separator '\\', and the last part is used as the
+                // remote file name.
+                string[] files = remoteFilePath.Split('\\');
 
                 if (OnUpdateEvent != null)
                     OnUpdateEvent(new UpdateEventEventArgs(5, UpdateEventEventArgs.UpdateStatus.OK, resourceManager.GetString("startRead")));
@@ -1322,7 +1322,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             error = false;
             try
             {
-                string[] files = remoteFilePath.Split(System.IO.Path.DirectorySeparatorChar);
+                string[] files = remoteFilePath.Split('\\');
 
                 if (OnUpdateEvent != null)
                     OnUpdateEvent(new UpdateEventEventArgs(7, UpdateEventEventArgs.UpdateStatus.OK, resourceManager.GetString("startWrite")));

@@ -6,11 +6,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 
 namespace PCMHost
 {
@@ -83,5 +86,47 @@ namespace PCMHost
                 }
             }
         }
+        /// <summary>
+        /// The IED's device: parameters and status from the device file (see TigerProject.AttachDevice), its FTP side
+        /// served on this machine over a temp folder holding the given files (the RIO device's FTP root is its drive); the IED's IP points at it.
+        /// </summary>
+        public static FtpDeviceServer AttachRioDevice(NavigatorStructureObject ied, string deviceFile, params string[] files)
+        {
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            TigerProject.AttachDevice(ied, deviceFile);
+            var ftp = FtpDeviceServer.Start(Path.Combine(ied.Kernel.PCMDataLocation, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+            foreach (string file in files) File.Copy(file, Path.Combine(ftp.Root, Path.GetFileName(file)), true);
+            ied.Dso.SetPropertyValue("IP", ftp.Address);
+            return ftp;
+        }
+
+        [Command("rio-device", "<device file> <HWCompos.xml> <RioConf.xml> [pcm] [name[=value] ...]   031 J7: online check, parameters, files over FTP (own client, or the host's with pcm)")]
+        static void RioDevice(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            bool pcm = args.Length > 3 && args[3] == "pcm";
+            if (pcm) ied.Kernel.PCMFrameVersion = new Version(2, 9);
+            using (var ftp = AttachRioDevice(ied, Arg(args, 0, "device file"), Arg(args, 1, "HWCompos.xml")))
+            using (var comm = new CommunicationHelper(ied))
+            {
+                Console.WriteLine("device at " + ftp.Address + " online: " + comm.IsDeviceOnline(ied));
+                comm.BeginSession(ied);
+                var parameters = args.Skip(pcm ? 4 : 3).Select(a => a.Split('=')).ToList();
+                var writes = parameters.Where(p => p.Length == 2).Select(p => new PCMParameterDescription(p[0], p[1])).ToList();
+                if (writes.Count > 0) Console.WriteLine("written: " + comm.WriteParameter(ied, writes, 3));
+                foreach (var d in comm.ReadParameter(ied, parameters.Select(p => p[0]).ToList(), 3)) Console.WriteLine("read " + d.Name + " = " + d.Value);
+                comm.EndSession();
+                var utils = new ConPackUtilitiesRIO();
+                Console.WriteLine("order code in HWCompos.xml: " + utils.GetOrderCodeFrmHWCompos(ied) + ", MAC address " + utils.GetMacAddressFrmHWCompos(ied));
+                string local = Path.GetFullPath(Arg(args, 2, "RioConf.xml"));
+                Console.WriteLine("RioConf.xml written: " + comm.WriteFileToIED(ied, local, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD, true)
+                    + ", on the device: " + File.Exists(Path.Combine(ftp.Root, "RioConf.xml")));
+                string back = Path.Combine(ied.Kernel.PCMDataLocation, "RioConf.xml");
+                Console.WriteLine("RioConf.xml read back: " + comm.ReadFileFromIED(ied, "C:\\RioConf.xml", back, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD, true)
+                    + ", same: " + (File.Exists(back) && File.ReadAllText(back) == File.ReadAllText(local)));
+            }
+        }
     }
 }
+

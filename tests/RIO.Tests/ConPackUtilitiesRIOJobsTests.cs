@@ -4,11 +4,14 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using Xunit;
 
 namespace RIO.Tests
@@ -68,6 +71,40 @@ namespace RIO.Tests
             var report = ((ReportingService)ied.Kernel.GetServiceTool("ReportingServiceTool")).Shown.Single();
             DataTable oneX = report.Content.OfType<DataTable>().First(t => t.Columns.Contains("Signal Name") && t.Rows.Count == 4);
             Assert.Equal("LD0.BIO1.Ind1", oneX.Rows[1]["Signal Name"]);
+        }
+        [Fact]
+        public void DeviceParametersAndFilesAreWrittenAndReadBackAndAnOfflineDeviceIsRefused()
+        {
+            var ied = NewIed();
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.PCMFrameVersion = new Version(2, 9); // the host's FTP client (PCMFtpClient)
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            var device = IedDevice.Attach(ied);
+            device.Status = IEDStatus.Ready;
+            device["LD0.LLN0.Mod.stVal"] = "1";
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (var comm = new CommunicationHelper(ied))
+            {
+                File.Copy(Data("HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
+                ied.Dso.SetPropertyValue("IP", ftp.Address);
+                Assert.True(comm.IsDeviceOnline(ied));
+                comm.BeginSession(ied);
+                Assert.True(comm.WriteParameter(ied, new List<PCMParameterDescription> { new PCMParameterDescription("LD0.LLN0.Mod.stVal", "2") }, 1));
+                Assert.Equal("2", comm.ReadParameter(ied, new List<string> { "LD0.LLN0.Mod.stVal" }, 1).Single().Value);
+                comm.EndSession();
+                Assert.Equal("---AA-LAGGBA-CA", new ConPackUtilitiesRIO().GetOrderCodeFrmHWCompos(ied));
+                Assert.True(comm.WriteFileToIED(ied, Data("RioConf.xml"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD, true));
+                Assert.Equal(File.ReadAllText(Data("RioConf.xml")), File.ReadAllText(Path.Combine(ftp.Root, "RioConf.xml")));
+
+                device.Status = IEDStatus.Offline;
+                var e = Assert.ThrowsAny<Exception>(() => comm.BeginSession(ied));
+                Assert.Equal(Dyn("deviceOffline") + " (Offline)", e.Message);
+            }
+        }
+
+        static string Dyn(string key)
+        {
+            return new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", typeof(CommunicationHelper).Assembly).GetString(key);
         }
     }
 }

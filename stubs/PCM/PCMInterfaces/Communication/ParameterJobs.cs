@@ -27,10 +27,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 
     public enum ParameterJobStatus
     {
-        Unspecified, Pending, InProgress, Executing, Processing, Progress, Requested, Ready, WriteReady, Successful, Success,
+        Unspecified, Pending, InProgress, Executing, Processing, Progress, Requested, WriteReady, Successful, Success,
         Normal, Failed, Aborted, Timeout, Stopped, Skipped, Disturb, CommunicationError, ErrorTransmission,
         LoadFailed, uploading,
-        Completed = Successful
+        Completed = Successful, Ready = Successful
     }
 
     public delegate void ParameterJobReadyEventHandler(ParameterJobStatus status, PCMParameterDescription[] description);
