@@ -238,15 +238,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 
     public enum LogicFunctionType { None = -1 }
 
-    /// <summary>Signal quantities, and the connection counts of the signal matrix grids, as flags; every spelling used.</summary>
-    [Flags]
-    public enum Quantity
-    {
-        None = 0, Unknown = 0, One = 1, Two = 2, Many = 4, Unlimited = 8, Digital = 16, DigitalStatus = 32, Logic = 64,
-        Logical = 64, Analog = 128, AnalogueIntegerValue = 256, RealValue = 512, Measurement = 1024, PhaseAngle = 2048,
-        Sampled = 4096, Supervision = 8192, SystemSignal = 16384, IEDProtocolSignal = 32768, Internal = 65536,
-        Virtual = 131072, Value = 262144, Any = 0x7FFFFFF0
-    }
 
     public interface IDisplayNodeType
     {

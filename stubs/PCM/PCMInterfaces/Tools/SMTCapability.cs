@@ -1,9 +1,7 @@
 // Stand-in for the PCM host's signal matrix tool capability interfaces (DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability):
 // the grid settings a package hands to the signal matrix, the capability dispatcher and its broker; declarations only.
-// The grids' connection counts are the flags enum Quantity of CDSInterfaces.TypeData.
 using System;
 using System.Collections.Generic;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability
@@ -11,6 +9,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability
     public enum SMTGridType { Custom, OtherGrid }
 
     public enum SMTItemTextToDisplay { Name, FunctionalPath }
+
+    [Flags]
+    public enum Quantity { One = 4, Many = 1, Unlimited = 2 }
 
     public interface IPCMSMTGridSettings
     {
