@@ -14,6 +14,8 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Utility.Logging;
 
 namespace PCMHost
 {
@@ -140,6 +142,25 @@ namespace PCMHost
             string message;
             bool missing = new SclValidator(ied).SclMissingLnInstances(ied, out message);
             Console.WriteLine("missing: " + missing + (missing ? "\n" + message : ""));
+        }
+
+        [Command("tiger-load-check", "<package|host> <order code> <FD>...   026 CheckConfiguration.CalculateAET(_v2): CPU load of the IED's functions")]
+        static void TigerLoadCheck(string[] args)
+        {
+            bool host = Arg(args, 0, "package|host") == "host";
+            var ied = NewTigerIed(Arg(args, 1, "order code"), SclEdition.Scl61850Editions.Edition1);
+            // "host": an object type that is not installed with the package, so the package data is not beside it.
+            if (host) ied.PCMObjectType = new PCMObjectTypeInfo("REF615R", DataStructureObjectType.IED);
+            var pou = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied).AddApplication("Main").AddTask("Task").AddPOU("POU");
+            foreach (string fd in args.Skip(2))
+                pou.AddFunctionBlock(fd, new CdsType(fd, fd));
+            int logged = PCMToolMessage.Log.Count;
+            EstimationResults results;
+            Console.WriteLine("one core: overload " + CheckConfiguration.CalculateAET(ied, out results) + ", load " + results.percentage + " %");
+            if (!host)
+                Console.WriteLine("two cores: overload " + CheckConfiguration.CalculateAET_v2(ied, out results) + ", load " + results.percentage + " %");
+            foreach (var m in PCMToolMessage.Log.Skip(logged).Where(m => m.Category != Category.Debug && m.Category != Category.WARNING))
+                Console.WriteLine("[" + m.Category + "] " + m.Message);
         }
     }
 }

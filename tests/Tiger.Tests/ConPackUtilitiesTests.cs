@@ -153,5 +153,20 @@ namespace Tiger.Tests
                 Assert.Single(list.Controls.OfType<ListView>().Single().Items);
             }
         }
+
+        [Fact]
+        public void LoadCheckSumsFunctionTimesAgainstHardwareLimit()
+        {
+            var ied = NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1);
+            var pou = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied).AddApplication("Main").AddTask("T").AddPOU("P");
+            pou.AddFunctionBlock("PHLPTOC1", new CdsType("PHLPTOC", "LD0.PHLPTOC1"));
+            pou.AddFunctionBlock("PHHPTOC1", new CdsType("PHHPTOC", "LD0.PHHPTOC1"));
+            EstimationResults results;
+            // One core: (120 + 60) + (150 + 70) of 1000; two cores: the busier core (B2: 150) + 200 + 50 + 30.
+            Assert.False(CheckConfiguration.CalculateAET(ied, out results));
+            Assert.Equal(40, results.percentage);
+            Assert.False(CheckConfiguration.CalculateAET_v2(ied, out results));
+            Assert.Equal(43, results.percentage);
+        }
     }
 }
