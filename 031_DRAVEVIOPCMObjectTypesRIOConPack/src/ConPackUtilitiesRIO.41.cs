@@ -35,7 +35,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             HMIDispatcher = 64,
             Import = 128,
             OCG = 256,
-            Software = 512
+            Software = 512,
+            CONPACK_IEC61850_Confguration = 1024
         }
 
         /// <summary>Default FTP account of the device, used until the user gives other credentials.</summary>
@@ -47,6 +48,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// transaction dispatcher skips its write; the transaction dispatcher clears it.
         /// </summary>
         public static bool EndCRWProcess;
+
+        /// <summary>Set while a configuration migration (ICM) removes the GOOSE connections of an IED.</summary>
+        public static bool RemoveGooseDuringICM;
 
         /// <summary>Order code version letter last read from an order code (see GetOrderCodeVersion).</summary>
         public static string OrderCodeVersion = "";

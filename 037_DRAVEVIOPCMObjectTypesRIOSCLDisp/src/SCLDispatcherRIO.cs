@@ -7,7 +7,6 @@ using System.Xml;
 
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
-using DRAVEVIO.PCM.PCMInterfaces.DataServerInterfaces.DataServerAccess;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
@@ -111,8 +110,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
         {
             // Failure is reported as 100% as well, so the bar always closes out at the end of a
             // transfer.
-            if (e.Status == UpdateEventEventArgs.UpdateStatus.COMPLETED ||
-                e.Status == UpdateEventEventArgs.UpdateStatus.FAILED)
+            if (e.Status == UpdateEventEventArgs.UpdateStatus.Completed ||
+                e.Status == UpdateEventEventArgs.UpdateStatus.Failed)
                 Progress(100, this.transmissionType);
             else
                 Progress(e.Percentage, this.transmissionType);/// refresh percentage

@@ -36,7 +36,6 @@ using DRAVEVIO.PCM.Utility.Logging;
 
 using DRAVEVIO.PCM.Utility.Exceptions;
 
-using DRAVEVIO.PCM.ProjectDataServer.DataServer;
 
 using DRAVEVIO.PCM.Data.EnumTypes;
 
@@ -660,11 +659,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
 
                                     string fc_desc = "";
 
-                                    ln_desc = fc_desc;
+                                    string ln_desc = fc_desc;
 
-                                    ln_prefix = fc_desc;
+                                    string ln_prefix = fc_desc;
 
-                                    lninst = -1;
+                                    int lninst = -1;
+                                    string ln_class;
 
                                     string dsName = desc = "";
 

@@ -10,16 +10,11 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
-using DRAVEVIO.PCM.PCMInterfaces.Shared;
 using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
-using DbPosValues = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.ConPackUtilitiesRIO.RIODbPosValues;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
 {

@@ -12,13 +12,10 @@ using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.Shared;
 using DRAVEVIO.PCM.SCLHandlerCommon;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher

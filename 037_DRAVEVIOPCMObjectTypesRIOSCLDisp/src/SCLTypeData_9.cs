@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces.PCMSCLInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Models;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.SCLHandlerCommon;

@@ -251,6 +251,12 @@ namespace DRAVEVIO.PCM.Host
         public PCMDataVisibility Visibility { get; set; }
         public Direction Direction { get; set; }
         public int DataType { get; set; }
+        /// <summary>Channel number on its hardware module, for channel types.</summary>
+        public int HwChannelNr { get; set; }
+        /// <summary>The package's CDS type data, for signal and channel types that come from one.</summary>
+        public DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData PackageTypeData { get; set; }
+        DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData ISignalType.TypeData { get { return PackageTypeData; } }
+        DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData IChannelType.TypeData { get { return PackageTypeData; } }
         public string Version { get; set; }
         public IChannelType[] AnalogInputChannelTypeDescriptors { get { return Channels(true, Direction.Input); } }
         public IChannelType[] AnalogOutputChannelTypeDescriptors { get { return Channels(true, Direction.Output); } }

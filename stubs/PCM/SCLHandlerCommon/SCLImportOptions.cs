@@ -20,6 +20,7 @@ namespace DRAVEVIO.PCM.SCLHandlerCommon
         public int MaxSteps { get; }
     }
     public enum enumImportType { Mixed }
+    public enum SCLVersion { v2003, v2006, Edition1, Edition2 }
     public enum enumTechKeyDesignation { OnlyInTimeIndex }
     public enum enumObjectTypeHandling { UseCatalogIfPresent }
 }

@@ -13,6 +13,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string Description { get; }
         Guid TypeObjectId { get; }
         ICDSTypeData TypeData { get; }
+        LogicType LogicType { get; }
     }
 
     /// <summary>The type lists of a CDS type system.</summary>
@@ -101,6 +102,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         Guid TypeObjectId { get; }
         PCMDataVisibility Visibility { get; }
         Direction Direction { get; }
+        int DataType { get; }
+        /// <summary>The package's CDS type data the type belongs to.</summary>
+        DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData TypeData { get; }
     }
 
     public interface IChannelType
@@ -110,6 +114,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         Guid TypeObjectId { get; }
         Direction Direction { get; }
         int DataType { get; }
+        int HwChannelNr { get; }
+        DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData TypeData { get; }
     }
 
     public interface IDisplayType
@@ -137,7 +143,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         Output = 2, OUTPUT = 2, Out = 2, OUT = 2, outgoing = 2, Outputs = 2, SOURCE = 2, Source = 2,
         InputOutput = 3, Any = 3, External = 4,
         DIRECTION_INPUT = 1, DIR_INPUT = 1, Destination = 1, DIRECTION_OUTPUT = 2, DIR_OUTPUT = 2,
-        Input_output = 3, DIR_INPUT_AND_OUTPUT = 3
+        Input_output = 3, DIR_INPUT_AND_OUTPUT = 3, DIR_IN = 1
     }
 
     /// <summary>Signal directions as numbers.</summary>

@@ -8,7 +8,7 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity
 {
-    public enum IEDSCLFileType { ConfigSCD }
+    public enum IEDSCLFileType { ConfigSCD, XML }
 
     public enum SCLTransmissionType { Read, Write }
 
