@@ -9,6 +9,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM;
 using DRAVEVIO.PCM.PCMInterfaces.Data;
 using DRAVEVIO.PCM.Utility;
+using Logging = DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
