@@ -138,10 +138,11 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
                             // without its last "_" suffix, or the name without its last two
                             // suffixes. It must also contain "_Monitoring". For example,
                             // "X_Monitoring_2_1" is tried as "X_Monitoring_2_1", "X_Monitoring_2"
-                            // and "X_Monitoring". A name with no "_", or only one, throws inside
-                            // Substring or LastIndexOf. The empty catch below swallows that, so
-                            // the function is skipped.
-                            if ((validNames.Contains(node.InnerText.Substring(0, lastIndex)) || validNames.Contains(node.InnerText.Substring(0, node.InnerText.LastIndexOf("_", lastIndex - 1, lastIndex - 1))) || validNames.Contains(node.InnerText)) && node.InnerText.Contains("_Monitoring"))
+                            // and "X_Monitoring". The whole name is tried first; a name with no "_",
+                            // or only one, that is not in validNames throws inside Substring or
+                            // LastIndexOf. The empty catch below swallows that, so the function is
+                            // skipped.
+                            if ((validNames.Contains(node.InnerText) || validNames.Contains(node.InnerText.Substring(0, lastIndex)) || validNames.Contains(node.InnerText.Substring(0, node.InnerText.LastIndexOf("_", lastIndex - 1, lastIndex - 1)))) && node.InnerText.Contains("_Monitoring"))
                             {
                                 iOmeasurementsNodes.Add(function);
                                 // Save the signal paths and then compare them to the signal list
@@ -692,9 +693,9 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
                             int lastIndex = node.InnerText.LastIndexOf("_");
                             // Same name rule as in GetModules: full name, minus the last "_"
                             // suffix, or minus the last two suffixes, and the name must contain
-                            // "_Monitoring". Names with fewer than two "_" throw and are skipped
-                            // by the catch.
-                            if ((validNames.Contains(node.InnerText.Substring(0, lastIndex)) || validNames.Contains(node.InnerText.Substring(0, node.InnerText.LastIndexOf("_", lastIndex - 1, lastIndex - 1))) || validNames.Contains(node.InnerText)) && node.InnerText.Contains("_Monitoring"))
+                            // "_Monitoring". Names with fewer than two "_" that are not in
+                            // validNames throw and are skipped by the catch.
+                            if ((validNames.Contains(node.InnerText) || validNames.Contains(node.InnerText.Substring(0, lastIndex)) || validNames.Contains(node.InnerText.Substring(0, node.InnerText.LastIndexOf("_", lastIndex - 1, lastIndex - 1)))) && node.InnerText.Contains("_Monitoring"))
                             {
                                 iOmeasurementsNodes.Add(function);
                                 parList.Add(node.InnerText);
