@@ -7,6 +7,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     {
         OutputSCL,
         TempGuids,
-        CommonSA
+        CommonSA,
+        CONFIGURATION_FILE
     }
 }

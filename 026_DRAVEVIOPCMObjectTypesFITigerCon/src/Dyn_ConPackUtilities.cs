@@ -33,6 +33,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
             get { return ResourceManager.GetString("LnsMissing_Msg", resourceCulture); }
         }
 
+        internal static string DifferentSclEditions {
+            get { return ResourceManager.GetString("DifferentSclEditions", resourceCulture); }
+        }
+
         internal static string ManySignatures {
             get { return ResourceManager.GetString("ManySignatures", resourceCulture); }
         }
