@@ -26,13 +26,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.XHMIEventFiltering.Utils
 
         public void DownloadFile(string localPath, string remotePath)
         {
-            if (!_communication.ReadFileFromIED(_nso, remotePath, localPath, silentMode: true))
+            if (!_communication.ReadFileFromIED(_nso, remoteFilePath: remotePath, localFilePath: localPath, silentMode: true))
                 throw new Exception("Could not read " + remotePath + " from the IED.");
         }
 
         public void UploadFile(string localPath, string remotePath)
         {
-            if (!_communication.WriteFileToIED(_nso, remotePath, localPath, silentMode: true))
+            if (!_communication.WriteFileToIED(_nso, remoteFilePath: remotePath, localFilePath: localPath, silentMode: true))
                 throw new Exception("Could not write " + remotePath + " to the IED.");
         }
 
