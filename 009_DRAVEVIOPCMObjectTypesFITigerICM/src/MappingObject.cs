@@ -268,7 +268,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
 
                 // DNP addresses skip the field-count check, because only the rule key and data
                 // type decide their match.
-                if (sAddrSplit[0].Equals("DNP") == false && sAddrSplit.GetUpperBound(0).Equals(matchCount) == false)
+                if (sAddrSplit[0].Substring(0, 3).Equals("DNP") == false && sAddrSplit.GetUpperBound(0).Equals(matchCount) == false)
                 {
                     return false;
                 }

@@ -86,6 +86,14 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void DnpRuleMatchesWithoutFieldCount()
+        {
+            var rule = new MappingObject("DNP.x", "DNP:2,AI01,a,b");
+            Assert.True(rule.IsMatchingRule("DNP:2,AI01,E,5,6", "Ind1.stVal"));
+            Assert.False(new MappingObject("MBS.x", "MBS:2,DA02,R,a,b").IsMatchingRule("MBS:2,DA02,R,0,1702,0", "Ind1.stVal"));
+        }
+
+        [Fact]
         public void LctBrokerHandsOutNewDispatcher()
         {
             ILCTDispatcherBroker broker = new LCTDispatcherBroker();
