@@ -2,6 +2,7 @@
 // parameter dispatcher (read and write jobs against the IED).
 using System;
 using System.Linq;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using ParameterDispatcher.ParameterReader.ParameterFactory;
 using ParameterDispatcher.ParameterReader.Typedata;
@@ -33,6 +34,34 @@ namespace PCMHost
             }
             var sg = PcmFactory.CreateSettingGroupTypeData(ied).GetSettingGroupControlTypeDescriptor(ied);
             Console.WriteLine("Setting groups: active " + sg.ActiveSettingGroupParameter + ", number " + sg.NumberOfSettingGroupParameter);
+        }
+    
+        [Command("tiger-parameter-session", "<device file> <scl file> [name=value ...]   024 ParameterDispatcher: session, read job of all parameters (_SG_n too), write job, read back, active setting group")]
+        static void TigerParameterSession(string[] args)
+        {
+            var ied = TigerProject.NewIed(Arg(args, 1, "scl file"), TigerOrderCode);
+            TigerProject.AttachDevice(ied, Arg(args, 0, "device file"));
+            var parameters = TigerProject.AddParameters(ied);
+            var dispatcher = new ParameterDispatcher.ParameterDispatcher(ied) { SilentMode = true };
+            dispatcher.BeginSession(ied);
+            PrintJob("read", dispatcher, false, parameters);
+            var written = args.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).Select(a => parameters.First(p => p.TypeData.NativeName == a[0]).WithValue(a[1])).ToList();
+            if (written.Count > 0)
+            {
+                PrintJob("write", dispatcher, true, written);
+                PrintJob("read back", dispatcher, false, parameters);
+            }
+            Console.WriteLine("active setting group " + dispatcher.GetActiveSettingGroup(ied) + ", setting groups in use " + dispatcher.SettingGroupsInUse());
+            dispatcher.EndSession();
+            dispatcher.Exit();
+        }
+
+        static void PrintJob(string job, ParameterDispatcher.ParameterDispatcher dispatcher, bool write, System.Collections.Generic.List<IEditedParameter> parameters)
+        {
+            ParameterJobStatus status;
+            var result = TigerProject.RunJob(dispatcher, write, parameters, out status);
+            Console.WriteLine(job + ": " + status);
+            foreach (var d in result ?? new PCMParameterDescription[0]) Console.WriteLine("  " + d.Name + " = " + d.Value);
         }
     }
 }

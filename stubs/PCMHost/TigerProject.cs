@@ -15,6 +15,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
@@ -30,10 +31,10 @@ namespace PCMHost
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var station = new NavigatorStructureObject(kernel, "Station", DataStructureObjectType.SubStationUnit);
-            station.Dso.SetPropertyValue(SclEdition.PCM_61850_SCL_EDITION, "Edition2");
-            station.Dso.SetPropertyValue(SclEdition.IED_61850_SCL_EDITION, "Edition2");
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station);
             var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA()) };
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.PCM);
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.IED);
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
@@ -72,6 +73,7 @@ namespace PCMHost
         /// <summary>The IED's device, from lines "name=value" (a parameter) and "@status=Offline" (its status).</summary>
         public static IedDevice AttachDevice(IPCMNavigatorStructureObject ied, string deviceFile)
         {
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             var device = IedDevice.Attach(ied);
             foreach (var line in File.ReadAllLines(deviceFile).Where(l => l.Contains("=") && !l.StartsWith("#")))
             {
@@ -96,6 +98,13 @@ namespace PCMHost
                 }
             foreach (var parameter in parameters) parameter.TypeData.Parameter = parameter;
             return parameters;
+        }
+
+        /// <summary>The parameter with its edited value set (a value to write).</summary>
+        public static IEditedParameter WithValue(this IEditedParameter parameter, object value)
+        {
+            parameter.SetValue(value);
+            return parameter;
         }
 
         /// <summary>Starts a read or write job with the parameters' names and values and waits until it is ready.</summary>

@@ -48,7 +48,7 @@ namespace Tiger.Tests
                 Assert.True(comm.BeginSession(ied));
                 Assert.True(comm.WriteParameter(ied, new List<PCMParameterDescription> { new PCMParameterDescription("LD0.LLN0.SGCB.EditSG", "3") }, 3));
                 var read = comm.ReadParameter(ied, new List<string> { "LD0.LLN0.SGCB.EditSG", "LD0.LLN0.SGCB.CnfEdit" }, 3);
-                Assert.Equal(new object[] { "3", "0" }, read.Select(d => d.Value).ToArray());
+                Assert.Equal(new object[] { "3", "False" }, read.Select(d => d.Value).ToArray());   // CnfEdit reads False: no confirmation running
                 Assert.ThrowsAny<Exception>(() => comm.ReadParameter(ied, new List<string> { "LD0.LLN0.Unknown.stVal" }, 1));
                 comm.EndSession();
             }
