@@ -127,6 +127,36 @@ namespace PCMHost
                     + ", same: " + (File.Exists(back) && File.ReadAllText(back) == File.ReadAllText(local)));
             }
         }
+        /// <summary>Shows the dialog (under Xvfb) and, once it is on screen, works its controls as a user would.</summary>
+        public static System.Windows.Forms.DialogResult ShowAndDrive(System.Windows.Forms.Form form, Action<System.Windows.Forms.Form> user)
+        {
+            form.Shown += (s, e) => form.BeginInvoke(new Action(() => user(form)));
+            return form.ShowDialog();
+        }
+
+        public static T Find<T>(System.Windows.Forms.Control form, string name) where T : System.Windows.Forms.Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        [Command("rio-mismatch", "<project file> <device file> [project|device]   031 J10 (xvfb-run -a): GOOSE/SMV subscriptions of project and device compared; the chosen side is kept")]
+        static void RioMismatch(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            string project = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "project file")));
+            Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
+            File.Copy(args[0], project);
+            var dialog = new DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms.ConfigurationMismatchDialog(ied, project, Path.GetFullPath(Arg(args, 1, "device file")));
+            Console.WriteLine("differences: " + dialog.HasDifferences);
+            bool device = args.Length > 2 && args[2] == "device";
+            var result = ShowAndDrive(dialog, f =>
+            {
+                Console.WriteLine("GOOSE differs: " + Find<System.Windows.Forms.CheckBox>(f, "chkGOOSE").Enabled + ", SMV differs: " + Find<System.Windows.Forms.CheckBox>(f, "chkSMV").Enabled);
+                Find<System.Windows.Forms.CheckBox>(f, "chkGOOSE").Checked = !device;
+                Find<System.Windows.Forms.Button>(f, "btnOk").PerformClick();
+            });
+            Console.WriteLine(result + ", kept the " + (device ? "device's" : "project's") + " subscriptions: " + string.Join(", ",
+                System.Xml.Linq.XDocument.Load(project).Descendants().Where(e => e.Name.LocalName == "ExtRef").Select(e => (string)e.Attribute("iedName") + "/" + (string)e.Attribute("ldInst") + "/" + (string)e.Attribute("lnClass") + (string)e.Attribute("lnInst") + "." + (string)e.Attribute("doName"))));
+        }
     }
 }
-

@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -105,6 +107,34 @@ namespace RIO.Tests
         static string Dyn(string key)
         {
             return new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", typeof(CommunicationHelper).Assembly).GetString(key);
+        }
+        /// <summary>Shows the dialog and, once it is on screen, works its controls as a user would.</summary>
+        static DialogResult ShowAndDrive(Form form, Action<Form> user)
+        {
+            form.Shown += (s, e) => form.BeginInvoke(new Action(() => user(form)));
+            return form.ShowDialog();
+        }
+
+        static T Find<T>(Control form, string name) where T : Control { return (T)form.Controls.Find(name, true).Single(); }
+
+        [Fact]
+        public void MismatchDialogKeepsTheDeviceSubscriptionsWhenTheProjectSideIsUnchecked()
+        {
+            var ied = NewIed();
+            Directory.CreateDirectory(temp);
+            string project = Path.Combine(temp, "project.cid");
+            File.Copy(Data("project.cid"), project);
+            var dialog = new ConfigurationMismatchDialog(ied, project, Data("device.cid"));
+            Assert.True(dialog.HasDifferences);
+            bool smvDiffers = true;
+            Assert.Equal(DialogResult.OK, ShowAndDrive(dialog, f =>
+            {
+                smvDiffers = Find<CheckBox>(f, "chkSMV").Enabled;
+                Find<CheckBox>(f, "chkGOOSE").Checked = false;
+                Find<Button>(f, "btnOk").PerformClick();
+            }));
+            Assert.False(smvDiffers);
+            Assert.Equal(new[] { "IED3" }, XDocument.Load(project).Descendants().Where(e => e.Name.LocalName == "ExtRef").Select(e => (string)e.Attribute("iedName")));
         }
     }
 }
