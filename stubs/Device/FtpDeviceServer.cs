@@ -27,12 +27,15 @@ namespace DRAVEVIO.PCM.Device
                 server.process = Process.Start(new ProcessStartInfo(File.Exists("/usr/bin/python3") ? "/usr/bin/python3" : "python3",
                     "-m pyftpdlib -i " + server.Address + " -p 21 -w -d \"" + root + "\" -u \"" + userName + "\" -P \"" + password + "\"")
                 { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
-                server.process.ErrorDataReceived += (s, e) => { };
+                // The server logs "starting FTP server on <address>" once it listens; another run's server may answer on
+                // the same address while this one fails to bind.
+                var listening = new ManualResetEvent(false);
+                server.process.ErrorDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("starting FTP server on")) listening.Set(); };
                 server.process.BeginErrorReadLine();
                 server.process.BeginOutputReadLine();
                 for (int t = 0; t < 100 && !server.process.HasExited; t++)
                 {
-                    if (Answers(server.Address)) return server;
+                    if (listening.WaitOne(0) && Answers(server.Address)) return server;
                     Thread.Sleep(100);
                 }
                 server.Dispose();
