@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
-using DRAVEVIO.FI.ConverterPlatform.Tools;
-using SwLoadUtils;
 using System.Net.Sockets;
 
 /** \addtogroup DDUpdateTool

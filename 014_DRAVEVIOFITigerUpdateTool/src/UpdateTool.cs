@@ -4,15 +4,8 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.FI.ConverterPlatform.Tools;
-using DRAVEVIO.FI.ConverterPlatform.Common;
-using DRAVEVIO.FI.Converter.Common;
-using DRAVEVIO.FI.DRCommDispatcherTiger;
-using SwLoadUtils;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Security.Cryptography.X509Certificates;
-using DRAVEVIO.FI.ConPackUtilitiesTiger;
-using DRAVEVIO.PCM.ProjectDataServer;
 
 namespace DRAVEVIO.FI.Tiger.UpdateTool
 {

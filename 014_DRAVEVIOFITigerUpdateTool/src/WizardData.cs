@@ -1,6 +1,5 @@
 using DRAVEVIO.PCM.PCMInterfaces;
 using System.Windows.Forms;
-using DRAVEVIO.FI.Tiger.CPTools;
 
 
 /** \addtogroup DDUpdateTool
