@@ -1,15 +1,10 @@
-using DRAVEVIO.PCM.Connectivity.CDS.TypeData;
-using DRAVEVIO.PCM.ConPackDispatcher;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Services.CSI;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.NamingConvention;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,17 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using DRAVEVIO.PCM.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using System.Xml;
-using DRAVEVIO.PCM.ProjectDataServer.Service;
 using System.Reflection;
-using FB = DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces.IEC61850FunctionBlockType;
-using Signal = DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces.IEC61850SignalType;
-using LLN0 = DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces.IEC61850LLN0;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
 using System.Resources;

@@ -8,18 +8,14 @@ using DRAVEVIO.PCM.Utility.Logging;
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 {
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-    using DRAVEVIO.PCM.ProjectDataServer;
     using DRAVEVIO.PCM.PCMInterfaces;
     using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-    using DRAVEVIO.PCM.PCMInterfaces.Common;
     using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
     using System.Resources;
     using System.ComponentModel;
     using System.Linq;
     using System.Collections.Concurrent;
 
-    using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Util;
 
     public partial class CDSTypeDataDispatcherRIO : ProgressReportingDispatcher, IPCMCDSTypeData
     {

@@ -7,10 +7,8 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using System.Xml;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.LoggingUtilities;
 using System.Linq;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.ObjectTypes.RIO.Utilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 {

@@ -8,10 +8,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data;
-using DRAVEVIO.PCM.PCMInterfaces.Dso;
-using DRAVEVIO.PCM.PCMInterfaces.Kernel;
-using DRAVEVIO.PCM.PCMInterfaces.Navigator;
-using DRAVEVIO.PCM.ProjectDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 

@@ -1,7 +1,5 @@
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.VisualNodes;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
-using DRAVEVIO.PCM.ProjectDataServer.Services;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -10,18 +10,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Common;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Reference;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Settings;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Settings.Reference61850;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Substation;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Substation.Bay;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Substation.EquipmentNode;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces.Substation.VoltageLevel;
-using DRAVEVIO.PCM.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.Tools.ICMInterfaces;
-using DRAVEVIO.PCM.Utility.Delegates;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM

@@ -329,5 +329,8 @@ namespace DRAVEVIO.PCM.Host
         public ICDSTypeDescriptor LookupHousingTypeDescriptor(string name) { return housingTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
         public IDisplayType LookupDisplayTypeDescriptor(string name) { return null; }
         public IDisplayNodeType LookupDNodeTypeDescriptor(LHMINodeType type) { return null; }
+        /// <summary>The channel type (signal type) with the id, among the channels (signals) of the module (function) types.</summary>
+        public IChannelType LookupChannelTypeDescriptor(Guid id) { return moduleTypes.Types.SelectMany(t => t.Signals).FirstOrDefault(t => t.TypeObjectId == id); }
+        public ISignalType LookupSignalTypeDescriptor(Guid id) { return functionTypes.Types.Concat(moduleTypes.Types).SelectMany(t => t.Signals).FirstOrDefault(t => t.TypeObjectId == id); }
     }
 }

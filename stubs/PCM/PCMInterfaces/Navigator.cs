@@ -14,6 +14,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces
 
     public enum PCMToolType { Service, LocalTool, BaseEngineering, Object }
 
+    public enum PCMToolView { CommandOnly }
+
     /// <summary>The plug-in object type of a navigator object (the package class the host created for it).</summary>
     public interface IPCMObjectType
     {

@@ -6,6 +6,14 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 
     public interface ILHMIWidgetGroupType { }
 
+    public interface ILHMIWidgetType { }
+
+    public interface ILHMIType { }
+
+    public interface ISLDCategory { }
+
+    public interface ISLDSymbolWidgetType { }
+
     public enum WidgetPropertyType
     {
         Integer, Boolean, Double, String, Color, Enum, ItemReference, PageReference, FileName, Scaling, NumericFormat,

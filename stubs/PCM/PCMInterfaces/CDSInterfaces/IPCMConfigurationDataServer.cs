@@ -31,5 +31,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
         ICDSTypeDescriptor LookupHousingTypeDescriptor(string name);
         IDisplayType LookupDisplayTypeDescriptor(string name);
         IDisplayNodeType LookupDNodeTypeDescriptor(LHMINodeType type);
+        IChannelType LookupChannelTypeDescriptor(Guid id);
+        ISignalType LookupSignalTypeDescriptor(Guid id);
     }
 }

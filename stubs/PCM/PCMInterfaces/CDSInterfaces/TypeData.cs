@@ -202,6 +202,18 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         int GridVisibility { get; }
     }
 
+    public interface ISignalType_v4 : ISignalType_v3
+    {
+        bool IsSignalSupportEasyGOOSE { get; }
+    }
+
+    public interface IChannelType_v4 : IChannelType
+    {
+        bool IsChannelSupportEasyGOOSE { get; }
+        DRAVEVIO.PCM.PCMInterfaces.IEC61850Interfaces.IEC61850DataType[] Allowed61850InputDataTypes { get; }
+        int SymbolType { get; }
+    }
+
     public interface ISlotConfigurationDescriptor
     {
         bool HasFixedPosition { get; }
@@ -226,6 +238,13 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public static class FunctionBlockVisibility
     {
         public const PCMDataVisibility USER = PCMDataVisibility.PCM_READWRITE;
+    }
+
+    /// <summary>Visibility bits of a signal type: may be inserted in a worksheet, is a functional setting.</summary>
+    public static class SignalTypeVisibility
+    {
+        public const PCMDataVisibility InsertableSignal = (PCMDataVisibility)256;
+        public const PCMDataVisibility FunctionalSetting = (PCMDataVisibility)512;
     }
 
     /// <summary>Visibility bits of a signal.</summary>

@@ -51,6 +51,28 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
         int ExtendedExecutionOrderCapability { get; }
     }
 
+    public interface IPCMCDSTypeData_v6 : IPCMCDSTypeData_v3
+    {
+        System.Collections.Generic.Dictionary<IFunctionBlockType, System.Collections.Generic.Dictionary<ISignalType, System.Collections.Generic.List<ISignalType>>> GetGOOSEReceiveSignals { get; }
+        System.Collections.Generic.List<ILHMIWidgetGroupType> WidgetGroupTypes { get; }
+        System.Collections.Generic.List<ILHMIWidgetType> WidgetTypes { get; }
+        System.Collections.Generic.List<ILHMIType> LHMITypes { get; }
+        ITypeEnumList WidgetTypeEnums { get; }
+        ITypeEnumList ChannelSymbolTypeEnums { get; }
+        ISLDType SLDType { get; }
+    }
+
+    /// <summary>A package's reading and writing of an IED's CDS configuration (application, display, hardware) with the device.</summary>
+    public interface IPCMConfigurationDispatcher
+    {
+        bool CompileApplication(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IApplication appl, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED currentIED);
+        bool ReadApplicationFromIED(IPCMNavigatorStructureObject iedNso, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IApplication emptyApp);
+        bool WriteApplicationToIED(IPCMNavigatorStructureObject iedNso, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IApplication appl, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED currentIED);
+        bool ReadDisplayConfigurationFromIED(IPCMNavigatorStructureObject iedNso, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IDisplay display, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED currentIED);
+        bool WriteDisplayConfigurationToIED(IPCMNavigatorStructureObject iedNso, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IDisplay display, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED currentIED);
+        bool HasIEDConfigurationChanged(IPCMNavigatorStructureObject iedNso, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IIED currentIED);
+    }
+
     public interface IPCMCDSTypeDataBroker
     {
         IPCMCDSTypeData GetCDSTypeData(IPCMNavigatorStructureObject nso);
