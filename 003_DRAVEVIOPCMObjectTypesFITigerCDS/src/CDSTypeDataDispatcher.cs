@@ -563,10 +563,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 					string[] resFilePathStringSplit;
 					if (orderCodeVersionInfo != null)
 					{
-						// RESOURCE_FILE_PATH is built with a backslash, so this split gives the
-						// two parts only where the directory separator is a backslash, as it is on
-						// Windows.
-						resFilePathStringSplit = RESOURCE_FILE_PATH.Split(Path.DirectorySeparatorChar);
+						// RESOURCE_FILE_PATH is built with a backslash; the split gives its two parts.
+						resFilePathStringSplit = RESOURCE_FILE_PATH.Split('\\');
 						_connpackVersion = orderCodeVersionInfo.ConPack_Version;
 						// Resource files are laid out as root\Application
 						// Designs\<version>\Language Support\<language>\<standard>\ad.resources.
@@ -596,7 +594,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 						iecANSIFolderName = IsAnsi(nso) ? "ANSI" : "IEC";
 						if (orderCodeVersionInfo != null)
 						{
-							resFilePathStringSplit = RESOURCE_FILE_PATH.Split(Path.DirectorySeparatorChar);
+							resFilePathStringSplit = RESOURCE_FILE_PATH.Split('\\');
 							_resourceFilePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(
 								Path.Combine(Path.Combine(GetConPackRootDirectory(nso), resFilePathStringSplit[0]),
 								orderCodeVersionInfo.ConPack_Version), resFilePathStringSplit[1]),

@@ -1,16 +1,18 @@
 // Stand-in for the object type the host creates for a Tiger IED: its name and structure type, the property
 // descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA), the parameter cache
 // of each IED (released on request), no localization resources (texts show their ids), and the package's
-// dispatchers as the host asks the object type for them (SMT and SCL capability). Its assembly is installed
+// dispatchers as the host asks the object type for them (CDS type data, SMT and SCL capability). Its assembly is installed
 // in the Tiger package folder.
 using System.Collections.Generic;
 using System.Resources;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
 using ParameterDispatcher.ParameterReader.ParameterCache;
@@ -18,7 +20,7 @@ using ParameterDispatcher.ParameterReader.ParameterCache;
 namespace DRAVEVIO.PCM.Host
 {
     public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling,
-        IPCMSMTCapabilityBroker, ISCLCapabilityTypeDataBroker
+        IPCMSMTCapabilityBroker, ISCLCapabilityTypeDataBroker, IPCMCDSTypeDataBroker
     {
         readonly IPropertyDescriptor descriptor;
         readonly Dictionary<IPCMNavigatorStructureObject, IParameterCache> caches = new Dictionary<IPCMNavigatorStructureObject, IParameterCache>();
@@ -45,6 +47,7 @@ namespace DRAVEVIO.PCM.Host
         public ResourceManager GetApplicationDesignResources(IPCMNavigatorStructureObject iedNso) { return null; }
         public ResourceManager TigerObjectResources { get { return null; } }
 
+        public IPCMCDSTypeData GetCDSTypeData(IPCMNavigatorStructureObject nso) { return new CDSTypeDataDispatcher_v3(); }
         public IPCMSMTCapability PCMCapability() { return new SMTCapabilityTiger(); }
         public ISCLCapabilityTypeData GetSCLCapabiltyTypeData(IPCMNavigatorStructureObject nso) { return new SCLCapability_v3(nso); }
     }

@@ -7,6 +7,9 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using IPCMCDSTypeData = DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeData;
+using IPCMCDSTypeDataBroker = DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSTypeDataBroker;
 using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
 using Xunit;
@@ -27,6 +30,34 @@ namespace Tiger.Tests
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2);
             return ied;
+        }
+
+        /// <summary>The IED with the given application design installed as its imported design.</summary>
+        static NavigatorStructureObject NewIedWithDesign(string adFile)
+        {
+            var ied = NewIed("E");
+            string target = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", "REF615R", "Application Designs", "4.0", Path.GetFileName(adFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(adFile, target);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), Path.GetFileName(adFile));
+            return ied;
+        }
+
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "003", name); }
+
+        [Fact]
+        public void CdsTypeDataBuildsFunctionBlockTypesFromTheApplicationDesign()
+        {
+            var ied = NewIedWithDesign(Data("tiger_ad.xml"));
+            IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
+            Assert.True(typeData.InitializeTypeData(ied));
+            var blocks = typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().ToDictionary(f => f.InternalTypeName);
+            Assert.Equal(new[] { "AND", "LD0.PHLPTOC1" }, blocks.Keys.OrderBy(k => k));
+            Assert.Equal("Protection", blocks["LD0.PHLPTOC1"].CategoryName);
+            Assert.Equal(new[] { "OPERATE", "START" }, blocks["LD0.PHLPTOC1"].GetSignalTypeDescriptors(Direction.Output).Select(s => s.Name));
+            Assert.Equal(LogicType.AND, blocks["AND"].LogicType);
+            // the function's guid comes from the package's TempGuidStorage.xml
+            Assert.Equal(new Guid("0c3a1f6e-7d59-4a5b-9c1e-2f6b8d4e1a01"), typeData.FunctionTypeEnums.GetObjectId(typeData.FunctionTypeEnums.GetIndex("PHLPTOC")));
         }
 
         [Fact]

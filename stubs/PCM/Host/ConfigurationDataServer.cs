@@ -9,6 +9,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 
 namespace DRAVEVIO.PCM.Host
 {
@@ -242,7 +243,8 @@ namespace DRAVEVIO.PCM.Host
         public string Description { get; set; }
         public HWModuleGroup Group { get; set; }
         public Guid TypeObjectId { get; } = Guid.NewGuid();
-        public ICDSTypeData TypeData { get; set; }
+        public IPCMCDSTypeData TypeData { get; set; }
+        public bool IsNameEditable { get; set; }
         public string CategoryName { get; set; }
         public string StructurePath { get; set; }
         public string VariantName { get; set; }

@@ -12,7 +12,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string InternalTypeName { get; }
         string Description { get; }
         Guid TypeObjectId { get; }
-        ICDSTypeData TypeData { get; }
+        IPCMCDSTypeData TypeData { get; }
         LogicType LogicType { get; }
     }
 
@@ -45,14 +45,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         public string Value { get; }
     }
 
-    public interface IFunctionBlockType
+    public interface IFunctionBlockType : ICDSTypeDescriptor
     {
-        string Name { get; }
-        string InternalTypeName { get; }
-        string Description { get; }
-        Guid TypeObjectId { get; }
         bool IsSystemFunction { get; }
-        LogicType LogicType { get; }
         int Type { get; }
         string Version { get; }
         string CategoryName { get; }
