@@ -24,6 +24,7 @@ namespace PCMHost
         public XhmiEvent(string internalTypeName) { InternalTypeName = internalTypeName; Name = "Event " + internalTypeName; }
         public string Name { get; }
         public string InternalTypeName { get; }
+        public string TypeId { get { return InternalTypeName; } }
         public IEventType SignalType { get { return this; } }
         public EventVisibility Visibility { get; set; }
     }

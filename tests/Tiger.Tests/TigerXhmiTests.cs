@@ -25,6 +25,7 @@ namespace Tiger.Tests
         {
             public string Name { get { return InternalTypeName; } }
             public string InternalTypeName { get; set; }
+            public string TypeId { get { return InternalTypeName; } }
             public IEventType SignalType { get { return this; } }
             public EventVisibility Visibility { get; set; }
         }

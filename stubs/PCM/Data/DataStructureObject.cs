@@ -42,7 +42,7 @@ namespace DRAVEVIO.PCM.Data
 
         public bool HasPropertyTable(string table) { return Table(table) != null; }
         public void CreatePropertyTable(string table) { if (!HasPropertyTable(table)) tables[table] = new PropertyBag(table); }
-        public object GetPropertyTable(string table) { return Table(table); }
+        public PropertyBag GetPropertyTable(string table) { return Table(table); }
 
         public bool HasProperty(string name) { return HasProperty(name, DefaultTable); }
         public bool HasProperty(string name, string table)
@@ -66,6 +66,14 @@ namespace DRAVEVIO.PCM.Data
         {
             if (!HasPropertyTable(table)) CreatePropertyTable(table);
             Table(table).Values[name] = value;
+        }
+
+        public void AddValueToPropertyTable(string table, string name, object value)
+        {
+            if (!HasPropertyTable(table)) CreatePropertyTable(table);
+            var bag = Table(table);
+            if (!bag.Properties.Exists(p => p.Name == name)) bag.Properties.Add(new PropertySpec(name, value == null ? typeof(object) : value.GetType()));
+            bag.Values[name] = value;
         }
 
         public PropertySpec GetPropertySpec(string name) { return Table(DefaultTable).Properties.Find(p => p.Name == name); }

@@ -14,7 +14,7 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.UIControls;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.FI.Tiger.LHMIEventFilteringTool.Utils;
+using DRAVEVIO.FI.Tiger.AutoSynchronizerTool.Progress_dialog;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.ViewModel.TreeView;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.TypeData;
 

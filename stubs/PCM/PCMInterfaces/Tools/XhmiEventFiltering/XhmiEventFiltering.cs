@@ -1,5 +1,6 @@
 // Stand-in for the host's XHMI event filtering tool interfaces (DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering):
-// the dispatcher a package implements, the events and event containers the tool hands it, who started the operation.
+// the dispatcher a package implements, the events and event containers the tool hands it, who started the operation,
+// the search token and search parameter of the tool's search box (UIControls).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,9 +28,20 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.TypeData
     {
         string Name { get; }
         string InternalTypeName { get; }
+        string TypeId { get; }
     }
 
-    public interface IEventContainerType { }
+    public interface IEventContainerType
+    {
+        string Name { get; }
+    }
+
+    public interface IEventContainerType_v2 : IEventContainerType
+    {
+        string IecName { get; }
+        string AnsiName { get; }
+        int InstanceNumber { get; }
+    }
 }
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.InstanceData
@@ -46,5 +58,22 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.InstanceData
     {
         IEventContainerType FunctionBlockType { get; }
         IEnumerable<IEvent> Signals { get; }
+    }
+}
+
+namespace DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.UIControls
+{
+    public class PredefinedSearchToken
+    {
+        public PredefinedSearchToken(string name, string occurrence) { Name = name; Occurrence = occurrence; }
+        public string Name { get; }
+        public string Occurrence { get; }
+    }
+
+    public class SearchCommandParameter
+    {
+        public SearchCommandParameter(string searchToken, bool isTokenPredefined) { SearchToken = searchToken; IsTokenPredefined = isTokenPredefined; }
+        public string SearchToken { get; }
+        public bool IsTokenPredefined { get; }
     }
 }

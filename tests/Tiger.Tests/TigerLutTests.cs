@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Linq;
+using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model;
+using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.ConnPack;
+using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.Utils;
+using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.Utilities;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using PCMHost;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    public class TigerLutTests
+    {
+        [Fact]
+        public void EventVisibilityStoredOnIedAndLoadedBack()
+        {
+            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var signals = new[] { new EventSignal(new XhmiEvent("40120032"), EventVisibility.Visible), new EventSignal(new XhmiEvent("40120033"), EventVisibility.Hidden) };
+            var container = new ConnPackEventContainer(new EventContainer(null, signals, new CategoryContainer[0], 0));
+            Assert.Equal("Visible,Hidden", string.Join(",", container.Signals.Select(e => e.Visibility)));
+            new DataStorage(ied, DatabaseType.XmlToByte).SaveToDatabase(signals);
+            var loaded = new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase();
+            Assert.Equal("40120032=True,40120033=False", string.Join(",", loaded.Events.Select(e => e.Id + "=" + e.IsVisible)));
+        }
+
+        [Fact]
+        public void TwoLegacyConfigurationsAreRefused()
+        {
+            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "a", new Dictionary<string, bool> { { "1", true } });
+            ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "b", new Dictionary<string, bool> { { "2", false } });
+            Assert.Empty(new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase().Events);
+            Assert.Contains(PCMToolMessage.Log, m => m.Message.StartsWith("More than one event filtering configuration"));
+        }
+    }
+}
