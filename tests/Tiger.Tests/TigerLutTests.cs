@@ -13,11 +13,19 @@ namespace Tiger.Tests
 {
     public class TigerLutTests
     {
+        class EventType : DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering.TypeData.IEventType
+        {
+            public EventType(string id) { TypeId = id; }
+            public string Name { get { return TypeId; } }
+            public string InternalTypeName { get { return TypeId; } }
+            public string TypeId { get; }
+        }
+
         [Fact]
         public void EventVisibilityStoredOnIedAndLoadedBack()
         {
             var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
-            var signals = new[] { new EventSignal(new XhmiEvent("40120032"), EventVisibility.Visible), new EventSignal(new XhmiEvent("40120033"), EventVisibility.Hidden) };
+            var signals = new[] { new EventSignal(new EventType("40120032"), EventVisibility.Visible), new EventSignal(new EventType("40120033"), EventVisibility.Hidden) };
             var container = new ConnPackEventContainer(new EventContainer(null, signals, new CategoryContainer[0], 0));
             Assert.Equal("Visible,Hidden", string.Join(",", container.Signals.Select(e => e.Visibility)));
             new DataStorage(ied, DatabaseType.XmlToByte).SaveToDatabase(signals);
