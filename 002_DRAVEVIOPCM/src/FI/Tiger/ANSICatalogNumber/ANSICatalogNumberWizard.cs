@@ -11,8 +11,6 @@ using System.Windows.Forms;
 using System.Xml;
 using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Forms;
-using DRAVEVIO.FI.StringResources;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ANSICatalogNumber;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
@@ -677,7 +675,6 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                     }
                     // Adding the Application design Logical node to Ced model
                     DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.SetADFilePath(m_navigatorStructureObject, applicationDesignFullPath);
-                    MessageBox.Show("Selected File=" + selectedConfigFile, "Configuration File");
                 }
                 else
                 {

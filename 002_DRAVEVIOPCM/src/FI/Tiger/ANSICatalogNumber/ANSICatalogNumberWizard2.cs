@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
 using System.Windows.Forms;
 using System.Drawing;
@@ -719,7 +718,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber {
                 // s3 is the name of the folder holding the design file. It keeps the per-object
                 // copy under a folder of the same name.
                 string s1 = Path.GetFileNameWithoutExtension(sConfigurationFileFullPath);
-                string[] s2 = Path.GetDirectoryName(sConfigurationFileFullPath).Split(new char[] { '\\' });
+                string[] s2 = Path.GetDirectoryName(sConfigurationFileFullPath).Split(new char[] { '\\', Path.DirectorySeparatorChar });
                 string s3 = s2[s2.Length - 1];
 
                 // The per-object copy is named "<guid>_<parent folder caption>_<design file
@@ -949,6 +948,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber {
                         relay.CatalogNumber + "_NodeList.txt");
             StreamWriter outputFile = null;
             try {
+                Directory.CreateDirectory(Path.GetDirectoryName(sTextFilePath));
                 outputFile = new StreamWriter(sTextFilePath);
                 foreach (String name in logicalNodeNameList) {
                     outputFile.WriteLine(name);

@@ -3,9 +3,7 @@ using System;
 using System.Windows.Forms;
 
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.HelpDescriptors;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.ProjectDataServer;
 
 using Crownwood.DotNetMagic.Controls;
 
