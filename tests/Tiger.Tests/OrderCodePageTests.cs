@@ -4,7 +4,9 @@ using Crownwood.DotNetMagic.Controls;
 using DRAVEVIO.FI.CustomizedOrderCodePages;
 using DRAVEVIO.FI.REx611OrderCodePage;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using Xunit;
 
@@ -84,6 +86,23 @@ namespace Tiger.Tests
                 page.txtMounting.Text = "B";
                 Assert.Equal("Withdrawable unit", page.labelCaseDescription.Text);
                 Assert.Equal(1, page.comboBoxCase.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void CommunicationDispatcherReadsOrderCodeOnlyFromAnsweringIed()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            var device = IedDevice.Attach(ied);
+            device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFAAE1C";
+            using (var dispatcher = ied.GetCommunicationDispatcher())
+            {
+                Assert.True(dispatcher.ICMPClient.IsOnline());
+                using (dispatcher.ParameterClient.StartNewSession(""))
+                    Assert.Equal("HBFAAE1C", dispatcher.ParameterClient.ReadParameters(ied, new System.Collections.Generic.List<string> { "LD0.LPHD1.PhyNam.eOrdNum" })[0].Value);
+                device.Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Offline;
+                Assert.False(dispatcher.ICMPClient.IsOnline());
             }
         }
     }
