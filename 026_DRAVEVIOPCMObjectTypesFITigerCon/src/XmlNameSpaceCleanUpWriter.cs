@@ -48,9 +48,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             if (LookupPrefix(ns) == declaredPrefix)
                 return;
             if (declaredPrefix.Length == 0)
-                base.WriteAttributeString("xmlns", ns);
+                base.WriteStartAttribute(null, "xmlns", "http://www.w3.org/2000/xmlns/");
             else
-                base.WriteAttributeString("xmlns", declaredPrefix, null, ns);
+                base.WriteStartAttribute("xmlns", declaredPrefix, "http://www.w3.org/2000/xmlns/");
+            base.WriteString(ns);
+            base.WriteEndAttribute();
         }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
@@ -40,6 +41,40 @@ namespace PCMHost
                     + string.Join(",", fb.GetSignalTypeDescriptors(Direction.Output).Select(s => s.Name)));
             Console.WriteLine("hardware modules " + typeData.HardwareModuleTypes.Count + ", displays " + typeData.DisplayTypes.Count
                 + ", housings " + typeData.HousingTypes.Count + ", IED type " + typeData.DeviceTypeEnums.GetTextValue(0));
+        }
+
+        static string SclSummary(string file)
+        {
+            var d = new XmlDocument(); d.Load(file);
+            Func<string, string> names = tag => string.Join(",", d.GetElementsByTagName(tag, "*").Cast<XmlElement>().Select(e => e.GetAttribute("name")));
+            return "IED " + names("IED") + "; bays " + names("Bay") + "; LNode " + d.GetElementsByTagName("LNode", "*").Count
+                + "; ClientLN " + string.Join(",", d.GetElementsByTagName("ClientLN", "*").Cast<XmlElement>().Select(e => e.GetAttribute("iedName") + "/" + e.GetAttribute("lnClass")))
+                + "; tACT " + d.GetElementsByTagName("FB", "tACT.dravevio.com").Count + "; ctlModel DAI " + d.SelectNodes("//*[local-name()='DAI'][@name='ctlModel']").Count
+                + "; IP " + string.Join(",", d.GetElementsByTagName("P", "*").Cast<XmlElement>().Select(e => e.GetAttribute("type") + "=" + e.InnerText))
+                + "; Substation " + d.GetElementsByTagName("Substation", "*").Count + ", DataTypeTemplates " + d.GetElementsByTagName("DataTypeTemplates", "*").Count;
+        }
+
+        [Command("tiger-scl-read", "<SCL file>   021 SCLDispatcher.ReadIEDSCL (offline): the IED's configuration file as PCM gets it from the device")]
+        static void TigerSclRead(string[] args)
+        {
+            var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
+            ISCLDispatcher dispatcher = ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher();
+            dispatcher.OnSCLTransmissionProgress += (s, e) => Console.WriteLine(e.TransmissionType + " " + e.Percent + "%");
+            FileInfo file = dispatcher.ReadIEDSCL(ied);
+            Console.WriteLine(file == null ? "no file" : file.FullName + "\n" + SclSummary(file.FullName));
+        }
+
+        [Command("tiger-scl-write", "<SCL file>   021 SCLDispatcher.WriteIEDSCL (offline): the file PCM hands over, made into the device's file")]
+        static void TigerSclWrite(string[] args)
+        {
+            var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
+            string given = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackSclTemp", Path.GetFileName(args[0]));
+            Directory.CreateDirectory(Path.GetDirectoryName(given));
+            File.Copy(args[0], given, true);
+            ISCLDispatcher dispatcher = ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher();
+            dispatcher.WriteIEDSCL(ied, new FileInfo(given));
+            string written = Path.Combine(Path.GetDirectoryName(given), Path.GetFileNameWithoutExtension(given) + "_" + Path.GetExtension(given));
+            Console.WriteLine(written + "\n" + SclSummary(written));
         }
 
         [Command("tiger-smt-grids", "<order code> [PCM frame version]   020 SMT capability: grids of the IED version (ACT/Tiger_IEDCapability.xml), SCL capability")]

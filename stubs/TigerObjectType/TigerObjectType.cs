@@ -1,14 +1,17 @@
 // Stand-in for the object type the host creates for a Tiger IED: its name and structure type, the property
 // descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA), the parameter cache
 // of each IED (released on request), no localization resources (texts show their ids), and the package's
-// dispatchers as the host asks the object type for them (CDS type data, SMT and SCL capability). Its assembly is installed
+// dispatchers as the host asks the object type for them (CDS type data, SCL dispatcher and type data over the IED's application design, SMT and SCL capability). Its assembly is installed
 // in the Tiger package folder.
 using System.Collections.Generic;
+using System.Xml;
 using System.Resources;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Caching;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
@@ -20,7 +23,8 @@ using ParameterDispatcher.ParameterReader.ParameterCache;
 namespace DRAVEVIO.PCM.Host
 {
     public class TigerObjectType : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider, IPCMPaDSMemoryHandling,
-        IPCMSMTCapabilityBroker, ISCLCapabilityTypeDataBroker, IPCMCDSTypeDataBroker
+        IPCMSMTCapabilityBroker, ISCLCapabilityTypeDataBroker, IPCMCDSTypeDataBroker,
+        ISCLDispatcherBroker, ISCLTypeDataBroker
     {
         readonly IPropertyDescriptor descriptor;
         readonly Dictionary<IPCMNavigatorStructureObject, IParameterCache> caches = new Dictionary<IPCMNavigatorStructureObject, IParameterCache>();
@@ -48,6 +52,33 @@ namespace DRAVEVIO.PCM.Host
         public ResourceManager TigerObjectResources { get { return null; } }
 
         public IPCMCDSTypeData GetCDSTypeData(IPCMNavigatorStructureObject nso) { return new CDSTypeDataDispatcher_v3(); }
+        public ISCLDispatcher GetDispatcher() { return new SCLDispatcher(); }
+
+        /// <summary>Temp folders the SCL type data creates (the object type deletes them when the project closes).</summary>
+        public List<string> SclTempFolders = new List<string>();
+
+        public ISCLTypeData GetSCLTypeData(IPCMNavigatorStructureObject nso)
+        {
+            return new SCLTypeData(nso, ref SclTempFolders, new DesignDocument(nso));
+        }
+
+        /// <summary>The IED's type data document: its application design, loaded once.</summary>
+        class DesignDocument : ITypeDataDocCache
+        {
+            readonly IPCMNavigatorStructureObject nso;
+            XmlDocument document;
+            public DesignDocument(IPCMNavigatorStructureObject nso) { this.nso = nso; }
+            public XmlDocument Fetch()
+            {
+                if (document == null)
+                {
+                    document = new XmlDocument();
+                    document.Load(ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.GetADFilePath(nso));
+                }
+                return document;
+            }
+        }
+
         public IPCMSMTCapability PCMCapability() { return new SMTCapabilityTiger(); }
         public ISCLCapabilityTypeData GetSCLCapabiltyTypeData(IPCMNavigatorStructureObject nso) { return new SCLCapability_v3(nso); }
     }

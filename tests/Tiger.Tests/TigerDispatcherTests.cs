@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
@@ -44,6 +46,36 @@ namespace Tiger.Tests
         }
 
         static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "003", name); }
+        static string SclData(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "021", name); }
+
+        static XmlDocument Load(string file) { var d = new XmlDocument(); d.Load(file); return d; }
+
+        [Fact]
+        public void SclReadOfflineGivesTheConfigurationPrunedAndWithClientReferences()
+        {
+            var ied = NewIedWithDesign(SclData("station.scd"));
+            FileInfo file = ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().ReadIEDSCL(ied);
+            XmlDocument d = Load(file.FullName);
+            // LNodes of LNs not in the file (PDIF1, the IED REF9) are pruned from the single line diagram
+            Assert.Equal(1, d.GetElementsByTagName("LNode", "*").Count);
+            // the report client becomes the IHMI LN of a client IED added to the file
+            Assert.Equal("IHMI", ((XmlElement)d.GetElementsByTagName("ClientLN", "*")[0]).GetAttribute("lnClass"));
+            Assert.Equal(2, d.GetElementsByTagName("IED", "*").Count);
+            Assert.Equal(0, d.GetElementsByTagName("FB", "tACT.dravevio.com").Count);
+            Assert.Equal("direct-with-normal-security", d.SelectSingleNode("//*[local-name()='DAI'][@name='ctlModel']").InnerText);
+        }
+
+        [Fact]
+        public void SclWriteMakesTheDeviceFileBesideTheGivenOne()
+        {
+            var ied = NewIedWithDesign(SclData("station.scd"));
+            string given = Path.Combine(ied.Kernel.PCMDataLocation, "given.scd");
+            File.Copy(SclData("station.scd"), given);
+            ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().WriteIEDSCL(ied, new FileInfo(given));
+            XmlDocument d = Load(Path.Combine(ied.Kernel.PCMDataLocation, "given_.scd"));
+            Assert.Equal(0, d.GetElementsByTagName("Substation", "*").Count + d.GetElementsByTagName("DataTypeTemplates", "*").Count);
+            Assert.Equal(0, d.GetElementsByTagName("FB", "tACT.dravevio.com").Count);
+        }
 
         [Fact]
         public void CdsTypeDataBuildsFunctionBlockTypesFromTheApplicationDesign()
