@@ -48,7 +48,8 @@ namespace Tiger.Tests
             TigerProject.AttachDevice(ied, "Data/TigerDeviceOffline.txt");
             var dispatcher = new ParameterDispatcher.ParameterDispatcher(ied) { SilentMode = true };
             Assert.Throws<BeginSessionCancelledException>(() => dispatcher.BeginSession(ied));
-            Assert.Contains(PCMToolMessage.Log.ToArray(), m => m.Message == "The IED is offline. (Offline)");
+            lock (PCMToolMessage.Log)
+                Assert.Contains(PCMToolMessage.Log, m => m.Message == "The IED is offline. (Offline)");
         }
     }
 }
