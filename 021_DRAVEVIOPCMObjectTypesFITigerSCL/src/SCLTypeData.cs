@@ -616,7 +616,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                     {
                         case "Server":
                             // search in Access Point Server
-                            AccessPointServerDefinition server = new AccessPointServerDefinition(null, "", router, clock, i_name);
+                            AccessPointServerDefinition server = new AccessPointServerDefinition(null, "", clock, router, i_name);
 
                             // search in Logical Device
                             xPath = "/SCL/IED/AccessPoint/Server/LDevice[@inst = '" + typeNameSplit[0] + "']/LN0[@lnClass = 'LLN0']";

@@ -77,6 +77,21 @@ namespace PCMHost
             Console.WriteLine(written + "\n" + SclSummary(written));
         }
 
+        [Command("tiger-scl-dataset-lns", "<SCL file> <function, e.g. LD0.PHLPTOC1>   021 SCLTypeData.GetDataSetLNDefinitions: access points, LDs, LNs, data sets of the function")]
+        static void TigerSclDataSetLns(string[] args)
+        {
+            var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
+            var function = new CdsPOU(null).AddFunctionBlock(Arg(args, 1, "function"), new CdsType(args[1], args[1]));
+            foreach (var ap in ((ISCLTypeDataBroker)ied.PCMObjectType).GetSCLTypeData(ied).GetDataSetLNDefinitions(ied, function))
+            {
+                Console.WriteLine("AccessPoint " + ap.Name + " clock " + ap.IsClock + " router " + ap.IsRouter);
+                foreach (var ld in ((IAccessPointServerDefinition)ap).LogicalDevices)
+                    foreach (var ln in ld.LogicalNodes)
+                        Console.WriteLine("  " + ld.Inst + " " + ln.Prefix + ln.TypeID + " " + ln.Instance + ": " + string.Join(", ", (ln.DataSets ?? new System.Collections.Generic.List<IDataSetDefinition>())
+                            .Select(ds => ds.Name + "(" + string.Join(" ", ds.FCDAEntries.Select(f => f.DOName + "." + f.DAName + "[" + f.FC + "]")) + ")")));
+            }
+        }
+
         [Command("tiger-smt-grids", "<order code> [PCM frame version]   020 SMT capability: grids of the IED version (ACT/Tiger_IEDCapability.xml), SCL capability")]
         static void TigerSmtGrids(string[] args)
         {

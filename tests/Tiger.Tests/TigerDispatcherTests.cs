@@ -66,6 +66,19 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void DataSetLnDefinitionsKeepTheAccessPointsClockAndRouterFlags()
+        {
+            var ied = NewIedWithDesign(SclData("station.scd"));
+            var function = new CdsPOU(null).AddFunctionBlock("LD0.PHLPTOC1", new CdsType("LD0.PHLPTOC1", "LD0.PHLPTOC1"));
+            var ap = ((ISCLTypeDataBroker)ied.PCMObjectType).GetSCLTypeData(ied).GetDataSetLNDefinitions(ied, function).Single();
+            // AccessPoint AP1 has clock="true" and no router
+            Assert.True(ap.IsClock);
+            Assert.False(ap.IsRouter);
+            var ln0 = ((IAccessPointServerDefinition)ap).LogicalDevices.Single().LogicalNodes.First();
+            Assert.Equal("DS1", ln0.DataSets.Single().Name);
+        }
+
+        [Fact]
         public void SclWriteMakesTheDeviceFileBesideTheGivenOne()
         {
             var ied = NewIedWithDesign(SclData("station.scd"));
