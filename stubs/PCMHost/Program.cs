@@ -53,7 +53,7 @@ namespace PCMHost
             }
             catch (TargetInvocationException e)
             {
-                Console.WriteLine("error: " + e.InnerException.Message);
+                Console.WriteLine("error: " + e.InnerException.Message); if (Environment.GetEnvironmentVariable("PCM_TRACE") != null) Console.WriteLine(e.InnerException);
                 return 2;
             }
         }

@@ -32,6 +32,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", caption);
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
             RIOObjectType.Assign(ied);
             return ied;
         }
@@ -157,6 +158,47 @@ namespace PCMHost
             });
             Console.WriteLine(result + ", kept the " + (device ? "device's" : "project's") + " subscriptions: " + string.Join(", ",
                 System.Xml.Linq.XDocument.Load(project).Descendants().Where(e => e.Name.LocalName == "ExtRef").Select(e => (string)e.Attribute("iedName") + "/" + (string)e.Attribute("ldInst") + "/" + (string)e.Attribute("lnClass") + (string)e.Attribute("lnInst") + "." + (string)e.Attribute("doName"))));
+        }
+        /// <summary>
+        /// Answers the message boxes the code shows on this thread (as a user would, with the given button) and prints
+        /// their captions.
+        /// </summary>
+        public static System.Windows.Forms.Timer AnswerMessageBoxes(System.Windows.Forms.DialogResult answer, List<string> captions = null)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    Console.WriteLine("message box: " + box.Text);
+                    captions?.Add(box.Text);
+                    box.DialogResult = answer;
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Command("rio-set-ip", "<device file> <device folder>   031 J9 (xvfb-run -a): IEDIPSetter reads the device's RioConf_Backup.xml, the IP is set to the device's second address")]
+        static void RioSetIp(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            string[] files = Directory.GetFiles(Arg(args, 1, "device folder"));
+            using (var ftp = AttachRioDevice(ied, Arg(args, 0, "device file"), files))
+            using (var second = FtpDeviceServer.Start(ftp.Root, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+            {
+                var dialog = new IEDIPSetter();
+                Console.WriteLine("device at " + ftp.Address + " read: " + dialog.initialize(ied, false));
+                var result = ShowAndDrive(dialog, f =>
+                {
+                    Console.WriteLine("IP in the device's file: " + dialog.ipTextBox.Text + ", new IP: " + second.Address + " (the IED restarts: 50 s)");
+                    dialog.ipTextBox.Text = second.Address;
+                    Find<System.Windows.Forms.Button>(f, "okButton").PerformClick();
+                });
+                Console.WriteLine(result + ", IED IP " + ied.Dso.GetPropertyValue("IP") + ", device's RioConf.xml IP: " + string.Join(", ",
+                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP").Select(e => e.Value)));
+            }
         }
     }
 }

@@ -38,6 +38,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", name);
             ied.Dso.SetPropertyValue("OrderCode", Code);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
             RIOObjectType.Assign(ied);
             return ied;
         }
@@ -135,6 +136,52 @@ namespace RIO.Tests
             }));
             Assert.False(smvDiffers);
             Assert.Equal(new[] { "IED3" }, XDocument.Load(project).Descendants().Where(e => e.Name.LocalName == "ExtRef").Select(e => (string)e.Attribute("iedName")));
+        }
+        /// <summary>Answers the message boxes the code shows on this thread with the given button.</summary>
+        static Timer AnswerMessageBoxes(DialogResult answer)
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) box.DialogResult = answer;
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>The IED's device answering parameters from memory and FTP on this machine over a folder with the given files.</summary>
+        FtpDeviceServer AttachDevice(NavigatorStructureObject ied, params string[] files)
+        {
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = IEDStatus.Ready;
+            var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+            foreach (string file in files) File.Copy(Data(file), Path.Combine(ftp.Root, file), true);
+            ied.Dso.SetPropertyValue("IP", ftp.Address);
+            return ftp;
+        }
+
+        [Fact]
+        public void IpSetterWritesTheNewAddressToTheDeviceAndTheIedFollowsIt()
+        {
+            var ied = NewIed();
+            using (var ftp = AttachDevice(ied, "RioConf_Backup.xml", "IOParams_Backup.xml", "HWCompos.xml"))
+            using (var moved = FtpDeviceServer.Start(ftp.Root, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (AnswerMessageBoxes(DialogResult.OK))
+            {
+                var dialog = new IEDIPSetter();
+                Assert.True(dialog.initialize(ied, false));
+                string shown = null;
+                Assert.Equal(DialogResult.OK, ShowAndDrive(dialog, f =>
+                {
+                    shown = dialog.ipTextBox.Text;
+                    dialog.ipTextBox.Text = moved.Address;
+                    Find<Button>(f, "okButton").PerformClick();
+                }));
+                Assert.Equal("127.0.0.99", shown);
+                Assert.Equal(moved.Address, ied.Dso.GetPropertyValue("IP"));
+                Assert.Contains(XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants(), e => e.Name.LocalName == "P" && e.Value == moved.Address);
+            }
         }
     }
 }
