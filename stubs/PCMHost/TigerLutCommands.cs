@@ -6,6 +6,10 @@ using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.ConnPack;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.Utils;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.Utilities;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering;
 
 namespace PCMHost
@@ -28,6 +32,37 @@ namespace PCMHost
                 if (signals.Count > 0) new DataStorage(ied, DatabaseType.XmlToByte).SaveToDatabase(signals);
                 var loaded = new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase();
                 Console.WriteLine("loaded: " + string.Join(", ", loaded.Events.Select(e => e.Id + "=" + (e.IsVisible ? "Visible" : "Hidden"))));
+            }
+
+            [Command("tiger-lut-hw-restore", "<in|out>:<channel>[=<signal>] ...   010 HWConnectionConfiguration: a module's channel wiring copied, the module replaced, the wiring restored")]
+            static void TigerLutHwRestore(string[] args)
+            {
+                var channels = args.Select(a => a.Split(':', '=')).ToList();
+                if (channels.Count == 0) throw new ArgumentException("missing argument: channels");
+                CdsType moduleType = new CdsType("Module", "MODULE"), functionType = new CdsType("FB", "FB");
+                foreach (var c in channels)
+                {
+                    var direction = c[0] == "in" ? Direction.Input : Direction.Output;
+                    moduleType.Signals.Add(new CdsType(c[1], c[1]) { Direction = direction });
+                    if (c.Length > 2) functionType.Signals.Add(new CdsType(c[2], c[2]) { Direction = direction });
+                }
+                var ied = new CdsIED { Name = "IED" };
+                var block = ied.AddApplication("App").AddTask("Task").AddPOU("POU").AddFunctionBlock("FB1", functionType);
+                var module = ied.AddHardwareModule("X100", 1, moduleType);
+                foreach (var c in channels.Where(c => c.Length > 2))
+                {
+                    IConnectableObject channel = module.GetChannels(Direction.Any).First(x => x.Name == c[1]), signal = block.GetSignals(Direction.Any).First(x => x.Name == c[2]);
+                    if (c[0] == "in") channel.Connect(signal); else signal.Connect(channel);
+                }
+                var copy = HWConnectionConfiguration.Copy(module);
+                foreach (var channel in module.GetChannels(Direction.Any)) channel.DisconnectAll();
+                ied.Housing.RemoveHardwareModule(module);
+                var replacement = ied.Housing.CreateHardwareModule(moduleType);
+                copy.Restore(replacement);
+                Console.WriteLine("copied from " + copy.HWModuleName + ": " + copy.SourceConnections.Count + " input, " + copy.TargetConnections.Count + " output channel(s) wired");
+                foreach (var direction in new[] { Direction.Input, Direction.Output })
+                    foreach (var channel in replacement.GetChannels(direction))
+                        Console.WriteLine("  " + replacement.Name + "." + channel.Name + (direction == Direction.Input ? " -> " : " <- ") + string.Join(", ", channel.GetTargetObjects().Concat(channel.GetSourceObjects()).Select(o => "FB1." + ((ICDSObject)o).Name).DefaultIfEmpty("(none)")));
             }
         }
     }

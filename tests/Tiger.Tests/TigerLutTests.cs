@@ -4,6 +4,10 @@ using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.ConnPack;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.Utils;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.Utilities;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.XhmiEventFiltering;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using PCMHost;
@@ -41,6 +45,30 @@ namespace Tiger.Tests
             ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "b", new Dictionary<string, bool> { { "2", false } });
             Assert.Empty(new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase().Events);
             Assert.Contains(PCMToolMessage.Log, m => m.Message.StartsWith("More than one event filtering configuration"));
+        }
+    
+        [Fact]
+        public void ChannelWiringRestoredOnReplacementModule()
+        {
+            var moduleType = new CdsType("AIM", "AIM");
+            moduleType.Signals.Add(new CdsType("AI1", "AI1") { Direction = Direction.Input });
+            moduleType.Signals.Add(new CdsType("BO1", "BO1") { Direction = Direction.Output });
+            var functionType = new CdsType("FB", "FB");
+            functionType.Signals.Add(new CdsType("I_A", "I_A") { Direction = Direction.Input });
+            functionType.Signals.Add(new CdsType("OPERATE", "OPERATE") { Direction = Direction.Output });
+            var ied = new CdsIED();
+            var block = ied.AddApplication("A").AddTask("T").AddPOU("P").AddFunctionBlock("FB1", functionType);
+            var module = ied.AddHardwareModule("X100", 1, moduleType);
+            module.GetChannels(Direction.Input)[0].Connect(block.GetSignals(Direction.Input)[0]);
+            block.GetSignals(Direction.Output)[0].Connect(module.GetChannels(Direction.Output)[0]);
+
+            var copy = HWConnectionConfiguration.Copy(module);
+            ied.Housing.RemoveHardwareModule(module);
+            var replacement = ied.Housing.CreateHardwareModule(moduleType);
+            copy.Restore(replacement);
+
+            Assert.Equal("I_A", ((ICDSObject)replacement.GetChannels(Direction.Input)[0].GetTargetObjects()[0]).Name);
+            Assert.Equal("OPERATE", ((ICDSObject)replacement.GetChannels(Direction.Output)[0].GetSourceObjects()[0]).Name);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
     {
         public static void Debug(IPCMNavigatorStructureObject nso, string format, params object[] args) { Write(Category.Debug, nso, null, format, args); }
         public static void Debug(IPCMNavigatorStructureObject nso, Exception ex, string format, params object[] args) { Write(Category.Debug, nso, ex, format, args); }
+        public static void Debug(Exception ex, string format, params object[] args) { Write(Category.Debug, null, ex, format, args); }
         public static void Information(IPCMNavigatorStructureObject nso, string format, params object[] args) { Write(Category.Information, nso, null, format, args); }
         public static void Warning(IPCMNavigatorStructureObject nso, string format, params object[] args) { Write(Category.Warning, nso, null, format, args); }
         public static void Warning(IPCMNavigatorStructureObject nso, Exception ex, string format, params object[] args) { Write(Category.Warning, nso, ex, format, args); }
