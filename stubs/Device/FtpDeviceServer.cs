@@ -33,6 +33,7 @@ namespace DRAVEVIO.PCM.Device
                 server.process.ErrorDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("starting FTP server on")) listening.Set(); };
                 server.process.BeginErrorReadLine();
                 server.process.BeginOutputReadLine();
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Dispose();
                 for (int t = 0; t < 100 && !server.process.HasExited; t++)
                 {
                     if (listening.WaitOne(0) && Answers(server.Address)) return server;

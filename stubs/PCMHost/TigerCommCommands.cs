@@ -5,6 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
 using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
@@ -25,7 +28,7 @@ namespace PCMHost
         static NavigatorStructureObject DeviceIed(string deviceFile, string address = "127.0.0.1")
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay));
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
@@ -127,13 +130,62 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("tiger-ftp-mode", "<ied|bay> <Automatic|Explicit|Implicit|None|-> [secure]   set and get the FTP security mode of an object")]
+        [Command("tiger-ftp-mode", "<ied|parent> <Automatic|Explicit|Implicit|None|-> [secure]   set and get the FTP security mode of an object")]
         static void TigerFtpMode(string[] args)
         {
             var ied = NewIed("IED1", "REF615");
-            var nso = Arg(args, 0, "object") == "bay" ? (NavigatorStructureObject)ied.GetParent() : ied;
+            var nso = Arg(args, 0, "object") == "parent" ? (NavigatorStructureObject)ied.GetParent() : ied;
             if (Arg(args, 1, "mode") != "-") FTPMode.SetMode(nso, (FTPSecurityMode)Enum.Parse(typeof(FTPSecurityMode), args[1], true));
             Console.WriteLine("FTP mode: " + FTPMode.GetMode(nso, args.Length > 2 && args[2] == "secure"));
+        }
+
+        [Command("tiger-ied-name", "<device.txt> <device SCL> <name>   IED name setter (xvfb-run -a): read the device SCL, type a name, OK, write back")]
+        static void TigerIedName(string[] args)
+        {
+            string temp = Path.Combine(Path.GetTempPath(), "PCMHost-" + Guid.NewGuid().ToString("N"));
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), DeviceFtpUser, DeviceFtpPassword))
+            {
+                string gz, scl = Path.Combine(temp, "conf.xml");
+                File.Copy(Arg(args, 1, "device SCL"), scl);
+                ConPackUtilities.GZipCompress(scl, out gz);
+                File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
+                var ied = DeviceIed(Arg(args, 0, "device file"), ftp.Address);
+                using (var dialog = new IEDNameSetter())
+                {
+                    Console.WriteLine("device SCL read: " + dialog.Initialize(ied, true));
+                    Console.WriteLine("dialog: " + ShowNameSetter(dialog, Arg(args, 2, "name"), Console.WriteLine));
+                }
+                Console.WriteLine("project name: " + ied.Dso.GetPropertyValue("SCLTechnicalKey"));
+                string back = Path.Combine(temp, "back.xml.gz"), backXml;
+                File.Copy(Path.Combine(ftp.DriveC, "conf.xml.gz"), back);
+                ConPackUtilities.GZipDecompress(back, out backXml);
+                Console.WriteLine("device name: " + XMLHandler.GetXPathNodes(backXml, "/SCL/IED")[0].Attributes["name"].Value);
+            }
+            Directory.Delete(temp, true);
+        }
+
+        /// <summary>Shows the dialog as a user would use it: picks "another name", types the name, presses OK; a
+        /// message box it shows is reported and closed.</summary>
+        public static DialogResult ShowNameSetter(Form dialog, string name, Action<string> message)
+        {
+            var timer = new Timer { Interval = 100 };
+            bool typed = false;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    message("message: " + form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                    form.Close();
+                }
+                if (typed || !dialog.Visible) return;
+                typed = true;
+                ((RadioButton)dialog.Controls["customNameRadio"]).Checked = true;
+                dialog.Controls["customNameBox"].Text = name;
+                dialog.BeginInvoke((Action)(() => ((Button)dialog.Controls["okButton"]).PerformClick()));
+            };
+            timer.Start();
+            try { return dialog.ShowDialog(); }
+            finally { timer.Dispose(); }
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
@@ -25,7 +27,7 @@ namespace Tiger.Tests
         NavigatorStructureObject Ied(string address = "127.0.0.1")
         {
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay));
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XA");
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
@@ -148,6 +150,58 @@ namespace Tiger.Tests
                 Assert.True(comm.RebootDevice(ied, 3));
             // Version XA (order code digit 17 'A'): the reboot is a commit of the setting group edit.
             Assert.Equal(1, device["LD0.LLN0.SGCB.CnfEdit"]);
+        }
+
+        [Fact]
+        public void IedNameSetterRefusesADigitFirstAndWritesTheNewNameToTheDevice()
+        {
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), User, Password))
+            {
+                string gz, scl = Path.Combine(temp, "conf.xml");
+                File.WriteAllText(scl, "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\" version=\"2007\"><Substation name=\"S\"><LNode iedName=\"IED1\"/></Substation>"
+                    + "<Communication><SubNetwork name=\"N\"><ConnectedAP iedName=\"IED1\" apName=\"AP1\"/></SubNetwork></Communication><IED name=\"IED1\"/></SCL>");
+                ConPackUtilities.GZipCompress(scl, out gz);
+                File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
+                var ied = Ied(ftp.Address);
+                ied.Dso.SetPropertyValue("SCLTechnicalKey", "IED1");
+                foreach (var p in new[] { "GNRLLTMS1.IPAddrSNTP1", "GNRLLTMS1.IPAddrSNTP2", "LDEV1.IPAddrGtw", "LDEV1.IPAddr", "LDEV1.IPAddrSubNtw" })
+                    device["LD0." + p + ".setVal"] = "127.0.0.1";
+                var messages = new List<string>();
+                using (var dialog = new IEDNameSetter())
+                {
+                    Assert.True(dialog.Initialize(ied, true));
+                    Assert.Equal(DialogResult.Retry, Show(dialog, "1BAY", messages));
+                    Assert.StartsWith("The name may contain only letters", Assert.Single(messages));
+                    Assert.Equal(DialogResult.OK, Show(dialog, "BAY_7", messages));
+                }
+                Assert.Equal("BAY_7", ied.Dso.GetPropertyValue("SCLTechnicalKey"));
+                string back;
+                ConPackUtilities.GZipDecompress(Path.Combine(ftp.DriveC, "conf.xml.gz"), out back);
+                Assert.Contains("<IED name=\"BAY_7\"", File.ReadAllText(back));
+            }
+        }
+
+        /// <summary>Uses the dialog as a user would: picks "another name", types it, presses OK; message boxes are read and closed.</summary>
+        static DialogResult Show(Form dialog, string name, List<string> messages)
+        {
+            var timer = new Timer { Interval = 100 };
+            bool typed = false;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.Close();
+                }
+                if (typed || !dialog.Visible) return;
+                typed = true;
+                ((RadioButton)dialog.Controls["customNameRadio"]).Checked = true;
+                dialog.Controls["customNameBox"].Text = name;
+                dialog.BeginInvoke((Action)(() => ((Button)dialog.Controls["okButton"]).PerformClick()));
+            };
+            timer.Start();
+            try { return dialog.ShowDialog(); }
+            finally { timer.Dispose(); }
         }
     }
 }

@@ -18,6 +18,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
         public static void Warning(IPCMNavigatorStructureObject nso, string format, params object[] args) { Write(Category.Warning, nso, null, format, args); }
         public static void Warning(IPCMNavigatorStructureObject nso, Exception ex, string format, params object[] args) { Write(Category.Warning, nso, ex, format, args); }
         public static void Error(IPCMNavigatorStructureObject nso, string format, params object[] args) { Write(Category.Error, nso, null, format, args); }
+        public static void Error(string format, params object[] args) { Write(Category.Error, null, null, format, args); }
+        public static void Information(string format, params object[] args) { Write(Category.Information, null, null, format, args); }
         public static void Error(IPCMNavigatorStructureObject nso, Exception ex, string format, params object[] args) { Write(Category.Error, nso, ex, format, args); }
 
         private static void Write(Category category, IPCMNavigatorStructureObject nso, Exception ex, string format, object[] args)

@@ -22,9 +22,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity
 
     /// <summary>
     /// Talks to the IED through the host's communication wrapper: the IED answers when a session can
-    /// be begun, and parameters are read in a session as one read job. File transfer is not here yet.
+    /// be begun, and parameters are read in a session as one read job. File transfer: CommunicationDispatcher.FileTransfer.cs.
     /// </summary>
-    public class CommunicationDispatcher : ICommunicationDispatcher, IICMPClient, IParameterClient
+    public partial class CommunicationDispatcher : ICommunicationDispatcher, IICMPClient, IParameterClient
     {
         private readonly IPCMNavigatorStructureObject m_nso;
         private readonly PCMCommunicationWrapper m_wrapper = new PCMCommunicationWrapper();

@@ -12,6 +12,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces
     {
         IICMPClient ICMPClient { get; }
         IParameterClient ParameterClient { get; }
+        IFileTransferClient FileTransferClient { get; }
+        IFileTransferDescription ReadFileFromIED(IPCMNavigatorStructureObject nso, string localFilePath, out bool oldConfFile);
+        bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath, string remoteFilePath);
+        bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath, bool silentMode);
+        bool RebootIED(IPCMNavigatorStructureObject nso, string caption, bool waitForIed);
     }
 
     public interface IICMPClient
