@@ -48,6 +48,16 @@ namespace Tiger.Tests
         }
     
         [Fact]
+        public void StoredConfigurationIsNotOverriddenByLegacyData()
+        {
+            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            new DataStorage(ied, DatabaseType.XmlToByte).SaveToDatabase(new[] { new EventSignal(new EventType("1"), EventVisibility.Hidden) });
+            ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "old", new Dictionary<string, bool> { { "1", true } });
+            Assert.False(new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase().Events.Single().IsVisible);
+            Assert.Throws<System.InvalidOperationException>(() => new DataStorage(ied, DatabaseType.None).LoadFromDatabase());
+        }
+
+        [Fact]
         public void ChannelWiringRestoredOnReplacementModule()
         {
             var moduleType = new CdsType("AIM", "AIM");

@@ -474,7 +474,7 @@ namespace DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.ViewModel
         {
             get
             {
-                LoadTreeView();
+                if (!IsInitialized) LoadTreeView();
                 return _treeView;
             }
         }
