@@ -1,0 +1,65 @@
+// PCMHost commands for the RIO dispatchers (036–039) the host gets for a RIO600 IED: signal matrix capability, parameter
+// read, common read/write transaction, SCL type data. The IED is a RIO600 object of a project of its own.
+using System;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+using System.Xml;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
+using DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.ObjectTypes.RIO.SMTCapability;
+using DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
+
+namespace PCMHost
+{
+    public static partial class Program
+    {
+        [Command("rio-smt-grids", "<order code>   038 SMTCapabilityRIO: signal matrix grids of the IED version (ACT/RIO_IEDCapability.xml)")]
+        static void RioSmtGrids(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            foreach (IPCMSMTGridSettings grid in new SMTCapabilityRIO().GetSMTGridSettings(ied))
+                Console.WriteLine(grid.GridOrder + " " + grid.GridName + " (" + grid.GridType + ", binary " + grid.BinaryGrid + "): "
+                    + string.Join("+", grid.SourceModuleTypes.Select(t => t.Name)) + " [" + grid.SourceQuantity + "; " + string.Join("|", grid.SourceGooseDataTypes) + "] -> "
+                    + string.Join("+", grid.TargetModuleTypes.Select(t => t.Name)) + " [" + grid.TargetQuantity + "]"
+                    + (grid is IPCMSMTGridSettings_V2 ? ", more GOOSE connections: " + ((IPCMSMTGridSettings_V2)grid).IsGooseGridSupportMoreConnections : ""));
+        }
+    
+        [Command("rio-transaction-read", "<order code>   039 TransactionDispatcherRIO: begin a common read of an IED that is offline (refused, also in debug mode)")]
+        static void RioTransactionRead(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            ied.Kernel.DebugModeEnabled = true;
+            Console.WriteLine("read jobs: " + string.Join(", ", new TransactionDispatcherRIO().BeginReadTransaction(ied)));
+        }
+
+        [Command("rio-parameter-read", "<order code> <parameter> ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped)")]
+        static void RioParameterRead(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            var dispatcher = new ParameterDispatcherRIO(ied);
+            dispatcher.ParameterJobReadyEvent += (status, descriptions) => Console.WriteLine("job " + status + ": " + string.Join(", ", descriptions.Select(d => d.Name + "=" + d.Value)));
+            try { dispatcher.BeginSession(ied); }
+            catch (BeginSessionCancelledException) { Console.WriteLine("session: " + PCMToolMessage.Log.Last().Message); }
+            dispatcher.StartParameterReadJob(args.Skip(1).Select(n => new PCMParameterDescription(n, "")).ToArray(), ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+        }
+
+        [Command("rio-scl-lntype", "<SCL file> <LN type>   037 SCLTypeDataRIO.GetLNTypeSCL: the LN type with the DO, DA and enum types it uses")]
+        static void RioSclLNType(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            var doc = new XmlDocument();
+            doc.Load(Arg(args, 0, "SCL file"));
+            var tempFolders = new List<string>();
+            FileInfo file = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetLNTypeSCL(ied, Arg(args, 1, "LN type"));
+            if (file == null) { Console.WriteLine("no LN type SCL: " + PCMToolMessage.Log.Last().Message); return; }
+            Console.WriteLine(file.Name + ": " + string.Join(", ", XDocument.Load(file.FullName).Descendants().Where(e => e.Parent != null && e.Parent.Name.LocalName == "DataTypeTemplates")
+                .Select(e => e.Name.LocalName + " " + (string)e.Attribute("id"))));
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
+using DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher;
+using DRAVEVIO.PCM.ObjectTypes.RIO.SMTCapability;
+using DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
+using Xunit;
+
+namespace RIO.Tests
+{
+    /// <summary>The RIO dispatchers: SMT capability (038), SCL type data (037), transaction (039), parameters (036).</summary>
+    public class RIODispatcherTests
+    {
+        readonly string temp = Path.Combine(Path.GetTempPath(), "RIODisp_" + Guid.NewGuid().ToString("N"));
+
+        NavigatorStructureObject NewIed(string orderCode)
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            RIOObjectType.Assign(ied);
+            return ied;
+        }
+
+        [Fact]
+        public void SmtGridsAreThoseOfTheIedVersionOrOfTheNearestLowerVersion()
+        {
+            // G: IED 1.8 has its own entry (two grids); E: IED 1.6 falls back to the 1.5 entry.
+            List<IPCMSMTGridSettings> grids = new SMTCapabilityRIO().GetSMTGridSettings(NewIed("---AA-LAGBA-CA-------------------------"));
+            Assert.Equal(new[] { 10, 20 }, grids.Select(g => g.GridOrder));
+            Assert.Equal(new[] { typeof(IGooseReceiveLogicalDevice) }, grids[1].SourceModuleTypes);
+            Assert.Equal(Quantity.Many | Quantity.One, grids[0].SourceQuantity);
+            Assert.Single(new SMTCapabilityRIO().GetSMTGridSettings(NewIed("---AA-LAEBA-CA-------------------------")));
+        }
+
+        [Fact]
+        public void LnTypeSclHoldsTheLnTypeWithTheTypesItUses()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid"));
+            var tempFolders = new List<string>();
+            var typeData = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc);
+            FileInfo file = typeData.GetLNTypeSCL(ied, "GGIO_T");
+            Assert.Equal(new[] { "LNodeType GGIO_T", "DOType SPS_T" }, XDocument.Load(file.FullName).Descendants()
+                .Where(e => e.Parent != null && e.Parent.Name.LocalName == "DataTypeTemplates").Select(e => e.Name.LocalName + " " + (string)e.Attribute("id")));
+            Assert.Null(typeData.GetLNTypeSCL(ied, "MMXU_T"));
+        }
+
+        [Fact]
+        public void ReadOfAnOfflineIedIsRefusedAlsoInDebugMode()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            ied.Kernel.DebugModeEnabled = true;
+            var e = Assert.Throws<CommonReadWriteException>(() => new TransactionDispatcherRIO().BeginReadTransaction(ied));
+            Assert.Equal(CommonReadWriteException.ExceptionSeverity.Transaction, e.Severity);
+        }
+
+        [Fact]
+        public void ParameterReadOfAnOfflineIedStops()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            var dispatcher = new ParameterDispatcherRIO(ied);
+            ParameterJobStatus? status = null;
+            dispatcher.ParameterJobReadyEvent += (s, d) => status = s;
+            Assert.Throws<BeginSessionCancelledException>(() => dispatcher.BeginSession(ied));
+            dispatcher.StartParameterReadJob(new[] { new PCMParameterDescription("General.IEDName", "") }, ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+            Assert.Equal(ParameterJobStatus.Stopped, status);
+        }
+    }
+}
