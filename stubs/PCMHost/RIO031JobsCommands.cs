@@ -200,5 +200,25 @@ namespace PCMHost
                     System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP").Select(e => e.Value)));
             }
         }
+        [Command("rio-rename", "<device file> <device folder> <new name>   031 J8 (xvfb-run -a): IEDNameSetter reads the device's name, a custom name is written to the device")]
+        static void RioRename(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            using (var ftp = AttachRioDevice(ied, Arg(args, 0, "device file"), Directory.GetFiles(Arg(args, 1, "device folder"))))
+            using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+            {
+                var dialog = new IEDNameSetter();
+                Console.WriteLine("device at " + ftp.Address + " read: " + dialog.Initialize(ied, false));
+                var result = ShowAndDrive(dialog, f =>
+                {
+                    Console.WriteLine("name on the device: " + Find<System.Windows.Forms.TextBox>(f, "currentNameBox").Text + ", in the project: " + Find<System.Windows.Forms.TextBox>(f, "pcmNameBox").Text + " (the IED restarts: 30 s)");
+                    Find<System.Windows.Forms.RadioButton>(f, "customNameRadio").Checked = true;
+                    Find<System.Windows.Forms.TextBox>(f, "customNameBox").Text = Arg(args, 2, "new name");
+                    Find<System.Windows.Forms.Button>(f, "okButton").PerformClick();
+                });
+                Console.WriteLine(result + ", IED name " + ied.Dso.GetPropertyValue("SCLTechnicalKey") + ", device's RioConf.xml: " + string.Join(", ",
+                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "IED" || e.Name.LocalName == "ConnectedAP").Select(e => (string)e.Attribute("name") ?? (string)e.Attribute("iedName"))));
+            }
+        }
     }
 }

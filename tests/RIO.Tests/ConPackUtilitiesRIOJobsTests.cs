@@ -183,5 +183,27 @@ namespace RIO.Tests
                 Assert.Contains(XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants(), e => e.Name.LocalName == "P" && e.Value == moved.Address);
             }
         }
+        [Fact]
+        public void NameSetterWritesACustomNameToTheDeviceAndTheProject()
+        {
+            var ied = NewIed();
+            using (var ftp = AttachDevice(ied, "RioConf_Backup.xml", "IOParams_Backup.xml", "HWCompos.xml"))
+            using (AnswerMessageBoxes(DialogResult.OK))
+            {
+                var dialog = new IEDNameSetter();
+                Assert.True(dialog.Initialize(ied, false));
+                string current = null;
+                Assert.Equal(DialogResult.OK, ShowAndDrive(dialog, f =>
+                {
+                    current = Find<TextBox>(f, "currentNameBox").Text;
+                    Find<RadioButton>(f, "customNameRadio").Checked = true;
+                    Find<TextBox>(f, "customNameBox").Text = "RIO7";
+                    Find<Button>(f, "okButton").PerformClick();
+                }));
+                Assert.Equal("RIO1", current);
+                Assert.Equal("RIO7", ied.Dso.GetPropertyValue("SCLTechnicalKey"));
+                Assert.Contains(XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants(), e => e.Name.LocalName == "ConnectedAP" && (string)e.Attribute("iedName") == "RIO7");
+            }
+        }
     }
 }
