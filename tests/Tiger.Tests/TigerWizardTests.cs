@@ -1,8 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows.Forms;
+using DRAVEVIO.FI.ConfigurationWizardTiger.Retrofit;
 using DRAVEVIO.FI.Tiger.UpdateTool;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.Model;
+using PCMHost;
 using Xunit;
 
 namespace Tiger.Tests
@@ -30,6 +35,29 @@ namespace Tiger.Tests
                     .Where(a => a.AddressFamily == AddressFamily.InterNetwork).Select(a => a.ToString()).LastOrDefault();
                 Assert.Equal(expected, view.IPv4Address);
             }
+        }
+
+        [Fact]
+        public void OrderCodeRulesOfThePackageMatchExactlyOrByMask()
+        {
+            var handlers = RuleHandlerFactory.FetchRuleHandlers(TigerProject.NewIed("HBFAAAAANBE1BAN1XG")).Cast<RuleHandler>().ToList();
+            Assert.Equal(4, handlers.Count);
+            var selected = new Dictionary<string, string> { { "FunctionalApps", "B" }, { "Aios", "A" }, { "Bios", "AB" }, { "FrontPanels", "1" }, { "Options_2", "" } };
+            string[] invalid;
+            Assert.True(handlers[0].Check(selected, out invalid));   // B##AB# with one '#' empty
+            selected["Options_2"] = "NN";
+            Assert.False(handlers[0].Check(selected, out invalid));
+            Assert.Equal(new[] { "FunctionalApps", "Aios", "Bios", "FrontPanels", "Options_2" }, invalid);
+        }
+
+        [Fact]
+        public void ReplacementIdComesFromTheNewestDefinitionUpToTheIedAndConnPack61()
+        {
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XG");
+            var id = new Guid("3f2504e0-4f89-11d3-9a0c-0305e82c3301");
+            var dispatcher = new PreConfigurationDispatcher_v2(ied);
+            Assert.Equal(new Guid("9a1b2c3d-0000-4000-8000-000000000060"), dispatcher.GetReplacementId(ied, id, "HBFAAAAANBE1BAN1XG"));
+            Assert.Equal(id, dispatcher.GetReplacementId(ied, id, "HBFAAAAANBE1BAN1XA"));
         }
     }
 }

@@ -3,16 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.ConnPackInterfaces.Services;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Advanced;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.Common;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConnectionDispatcher;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConnectionDispatcher.DataDefinition;
 using DRAVEVIO.PCM.ConnPackInterfaces.Services.v2;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
-using DRAVEVIO.PCM.ConnPackInterfaces.Model;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 namespace DRAVEVIO.FI.ConfigurationWizardTiger.Retrofit
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DRAVEVIO.PCM;
+using PCMInterfaces = DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 

@@ -1,7 +1,7 @@
 using DRAVEVIO.FI.ConfigurationWizardTiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
+using static DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
 using DRAVEVIO.PCM.PCMInterfaces;
 using System.Collections.Generic;
 

@@ -4,10 +4,8 @@ using System.Windows.Controls;
 using WinForms = System.Windows.Forms;
 using DRAVEVIO.FI.ConfigurationWizardTiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.Common;
 using System.Windows;
 using System.Windows.Media;
-using DotNetMagic;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.View
 {

@@ -1,5 +1,4 @@
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Utils;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel
 {
