@@ -52,6 +52,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// <summary>Set while a configuration migration (ICM) removes the GOOSE connections of an IED.</summary>
         public static bool RemoveGooseDuringICM;
 
+        /// <summary>Set while a configuration migration (ICM) of an IED runs.</summary>
+        public static bool ICMInProgress;
+
         /// <summary>Order code version letter last read from an order code (see GetOrderCodeVersion).</summary>
         public static string OrderCodeVersion = "";
 

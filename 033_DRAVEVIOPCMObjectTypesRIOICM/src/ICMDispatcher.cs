@@ -1321,7 +1321,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                 ConPackUtilitiesRIO conPackUtilities = new ConPackUtilitiesRIO();
                 List<string> lnsBeforeICM = new List<string>();
                 List<string> fdsBeforeICM = new List<string>();
-                conPackUtilities.UpdateHWModulesAfterICM(nso, ref lnsBeforeICM, ref fdsBeforeICM);
+                conPackUtilities.UpdateHWModulesAfterICM(nso, out lnsBeforeICM, out fdsBeforeICM);
 
                 // Calling Store() to save changes made in UpdateHWModulesAfterICM().
                 IPCMConfigurationDataServer cds = null;

@@ -346,7 +346,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                 // If the property is absent, TryGetPropertyValue sets conProp through the out
                 // parameter, so the dictionary assigned on the line above is not relied on. The
                 // null check covers that case.
-                nso.TryGetPropertyValue("GooseConnectionBeforeICM", out conProp);
+                nso.TryGetPropertyValue("GooseConnectionBeforeICM", ref conProp);
 
                 if (conProp != null)
                     ReCreateGooseConnections(nso, (Dictionary<string, List<string>>)conProp, cds);
@@ -356,12 +356,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                 Object classNameObj = 0;
                 // Mapping the IRF signal happens only when both the module number and the channel
                 // number are stored and both are greater than zero.
-                if (nso.TryGetPropertyValue(irfModuleProperty, out classNameObj))
+                if (nso.TryGetPropertyValue(irfModuleProperty, ref classNameObj))
                 {
                     if (classNameObj !=null && Convert.ToInt32(classNameObj) > 0)
                     {
                         Object irfIedRefObj = 0;
-                    if (nso.TryGetPropertyValue(irfChannelNoProperty, out irfIedRefObj))
+                    if (nso.TryGetPropertyValue(irfChannelNoProperty, ref irfIedRefObj))
                     {
                         if (irfIedRefObj !=null && Convert.ToInt32(irfIedRefObj) > 0)
                         {
@@ -400,7 +400,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
             {
                 string strReplacePDOM = "LAG";
                 object ObjModuleOrdercode = new Dictionary<int, string>();
-                if (nso.TryGetPropertyValue("moduleOrderCodes", out ObjModuleOrdercode))
+                if (nso.TryGetPropertyValue("moduleOrderCodes", ref ObjModuleOrdercode))
                 {
                     string strFPCode = string.Empty;
                     int intPKeyNumber = -1;

@@ -29,7 +29,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils
         /// has no text.
         /// </summary>
         public static readonly string[] Scl61850EditionDescriptions = new string[] { "Ed 1", "Ed 2" };
-        public enum Of { PCM, IED, Pcmt = PCM, Device = IED }
+        public enum Of { PCM, IED, Pcmt = PCM, Device = IED, Target = PCM }
 
         /// <summary>
         /// Function to find the Scl edition from the device over the network, if the device is online

@@ -1,4 +1,5 @@
-// Stand-in for the options of the host's SCL import, and its progress event (DRAVEVIO.PCM.SCLHandlerCommon).
+// Stand-in for the options of the host's SCL import and export, and the import's progress event
+// (DRAVEVIO.PCM.SCLHandlerCommon).
 using System;
 
 namespace DRAVEVIO.PCM.SCLHandlerCommon
@@ -9,6 +10,14 @@ namespace DRAVEVIO.PCM.SCLHandlerCommon
         {
             ImportType = importType; TechKeyDesignation = techKeyDesignation; ObjectTypeHandling = objectTypeHandling;
         }
+        public SCLImportOptions(enumImportType importType, enumTechKeyDesignation techKeyDesignation, enumObjectTypeHandling objectTypeHandling,
+            string accessPoint, bool keepExisting, bool showDialog) : this(importType, techKeyDesignation, objectTypeHandling)
+        {
+            AccessPoint = accessPoint; KeepExisting = keepExisting; ShowDialog = showDialog;
+        }
+        public string AccessPoint { get; }
+        public bool KeepExisting { get; }
+        public bool ShowDialog { get; }
         public enumImportType ImportType { get; }
         public enumTechKeyDesignation TechKeyDesignation { get; }
         public enumObjectTypeHandling ObjectTypeHandling { get; }
@@ -19,8 +28,23 @@ namespace DRAVEVIO.PCM.SCLHandlerCommon
         public int CurrentStep { get; }
         public int MaxSteps { get; }
     }
-    public enum enumImportType { Mixed }
+    public class SCLExportOptions
+    {
+        public SCLExportOptions(SCLObjectNaming naming, bool exportPrivates, bool exportHistory, bool exportCommunication, bool exportDataTypeTemplates, SCLVersion Edition_2_Support)
+        {
+            Naming = naming; ExportPrivates = exportPrivates; ExportHistory = exportHistory; ExportCommunication = exportCommunication;
+            ExportDataTypeTemplates = exportDataTypeTemplates; Version = Edition_2_Support;
+        }
+        public SCLObjectNaming Naming { get; }
+        public bool ExportPrivates { get; }
+        public bool ExportHistory { get; }
+        public bool ExportCommunication { get; }
+        public bool ExportDataTypeTemplates { get; }
+        public SCLVersion Version { get; }
+    }
+    public enum SCLObjectNaming { TechnicalKey, BusinessOriented }
+    public enum enumImportType { Mixed, Update, Partial }
     public enum SCLVersion { v2003, v2006, Edition1, Edition2 }
-    public enum enumTechKeyDesignation { OnlyInTimeIndex }
-    public enum enumObjectTypeHandling { UseCatalogIfPresent }
+    public enum enumTechKeyDesignation { OnlyInTimeIndex, UseSCLNames, Host }
+    public enum enumObjectTypeHandling { UseCatalogIfPresent, DontImportUnknown, ProceedWithoutErrors }
 }

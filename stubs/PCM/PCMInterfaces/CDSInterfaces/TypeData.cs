@@ -138,7 +138,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         Output = 2, OUTPUT = 2, Out = 2, OUT = 2, outgoing = 2, Outputs = 2, SOURCE = 2, Source = 2,
         InputOutput = 3, Any = 3, External = 4,
         DIRECTION_INPUT = 1, DIR_INPUT = 1, Destination = 1, DIRECTION_OUTPUT = 2, DIR_OUTPUT = 2,
-        Input_output = 3, DIR_INPUT_AND_OUTPUT = 3, DIR_IN = 1
+        Input_output = 3, DIR_INPUT_AND_OUTPUT = 3, DIR_IN = 1, BOTH = 3, Internal = 8, INTERNAL = 8, Unknown = 0
     }
 
     /// <summary>Signal directions as numbers.</summary>
