@@ -220,5 +220,44 @@ namespace PCMHost
                     System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "IED" || e.Name.LocalName == "ConnectedAP").Select(e => (string)e.Attribute("name") ?? (string)e.Attribute("iedName"))));
             }
         }
+        /// <summary>
+        /// The IED's configuration data with a GOOSE receiving block (GOOSERCV_BIN1, external input IN) and its housing,
+        /// and the SCL data server's GOOSE receive model of the SCL file, each received attribute connected to the block
+        /// signal its ExtRef's intAddr names, as the host joins them.
+        /// </summary>
+        public static CdsFunctionBlock AddGooseReceiver(NavigatorStructureObject ied, string sclFile)
+        {
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            model.HousingObject = new CdsHousing { Name = "RIO600" };
+            var type = new CdsType("GOOSERCV_BIN", "GOOSERCV_BIN");
+            type.Signals.Add(new CdsType("IN", "IN") { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External });
+            CdsFunctionBlock block = model.AddApplication("RIO600").AddTask("RIO600 task").AddPOU("RIO600 POU").AddFunctionBlock("GOOSERCV_BIN1", type);
+            var sds = new SCLDataServer();
+            ied.Kernel.AddServiceTool("SCLDataServer", sds);
+            sds.Load(ied, sclFile, ied.Caption);
+            foreach (var da in sds.GetGooseReceiveIEDs(ied.Dso, null).SelectMany(i => i.LogicalDevices).SelectMany(l => l.LogicalNodes).SelectMany(l => l.DataObjects).SelectMany(d => d.DataAttributes))
+                foreach (var signal in block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External))
+                    if (da.ExtRefs.Any(r => r.InternalAddress == block.Name + "." + signal.Name)) da.Connect(signal);
+            return block;
+        }
+
+        [Command("rio-goose", "<project file> <device file>   031 J6: GOOSE subscriptions read, taken over from the device file, removed from and added back to the configuration data")]
+        static void RioGoose(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            string project = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "project file")));
+            Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
+            File.Copy(args[0], project);
+            var utils = new ConPackUtilitiesRIO();
+            Console.WriteLine("project subscriptions: " + string.Join(" ", utils.ReadGooseConnections(ied, project)));
+            Console.WriteLine("taken from the device file: " + utils.UpdateGooseConnections(ied, Path.GetFullPath(Arg(args, 1, "device file")), project));
+            Console.WriteLine("project subscriptions: " + string.Join(" ", utils.ReadGooseConnections(ied, project)));
+            CdsFunctionBlock block = AddGooseReceiver(ied, project);
+            var removed = utils.RemoveGOOSEConnections(ied);
+            Console.WriteLine("removed: " + string.Join(", ", removed.Select(r => r.Key + " -> " + string.Join(" ", r.Value))) + "; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
+            utils.AddGOOSEConnections(ied, removed);
+            Console.WriteLine("added back; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
+        }
     }
 }

@@ -13,6 +13,8 @@ using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using Xunit;
 
@@ -204,6 +206,35 @@ namespace RIO.Tests
                 Assert.Equal("RIO7", ied.Dso.GetPropertyValue("SCLTechnicalKey"));
                 Assert.Contains(XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants(), e => e.Name.LocalName == "ConnectedAP" && (string)e.Attribute("iedName") == "RIO7");
             }
+        }
+        [Fact]
+        public void GooseSubscriptionsAreTakenFromTheDeviceFileAndSurviveARemoveAndAdd()
+        {
+            var ied = NewIed();
+            Directory.CreateDirectory(temp);
+            string project = Path.Combine(temp, "project.cid");
+            File.Copy(Data("project.cid"), project);
+            var utils = new ConPackUtilitiesRIO();
+            Assert.True(utils.UpdateGooseConnections(ied, Data("device.cid"), project));
+            Assert.Contains("iedName=\"IED3\"", utils.ReadGooseConnections(ied, project).Single());
+
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            model.HousingObject = new CdsHousing();
+            var type = new CdsType("GOOSERCV_BIN", "GOOSERCV_BIN");
+            type.Signals.Add(new CdsType("IN", "IN") { Direction = Direction.External });
+            ISignal input = model.AddApplication("RIO600").AddTask("T").AddPOU("P").AddFunctionBlock("GOOSERCV_BIN1", type).GetSignals(Direction.External).Single();
+            var sds = new SCLDataServer();
+            ied.Kernel.AddServiceTool("SCLDataServer", sds);
+            sds.Load(ied, project, "RIO1");
+            var attribute = sds.GetGooseReceiveIEDs(ied.Dso, null).Single().LogicalDevices.Single().LogicalNodes.Single().DataObjects.Single().DataAttributes.Single();
+            attribute.Connect(input);
+
+            var removed = utils.RemoveGOOSEConnections(ied);
+            Assert.Equal(new[] { "GOOSERCV_BIN_1" }, removed["IED3_LD0.GGIO2.Ind1.stVal"]);
+            Assert.False(input.IsConnected());
+            utils.AddGOOSEConnections(ied, removed);
+            Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
     }
 }
