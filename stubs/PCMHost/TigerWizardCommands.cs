@@ -1,9 +1,12 @@
 // PCMHost commands for the Tiger configuration wizard (005) and the Tiger update tool (014).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using DRAVEVIO.FI.ConfigurationWizardTiger.Retrofit;
+using DRAVEVIO.FI.ConfigurationWizardTiger.WPF.ViewModel.License;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
 using DRAVEVIO.FI.Tiger.UpdateTool;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.Model;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
@@ -50,6 +53,38 @@ namespace PCMHost
             var ied = NewTigerIed(Arg(args, 0, "order code"), SclEdition.Scl61850Editions.Edition2);
             var dispatcher = new PreConfigurationDispatcher_v2(ied);
             Console.WriteLine(dispatcher.GetReplacementId(ied, new Guid(Arg(args, 1, "hardware type id")), args[0]));
+        }
+
+        [Command("tiger-license-rules", "<order code> <group>:<position>:<option>,... ... [<group>.<option>><group>.<option>=invalid|valid|hidden|visible ...]   005 LicenseViewModelHandler: options chosen by the order code, rules (of the first option, when the second is chosen) applied group by group")]
+        static void TigerLicenseRules(string[] args)
+        {
+            TigerWizardLicense.Run(args);
+        }
+    }
+
+    // The licence command's lambdas name package types; kept out of Program, whose closures load before the
+    // package assembly can be resolved.
+    static class TigerWizardLicense
+    {
+        public static void Run(string[] args)
+        {
+            var options = new Dictionary<string, LicenseOption>();
+            var groups = args.Skip(1).Where(a => a.Count(c => c == ':') == 2).Select(a => a.Split(':')).Select(g => new LicenseGroup(g[0], int.Parse(g[1]),
+                g[2].Split(',').Select(o => options[g[0] + "." + o] = new LicenseOption(o)).ToList())).ToList();
+            foreach (var rule in args.Skip(1).Where(a => a.Contains(">")).Select(a => a.Split('>', '=', '.')))
+            {
+                var rules = rule[4] == "hidden" || rule[4] == "visible" ? options[rule[0] + "." + rule[1]].VisibilityOptions : options[rule[0] + "." + rule[1]].ValidityOptions;
+                if (!rules.ContainsKey(rule[2])) rules[rule[2]] = new Dictionary<string, bool>();
+                rules[rule[2]][rule[3]] = rule[4] == "valid" || rule[4] == "visible";
+            }
+            var model = new LicenseModel(groups);
+            var viewModel = new LicenseViewModel(model);
+            var handler = new LicenseViewModelHandler(viewModel);
+            handler.UpdateSelection(model, args[0]);
+            foreach (var group in viewModel.Get()) { handler.UpdateValidity(group); handler.UpdateVisibility(group); }
+            foreach (var group in viewModel.Get())
+                Console.WriteLine(group.LicenseGroup.Id + ": selected " + string.Join(",", group.GetSelectedOptions().Select(o => o.Id)) + (group.IsValid ? ", valid; " : ", invalid; ")
+                    + string.Join(" ", group.Options.Select(o => o.Id + (o.IsValid ? "" : "(invalid)") + (o.IsVisible ? "" : "(hidden)"))));
         }
     }
 }

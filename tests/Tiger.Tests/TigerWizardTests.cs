@@ -5,7 +5,9 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using DRAVEVIO.FI.ConfigurationWizardTiger.Retrofit;
+using DRAVEVIO.FI.ConfigurationWizardTiger.WPF.ViewModel.License;
 using DRAVEVIO.FI.Tiger.UpdateTool;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.Model;
 using PCMHost;
 using Xunit;
@@ -58,6 +60,28 @@ namespace Tiger.Tests
             var dispatcher = new PreConfigurationDispatcher_v2(ied);
             Assert.Equal(new Guid("9a1b2c3d-0000-4000-8000-000000000060"), dispatcher.GetReplacementId(ied, id, "HBFAAAAANBE1BAN1XG"));
             Assert.Equal(id, dispatcher.GetReplacementId(ied, id, "HBFAAAAANBE1BAN1XA"));
+        }
+
+        [Fact]
+        public void LicenseRulesOfTheChosenOptionMarkAndHideOptionsOfOtherGroups()
+        {
+            var appB = new LicenseOption("B");
+            appB.ValidityOptions["Io"] = new Dictionary<string, bool> { { "A", false } };
+            var ioB = new LicenseOption("B");
+            ioB.VisibilityOptions["App"] = new Dictionary<string, bool> { { "B", false } };
+            var model = new LicenseModel(new[] { new LicenseGroup("App", 0, new[] { new LicenseOption("A"), appB }), new LicenseGroup("Io", 1, new[] { new LicenseOption("A"), ioB }) });
+            var viewModel = new LicenseViewModel(model);
+            var handler = new LicenseViewModelHandler(viewModel);
+            handler.UpdateSelection(model, "BB");
+            var app = viewModel.Get().First();
+            var io = viewModel.Get().Last();
+            Assert.Equal("B", io.GetSelectedOptions().Single().Id);
+            handler.UpdateVisibility(app);   // Io.B hidden once App.B is chosen: the first visible option takes its place
+            Assert.False(io.Options[1].IsVisible);
+            Assert.Equal("A", io.GetSelectedOptions().Single().Id);
+            handler.UpdateValidity(app);     // App.B makes Io.A invalid
+            Assert.False(io.Options[0].IsValid);
+            Assert.False(io.IsValid);
         }
     }
 }

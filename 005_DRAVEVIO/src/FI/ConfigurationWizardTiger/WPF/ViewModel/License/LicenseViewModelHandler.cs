@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.FI.ConfigurationWizardTiger.WPF.ViewModel.Interfaces;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger.WPF.ViewModel.License
