@@ -524,9 +524,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS {
 								fbType_v1.Visibility = PCMDataVisibility.None;
 
 							//Rename the Serial Ports item in the structure tree
-							if (isAnsi && fbType.InternalTypeName == "LD0.XGGIO90" && fbType.StructurePath.StartsWith("STD_Configuration")) {
-								fbType.Visibility = PCMDataVisibility.SubstitutedData;
-								fbType.Name = resManager.GetString("SERIAL_PORTS") ?? "Serial Ports";
+							if (isAnsi && fbType_v1.InternalTypeName == "LD0.XGGIO90" && fbType_v1.StructurePath.StartsWith("STD_Configuration")) {
+								fbType_v1.Visibility = PCMDataVisibility.SubstitutedData;
+								fbType_v1.Name = resManager.GetString("SERIAL_PORTS") ?? "Serial Ports";
 							}
 							if (!funcBlocks.ContainsKey(fbType_v1.TypeObjectId.ToString())) {
 								if (!funcList.Contains(FunctionName)) {

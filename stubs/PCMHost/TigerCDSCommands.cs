@@ -29,14 +29,15 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("tiger-cds-typedata", "<AD file>   003 CDS type data: function block types with signals, hardware modules, display/housing/node types of the IED")]
+        [Command("tiger-cds-typedata", "<AD file> [PCM frame version]   003 CDS type data: function block types with signals, hardware modules, display/housing/node types of the IED")]
         static void TigerCdsTypeData(string[] args)
         {
             var ied = NewTigerIedWithDesign(Arg(args, 0, "AD file"));
+            if (args.Length > 1) ied.Kernel.PCMFrameVersion = new Version(args[1]);
             IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
             typeData.InitializeTypeData(ied);
             foreach (IFunctionBlockType fb in typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().OrderBy(f => f.InternalTypeName))
-                Console.WriteLine(fb.InternalTypeName + " (" + fb.Name + ", " + fb.CategoryName + ", " + fb.LogicType + "): in "
+                Console.WriteLine(fb.InternalTypeName + " (" + fb.GetType().Name + " " + fb.Name + ", " + fb.CategoryName + ", " + fb.LogicType + (fb.IsSystemFunction ? ", system" : "") + "): in "
                     + string.Join(",", fb.GetSignalTypeDescriptors(Direction.Input).Select(s => s.Name)) + "; out "
                     + string.Join(",", fb.GetSignalTypeDescriptors(Direction.Output).Select(s => s.Name)));
             Console.WriteLine("hardware modules " + typeData.HardwareModuleTypes.Count + ", displays " + typeData.DisplayTypes.Count

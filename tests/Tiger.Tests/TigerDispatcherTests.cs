@@ -97,12 +97,27 @@ namespace Tiger.Tests
             IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
             Assert.True(typeData.InitializeTypeData(ied));
             var blocks = typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().ToDictionary(f => f.InternalTypeName);
-            Assert.Equal(new[] { "AND", "LD0.PHLPTOC1" }, blocks.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "AND", "LD0.LEDGGIO1", "LD0.PHLPTOC1" }, blocks.Keys.OrderBy(k => k));
+            Assert.True(blocks["LD0.LEDGGIO1"].IsSystemFunction);
             Assert.Equal("Protection", blocks["LD0.PHLPTOC1"].CategoryName);
             Assert.Equal(new[] { "OPERATE", "START" }, blocks["LD0.PHLPTOC1"].GetSignalTypeDescriptors(Direction.Output).Select(s => s.Name));
             Assert.Equal(LogicType.AND, blocks["AND"].LogicType);
             // the function's guid comes from the package's TempGuidStorage.xml
             Assert.Equal(new Guid("0c3a1f6e-7d59-4a5b-9c1e-2f6b8d4e1a01"), typeData.FunctionTypeEnums.GetObjectId(typeData.FunctionTypeEnums.GetIndex("PHLPTOC")));
+        }
+
+        [Fact]
+        public void SystemFunctionsAreBuiltForAnAnsiIedOnAnOldFrame()
+        {
+            // PCM frame 2.1 gets the first function block type version; the ANSI IED's system
+            // function was lost when the v1 branch read the (unset) v2 type
+            var ied = NewIedWithDesign(Data("tiger_ad.xml"));
+            ied.Kernel.PCMFrameVersion = new Version(2, 1);
+            IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
+            typeData.InitializeTypeData(ied);
+            var system = typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().Single(f => f.IsSystemFunction);
+            Assert.Equal("LD0.LEDGGIO1", system.InternalTypeName);
+            Assert.IsNotType<DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.FunctionBlockType_v2>(system);
         }
 
         [Fact]
