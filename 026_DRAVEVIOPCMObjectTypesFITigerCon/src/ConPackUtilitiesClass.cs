@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -485,6 +486,38 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             }
 
             return (List<OrderCodeVersionInfo>)dummy;
+        }
+
+        /// <summary>
+        /// The order version letters of the IED type's newest revision whose platform version is not above that of
+        /// maxOrderVersion (the last before edition 2); maxOrderVersion itself when the table has none.
+        /// </summary>
+        public static string GetPreEd2IEDVersion(IPCMNavigatorStructureObject nso, string maxOrderVersion)
+        {
+            List<OrderCodeVersionInfo> versions = GetOrderCodeVersionsInfoTable(nso) ?? new List<OrderCodeVersionInfo>();
+            bool isAnsi = ((IPropertyDescriptorBroker)GetParentIEDNso(nso).PCMObjectType).GetDescriptor().IsAnsi();
+            Version max = OrderCodeVersionInfo.GetPlatformIEDVersion(maxOrderVersion, isAnsi);
+            OrderCodeVersionInfo newest = versions.Where(v => OrderCodeVersionInfo.GetPlatformIEDVersion(v.OrderCode_Version, isAnsi) <= max)
+                .OrderBy(v => OrderCodeVersionInfo.GetPlatformIEDVersion(v.OrderCode_Version, isAnsi)).LastOrDefault();
+            return newest != null ? newest.OrderCode_Version : maxOrderVersion;
+        }
+
+        /// <summary>
+        /// True when the SCL file's header was not written by a connectivity package (toolID without "ConnPack_"),
+        /// i.e. the IED still has its factory configuration; a missing file or header is logged and gives false.
+        /// </summary>
+        public static bool CheckForInitialCrwWriteNeeded(string sclFileName)
+        {
+            try
+            {
+                XmlNodeList header = XMLHandler.GetXPathNodes(sclFileName, "/SCL/Header");
+                return !header[0].Attributes["toolID"].Value.Contains("ConnPack_");
+            }
+            catch (Exception exc)
+            {
+                new PCMToolMessage(String.Format("CheckForInitialCrwWriteNeeded : {0}", exc.Message), Category.Error);
+            }
+            return false;
         }
 
         #endregion Order code

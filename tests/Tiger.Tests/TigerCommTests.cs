@@ -9,6 +9,8 @@ using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -178,6 +180,46 @@ namespace Tiger.Tests
                 string back;
                 ConPackUtilities.GZipDecompress(Path.Combine(ftp.DriveC, "conf.xml.gz"), out back);
                 Assert.Contains("<IED name=\"BAY_7\"", File.ReadAllText(back));
+            }
+        }
+
+        [Fact]
+        public void WizardOrderCodeReadIsRefusedByTheLicenceCheck()
+        {
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), User, Password))
+            {
+                string gz, scl = Path.Combine(temp, "conf.xml");
+                File.WriteAllText(scl, "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\" version=\"2007\"><Communication><SubNetwork name=\"N\"><ConnectedAP iedName=\"IED1\"/></SubNetwork></Communication></SCL>");
+                ConPackUtilities.GZipCompress(scl, out gz);
+                File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
+                var ied = Ied(ftp.Address);
+                ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
+                ied.Kernel.AddServiceTool("UMS", new UserManagement());
+                ied.Dso.SetPropertyValue("IEDType", "REF615R");
+                ied.Dso.SetPropertyValue("SCLTechnicalKey", "");
+                device["LD0.LDEV1.OrdrNum.stVal"] = "HBFHAEAGNBA1BNN11G";
+                device["LD0.LPHD1.PhyNam.swRev"] = "6.1.0";
+                device["LD0.LINF1.DevRev.setVal"] = "6.1";
+                var reader = new OrderCodeReadHelper();
+                reader.InitializeReader(ied);
+                var messages = new List<string>();
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                        box.BeginInvoke((Action)box.Close);
+                    }
+                };
+                timer.Start();
+                Assert.True(reader.ReadOrderCode());   // the device name is taken into the project
+                timer.Dispose();
+                Assert.Equal("IED1", ied.Dso.GetPropertyValue("SCLTechnicalKey"));
+                // No licence data stands in, so the code read is not valid: the wizard's message names it and no order code is kept.
+                Assert.Equal("The order code HBFHAEAGNBA1BNN11G read from the REF615R is not valid.", Assert.Single(messages));
+                Assert.Equal("", reader.OrderCode);
+                Assert.Equal("", ied.Dso.GetPropertyValue("OrderCode"));
             }
         }
 

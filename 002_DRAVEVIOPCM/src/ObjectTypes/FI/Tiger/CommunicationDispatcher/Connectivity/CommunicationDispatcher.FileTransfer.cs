@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
+using System.Xml.Linq;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity.FTP;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
@@ -76,6 +78,69 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity
                 helper.OnUpdateEvent += (sender, e) => Report(FileWriteProgressChanged, e, ref last, ConfigurationFile);
                 return helper.WriteFileToIED(nso, localFilePath, silentMode: silentMode);
             }
+        }
+
+        public bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath)
+        {
+            return WriteFileToIED(nso, localFilePath, false);
+        }
+
+        /// <summary>
+        /// The SCL edition of the configuration file on the IED: version 2007 is edition 2, 2003 or none edition 1.
+        /// </summary>
+        public bool ReadIedSclEdition(IPCMNavigatorStructureObject nso, out SclEdition.Scl61850Editions iedSclEdition)
+        {
+            iedSclEdition = SclEdition.Scl61850Editions.Undetermined;
+            string localFilePath = Path.GetTempFileName();
+            bool oldConfFile;
+            try
+            {
+                if (ReadFileFromIED(nso, localFilePath, out oldConfFile).Exception != null)
+                    return false;
+                XAttribute version = XDocument.Load(localFilePath).Root.Attribute("version");
+                if (version == null || version.Value == "2003")
+                    iedSclEdition = SclEdition.Scl61850Editions.Edition1;
+                else if (version.Value == "2007")
+                    iedSclEdition = SclEdition.Scl61850Editions.Edition2;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                new PCMToolMessage("ReadIedSclEdition: " + ex.Message, Category.Error);
+                return false;
+            }
+            finally
+            {
+                File.Delete(localFilePath);
+            }
+        }
+
+        /// <summary>
+        /// Reboots the IED and waits for it to answer again; throws when it does not.
+        /// </summary>
+        public void Reboot(TimeSpan timeToWait, string technicalKey)
+        {
+            using (CommunicationHelper helper = new CommunicationHelper(m_nso))
+            {
+                if (helper.RebootDevice(m_nso, (int)timeToWait.TotalSeconds) != true)
+                    throw new InvalidOperationException("The IED " + technicalKey + " did not reboot.");
+            }
+        }
+
+        /// <summary>
+        /// Takes the IED's name as the technical key of the object in the project.
+        /// </summary>
+        public bool SetTechnicalKeyInPCM(string iedName)
+        {
+            if (!m_nso.Dso.HasProperty("SCLTechnicalKey"))
+                return false;
+            m_nso.Dso.SetPropertyValue("SCLTechnicalKey", iedName);
+            return true;
+        }
+
+        string ICommunicationDispatcher.IPAddress
+        {
+            get { return m_wrapper.GetSelectedIPAddress(m_nso); }
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity.FTP
 {
-    public enum FileTransferStatus { Progressing, Completed, Failed }
+    public enum FileTransferStatus { Progressing, Completed, Failed, Stopped, Error }
 
     /// <summary>ProgressPercentage is the progress made since the previous event.</summary>
     public class FileTransferProgressEventArgs : EventArgs

@@ -9,20 +9,22 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
+using static DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity.FTP;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress;
+using DRAVEVIO.FI.ConfigurationWizardTiger;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
 {
+    using ConPackUtilities = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities;
+    using Utils = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
     /// <summary>
     /// Reads the order code on a background worker while a modal progress bar runs. It first reads
     /// the device configuration file and sets the technical key. InitializeReader must be called
@@ -413,7 +415,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
             ConPackUtilities conPackUtilities = new ConPackUtilities();
             // Rewrites the local copy of the file, replacing the default name with the technical
             // key and inserting the network values just read.
-            conPackUtilities.ChangeSCLTechnicalKey(iedFileLocation, iedName, technicalKey, IP, primarySNTP, secondarySNTP, gatewayAddress, rearPortIP, subnet, true);
+            conPackUtilities.ChangeSCLTechnicalKey(iedFileLocation, iedName, technicalKey, IP, primarySNTP, secondarySNTP, gatewayAddress, rearPortIP, subnet);
 
             OnReportProgressEvent();
             try
