@@ -427,8 +427,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (isACT)
                 {
                     lnToFDMap = GetLNFDMappingsFromPDS(nso);
-                    FillFunctionInfoFromFile(nso, applFileLocation, ref wrkShtIdList, lnToFDMap, ref functionVisInfo,
-                                                                             ref functionWrkShtInfo, ref functionExecOrderInfo, ref wrkShtOrderList,
+                    FillFunctionInfoFromFile(nso, applFileLocation, ref wrkShtIdList, lnToFDMap, ref wrkShtOrderList,
+                                                                             ref functionWrkShtInfo, ref functionVisInfo, ref functionExecOrderInfo,
                                                                              ref glueLogicFunctions, ref functionInformation, ref functionTypes,
                                                                              ref functionSignalDetails
                                                                              );

@@ -13,6 +13,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 
 namespace PCMHost
@@ -258,6 +259,47 @@ namespace PCMHost
             Console.WriteLine("removed: " + string.Join(", ", removed.Select(r => r.Key + " -> " + string.Join(" ", r.Value))) + "; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
             utils.AddGOOSEConnections(ied, removed);
             Console.WriteLine("added back; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
+        }
+        /// <summary>The host's RIO type data in the configuration data server: housing RIO600, logic blocks AND and OR.</summary>
+        public static void AddRioTypes(ConfigurationDataServer cds)
+        {
+            cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
+            foreach (string name in new[] { "AND", "OR" })
+            {
+                var type = new CdsType(name, name);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new PIDFnInstance(1, false));
+                type.CreationRules.Add(rule);
+                foreach (string input in new[] { "IN1", "IN2" })
+                    type.Signals.Add(new CdsType(input, input) { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output });
+                cds.TypeSystem.AddFunctionType(type);
+            }
+        }
+
+        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back")]
+        static void RioLogic(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            AddRioTypes(cds);
+            CdsIED model = cds.GetIED(ied);
+            var utils = new ConPackUtilitiesRIO();
+            string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "SCL file")));
+            Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
+            File.Copy(args[0], file);
+            Console.WriteLine("read: " + utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            foreach (var app in model.ApplicationList)
+                foreach (var task in app.TaskList)
+                    foreach (var pou in task.POUList)
+                        foreach (var fb in pou.FunctionBlockList)
+                            Console.WriteLine(app.Name + "/" + task.Name + " " + task.CycleTimeMs + " ms/" + pou.Name + "/" + fb.Name + " #" + fb.InstanceNumber + " order " + fb.ExecutionOrder + ": "
+                                + string.Join(", ", fb.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Any).Where(g => g.IsConnected()).Select(g => g.Name + " <-> " + string.Join(" ", g.GetSourceObjects().Concat(g.GetTargetObjects()).OfType<DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal>().Select(o => o.FBlock.Name + "." + o.Name)))));
+            string written = Path.GetFullPath(Arg(args, 1, "written file"));
+            File.Copy(file, written, true);
+            Console.WriteLine("written: " + utils.WriteAppToFileAsLogics(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
+            foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
+                Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Select(a => a.Name.LocalName + "=" + a.Value)));
         }
     }
 }

@@ -236,5 +236,42 @@ namespace RIO.Tests
             utils.AddGOOSEConnections(ied, removed);
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
+        [Fact]
+        public void TactLogicOfAFileBuildsTheConfigurationDataAndIsWrittenBack()
+        {
+            var ied = NewIed();
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
+            foreach (string name in new[] { "AND", "OR" })
+            {
+                var type = new CdsType(name, name);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new PIDFnInstance(1, false));
+                type.CreationRules.Add(rule);
+                type.Signals.Add(new CdsType("IN1", "IN1") { Direction = Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = Direction.Output });
+                cds.TypeSystem.AddFunctionType(type);
+            }
+            Directory.CreateDirectory(temp);
+            string file = Path.Combine(temp, "logic.cid");
+            File.Copy(Data("logic.cid"), file);
+            var utils = new ConPackUtilitiesRIO();
+            CdsIED model = cds.GetIED(ied);
+            Assert.True(utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+
+            Assert.Equal("RIO600", model.Housing.Name);
+            var blocks = model.GetFunctions(model.Applications.Single()).ToDictionary(b => b.Name);
+            Assert.Equal(10, blocks["AND"].POU.Task.CycleTimeMs);
+            Assert.Equal(new[] { 3, 4 }, new[] { blocks["AND"].ExecutionOrder, blocks["OR"].ExecutionOrder });
+            Assert.Equal(blocks["OR"].GetSignals(Direction.Input).Single(), blocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
+
+            string written = Path.Combine(temp, "written.cid");
+            File.Copy(file, written);
+            Assert.True(utils.WriteAppToFileAsLogics(ied, model, model.Applications[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
+            var logic = XDocument.Load(written).Descendants().Single(e => e.Name.LocalName == "LOGIC").Elements().ToList();
+            Assert.Equal(new[] { "AND.1", "OR.1" }, logic.Where(e => e.Name.LocalName == "CALL").Select(e => (string)e.Attribute("Name")));
+            var op = logic.Single(e => e.Name.LocalName == "OP");
+            Assert.Equal("AND.1.OOUT > OR.1.IIN1", (string)op.Attribute("s") + " > " + (string)op.Attribute("t"));
+        }
     }
 }

@@ -105,10 +105,12 @@ namespace DRAVEVIO.PCM.Host
         public CdsTask AddTask(string name) { var t = new CdsTask(this) { Name = name }; TaskList.Add(t); return t; }
     }
 
-    public class CdsWorksheet : CdsObject, IWorksheet
+    /// <summary>A worksheet; the blocks on it are connected to it.</summary>
+    public class CdsWorksheet : CdsConnectable, IWorksheet_v2
     {
         public List<IFunctionBlock> FunctionBlockList { get; } = new List<IFunctionBlock>();
-        public IFunctionBlock[] FunctionBlocks { get { return FunctionBlockList.ToArray(); } }
+        public IFunctionBlock[] FunctionBlocks { get { return FunctionBlockList.Concat(GetTargetObjects().OfType<IFunctionBlock>()).Distinct().ToArray(); } }
+        public int WorksheetOrder { get; set; }
         public void Connect(IFunctionBlock block) { if (!FunctionBlockList.Contains(block)) FunctionBlockList.Add(block); }
     }
 
@@ -140,7 +142,7 @@ namespace DRAVEVIO.PCM.Host
         }
     }
 
-    /// <summary>A model object that takes part in connections (source → target), kept on both ends.</summary>
+    /// <summary>A model object that takes part in connections (source → target, a block output → an input), kept on both ends.</summary>
     public class CdsConnectable : CdsObject, IConnectableObject
     {
         readonly List<IConnectableObject> sources = new List<IConnectableObject>();
@@ -148,6 +150,8 @@ namespace DRAVEVIO.PCM.Host
         public PCMLockType InstanceLock { get; set; }
         public void Connect(IConnectableObject obj)
         {
+            // Signals are joined from output to input whichever end asks, as the host's model keeps them.
+            if ((this as Signal)?.Type.Direction == Direction.Input && (obj as Signal)?.Type.Direction == Direction.Output) { obj.Connect(this); return; }
             if (targets.Contains(obj)) return;
             targets.Add(obj);
             (obj as CdsConnectable)?.sources.Add(this);
@@ -170,11 +174,11 @@ namespace DRAVEVIO.PCM.Host
     public class CdsFunctionBlock : CdsConnectable, IFunctionBlock
     {
         readonly CdsType type;
-        readonly List<CdsSignal> signals;
+        readonly List<Signal> signals;
         public CdsFunctionBlock(CdsType type, IProgramOrganizationalUnit pou = null)
         {
             this.type = type; POU = pou;
-            signals = type.Signals.Select(s => new CdsSignal(s, this)).ToList();
+            signals = type.Signals.Select(s => new Signal(s, this)).ToList();
         }
         public int InstanceNumber { get; set; }
         public PCMDataVisibility Visibility { get; set; }
@@ -184,9 +188,10 @@ namespace DRAVEVIO.PCM.Host
         public ISignal[] GetSignals(Direction direction) { return signals.Where(s => (s.Type.Direction & direction) != 0).ToArray(); }
     }
 
-    public class CdsSignal : CdsConnectable, ISignal
+    /// <summary>A signal of a block; named as the host's class, whose name the packages test.</summary>
+    public class Signal : CdsConnectable, ISignal
     {
-        public CdsSignal(CdsType type, IFunctionBlock block) { Type = type; FBlock = block; Name = type.Name; Visibility = type.Visibility; }
+        public Signal(CdsType type, IFunctionBlock block) { Type = type; FBlock = block; Name = type.Name; Visibility = type.Visibility; }
         public CdsType Type { get; }
         public IFunctionBlock FBlock { get; }
         public PCMDataVisibility Visibility { get; set; }
@@ -194,9 +199,10 @@ namespace DRAVEVIO.PCM.Host
         public ISignalType GetTypeDescriptor() { return Type; }
     }
 
-    public class CdsChannel : CdsConnectable, IChannel
+    /// <summary>A channel of a hardware module; named as the host's class, whose name the packages test.</summary>
+    public class Channel : CdsConnectable, IChannel
     {
-        public CdsChannel(CdsType type, IHardwareModule module) { Type = type; HWModule = module; Name = type.Name; }
+        public Channel(CdsType type, IHardwareModule module) { Type = type; HWModule = module; Name = type.Name; }
         public CdsType Type { get; }
         public IHardwareModule HWModule { get; }
         public IChannelType GetTypeDescriptor() { return Type; }
@@ -218,8 +224,8 @@ namespace DRAVEVIO.PCM.Host
     public class CdsHardwareModule : CdsObject, IHardwareModule
     {
         readonly CdsType type;
-        readonly List<CdsChannel> channels;
-        public CdsHardwareModule(CdsType type) { this.type = type; channels = type.Signals.Select(s => new CdsChannel(s, this)).ToList(); }
+        readonly List<Channel> channels;
+        public CdsHardwareModule(CdsType type) { this.type = type; channels = type.Signals.Select(s => new Channel(s, this)).ToList(); }
         public int SlotIdentifier { get; set; }
         public string ModuleIdentifier { get; set; }
         public IHardwareModuleType GetTypeDescriptor() { return type; }
@@ -272,6 +278,16 @@ namespace DRAVEVIO.PCM.Host
         public IFBCreationRule[] GetCreationRules() { return CreationRules.ToArray(); }
         public ISignalType[] GetSignalTypeDescriptors(Direction direction) { return Signals.Where(s => (s.Direction & direction) != 0).ToArray(); }
         public ISignalType[] SignalTypeDescriptors { get { return Signals.ToArray(); } }
+    }
+
+    /// <summary>A creation rule of a function block type: the task cycle time its blocks run in.</summary>
+    public class CdsCreationRule : IFBCreationRule
+    {
+        public CdsCreationRule(double cycleTimeMs, bool isTimeDriven) { CycleTimeMs = cycleTimeMs; IsTimeDriven = isTimeDriven; }
+        public double CycleTimeMs { get; }
+        public bool IsTimeDriven { get; }
+        public List<PIDFnInstance> Instances { get; } = new List<PIDFnInstance>();
+        public PIDFnInstance[] GetPIDInstanceList() { return Instances.ToArray(); }
     }
 
     /// <summary>An LHMI display type of the model.</summary>
