@@ -482,7 +482,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             {
                 switch (type)
                 {
-                    case OrderNumber.FieldType.ComMod:
+                    case OrderNumber.FieldType.CommunicationModule:
                         // CheckPowerSupply runs first, so its warning and colouring reflect the
                         // composition before the automatic selection of the second supply below.
                         CheckPowerSupply(strSlotComposition, type);
@@ -521,16 +521,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                         }
                         break;
 
-                    case OrderNumber.FieldType.HWPos1:
-                    case OrderNumber.FieldType.HWPos2:
-                    case OrderNumber.FieldType.HWPos3:
-                    case OrderNumber.FieldType.HWPos4:
-                    case OrderNumber.FieldType.HWPos5:
-                    case OrderNumber.FieldType.HWPos6:
-                    case OrderNumber.FieldType.HWPos7:
-                    case OrderNumber.FieldType.HWPos8:
-                    case OrderNumber.FieldType.HWPos9:
-                    case OrderNumber.FieldType.HWPos10:
+                    case OrderNumber.FieldType.Position1:
+                    case OrderNumber.FieldType.Position2:
+                    case OrderNumber.FieldType.Position3:
+                    case OrderNumber.FieldType.Position4:
+                    case OrderNumber.FieldType.Position5:
+                    case OrderNumber.FieldType.Position6:
+                    case OrderNumber.FieldType.Position7:
+                    case OrderNumber.FieldType.Position8:
+                    case OrderNumber.FieldType.Position9:
+                    case OrderNumber.FieldType.Position10:
                         numberOfIOChannels = GetNumberofIOChannels(strSlotComposition);
                         totalNumberOfPoints = GetTotalPoints(strSlotComposition);
                         numberOfSensorModules = GetNumberOfSensorModules(strSlotComposition);
@@ -777,7 +777,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             modVersion = Version.Parse(ConPackUtilitiesRIO.GetIEDVersion(strOrderCode));
             if (modVersion < new Version(1, 2))
             {
-                if (type.Equals(OrderNumber.FieldType.ComMod))
+                if (type.Equals(OrderNumber.FieldType.CommunicationModule))
                 {
                     // The wording asks to keep the second supply when the communication module
                     // changed, and to add one otherwise.
@@ -801,7 +801,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             }
             else
             {
-                if (type.Equals(OrderNumber.FieldType.ComMod))
+                if (type.Equals(OrderNumber.FieldType.CommunicationModule))
                 {
                     confMaxChannelConfigured = resourceManager.GetString("powerLoadExceededForSinglePowerSupply") + resourceManager.GetString("pleaseKeepSecondPowerSupply");
                 }
@@ -913,16 +913,5 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             
         }
 
-        /// <summary>
-        /// Hadling the click event of the generate button
-        /// </summary>
-        private void btnOrderCodeGenerate_Click(object sender, EventArgs e)
-        {
-            // Clearing the controller before generating means OrderCodeGenerate starts without an
-            // earlier progress controller.
-            progressBarController = null;
-            
-            OrderCodeGenerate(true);
-        }
     }
 }

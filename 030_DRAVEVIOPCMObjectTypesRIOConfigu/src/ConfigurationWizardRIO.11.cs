@@ -9,31 +9,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
     using System.Windows.Forms;
     using System.Xml.Linq;
 
-    using Crownwood.DotNetMagic.Common;
     using Crownwood.DotNetMagic.Controls;
     using Crownwood.DotNetMagic.Forms;
 
-    using DRAVEVIO.CPC.SW.PDS.PackTool.API;
-    using DRAVEVIO.PCM.COM.Toolkit;
     using DRAVEVIO.PCM.Data;
-    using DRAVEVIO.PCM.Internal;
-    using DRAVEVIO.PCM.Legacy;
     using DRAVEVIO.PCM.PCMConfigurationWizard;
     using DRAVEVIO.PCM.PCMInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-    using DRAVEVIO.PCM.Service;
-    using DRAVEVIO.PCM.Service.Logging;
-    using DRAVEVIO.PCM.Service.ProjectDataServer;
     using DRAVEVIO.PCM.Utility;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
-    using DRAVEVIO.Substation.DataModel;
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
     using static DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.SclEdition;
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
     using System.Linq;
 
     /// <summary>
@@ -44,6 +33,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
         /// <summary>
         /// Handles the OrderCodeGenerate function
         /// </summary>
+#if CW11_ORDERCODEGENERATE // another product version's generation over a serial device API (IEDToolConnector, product_info_code, ...) that is not in the code; nothing calls it: CW.15 holds the Generate handler
         void OrderCodeGenerate(bool showConnPackProgressBar) {
             // Set true only once the device is reached on the online path.
             _isOnlineOrderCode = false;
@@ -561,6 +551,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
             }
 
         }
+#endif
         /// <summary>
         /// function to read the current OrderNumber and IED version in the engineering tool
         /// </summary>
@@ -581,7 +572,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
 
             /* Migration for IED7.5 SCLEdition Path */
             if (sclEditionOnConfig == Scl61850Editions.None) {
-                if (false == SclEdition.ReadIedSclEdition(nso, ref sclEditionOnConfig)) {
+                if (false == SclEdition.ReadIedSclEdition(nso, out sclEditionOnConfig)) {
                     sclEditionOnConfig = Scl61850Editions.Ed1;
                 }
 

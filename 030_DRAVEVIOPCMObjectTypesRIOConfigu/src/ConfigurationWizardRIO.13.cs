@@ -2,31 +2,13 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.RIO.CustomizedOrderCodePages;
-using DRAVEVIO.PCM.RIO.ConfigurationWizard.Properties;
 using Crownwood.DotNetMagic.Forms;
 
-using DRAVEVIO.PCM.Common;
-using DRAVEVIO.PCM.ObjectTypes.RIO.Device;
-using DRAVEVIO.PCM.DM.Model;
-using DRAVEVIO.PCM.ObjectTypes.RIO.DataTypes.Losa;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.RIO.DAL.Interfaces;
-using DRAVEVIO.PCM.ObjectTypes.RIO.BOL.FactoryModules;
-using DRAVEVIO.PCM.IO;
-using DRAVEVIO.PCM.ObjectTypes.RIO.BOL;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.Utility.LogAttributes;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.Services;
 
-using DRAVEVIO.PCM.ObjectTypes.RIO.DAL.Impl;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ObjectTypes.RIO.BOL.FactoryMessages;
-using DRAVEVIO.PCM.ObjectTypes.RIO.DataTypes.GSDDataTypes;
-using DRAVEVIO.PCM.ObjectTypes.RIO.Device.GSD.BO;
-using DRAVEVIO.PCM.RIO.ConfigurationWizard;
-using WaitWindow = DRAVEVIO.PCM.RIO.ConfigurationWizard.WaitWindow;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.ExceptionHandling;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 {

@@ -1,22 +1,16 @@
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 {
-    using DRAVEVIO.PCM.BDU;
     using DRAVEVIO.PCM.Data;
-    using DRAVEVIO.PCM.Fieldbus;
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-    using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Plugins;
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils;
     using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
     using DRAVEVIO.PCM.PCMConfigurationWizard;
     using DRAVEVIO.PCM.PCMInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-    using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
     using DRAVEVIO.PCM.SCLHandlerCommon;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
     using Crownwood.DotNetMagic.Controls;
     using Crownwood.DotNetMagic.Forms;
-    using ProjectDataServer;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -236,7 +230,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             {
                 string propertyTableName = "TIGER_CONF";
                 // The filter shows only .xml files and takes its label from the resources.
-                this.adOpenFileDialog.Filter = this.resourceManager.GetString("ApplicationDesignFiles") + "(*.xml)|*.xml";
+                this.adOpenFileDialog.Filter = resourceManager.GetString("ApplicationDesignFiles") + "(*.xml)|*.xml";
                 if (this.adOpenFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The table and the property are created on demand, so the value can be set
@@ -590,7 +584,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         {
             if (this.totalStepsInOperation == 0)
             {
-                throw new InvalidOperationException(this.resourceManager.GetString("TotalStepsInOperationFieldSetMsg"));
+                throw new InvalidOperationException(resourceManager.GetString("TotalStepsInOperationFieldSetMsg"));
             }
             // The step count goes up even when no handler is subscribed, so later reports continue
             // from the correct step.
@@ -611,8 +605,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             this.parentWizard.ShowNextButton = Status.Yes;
             SetWizardRelayImage();
             SetWizardControlHelp(this.helpProvider1.HelpNamespace, this.helpProvider1.GetHelpNavigator(this.EditionSelectionPage), this.helpProvider1.GetHelpKeyword(this.EditionSelectionPage));
-            lblEdition2Note.Text = this.Dyn_WizardUITexts.lblEdition2Note_Text;
-            lblEdition2.Text = this.Dyn_WizardUITexts.lblEdition2_Text;
+            lblEdition2Note.Text = Dyn_WizardUITexts.lblEdition2Note_Text;
+            lblEdition2.Text = Dyn_WizardUITexts.lblEdition2_Text;
             this.InitEdition2Control();
         }
 

@@ -7,23 +7,18 @@ using System.IO;
 using System.IO.Compression;
 using System.ComponentModel;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Forms;
-using Res = DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigwizardStrings;
 
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ProjectDataServer;
-using DRAVEVIO.PCM.Utility.CommFoundation;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.Utils.Threading;
+using Res = DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.Dyn_WizardUITexts;
 
 using static DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.ConPackUtilitiesRIO;
-using DRAVEVIO.PCM.ObjectTypes.RIO.Validation;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.Utils.Exceptions;
 
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
@@ -34,6 +29,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         private void btnOrderCodeGenerate_Click(object sender, EventArgs e)
         {
             bool result = true;
+            // Locals of the operation, as the other version of this handler declares them (CW.11).
+            var tempFileLocation = string.Empty;
+            var temp_FileLocation = string.Empty;
+            var commHelper = new CommunicationHelper(nso);
+            string strModuleComposition = string.Empty;
+            var uiThreadContext = System.Threading.SynchronizationContext.Current;
+            String t_OrderCode = "";
+            String t_IEDVersion = "";
             try
             {
                 // Unhooked so the order code page's Enter handler does not run again while this
@@ -102,7 +105,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                             {
                                 result = false;
                             }
-                            else if (conpackUtilities.DownloadHWComposFile(nso, ref temp_FileLocation))
+                            else if (conpackUtilities.DownloadHWComposFile(nso, out temp_FileLocation))
                             {
                                 // Read before CheckModulesInIED runs. Only the branch for versions
                                 // below 1.2 uses it.
@@ -161,7 +164,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                                 // An empty name from the device counts as a match.
                                                 // So a mismatch only stops the flow when the device
                                                 // reports a non-empty name.
-                                                if (!conpackUtilities.IsTechnicalKeyMismatch(nso, ref strIEDName) || string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0)
+                                                if (!conpackUtilities.IsTechnicalKeyMismatch(nso, out strIEDName) || string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0)
                                                 {
                                                     result = true;
                                                 }
@@ -178,12 +181,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                         {
                                             // Same acceptance rule as above. An empty device name
                                             // or a matching key passes.
-                                            if (!conpackUtilities.IsTechnicalKeyMismatch(nso, ref strIEDName) || string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0)
+                                            if (!conpackUtilities.IsTechnicalKeyMismatch(nso, out strIEDName) || string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) == 0)
                                             {
                                                 // TK is correct
                                                 result = true;
                                             }
-                                            else if (conpackUtilities.IsTechnicalKeyMismatch(nso, ref strIEDName) && string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) != 0)
+                                            else if (conpackUtilities.IsTechnicalKeyMismatch(nso, out strIEDName) && string.Compare(strIEDName, string.Empty, StringComparison.InvariantCultureIgnoreCase) != 0)
                                             {
                                                 // From 1.2 on, a mismatch can be resolved by taking
                                                 // the device's name as the technical key, but only
@@ -521,7 +524,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                     ConPackUtilitiesRIO.OrderCodeVersion = OrderCodeVersion;
                     OptionSetConfiguration orderCode_Configuration = null;
                     string productTypeCode = "";
-                    orderCode_Configuration = ConPackUtilitiesRIO.OrderNumber.GetConfiguration_of_OrderCode(nso, OrderNumber.Get());
+                    orderCode_Configuration = ConPackUtilitiesRIO.OrderNumber.GetConfiguration_of_OrderCode(nso, ConPackUtilitiesRIO.OrderNumber.Get());
                     OnReportProgressEvent();
                     if (orderCode_Configuration != null)
                     {

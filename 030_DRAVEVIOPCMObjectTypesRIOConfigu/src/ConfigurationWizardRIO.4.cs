@@ -14,9 +14,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 	using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 	using DRAVEVIO.PCM.PCMConfigurationWizard;
 	using DRAVEVIO.PCM.PCMInterfaces;
-	using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-	using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
-    using DRAVEVIO.PCM.ProjectDataWrapper.CDS;
 	using DRAVEVIO.PCM.SCLHandlerCommon;
 	using DRAVEVIO.PCM.Utility.Exceptions;
 	using DRAVEVIO.PCM.Utility.Logging;
@@ -56,7 +53,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 				commHelper.OnUpdateEvent += new CommunicationHelper.UpdateEventHandler(commHelper_OnUpdateEvent);
 
 				// Get the hardware compose file from IED
-				if (conpackUtilities.DownloadHWComposFile(nso, ref localHwCoposFile))
+				if (conpackUtilities.DownloadHWComposFile(nso, out localHwCoposFile))
 				{
                     // A module mismatch disables the FTP read for devices below 1.2, which then
                     // fall back to the default name "RIO1".
@@ -534,7 +531,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 									result = RebootIED();
                                     if (result)
                                     {
-										conpackUtilities.DownloadHWComposFile(nso, ref hwComposFile);
+										conpackUtilities.DownloadHWComposFile(nso, out hwComposFile);
 										// This validity result is not used afterwards.
 										bool isValidHwComposFile = conpackUtilities.IsValidFile(ref hwComposFile, 0) && conpackUtilities.IsValidFile(ref hwComposFile, 1);
                                     }

@@ -18,7 +18,6 @@ using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Forms;
 using Microsoft.Win32;
@@ -68,7 +67,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 {
                     // tempFileLocation is passed by ref, so the sensor check below reads whatever
                     // path the download sets.
-                    conpackUtilities.DownloadHWComposFile(nso, ref tempFileLocation);
+                    conpackUtilities.DownloadHWComposFile(nso, out tempFileLocation);
                 }
 
                 // The sensor module count is limited only for devices below version 1.6. From 1.6

@@ -1,16 +1,9 @@
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Forms;
-using DRAVEVIO.PCM.Communication.CommServer;
-using DRAVEVIO.PCM.Communication.Common.Topology;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Enums;
-using DRAVEVIO.PCM.ObjectTypes.RIO.CustomCodePages;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.ProjectDataServer;
 using PCMINTERFACES = DRAVEVIO.PCM.PCMInterfaces;
-using PCMINTERFACES_DATA = DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using Microsoft.Win32;
 using System;
 using System.ComponentModel;
@@ -22,14 +15,9 @@ using System.Resources;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using ProtectionToConfig = DRAVEVIO.PCM.Communication.Common.Topology;
-using ComConfigWizard = DRAVEVIO.PCM.Communication.CommConfigWizard.CommunicationConfigWizard;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ProjectDataServer.Helpers;
 using static DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.ConPackUtilitiesRIO;
-using static DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.CommonConstants;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 {
@@ -106,7 +94,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             object obj = string.Empty;
             // InitOrderCode is cleared only if the object already has that property. This avoids
             // creating it on objects that lack it.
-            if (nso.TryGetPropertyValue("InitOrderCode", out obj))
+            if (nso.TryGetPropertyValue("InitOrderCode", ref obj))
                 nso.SetPropertyValue("InitOrderCode", typeof(string), string.Empty);
 
             // Stored IED user and password values are removed from the object on finish.
@@ -115,7 +103,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             // Offline configurations on a data model other than BayObjBased remind the user to set
             // the IED name for communication. COM600 program IDs get their own message text.
             if (!onlinePathSelected &&
-                !string.Equals(nso.GetAttribute("DataModelVersion"), DataModelVersion.BayObjBased.ToString(), StringComparison.OrdinalIgnoreCase))
+                !string.Equals(nso.GetAttribute("DataModelVersion"), PCMINTERFACES.DataModelVersion.BayObjBased.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 if (progProID.Contains("COM600"))
                 {

@@ -1,10 +1,7 @@
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 {
-    using Crownwood.DotNetMagic.Common;
     using Crownwood.DotNetMagic.Controls;
-    using Crownwood.DotNetMagic.Docking;
     using Crownwood.DotNetMagic.Forms;
-    using Crownwood.DotNetMagic.Menus;
     using DRAVEVIO.PCM.Data;
     using DRAVEVIO.PCM.Data.EnumTypes;
     using DRAVEVIO.PCM.PCMConfigurationWizard;
@@ -332,8 +329,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                         if (formedChangedProductTypeCode != "")
                         {
                             l_ProductTypeCodeFunctions = ConPackUtilitiesRIO.OrderNumber.GetFunctionListFromModulesFile(formedProdTypeCodeConfModuleFileName,
-                                                        formedChangedProductTypeCode, ref prtcColumnCollection, ref prtcProductColumnCollection,
-                                                        ref prtcIOModuleCollection);
+                                                        formedChangedProductTypeCode, out prtcColumnCollection, out prtcProductColumnCollection,
+                                                        out prtcIOModuleCollection);
                         }
                         else
                         {
@@ -367,7 +364,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                         nso.SetPropertyValue("isOnlineMode", typeof(bool), true);
 
                                         object modulesOrderCodes = new object();
-                                        if (conpackUtilities.GetModulesOrdercodes(nso, ref modulesOrderCodes))
+                                        if (conpackUtilities.GetModulesOrdercodes(nso, out modulesOrderCodes))
                                         {
                                             nso.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), modulesOrderCodes);
                                         }
@@ -433,7 +430,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                     if (onlinePathSelected)
                                     {
                                         object modulesOrderCodes = new Dictionary<int, string>();
-                                        if (conpackUtilities.GetModulesOrdercodes(nso, ref modulesOrderCodes))
+                                        if (conpackUtilities.GetModulesOrdercodes(nso, out modulesOrderCodes))
                                         {
                                             nso.SetPropertyValue("cutModuleOrderCodes", typeof(Dictionary<int, string>), modulesOrderCodes);
                                         }                                        
@@ -448,17 +445,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
                                 l_ProductTypeCodeFunctions = ConPackUtilitiesRIO.OrderNumber.GetFunctionListFromModulesFile(nso, formedProdTypeCodeConfModuleFileName,
                                                              ref ConPackUtilitiesRIO.OrderNumber,
-                                                             ref prtcColumnCollection, ref prtcProductColumnCollection,
-                                                             ref prtcIOModuleCollection, ref l_mandatoryFunctions, ref lnfdMappingsDict,
-                                                             IsFromCompositionUpdateTool(), ref moduleCollection, ref diCollection,
-                                                             ref rectInfBlockTableDataCollection);
+                                                             out prtcColumnCollection, out prtcProductColumnCollection,
+                                                             out prtcIOModuleCollection, out l_mandatoryFunctions, out lnfdMappingsDict,
+                                                             IsFromCompositionUpdateTool(), out moduleCollection, out diCollection,
+                                                             out rectInfBlockTableDataCollection);
                             }
                             else
                             {
                                 l_ProductTypeCodeFunctions = ConPackUtilitiesRIO.OrderNumber.GetFunctionListFromModulesFile(formedProdTypeCodeConfModuleFileName,
                                                             ref ConPackUtilitiesRIO.OrderNumber,
-                                                            ref prtcColumnCollection, ref prtcProductColumnCollection,
-                                                            ref prtcIOModuleCollection, ref l_mandatoryFunctions, ref lnfdMappingsDict);
+                                                            out prtcColumnCollection, out prtcProductColumnCollection,
+                                                            out prtcIOModuleCollection, out l_mandatoryFunctions, out lnfdMappingsDict);
                             }
 
                             ConPackUtilitiesRIO.SaveMandatoryFunctionsToPDS(nso, l_mandatoryFunctions);
@@ -518,7 +515,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                             Version iedVersion = System.Version.Parse(ConPackUtilitiesRIO.GetIEDVersion(nso));
                             if (iedVersion >= new Version(1, 6))
                             {
-                                retVal = ConPackUtilitiesRIO.OrderNumber.CreateActLayoutFile(nso, ref prtcIOModuleCollection, ref actLayoutFile);
+                                retVal = ConPackUtilitiesRIO.OrderNumber.CreateActLayoutFile(nso, ref prtcIOModuleCollection, out actLayoutFile);
                             }
                         }
                     }
@@ -670,7 +667,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                             // is still null there.
                                             if (iedVersion == new Version(1, 2))
                                             {
-                                                conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, ref bfrADFile);
+                                                conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, out bfrADFile);
                                                 conpackUtilities.SplitDSsByModules(nso, bfrADFile, l_ProductTypeCodeFunctions, SCLTechnicalKey);
                                                 conpackUtilities.RemoveDataSetsFrmTmpTypeDataFiles(strADFile);
                                             }
@@ -678,7 +675,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                             {
                                                 if (isModuleRemoved)
                                                 {
-                                                    conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, ref bfrADFile);
+                                                    conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, out bfrADFile);
                                                     dataSetSplitter.CurrentIEDVersion = ConPackUtilitiesRIO.GetIEDVersion(nso);
                                                     dataSetSplitter.SplitDataSets(nso, ConPackUtilitiesRIO.GetLNFDMappingsFromPDS(nso), strProdTypeCodeConfigurationFileName, bfrADFile, SCLTechnicalKey);
                                                     conpackUtilities.RemoveDataSetsFrmTmpTypeDataFiles(strADFile);
@@ -693,7 +690,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                                     // informational warning is logged instead.
                                                     if (IndividualNoOfDataset <= 7)
                                                     {
-                                                        conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, ref bfrADFile);
+                                                        conpackUtilities.ReplaceDsInExportedCID(nso, strExportedCIDFile, strProdTypeCodeConfigurationFileName, out bfrADFile);
                                                         dataSetSplitter.CurrentIEDVersion = ConPackUtilitiesRIO.GetIEDVersion(nso);
                                                         dataSetSplitter.SplitDataSets(nso, ConPackUtilitiesRIO.GetLNFDMappingsFromPDS(nso), strProdTypeCodeConfigurationFileName, bfrADFile, SCLTechnicalKey, userDefinedDataSets);
                                                         conpackUtilities.RemoveDataSetsFrmTmpTypeDataFiles(strADFile);

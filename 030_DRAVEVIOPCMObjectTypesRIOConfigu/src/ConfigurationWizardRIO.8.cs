@@ -9,35 +9,14 @@ using System.Collections;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using DRAVEVIO.PCM.RIO.XMLHandler;
-using DRAVEVIO.PCM.RIO.Parser;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.RIO.CommunicationServer;
 using DRAVEVIO.PCM.RIO;
-using DRAVEVIO.PCM.RIO.ConPackUtilities.Exception;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.Struct;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.ValueCategory;
-using DRAVEVIO.PCM.PCMInterfaces.CommunicationInterfaceDefinitionInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.Cardinality;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.Constructs.BoardIED;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.Constructs.CommIED;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.Constructs.GenericIED;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.Constructs.LNode;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.SCLData;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.TBase;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.TBaseElement;
-using DRAVEVIO.PCM.PCMInterfaces.SCLDSInterfaces.TRelatedTo;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.LibraryFacade;
 using System.Xml;
-using DRAVEVIO.PCM.Utility.Navigator.Model.Structure;
-using DRAVEVIO.PCM.Utility.ApplicationSettings;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.RIO.SCLHandlerCommon;
-using CommunicationConfigWizard;
 using System.Runtime.InteropServices;
 using System.Linq;
 
@@ -1015,7 +994,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             FilterisedOptions(ref cmbPosition1, ref cmbHWPosition1, ref cmbSWPosition1,
                 "Postion1HW", "Postion1SW", ref ConPackUtilitiesRIO.OrderNumber.asPositionRule);
 
-            CheckRuleValidity(OrderNumber.FieldType.Postion1, ref cmbPosition1);
+            CheckRuleValidity(OrderNumber.FieldType.Position1, ref cmbPosition1);
 
             // The collections come from the FilterisedOptions call just above. They are null when
             // position 1 is "not configured".

@@ -5,9 +5,7 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using Crownwood.DotNetMagic.Forms;
 using Crownwood.DotNetMagic.Controls;
-using CommunicationServer;
 using DRAVEVIO.PCM.PCMInterfaces;
-using CommunicationConfigWizard;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -622,7 +620,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 // the order number at 574. The assignments must stay after this call, or they
                 // would store the collections from the previously handled field.
                 FilterisedOptions(ref cmbComMod, ref cmbHWComMod, ref cmbSWComMod, "CommunicationModuleHW", "CommunicationModuleSW", ref ConPackUtilitiesRIO.OrderNumber.asCommModRule);
-                CheckRuleValidity(OrderNumber.FieldType.CommunictionModule, ref cmbComMod);
+                CheckRuleValidity(OrderNumber.FieldType.CommunicationModule, ref cmbComMod);
 
                 ConPackUtilitiesRIO.OrderNumber.asHWCommunicationModule = asHwCollection;
                 ConPackUtilitiesRIO.OrderNumber.asSWCommunicationModule = asSwCollection;

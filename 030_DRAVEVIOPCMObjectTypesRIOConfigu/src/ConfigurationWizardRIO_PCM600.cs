@@ -12,15 +12,8 @@ using System.Threading;
 
 using Crownwood.DotNetMagic.Forms;
 using DRAVEVIO.PCM.PCMInterfaces;
-using CommunicationServer;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.RelayInterMediateObjects;
-using DRAVEVIO.PCM.ObjectTypes.RelayInterMediateObjects.DataAccessLayer;
-using DRAVEVIO.PCM.Interface.RIO.ValidateParameter;
-using DRAVEVIO.PCM.ObjectTypes.RIO.CustomizedOrderCodePages;
-using DRAVEVIO.PCM.CDSInterfaces.BufferedConnection.Hardware;
-using DRAVEVIO.PCM.DataServer;
 
 #endregion
 
@@ -154,7 +147,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             #endregion
 
-            CheckRuleValidity(ConPackUtilitiesRIO.OrderNumber.FieldType.CommunicationModuleSW, ref cmbHWComMod);
+            CheckRuleValidity(OrderNumber.FieldType.CommunicationModule, ref cmbHWComMod);
 
             // When called from the composition update tool, enabling of the software combo is left
             // as it is.

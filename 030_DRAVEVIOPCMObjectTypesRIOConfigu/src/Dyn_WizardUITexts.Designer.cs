@@ -83,6 +83,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
             }
         }
         
+        internal static string pleaseWaitCaption {
+            get {
+                return ResourceManager.GetString("pleaseWaitCaption", resourceCulture);
+            }
+        }
+        
+        internal static string TechnicalKeySettingFailed {
+            get {
+                return ResourceManager.GetString("TechnicalKeySettingFailed", resourceCulture);
+            }
+        }
+        
         internal static string captionCUT {
             get {
                 return ResourceManager.GetString("captionCUT", resourceCulture);

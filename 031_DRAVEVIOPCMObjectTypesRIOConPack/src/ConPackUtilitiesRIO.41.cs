@@ -36,7 +36,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             Import = 128,
             OCG = 256,
             Software = 512,
-            CONPACK_IEC61850_Confguration = 1024
+            CONPACK_IEC61850_Confguration = 1024,
+            OCG_AFTER_DOWNLOADING_SCL_CONFIG_FILE = 2048
         }
 
         /// <summary>Default FTP account of the device, used until the user gives other credentials.</summary>

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 namespace Crownwood.DotNetMagic.Controls
 {
     /// <summary>Button state: Default lets the wizard decide from the page position.</summary>
-    public enum Status { Default, Yes, No }
+    public enum Status { Default, Yes, No, True = Yes, False = No, Enabled = Yes, Disabled = No }
 
     public class WizardPage : Panel
     {
@@ -27,6 +27,9 @@ namespace Crownwood.DotNetMagic.Controls
         public Color SelectBackColor { get; set; }
         public Color SelectTextBackColor { get; set; }
         public Color SelectTextColor { get; set; }
+        internal WizardControl Owner { get; set; }
+        /// <summary>Position of the page in the wizard that shows it.</summary>
+        public int Index { get { return Owner == null ? -1 : Owner.WizardPages.IndexOf(this); } }
 
         // Enter and Leave tell the page that it became (or stopped being) the wizard's current page.
         protected override void OnEnter(EventArgs e) { if (raising) base.OnEnter(e); }
@@ -149,6 +152,7 @@ namespace Crownwood.DotNetMagic.Controls
 
         internal void PageAdded(WizardPage page)
         {
+            page.Owner = this;
             page.Dock = DockStyle.Fill;
             page.Visible = false;
             pageArea.Controls.Add(page);

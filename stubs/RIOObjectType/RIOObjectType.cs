@@ -15,6 +15,8 @@ namespace DRAVEVIO.PCM.Host
         public string Name { get { return "RIO600"; } }
         public DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
         public string Description { get { return "RIO600"; } }
+        public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
+        public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
 
         /// <summary>Makes nso a RIO IED of this object type, as the host does when it creates one.</summary>

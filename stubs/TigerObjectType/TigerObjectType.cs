@@ -37,6 +37,8 @@ namespace DRAVEVIO.PCM.Host
         public string Name { get; }
         public DataStructureObjectType Type { get { return DataStructureObjectType.IED; } }
         public string Description { get; }
+        public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
+        public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
 
         public IParameterCache GetParameterCache(IPCMNavigatorStructureObject iedNso)

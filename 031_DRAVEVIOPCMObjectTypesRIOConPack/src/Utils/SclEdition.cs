@@ -23,13 +23,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils
         /// Unknown is the first member, so a default or unset value reads as Unknown rather than as
         /// an edition.
         /// </summary>
-        public enum Scl61850Editions { Unknown, Edition1, Edition2, None = Unknown }
+        public enum Scl61850Editions { Unknown, Edition1, Edition2, None = Unknown, Ed1 = Edition1, Edition2003 = Edition1, Edition2007 = Edition2 }
         /// <summary>
         /// Descriptions are indexed from Edition1, one slot below the enum value, because Unknown
         /// has no text.
         /// </summary>
         public static readonly string[] Scl61850EditionDescriptions = new string[] { "Ed 1", "Ed 2" };
-        public enum Of { PCM, IED, Pcmt = PCM, Device = IED, Target = PCM }
+        public enum Of { PCM, IED, Pcmt = PCM, Device = IED, Target = PCM, Ied = IED, Custom = PCM, Client = PCM, COM600ProjectModel = PCM, TransientAtConfigurationTool = PCM, Create = PCM, Config = PCM }
 
         /// <summary>
         /// Function to find the Scl edition from the device over the network, if the device is online

@@ -29,6 +29,13 @@ namespace DRAVEVIO.PCM.Host
         public Status EnableCancelButton { get { return wizardControl.EnableCancelButton; } set { wizardControl.EnableCancelButton = value; } }
         public Status ShowNextButton { get { return wizardControl.ShowNextButton; } set { wizardControl.ShowNextButton = value; } }
         public Status ShowFinishButton { get { return wizardControl.ShowFinishButton; } set { wizardControl.ShowFinishButton = value; } }
+        public Status ShowBackButton { get { return wizardControl.ShowBackButton; } set { wizardControl.ShowBackButton = value; } }
+        public Status ShowCancelButton { get { return wizardControl.ShowCancelButton; } set { wizardControl.ShowCancelButton = value; } }
+        public string Title { get { return wizardControl.Title; } set { wizardControl.Title = value; } }
+        public Status EnableYesButton { get; set; }
+        public Status EnableNoButton { get; set; }
+        AdvancedWizard advWizard;
+        public AdvancedWizard AdvWizard { get { return advWizard ?? (advWizard = new AdvancedWizard(wizardControl)); } }
         public Image Picture { get { return wizardControl.Picture; } set { wizardControl.Picture = value; } }
         public Panel TrailerPanel { get { return wizardControl.TrailerPanel; } }
     }

@@ -15,6 +15,8 @@ namespace DRAVEVIO.PCM.Host
         public string Name { get; }
         public DataStructureObjectType Type { get; }
         public string Description { get; set; }
+        public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
+        public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
     }
 
     public class NavigatorStructureObject : IPCMNavigatorStructureObject
@@ -47,6 +49,9 @@ namespace DRAVEVIO.PCM.Host
             return null;
         }
         public IPCMNavigatorStructureObject[] GetAllNodesOnObject() { return children.ToArray(); }
+        /// <summary>The object's attributes (e.g. the project's "DataModelVersion"), set by the run; read up the parent chain.</summary>
+        public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
+        public string GetAttribute(string name) { string v; return Attributes.TryGetValue(name, out v) ? v : Parent?.GetAttribute(name); }
     }
 
     public class NavigatorStructure : IPCMNavigatorStructure

@@ -20,6 +20,15 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
         Status EnableCancelButton { get; set; }
         Status ShowNextButton { get; set; }
         Status ShowFinishButton { get; set; }
+        Status ShowBackButton { get; set; }
+        Status ShowCancelButton { get; set; }
+        string Title { get; set; }
+        Status EnableYesButton { get; set; }
+        Status EnableNoButton { get; set; }
+        AdvancedWizard AdvWizard { get; }
+        string Text { get; set; }
+        Size Size { get; set; }
+        Size ClientSize { get; set; }
         Image Picture { get; set; }
         Panel TrailerPanel { get; }
     }

@@ -22,7 +22,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         string Name { get; }
         DataStructureObjectType Type { get; }
         string Description { get; }
+        PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso);
     }
+
+    /// <summary>The data model of a project, read from its objects' "DataModelVersion" attribute.</summary>
+    public enum DataModelVersion { BayObjBased }
 
     public interface IPCMObjectType_v2 : IPCMObjectType { }
 
@@ -43,6 +47,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         IPCMNavigatorStructureObject GetParent();
         IPCMNavigatorStructureObject GetParent(DataStructureObjectType type);
         IPCMNavigatorStructureObject[] GetAllNodesOnObject();
+        string GetAttribute(string name);
     }
 
     public interface IPCMNavigatorStructure

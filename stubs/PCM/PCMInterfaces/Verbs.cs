@@ -11,6 +11,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         public string Text { get; set; }
         public bool Checked { get; set; }
         public PCMVerbCollection PCMVerbs { get; } = new PCMVerbCollection();
+        public object Tag { get; set; }
+        public event EventHandler<PCMVerbEventArgs> Click;
+        public void PerformClick(IPCMNavigatorStructureObject nso) { Click?.Invoke(this, new PCMVerbEventArgs(nso)); }
     }
 
     public class PCMVerbCollection : List<PCMVerb> { }
