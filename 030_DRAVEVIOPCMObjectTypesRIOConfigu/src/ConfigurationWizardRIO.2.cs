@@ -106,7 +106,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         private void Init()
         {
             // Bug-604473 - splitting connectivitypackagepath
-            string splitstr = @"\";
+            string splitstr = Path.DirectorySeparatorChar.ToString();
             char[] splitparams = splitstr.ToCharArray();
 
             string[] splitString = null;
@@ -118,7 +118,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 // "A\B\C\D\" the split gives 5 parts (the last one empty), so parts 0..2 give
                 // "A\B\C". With fewer than two segments the count goes negative and string.Join
                 // throws.
-                conPackRootPath = string.Join(@"\", splitString, 0, splitString.Length - 2);
+                conPackRootPath = string.Join(splitstr, splitString, 0, splitString.Length - 2);
             }
 
             this.mre = new ManualResetEvent(false);

@@ -444,7 +444,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         /// loaded.</remarks>
         private void SetDRAVEVIOLogo()
         {
-            string dir = "\\";
+            string dir = Path.DirectorySeparatorChar.ToString();
             char[] ch_arr = dir.ToCharArray();
             string[] str_split = null;
             // The last two path segments are dropped to reach the shared package directory. For
@@ -452,13 +452,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             str_split = connectivityPackagePath.Split(ch_arr);
             string ConPackDir = "";
             if (str_split.Length !=0)
-                ConPackDir = string.Join("\\",str_split,0,str_split.Length-2);
+                ConPackDir = string.Join(dir,str_split,0,str_split.Length-2);
             
             // Only the image load is guarded. A missing logo produces an information message and
             // leaves the current picture unchanged.
             try
             {
-                Image img = Image.FromFile(ConPackDir + "\\FI IED Common\\Configuration Wizard\\dravevio_logo.gif");
+                Image img = Image.FromFile(Path.Combine(ConPackDir, "FI IED Common", "Configuration Wizard", "dravevio_logo.gif"));
                 // The logo is scaled to a fixed 64 × 32 thumbnail.
                 parentWizard.Picture = (Image)img.GetThumbnailImage(64, 32, null, IntPtr.Zero);
             }

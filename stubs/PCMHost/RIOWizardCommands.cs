@@ -12,6 +12,27 @@ namespace PCMHost
 {
     public static partial class Program
     {
+        [Command("rio-wizard", "<order code> [online|offline]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it: its pages, the path chosen, Next")]
+        static void RioWizard(string[] args)
+        {
+            // The host runs its wizards on its UI thread, inside its message loop.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
+            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            {
+                frame.Show();
+                Console.WriteLine(frame.wizardControl.Title + ": " + string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
+                bool online = args.Length > 1 && args[1] == "online";
+                Find<RadioButton>(frame, online ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
+                frame.wizardControl.NextButton.PerformClick();
+                Console.WriteLine((online ? "online" : "offline") + ", Next: page " + frame.wizardControl.SelectedIndex + " " + frame.wizardControl.SelectedPage.CaptionTitle);
+            }
+        }
+
         [Command("rio-apptype", "<order code> [slot=application type ...]   032 (xvfb-run -a): application type of each SCM slot, Next on the wizard")]
         static void RioApplicationType(string[] args)
         {
@@ -22,7 +43,7 @@ namespace PCMHost
             using (var frame = new ConfigurationWizardFrame(page.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage()))
             {
                 page.ParentWizard = frame;
-                frame.Show();
+                Console.WriteLine("DBG frame"); frame.Show(); Console.WriteLine("DBG shown");
                 var grid = Find<DataGridView>(frame, "dataGridApplicationType");
                 foreach (DataGridViewRow row in grid.Rows)
                     Console.WriteLine(string.Join(" | ", row.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue)));

@@ -50,5 +50,24 @@ namespace RIO.Tests
                 Assert.Equal("Position1=2,Position3=1", string.Join(",", types.Select(t => t.Key + "=" + t.Value)));
             }
         }
+
+        [Fact]
+        public void WizardRunByTheHostOffersItsPagesWithTheApplicationTypePageAndGoesOfflineToTheOrderCodePage()
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
+            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            {
+                frame.Show();
+                Assert.Equal(5, frame.wizardControl.WizardPages.Count);
+                Assert.Equal("Application type selection", frame.wizardControl.WizardPages[2].Title);
+                ((RadioButton)frame.Controls.Find("OfflineRadioButton", true).Single()).Checked = true;
+                frame.wizardControl.NextButton.PerformClick();
+                Assert.Equal(1, frame.wizardControl.SelectedIndex);
+            }
+        }
     }
 }
