@@ -14,6 +14,8 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
+using DRAVEVIO.PCM.Utility.Exceptions;
 using Xunit;
 
 namespace Tiger.Tests
@@ -226,8 +228,25 @@ namespace Tiger.Tests
         /// <summary>Uses the dialog as a user would: picks "another name", types it, presses OK; message boxes are read and closed.</summary>
         static DialogResult Show(Form dialog, string name, List<string> messages)
         {
-            var timer = new Timer { Interval = 100 };
             bool typed = false;
+            using (var timer = CloseMessageBoxes(messages))
+            {
+                timer.Tick += (s, e) =>
+                {
+                    if (typed || !dialog.Visible) return;
+                    typed = true;
+                    ((RadioButton)dialog.Controls["customNameRadio"]).Checked = true;
+                    dialog.Controls["customNameBox"].Text = name;
+                    dialog.BeginInvoke((Action)(() => ((Button)dialog.Controls["okButton"]).PerformClick()));
+                };
+                return dialog.ShowDialog();
+            }
+        }
+
+        /// <summary>While the timer runs, each message box shown is read and closed (as a user pressing OK).</summary>
+        static Timer CloseMessageBoxes(List<string> messages)
+        {
+            var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
@@ -235,15 +254,39 @@ namespace Tiger.Tests
                     messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
                     box.Close();
                 }
-                if (typed || !dialog.Visible) return;
-                typed = true;
-                ((RadioButton)dialog.Controls["customNameRadio"]).Checked = true;
-                dialog.Controls["customNameBox"].Text = name;
-                dialog.BeginInvoke((Action)(() => ((Button)dialog.Controls["okButton"]).PerformClick()));
             };
             timer.Start();
-            try { return dialog.ShowDialog(); }
-            finally { timer.Dispose(); }
+            return timer;
+        }
+
+        [Fact]
+        public void LoginRefusedAgainWithTheStoredUserEndsInFalse()
+        {
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), "OPERATOR", "secret"))
+            {
+                var ied = Ied(ftp.Address);
+                ied.Kernel.PCMFrameVersion = new Version(3, 2);
+                var users = new IEDUMServiceTool();
+                ied.Kernel.AddServiceTool(IEDUMToolIDs.IEDUMServicetoolID, users);
+                var messages = new List<string>();
+                using (var comm = new CommunicationHelper(ied))
+                using (CloseMessageBoxes(messages))
+                {
+                    string user = User, password = Password;
+                    // The default login is refused; the IED's stored user is taken from IEDUM.
+                    users.StoreUser(ied.GuidValue, "OPERATOR", "secret");
+                    Assert.True(comm.OpenFTPConnection(ied, ref user, ref password, ConPackUtilities.ConnPackDispatcher.Any, false));
+                    Assert.Equal("OPERATOR", comm.FTPSessionUserName);
+                    comm.FTPClose();
+                    // S2: the stored user is refused too; the client gives up (no null dereference) with the code's message.
+                    users.StoreUser(ied.GuidValue, "OPERATOR", "old");
+                    user = User; password = Password;
+                    int logged = PCMToolMessage.Log.Count;
+                    Assert.False(comm.OpenFTPConnection(ied, ref user, ref password, ConPackUtilities.ConnPackDispatcher.Any, false));
+                    Assert.Equal(new[] { "Invalid user name or password." }, messages);
+                    Assert.DoesNotContain(PCMToolMessage.Log.Skip(logged), m => m.Message.Contains("Object reference"));
+                }
+            }
         }
     }
 }

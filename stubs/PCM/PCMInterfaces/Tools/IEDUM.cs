@@ -43,7 +43,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
         IEDUMDialogResult GetUser(string iedGuid, LoginType loginType, out IUser user, bool showDialog);
     }
 
-    /// <summary>The host's "IEDUMServiceTool": the users stored per IED (by its guid).</summary>
+    /// <summary>The host's "IEDUMServiceTool": the users stored per IED (by its guid). Logins that ask the user anew
+    /// (Refresh, RenewCertificate, InteractiveLogin) have no user to ask here and are cancelled.</summary>
     public class IEDUMServiceTool : IIEDUMServiceTool
     {
         public string Caption { get { return "IEDUMServiceTool"; } }
@@ -54,7 +55,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
 
         public IEDUMDialogResult GetUser(Guid iedGuid, LoginType loginType, out IUser user, bool showDialog = false)
         {
-            bool found = users.TryGetValue(iedGuid, out user);
+            bool found = users.TryGetValue(iedGuid, out user) && !Interactive(loginType);
             return found ? IEDUMDialogResult.Success : IEDUMDialogResult.Cancel;
         }
 
@@ -62,7 +63,12 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
         {
             user = null;
             Guid guid;
-            return Guid.TryParse(iedGuid, out guid) && users.TryGetValue(guid, out user) ? IEDUMDialogResult.Success : IEDUMDialogResult.Cancel;
+            return Guid.TryParse(iedGuid, out guid) && users.TryGetValue(guid, out user) && !Interactive(loginType) ? IEDUMDialogResult.Success : IEDUMDialogResult.Cancel;
+        }
+
+        static bool Interactive(LoginType loginType)
+        {
+            return loginType == LoginType.Refresh || loginType == LoginType.RenewCertificate || loginType == LoginType.InteractiveLogin;
         }
     }
 }
