@@ -7,7 +7,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress
 {
     /// <summary>
     /// The progress bar a Tiger wizard handler shows while a worker runs: ShowProgressBar blocks (modally, when
-    /// shown) until CloseProgressBar is called; subscribed reporters move the bar, each operation one share of it.
+    /// shown) until CloseProgressBar is called
+    /// (also when that came first: a controller serves one worker); subscribed reporters move the bar, each operation one share of it.
     /// </summary>
     public class ProgressBarController
     {
@@ -43,7 +44,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress
 
         public void ShowProgressBar()
         {
-            closed.Reset();
             if (!showProgressBar)
             {
                 closed.WaitOne();
