@@ -301,5 +301,23 @@ namespace PCMHost
             foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
                 Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Select(a => a.Name.LocalName + "=" + a.Value)));
         }
+        [Command("rio-composition", "<SCL file> [+function|-function ...]   031 J4: after J3's read, functions created/removed for a composition update (UpdateFunctionsUsingCUT)")]
+        static void RioComposition(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", RioCode);
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            AddRioTypes(cds);
+            CdsIED model = cds.GetIED(ied);
+            string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "SCL file")));
+            Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
+            File.Copy(args[0], file);
+            var utils = new ConPackUtilitiesRIO();
+            utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null);
+            Console.WriteLine("before: " + string.Join(", ", model.GetFunctions(model.Applications[0]).Select(f => f.GetTypeDescriptor().InternalTypeName + "." + f.InstanceNumber)));
+            var create = args.Skip(1).Where(a => a.StartsWith("+")).Select(a => a.Substring(1)).ToList();
+            var remove = args.Skip(1).Where(a => a.StartsWith("-")).Select(a => a.Substring(1)).ToList();
+            Console.WriteLine("updated: " + utils.UpdateFunctionsUsingCUT(ied, create, remove) + ", stored " + (cds.StoreCount.ContainsKey(ied.GuidValue) ? cds.StoreCount[ied.GuidValue] : 0) + " time(s)");
+            Console.WriteLine("after: " + string.Join(", ", model.GetFunctions(model.Applications[0]).Select(f => f.GetTypeDescriptor().InternalTypeName + "." + f.InstanceNumber)));
+        }
     }
 }

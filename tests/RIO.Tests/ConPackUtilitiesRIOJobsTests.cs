@@ -236,10 +236,9 @@ namespace RIO.Tests
             utils.AddGOOSEConnections(ied, removed);
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
-        [Fact]
-        public void TactLogicOfAFileBuildsTheConfigurationDataAndIsWrittenBack()
+        /// <summary>The host's type data (housing RIO600, blocks AND and OR) and the tACT logic of logic.cid read into the IED's CDS model (J3).</summary>
+        ConfigurationDataServer ReadLogic(NavigatorStructureObject ied)
         {
-            var ied = NewIed();
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
             foreach (string name in new[] { "AND", "OR" })
@@ -255,9 +254,30 @@ namespace RIO.Tests
             Directory.CreateDirectory(temp);
             string file = Path.Combine(temp, "logic.cid");
             File.Copy(Data("logic.cid"), file);
-            var utils = new ConPackUtilitiesRIO();
+            cds.GetIED(ied);
+            Assert.True(new ConPackUtilitiesRIO().ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            return cds;
+        }
+
+        [Fact]
+        public void CompositionUpdateCreatesAndRemovesFunctions()
+        {
+            var ied = NewIed();
+            var cds = ReadLogic(ied);
+            Assert.True(new ConPackUtilitiesRIO().UpdateFunctionsUsingCUT(ied, new List<string> { "AND.2" }, new List<string> { "OR.1" }));
             CdsIED model = cds.GetIED(ied);
-            Assert.True(utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            Assert.Equal(new[] { "AND.1", "AND.2" }, model.GetFunctions(model.Applications[0]).Select(f => f.GetTypeDescriptor().InternalTypeName + "." + f.InstanceNumber));
+            Assert.Equal(1, cds.StoreCount[ied.GuidValue]);
+        }
+
+        [Fact]
+        public void TactLogicOfAFileBuildsTheConfigurationDataAndIsWrittenBack()
+        {
+            var ied = NewIed();
+            var cds = ReadLogic(ied);
+            CdsIED model = cds.GetIED(ied);
+            var utils = new ConPackUtilitiesRIO();
+            string file = Path.Combine(temp, "logic.cid");
 
             Assert.Equal("RIO600", model.Housing.Name);
             var blocks = model.GetFunctions(model.Applications.Single()).ToDictionary(b => b.Name);
