@@ -658,6 +658,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                             wizardPageOfflineOffsetValues[numOfCommunicationWizardPages + 1] = 3;
                             wizardPageOnlineOffsetValues[numOfCommunicationWizardPages + 1] = 3;
                         }
+                        // The offsets count the test communication page, which the layout without communication pages lacks.
+                        if (numOfCommunicationWizardPages == 0)
+                        {
+                            wizardPageOfflineOffsetValues[1]--;
+                            wizardPageOnlineOffsetValues[1]--;
+                        }
                     }
                 }
                 catch (Exception ex)

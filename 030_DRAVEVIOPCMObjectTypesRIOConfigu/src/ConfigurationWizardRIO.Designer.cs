@@ -228,6 +228,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 			this.orderCodePage.InactiveTextColor = System.Drawing.Color.Empty;
 			this.orderCodePage.Location = new System.Drawing.Point(0, 0);
 			this.orderCodePage.Name = "OrderCodePage";
+			this.orderCodePage.Enter += new System.EventHandler(this.OrderCodePage_Enter);
 			this.orderCodePage.SelectBackColor = System.Drawing.Color.Empty;
 			this.orderCodePage.SelectTextBackColor = System.Drawing.Color.Empty;
 			this.orderCodePage.SelectTextColor = System.Drawing.Color.Empty;

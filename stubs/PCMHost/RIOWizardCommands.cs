@@ -12,24 +12,32 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-wizard", "<order code> [online|offline]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it: its pages, the path chosen, Next")]
+        [Command("rio-wizard", "<order code> [online|offline] [application type]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages")]
         static void RioWizard(string[] args)
         {
             // The host runs its wizards on its UI thread, inside its message loop.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
             ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
+            ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
             {
                 frame.Show();
-                Console.WriteLine(frame.wizardControl.Title + ": " + string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
-                bool online = args.Length > 1 && args[1] == "online";
-                Find<RadioButton>(frame, online ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
-                frame.wizardControl.NextButton.PerformClick();
-                Console.WriteLine((online ? "online" : "offline") + ", Next: page " + frame.wizardControl.SelectedIndex + " " + frame.wizardControl.SelectedPage.CaptionTitle);
+                Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
+                Find<RadioButton>(frame, args.Length > 1 && args[1] == "online" ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
+                for (int page = -1; page != frame.wizardControl.SelectedIndex; )
+                {
+                    page = frame.wizardControl.SelectedIndex;
+                    foreach (DataGridViewRow row in Find<DataGridView>(frame, "dataGridApplicationType").Rows) row.Cells["cmb"].Value = args.Length > 2 ? args[2] : "1";
+                    if (!frame.wizardControl.NextButton.Enabled) break;
+                    frame.wizardControl.NextButton.PerformClick();
+                    Console.WriteLine("Next: page " + frame.wizardControl.SelectedIndex + " " + (frame.wizardControl.SelectedPage.CaptionTitle ?? frame.wizardControl.SelectedPage.Title) + "; order code fields " + string.Join(",", new[] { "cmbComMod", "cmbPosition1", "cmbPosition2", "cmbPosition3" }.Select(n => Find<ComboBox>(frame, n).Text)));
+                }
+                var types = ied.Dso.HasProperty("ApplicationTypes", "TIGER_CONF") ? (Dictionary<string, string>)ied.Dso.GetPropertyValue("ApplicationTypes", "TIGER_CONF") : new Dictionary<string, string>();
+                Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", IEDVersion " + (ied.Dso.HasProperty("IEDVersion") ? ied.Dso.GetPropertyValue("IEDVersion") : "-") + ", ApplicationTypes " + string.Join(",", types.Select(t => t.Key + "=" + t.Value)));
             }
         }
 

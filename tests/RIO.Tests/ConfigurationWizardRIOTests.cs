@@ -52,21 +52,25 @@ namespace RIO.Tests
         }
 
         [Fact]
-        public void WizardRunByTheHostOffersItsPagesWithTheApplicationTypePageAndGoesOfflineToTheOrderCodePage()
+        public void WizardRunByTheHostOfflineTakesTheOrderCodeAndApplicationTypesToTheEditionPage()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
+            ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
             {
                 frame.Show();
-                Assert.Equal(5, frame.wizardControl.WizardPages.Count);
-                Assert.Equal("Application type selection", frame.wizardControl.WizardPages[2].Title);
                 ((RadioButton)frame.Controls.Find("OfflineRadioButton", true).Single()).Checked = true;
                 frame.wizardControl.NextButton.PerformClick();
-                Assert.Equal(1, frame.wizardControl.SelectedIndex);
+                frame.wizardControl.NextButton.PerformClick();
+                Assert.Equal(2, frame.wizardControl.SelectedIndex);
+                foreach (DataGridViewRow row in ((DataGridView)frame.Controls.Find("dataGridApplicationType", true).Single()).Rows) row.Cells["cmb"].Value = "2";
+                frame.wizardControl.NextButton.PerformClick();
+                Assert.Equal(3, frame.wizardControl.SelectedIndex);
+                Assert.Equal("1.8", ied.Dso.GetPropertyValue("IEDVersion"));
             }
         }
     }
