@@ -48,6 +48,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity
             }
         }
 
+        public IFileTransferDescription ReadFileFromIED(IPCMNavigatorStructureObject nso, string localFilePath)
+        {
+            bool oldConfFile;
+            return ReadFileFromIED(nso, localFilePath, out oldConfFile);
+        }
+
         public IFileTransferDescription ReadFileFromIED(IPCMNavigatorStructureObject nso, string localFilePath, out bool oldConfFile)
         {
             using (CommunicationHelper helper = new CommunicationHelper(nso))

@@ -19,6 +19,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces
         bool ReadIedSclEdition(IPCMNavigatorStructureObject nso, out SclEdition.Scl61850Editions iedSclEdition);
         bool SetTechnicalKeyInPCM(string iedName);
         void Reboot(TimeSpan timeToWait, string technicalKey);
+        IFileTransferDescription ReadFileFromIED(IPCMNavigatorStructureObject nso, string localFilePath);
         IFileTransferDescription ReadFileFromIED(IPCMNavigatorStructureObject nso, string localFilePath, out bool oldConfFile);
         bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath, string remoteFilePath);
         bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath, bool silentMode);
