@@ -12,7 +12,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     /// <summary>
     /// Configuration generation, ported from ConPackUtilitiesRIO (PopulateCDSWithPreConfiguration,
     /// GetDeviceBlockNamesFromtACTPrivate) as far as the ANSI wizards use it: the device file of the IED
-    /// is the design file with the logical nodes of the chosen functions. The RIO steps that create the
+    /// is the design file with the logical nodes of the chosen functions (in the IED's imported-CID folder of the project). The RIO steps that create the
     /// hardware modules and function blocks in the CDS are not ported.
     /// </summary>
     public partial class ConPackUtilities
@@ -64,17 +64,24 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
             try
             {
-                string adFilePath = fileLocation.Substring(0, fileLocation.Length - 4) + "_temp.xml";
-                if (File.Exists(adFilePath)) File.Delete(adFilePath);
-                File.Copy(fileLocation, adFilePath);
+                string adFilePath = null;
+                if (fileLocation != null)
+                {
+                    adFilePath = fileLocation.Substring(0, fileLocation.Length - 4) + "_temp.xml";
+                    if (File.Exists(adFilePath)) File.Delete(adFilePath);
+                    File.Copy(fileLocation, adFilePath);
+                }
+                string adFileLocation = adFilePath ?? GetADFilePath(nso);
 
-                string deviceFileLocation = fileLocation.Substring(0, fileLocation.Length - 4) + "_device.xml";
-                PruneADFile(adFilePath, blockTypesUsed, deviceFileLocation);
+                string deviceFileLocation = Path.Combine(nso.Kernel.PCMDataLocation, "FIConPackImportedCID", nso.PCMObjectType.Name,
+                    nso.GuidValue + "_" + Path.GetFileNameWithoutExtension(fileLocation ?? adFileLocation) + "_device.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(deviceFileLocation));
+                PruneADFile(adFileLocation, blockTypesUsed, deviceFileLocation);
                 SetDeviceFilePath(nso, deviceFileLocation);
 
                 try
                 {
-                    if (File.Exists(adFilePath)) File.Delete(adFilePath);
+                    if (adFilePath != null && File.Exists(adFilePath)) File.Delete(adFilePath);
                 }
                 catch (Exception ex)
                 {

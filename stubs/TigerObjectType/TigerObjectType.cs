@@ -2,7 +2,7 @@
 // descriptor of the IED type (given by the run, e.g. the package's PropertyDescriptorsREF615RA), the parameter cache
 // of each IED (released on request), no localization resources (texts show their ids), and the package's
 // dispatchers as the host asks the object type for them (CDS type data, SCL dispatcher and type data over the IED's application design, SMT and SCL capability). Its assembly is installed
-// in the Tiger package folder.
+// in the Tiger package folder. The order code, product type code and caption the wizards write to it are kept.
 using System.Collections.Generic;
 using System.Xml;
 using System.Resources;
@@ -39,6 +39,9 @@ namespace DRAVEVIO.PCM.Host
         public string Description { get; }
         public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
         public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
+        public string OrderCode { get; set; }
+        public string ProductTypeCode { get; set; }
+        public string Caption { get; set; }
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
 
         public IParameterCache GetParameterCache(IPCMNavigatorStructureObject iedNso)

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    [Collection("OrderCode")]
+    public class AnsiWizardTests
+    {
+        static NavigatorStructureObject NewIed()
+        {
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
+            var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            ied.Dso.SetPropertyValue("IEDType", "REF615");
+            ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
+            return ied;
+        }
+
+        static void Pump()
+        {
+            for (int tick = 0; tick < 20; tick++, Thread.Sleep(20)) Application.DoEvents();
+        }
+
+        [Fact]
+        public void OfflineGenerateWritesChosenOrderCodeToIed()
+        {
+            var ied = NewIed();
+            ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
+            var manager = new ANSICatalogNumberWizardPageManager(ied, new HelpProvider(), new Label());
+            using (var frame = new ConfigurationWizardFrame(manager.GetOrderCodeWizardPage(), manager.GetSetupCompletePage()))
+            {
+                manager.ParentWizardControl = frame;
+                manager.SetOnlineMode(false);
+                frame.Show();
+                Control page = manager.GetOrderCodeWizardPage();
+                ComboBox[] combos = Descendants(page).OfType<ComboBox>().ToArray();
+                combos[5].SelectedItem = combos[5].Items.Cast<object>().First(o => o.ToString().StartsWith("E "));
+                Pump();
+                new Thread(() =>
+                {
+                    for (int i = 0; i < 300; i++, Thread.Sleep(100))
+                    {
+                        NoticeForm notice = null;
+                        try { notice = Application.OpenForms.OfType<NoticeForm>().FirstOrDefault(); } catch (InvalidOperationException) { }
+                        Button ok = notice == null ? null : notice.Controls.OfType<Button>().FirstOrDefault(b => b.Visible);
+                        if (ok != null) { notice.Invoke((MethodInvoker)ok.PerformClick); return; }
+                    }
+                }) { IsBackground = true }.Start();
+                ((Button)page.Controls.Find("m_generateOrScanButton", true)[0]).PerformClick();
+
+                Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
+                Assert.Equal("HBFAAE1C", ((TigerObjectType)ied.PCMObjectType).OrderCode);
+                Assert.Equal("HBFAAE1C", ConPackUtilities.OrderNumber.Get());
+                Assert.Contains("PHLPTOC", File.ReadAllText(ConPackUtilities.GetDeviceFilePath(ied)));
+                Assert.Equal("C", manager.OrderCodeVersion);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in Descendants(c)) yield return child;
+            }
+        }
+    }
+}
