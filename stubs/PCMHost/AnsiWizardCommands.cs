@@ -42,6 +42,28 @@ namespace PCMHost
             }
         }
 
+        [Command("tiger-ansi-wizard-legacy", "<IED type> <catalog number>   002 older ANSI wizard (xvfb-run -a): number typed, the host's Next writes it")]
+        static void TigerAnsiWizardLegacy(string[] args)
+        {
+            var ied = NewAnsiIed(Arg(args, 0, "IED type"));
+            ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
+            var wizard = new ANSICatalogNumberWizard(ied, new HelpProvider(), new Label());
+            using (var frame = new ConfigurationWizardFrame(wizard.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage(), new Crownwood.DotNetMagic.Controls.WizardPage()))
+            {
+                wizard.ParentWizardControl = frame;
+                wizard.SetOnlineMode(false);
+                frame.Show();
+                Control page = frame.wizardControl.WizardPages[0];
+                page.Controls.Find("m_orderCodeRichTextBox", true)[0].Text = Arg(args, 1, "catalog number");
+                for (int tick = 0; tick < 20; tick++, Thread.Sleep(20)) Application.DoEvents();
+                Console.WriteLine("basic unit: " + page.Controls.Find("m_basicUnitComboBox", true)[0].Text + ", plus code: " + page.Controls.Find("m_plusCodeTextBox", true)[0].Text);
+                frame.wizardControl.NextButton.PerformClick();   // the page is entered
+                frame.wizardControl.NextButton.PerformClick();   // and left: the configuration is written
+                Console.WriteLine("OrderCode = " + ied.Dso.GetPropertyValue("OrderCode") + ", ProductTypeCode = " + ied.Dso.GetPropertyValue("ProductTypeCode")
+                    + ", Caption = " + ((TigerObjectType)ied.PCMObjectType).Caption + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
+            }
+        }
+
         /// <summary>The user's OK on the notice form once it shows its OK button (the form runs on a thread of its own).</summary>
         static void AnswerNotice()
         {

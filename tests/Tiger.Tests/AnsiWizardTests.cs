@@ -67,6 +67,28 @@ namespace Tiger.Tests
             }
         }
 
+        [Fact]
+        public void OlderWizardWritesTypedCatalogNumberOnTheHostsNext()
+        {
+            var ied = NewIed();
+            ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
+            var wizard = new ANSICatalogNumberWizard(ied, new HelpProvider(), new Label());
+            using (var frame = new ConfigurationWizardFrame(wizard.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage(), new Crownwood.DotNetMagic.Controls.WizardPage()))
+            {
+                wizard.ParentWizardControl = frame;
+                wizard.SetOnlineMode(false);
+                frame.Show();
+                frame.wizardControl.WizardPages[0].Controls.Find("m_orderCodeRichTextBox", true)[0].Text = "HBFAAE1C";
+                Pump();
+                frame.wizardControl.NextButton.PerformClick();
+                frame.wizardControl.NextButton.PerformClick();
+
+                Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
+                Assert.Equal("Feeder protection, standard ANSI", ((TigerObjectType)ied.PCMObjectType).Caption);
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
         {
             foreach (Control c in parent.Controls)
