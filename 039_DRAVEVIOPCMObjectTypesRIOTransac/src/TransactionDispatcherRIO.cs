@@ -861,8 +861,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
 
         /// <summary>
         /// True when the frame version is at least 2.8 and the device order-code version starts
-        /// with 'A'. An empty order code is replaced by "XX", so order[0] cannot fail. The minor
-        /// check applies to every major version, so 3.2 is false.
+        /// with 'A'. An empty order code is replaced by "XX", so order[0] cannot fail.
         /// </summary>
         private bool Is_M8_pcm_ied_version(IPCMNavigatorStructureObject nso)
         {
@@ -874,7 +873,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
                 order = ConPackUtilitiesRIO.GetOrderCodeVersion(nso);
                 if (order == "")
                     order = "XX";
-                if ((pcmver.Major >= 2) && (pcmver.Minor >= 8) && (order[0] == 'A'))
+                if (((pcmver.Major == 2 && pcmver.Minor >= 8) || pcmver.Major > 2) && (order[0] == 'A'))
                     return true;
                 else
                     return false;
