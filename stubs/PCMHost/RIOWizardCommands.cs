@@ -51,7 +51,7 @@ namespace PCMHost
             using (var frame = new ConfigurationWizardFrame(page.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage()))
             {
                 page.ParentWizard = frame;
-                Console.WriteLine("DBG frame"); frame.Show(); Console.WriteLine("DBG shown");
+                frame.Show();
                 var grid = Find<DataGridView>(frame, "dataGridApplicationType");
                 foreach (DataGridViewRow row in grid.Rows)
                     Console.WriteLine(string.Join(" | ", row.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue)));
