@@ -292,7 +292,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 							// used as it is.
 							if (Path.GetExtension(openFileDialog.FileName) == ".gz")
 							{
-								result = ConPackUtilitiesRIO.GZipDecompress(filePath, ref extractedFileName);
+								result = ConPackUtilitiesRIO.GZipDecompress(filePath, out extractedFileName);
 							}
 							else
 							{

@@ -214,7 +214,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                                         // Subtraction is used to clear the Json bit, so it must
                                         // stay guarded by the bit test. Without the guard it would
                                         // underflow into the other flags.
-                                        _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.Json;
+                                        _signalPcmDataVisibility -= PCMDataVisibility.Json;
                                     }
 
                                     // The same Signal_v4 argument list is used in every branch.
@@ -335,7 +335,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                         }
                         else if ((_signalPcmDataVisibility & PCMDataVisibility.Json) != 0)
                         {
-                            _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.Json;
+                            _signalPcmDataVisibility -= PCMDataVisibility.Json;
 
                         }
 
@@ -445,7 +445,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 }
                 else if ((_signalPcmDataVisibility & PCMDataVisibility.Json) != 0)
                 {
-                    _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.Json;
+                    _signalPcmDataVisibility -= PCMDataVisibility.Json;
 
                 }
 
@@ -543,7 +543,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 }
                 else if ((_signalPcmDataVisibility & PCMDataVisibility.Json) != 0)
                 {
-                    _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.Json;
+                    _signalPcmDataVisibility -= PCMDataVisibility.Json;
 
                 }
 

@@ -677,7 +677,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 // equals clearing the bit. The flag value cannot be subtracted twice.
                 if ((_signalPcmDataVisibility & PCMDataVisibility.DelivFileOnlyMandatry) != 0)
                 {
-                    _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.DelivFileOnlyMandatry;
+                    _signalPcmDataVisibility -= PCMDataVisibility.DelivFileOnlyMandatry;
                 }
             }
 
@@ -691,7 +691,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 {
                     if ((_signalPcmDataVisibility & PCMDataVisibility.DoesExistInGDEAndWorkSpace) != 0)
                     {
-                        _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.DoesExistInGDEAndWorkSpace;
+                        _signalPcmDataVisibility -= PCMDataVisibility.DoesExistInGDEAndWorkSpace;
                     }
                 }
 
@@ -778,7 +778,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
             {
                 if ((_signalPcmDataVisibility & PCMDataVisibility.DelivFileOnlyMandatry) != 0)
                 {
-                    _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.DelivFileOnlyMandatry;
+                    _signalPcmDataVisibility -= PCMDataVisibility.DelivFileOnlyMandatry;
                 }
             }
 
@@ -790,7 +790,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
             {
                 if ((_signalPcmDataVisibility & PCMDataVisibility.DoesExistInGDEAndWorkSpace) != 0)
                 {
-                    _signalPcmDataVisibility = _signalPcmDataVisibility - PCMDataVisibility.DoesExistInGDEAndWorkSpace;
+                    _signalPcmDataVisibility -= PCMDataVisibility.DoesExistInGDEAndWorkSpace;
                 }
             }
             //Create the data objects for the instance

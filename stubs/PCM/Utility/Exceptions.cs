@@ -32,6 +32,7 @@ namespace DRAVEVIO.PCM.Utility.Exceptions
     public class PCMToolException : Exception
     {
         public Category Category { get; }
+        public PCMToolException(string message) : base(message) { new PCMToolMessage(message, Category.Exception); }
         public PCMToolException(Exception inner) : base(inner?.Message, inner) { new PCMToolMessage(Message, Category.Exception); }
         public PCMToolException(string message, Category category) : base(message) { Category = category; new PCMToolMessage(message, category); }
     }

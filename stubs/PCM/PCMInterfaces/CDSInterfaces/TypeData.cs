@@ -149,7 +149,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     }
 
     [Flags]
-    public enum PCMDataVisibility
+    public enum PCMDataVisibility : long
     {
         None = 0, PCM_READ = 1, PCM_WRITE = 2, PCM_READWRITE = 3, InTypicalDrawing = 4, InInstanceDrawing = 8,
         GOOSE = 16, SMV = 32, PCMDataVisible_Attributes = 64,
@@ -161,9 +161,29 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         SimpleFunctionConnection = 1 << 18, NonSpecific = 1 << 19, HiddenFromUI = 1 << 20, GDE = 1 << 21,
         ProjectDT = 1 << 22, TypeLibraryVisible = 1 << 23, NetVisibleIn = 1 << 24, NetVisibleOut = 1 << 25,
         DoNotUseForMonitoringAndControl = 1 << 26, CPSAvailable = 1 << 27, CPSRelated = 1 << 28,
-        FlexObjectBrowse = 1 << 29, SettingData = 1 << 30, ToolVisibleData = unchecked((int)0x80000000),
-        WebServices = 1 << 9
+        FlexObjectBrowse = 1 << 29, SettingData = 1 << 30, ToolVisibleData = 0x80000000,
+        WebServices = 1 << 9,
+        // the RIO CDS type data bits (029)
+        Read = 1L << 32, Force = 1L << 33, Unforce = 1L << 34, Select = 1L << 35, Size = 1L << 36, Command = 1L << 37,
+        SVG = 1L << 38, Json = 1L << 39, OptionAll = Read | Force | Unforce | Select | Size | Command | SVG | Json,
+        RuntimeAdmin = 1L << 40, Configuration = 1L << 41, HWIndependent = 1L << 42, AllModes = RuntimeAdmin | Configuration | HWIndependent,
+        ExportConfigFile = 1L << 43, OnlyInAOR = 1L << 44, OnlyInGde = 1L << 45, IOListAndMenus = 1L << 46,
+        DelivFileOnlyMandatry = 1L << 47, DoesExistInGDEAndWorkSpace = 1L << 48, DoesNotExistInGDEAndWorkSpace = 1L << 49,
+        Communication = 1L << 50, STA = 1L << 51, DRIVER = 1L << 52, PROTOCOL = 1L << 53, Connection = 1L << 54,
+        MonitoringSignals = 1L << 55, Apparatus = 1L << 56, All = STA | DRIVER | PROTOCOL | Connection | MonitoringSignals | Apparatus | Communication
     }
+
+    /// <summary>Visibility bits of a signal type as the display definitions read them.</summary>
+    public static class IOFlags
+    {
+        public const PCMDataVisibility InDisplayDefinitionsOnly = (PCMDataVisibility)(1L << 57);
+    }
+
+    /// <summary>Type numbers of a CDS signal: data type, unit, visibility and signal kind.</summary>
+    public enum DataType { Boolean }
+    public enum UnitType { NOT_USED }
+    public enum VisibilityStatus { NotVisible }
+    public enum TypeId { BINARY_INPUT }
 
     /// <summary>Signal visibility as 32 bits (ISignalType_v3 and later).</summary>
     [Flags]

@@ -8,7 +8,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
 {
     public enum Quantity
     {
-        Any, Digital, DigitalStatus, Analog, Logic, Measurement, PhaseAngle, Supervision, SystemSignal, Value, Virtual, None, Sampled
+        Any, Digital, DigitalStatus, Analog, Logic, Measurement, PhaseAngle, Supervision, SystemSignal, Value, Virtual, None, Sampled,
+        AnalogueIntegerValue, Logical, RealValue, IEDProtocolSignal, Unknown, Internal
     }
 
     public interface IPCMCDSTypeData
