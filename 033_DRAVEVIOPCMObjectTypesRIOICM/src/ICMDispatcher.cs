@@ -1441,7 +1441,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
 
                     // newDeviceFile is assigned only by this call. If no subtype file is created,
                     // pruning still receives whatever value it returned.
-                    atSubtypeFileWasCreated = ConPackUtilitiesRIO.OrderNumber.CreateSubTypeConfFile(nso, out mainActiveFunctionParameters, out subActiveFunctionParameters, out unMatchedModules, _ADFileLocation, out newDeviceFile, out adFuncBlkGeneralParameters, out adFuncBlkSettingParameters, out adFuncBlkSAddrParameters, out adFuncBlkDataAttrRedParameters);
+                    atSubtypeFileWasCreated = ConPackUtilitiesRIO.OrderNumber.CreateSubTypeConfFile(nso, ref mainActiveFunctionParameters, ref subActiveFunctionParameters, ref unMatchedModules, _ADFileLocation, ref newDeviceFile, ref adFuncBlkSettingParameters, ref adFuncBlkSAddrParameters, ref adFuncBlkGeneralParameters);
 
 
                     if (atSubtypeFileWasCreated)
@@ -1472,7 +1472,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
 
                     if (currentIedVersion >= new System.Version(1, 2))
                     {
-                        conPackUtilities.ExtractReplaceNodes(_PDS_iedType, exportedFileName, nso.Dso.GetPropertyValue("ADFileLocation").ToString(), "/SCL/IED/Services", "/SCL/IED[@name='" + _PDS_TechnicalKey + "']");
+                        conPackUtilities.ExtractReplaceNodes(_PDS_iedType, _ADFileLocation, exportedFileName, "/SCL/IED/Services", "/SCL/IED[@name='" + _PDS_TechnicalKey + "']");
                     }
 
                     #region Update the properties to the IED Section
@@ -1569,15 +1569,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                 rootIED.CreateApplication("Application");
             }
 
-            ICDSTypeDescriptorDictionary<IFunctionBlockType> funcBlkTypes = cds.GetCDSTypeSystem(nso).TypeData.FunctionBlockTypes;
-            ICDSTypeDescriptorCollection<IFunctionBlockType> fnBlockTypesCol = funcBlkTypes.Values;
+            IDictionary<int, IFunctionBlockType> funcBlkTypes = cds.GetCDSTypeSystem(nso).TypeData.FunctionBlockTypes;
+            ICollection<IFunctionBlockType> fnBlockTypesCol = funcBlkTypes.Values;
 
             foreach (IFunctionBlockType currentFBType in fnBlockTypesCol)
             {
-                ICDSTypeDescriptorCollection<IFBCreationRule> creationRuleCollection = currentFBType.GetCreationRules();
+                IFBCreationRule[] creationRuleCollection = currentFBType.GetCreationRules();
                 foreach (IFBCreationRule creationRule in creationRuleCollection)
                 {
-                    PIDInstanceCollection pidInstances = creationRule.GetPIDInstanceList();
+                    PIDFnInstance[] pidInstances = creationRule.GetPIDInstanceList();
 
                     foreach (PIDFnInstance pidInstance in pidInstances)
                     {
@@ -1746,7 +1746,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                     ConPackUtilitiesRIO.SaveLNFDMappingsToPDS(nso, mandatoryFunctionLnMappings);
                     #endregion
 
-                    atSubtypeFileWasCreated = ConPackUtilitiesRIO.OrderNumber.CreateSubTypeConfFile(nso, out mainActiveFunctionParameters, out subActiveFunctionParameters, out unMatchedModules, _ADFileLocation, out newDeviceFile, out adFuncBlkGeneralParameters, out adFuncBlkSettingParameters, out adFuncBlkSAddrParameters, out adFuncBlkDataAttrRedParameters);
+                    atSubtypeFileWasCreated = ConPackUtilitiesRIO.OrderNumber.CreateSubTypeConfFile(nso, ref mainActiveFunctionParameters, ref subActiveFunctionParameters, ref unMatchedModules, _ADFileLocation, ref newDeviceFile, ref adFuncBlkSettingParameters, ref adFuncBlkSAddrParameters, ref adFuncBlkGeneralParameters);
 
 
                     if (atSubtypeFileWasCreated)
@@ -1777,7 +1777,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                         //split datasets to their responsible modules
                         conPackUtilities.SplitDSsByModules(nso, exportedFileName, mandatoryPDSFunctions);
 
-                        conPackUtilities.ExtractReplaceNodes(_PDS_iedType, exportedFileName, nso.Dso.GetPropertyValue("ADFileLocation").ToString(), "/SCL/IED/Services", "/SCL/IED[@name='" + _PDS_TechnicalKey + "']");
+                        conPackUtilities.ExtractReplaceNodes(_PDS_iedType, _ADFileLocation, exportedFileName, "/SCL/IED/Services", "/SCL/IED[@name='" + _PDS_TechnicalKey + "']");
                         #endregion Modify the exported SCD Content
                     }
 

@@ -65,6 +65,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
             return true;
         }
 
+        /// <summary>
+        /// Drops the SCL type data the IED keeps of its old version (the used logical signals in
+        /// SCLTypeDataTable, as the object type's resync handler does), so it is built again from the
+        /// migrated configuration. The CDS model itself stays: CompleteConfigurationUpdate reads it.
+        /// </summary>
+        private void CleanCDSData(IPCMNavigatorStructureObject iedNso)
+        {
+            const string typeDataTableName = "SCLTypeDataTable";
+            const string signalTableName = "UsedLogicalSignals";
+            if (iedNso.Dso.HasPropertyTable(typeDataTableName) && iedNso.Dso.HasProperty(signalTableName, typeDataTableName))
+                iedNso.Dso.DeletePropertySpec(signalTableName, typeDataTableName);
+        }
+
        
         /// <summary>
         /// Keys are targets and values are sources. A hardware end is found by matching its slot

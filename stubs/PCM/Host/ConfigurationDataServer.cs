@@ -32,6 +32,13 @@ namespace DRAVEVIO.PCM.Host
             int n; StoreCount.TryGetValue(nso.GuidValue, out n); StoreCount[nso.GuidValue] = n + 1;
         }
 
+        /// <summary>The function blocks of the type in all applications of the IED the object belongs to.</summary>
+        public IFunctionBlock[] LookupFunctionBlocksOfType(IPCMNavigatorStructureObject nso, IFunctionBlockType type)
+        {
+            var ied = GetRootIEDObject(nso);
+            return ied == null ? null : ied.Applications.SelectMany(a => ied.GetFunctions(a)).Where(f => f.GetTypeDescriptor() == type).ToArray();
+        }
+
         /// <summary>The model of the IED object (created on first use).</summary>
         public CdsIED GetIED(IPCMNavigatorStructureObject iedNso)
         {

@@ -12,6 +12,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
         ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso);
         void Store(IPCMNavigatorStructureObject nso);
         void Store(IPCMNavigatorStructureObject nso, object context);
+        IFunctionBlock[] LookupFunctionBlocksOfType(IPCMNavigatorStructureObject nso, IFunctionBlockType type);
     }
 
     public interface IPCMConfigurationDataServer_v2 : IPCMConfigurationDataServer

@@ -52,6 +52,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         string Version { get; }
         string CategoryName { get; }
         string StructurePath { get; }
+        PCMDataVisibility Visibility { get; }
         IFBCreationRule[] GetCreationRules();
         ISignalType[] GetSignalTypeDescriptors(Direction direction);
         ISignalType[] SignalTypeDescriptors { get; }
@@ -170,7 +171,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         ExportConfigFile = 1L << 43, OnlyInAOR = 1L << 44, OnlyInGde = 1L << 45, IOListAndMenus = 1L << 46,
         DelivFileOnlyMandatry = 1L << 47, DoesExistInGDEAndWorkSpace = 1L << 48, DoesNotExistInGDEAndWorkSpace = 1L << 49,
         Communication = 1L << 50, STA = 1L << 51, DRIVER = 1L << 52, PROTOCOL = 1L << 53, Connection = 1L << 54,
-        MonitoringSignals = 1L << 55, Apparatus = 1L << 56, All = STA | DRIVER | PROTOCOL | Connection | MonitoringSignals | Apparatus | Communication
+        MonitoringSignals = 1L << 55, Apparatus = 1L << 56, All = STA | DRIVER | PROTOCOL | Connection | MonitoringSignals | Apparatus | Communication,
+        // a function block type no instance may be made of; blocks the engineer sees
+        Forbidden = NoVisibility, VisibleForEngineer = PCM_READWRITE
     }
 
     /// <summary>Visibility bits of a signal type as the display definitions read them.</summary>
