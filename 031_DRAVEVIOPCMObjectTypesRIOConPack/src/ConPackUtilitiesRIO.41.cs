@@ -104,6 +104,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 case LHMINodeType.BusbarEnd:
                 case LHMINodeType.BusbarConnectionPoint:
                 case LHMINodeType.Transparent:
+                case LHMINodeType.GroundedNode:
                     return false;
                 default:
                     return true;
@@ -111,17 +112,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         }
 
         /// <summary>
-        /// Junction points are connectivity nodes of the SCL line drawing: the generic junctions
-        /// sorted among the status displays are moved to the connectivity nodes.
+        /// Junction points are the connectivity nodes of the SCL line drawing: the nodes that are no
+        /// symbol (junctions, busbar points, via points, connectivity nodes read from a file) sorted
+        /// among the equipment are moved to the status displays, the list the terminals are linked
+        /// to and WriteConnectivityNodes writes.
         /// </summary>
         private void JunctionPointsComplementation(IPCMNavigatorStructureObject nso, ref XmlDocument xdoc_scl, ref List<IDisplayNode> ConductingEquipments,
             ref List<IDisplayNode> ConnectivityNodes, ref List<IDisplayNode> StatusDisplays, ref IDisplayContainer container)
         {
-            foreach (IDisplayNode node in StatusDisplays.Where(n => n.GetTypeDescriptor().Type == LHMINodeType.GenericJunction).ToList())
+            foreach (IDisplayNode node in ConnectivityNodes.Where(n => !IsSymbol(n.GetTypeDescriptor().Type)).ToList())
             {
-                StatusDisplays.Remove(node);
-                if (!ConnectivityNodes.Contains(node))
-                    ConnectivityNodes.Add(node);
+                ConnectivityNodes.Remove(node);
+                if (!StatusDisplays.Contains(node))
+                    StatusDisplays.Add(node);
             }
         }
 

@@ -293,5 +293,38 @@ namespace RIO.Tests
             var op = logic.Single(e => e.Name.LocalName == "OP");
             Assert.Equal("AND.1.OOUT > OR.1.IIN1", (string)op.Attribute("s") + " > " + (string)op.Attribute("t"));
         }
+
+        [Fact]
+        public void SingleLineDiagramOfAFileIsReadIntoTheDisplayWrittenBackAndReadAgain()
+        {
+            var ied = NewIed();
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            foreach (LHMINodeType t in Enum.GetValues(typeof(LHMINodeType))) cds.TypeSystem.AddDisplayNodeType(new CdsDisplayNodeType(t));
+            CdsIED model = cds.GetIED(ied);
+            model.CreateDisplay(new CdsDisplayType("Large", 0) { DisplayWidth = 320, DisplayHeight = 240, SymbolSize = 20, CharacterWidth = 8, CharacterHeight = 14 });
+            var pou = model.AddApplication("RIO600").AddTask("T").AddPOU("P");
+            foreach (var s in new[] { "LD0.CBCSWI1.Pos.stVal:e2", "LD0.DCXSWI1.Pos.stVal:e4", "LD0.MMXU1.TotW.mag:e6" }.Select(s => s.Split(':')))
+            {
+                var type = new CdsType(s[0], s[0]);
+                type.Signals.Add(new CdsType(s[0], s[0]) { Direction = Direction.Output, Visibility = SignalVisibility.DisplayNode, TypeObjectId = new Guid("72900000-0000-0000-0000-0000000000" + s[1]) });
+                pou.AddFunctionBlock(s[0], type);
+            }
+            ConPackUtilitiesRIO.SetCRWOngoing(ied, true);
+            var utils = new ConPackUtilitiesRIO();
+            Func<string> display = () => string.Join("; ", model.LHMIDisplay.Pages.Single().Containers.Single().Nodes.Cast<CdsDisplayNode>().Select(n => n.GetTypeDescriptor().Type + " " + n.Name + " " + n.XPos + "," + n.YPos
+                + string.Concat(n.GetTargetObjects().Cast<ISignal>().Select(g => " " + g.Name)) + string.Concat(n.Links.Select(l => " >" + l.Destination.Name))));
+            Directory.CreateDirectory(temp);
+            string written = Path.Combine(temp, "display.cid");
+            File.Copy(Data("display.cid"), written);
+
+            Assert.True(utils.ReadDisplayConfigurationFromFile(ied, model.LHMIDisplay, model, written));
+            string read = display();
+            Assert.Equal("CB CB1 40,60 LD0.CBCSWI1.Pos.stVal >CN1; Isolator DC1 40,140 LD0.DCXSWI1.Pos.stVal >CN1; Transparent CN1 40,100; Measurand  120,40 LD0.MMXU1.TotW.mag; Text  120,10", read);
+            Assert.True(utils.WriteGdeToSclFile(ied, written));
+            var bay = XDocument.Load(written).Descendants().Single(e => e.Name.LocalName == "Bay");
+            Assert.Equal(new[] { "S1/V1/B1/CN1", "S1/V1/B1/CN1" }, bay.Descendants().Where(e => e.Name.LocalName == "Terminal").Select(e => (string)e.Attribute("connectivityNode")));
+            Assert.True(utils.ReadDisplayConfigurationFromFile(ied, model.LHMIDisplay, model, written));
+            Assert.Equal(read, display());
+        }
     }
 }

@@ -87,7 +87,7 @@ namespace DRAVEVIO.PCM.Host
         public void RemoveApplication(IApplication application) { ApplicationList.Remove(application as CdsApplication); }
         public IHousing CreateHousing(ICDSTypeDescriptor type) { return HousingObject = new CdsHousing { Name = type.Name }; }
         public void RemoveHousing(IHousing housing) { if (HousingObject == housing) HousingObject = null; }
-        public IDisplay CreateDisplay(IDisplayType type) { throw new NotSupportedException("The in-memory model has no LHMI display."); }
+        public IDisplay CreateDisplay(IDisplayType type) { return LHMIDisplay = new CdsDisplay(type); }
 
         public CdsApplication AddApplication(string name) { var a = new CdsApplication(this) { Name = name }; ApplicationList.Add(a); return a; }
         public CdsHardwareModule AddHardwareModule(string name, int slot, CdsType type)
@@ -255,7 +255,7 @@ namespace DRAVEVIO.PCM.Host
         public LogicType LogicType { get; }
         public string Description { get; set; }
         public HWModuleGroup Group { get; set; }
-        public Guid TypeObjectId { get; } = Guid.NewGuid();
+        public Guid TypeObjectId { get; set; } = Guid.NewGuid();
         public IPCMCDSTypeData TypeData { get; set; }
         public bool IsNameEditable { get; set; }
         public string CategoryName { get; set; }
@@ -352,8 +352,12 @@ namespace DRAVEVIO.PCM.Host
         public IHardwareModuleType LookupHwModTypeDescriptor(Guid id) { return moduleTypes.Types.FirstOrDefault(t => t.TypeObjectId == id); }
         public IHardwareModuleType LookupHwModTypeDescriptor(string name) { return moduleTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
         public ICDSTypeDescriptor LookupHousingTypeDescriptor(string name) { return housingTypes.Types.FirstOrDefault(t => t.InternalTypeName == name); }
-        public IDisplayType LookupDisplayTypeDescriptor(string name) { return null; }
-        public IDisplayNodeType LookupDNodeTypeDescriptor(LHMINodeType type) { return null; }
+        readonly List<IDisplayType> displayTypes = new List<IDisplayType>();
+        readonly List<IDisplayNodeType> displayNodeTypes = new List<IDisplayNodeType>();
+        public void AddDisplayType(IDisplayType type) { displayTypes.Add(type); }
+        public void AddDisplayNodeType(IDisplayNodeType type) { displayNodeTypes.Add(type); }
+        public IDisplayType LookupDisplayTypeDescriptor(string name) { return displayTypes.FirstOrDefault(t => t.Name == name); }
+        public IDisplayNodeType LookupDNodeTypeDescriptor(LHMINodeType type) { return displayNodeTypes.FirstOrDefault(t => t.Type == type); }
         /// <summary>The channel type (signal type) with the id, among the channels (signals) of the module (function) types.</summary>
         public IChannelType LookupChannelTypeDescriptor(Guid id) { return moduleTypes.Types.SelectMany(t => t.Signals).FirstOrDefault(t => t.TypeObjectId == id); }
         public ISignalType LookupSignalTypeDescriptor(Guid id) { return functionTypes.Types.Concat(moduleTypes.Types).SelectMany(t => t.Signals).FirstOrDefault(t => t.TypeObjectId == id); }

@@ -303,6 +303,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         NONE = -1, none = -1, TYPE_NONE = -1
     }
 
+    /// <summary>Display node (symbol) types. The display reader's MeasurementTextBox and TextBox are the writer's
+    /// Measurand and Text: both name the SCL file's esld:MeasurementTextBox and esld:Annotation.</summary>
     public enum LHMINodeType
     {
         ADD_SET, ArmatureDcSide, Arrow, AutoTransformerCommonWinding, AutoTransformerControlNode,
@@ -324,14 +326,14 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         GroundingEquipmentNode, GroundingTransformer, HMIControl, HMIMeasurement, HVFuses, INDICATOR, INV,
         ISOLATED_GROUND, InductorFixed, InductorFixed60DegVert, Isolator, LHMIDisplayParNode, LINE_COMM, LTCCirSymbol,
         Led, Line, LineCircuitBreakerNode, LineEarthingDeviceNode, LoadBreakSwitch, M3tPrimary, M3tSecondary, MOTOR,
-        MOT_CONTROL, Measurand, MeasurementTextBox, ModuleMxB415, Motor, NORMAL_CONTROL, NORMAL_DISCONNECTOR, NonVll,
+        MOT_CONTROL, Measurand, MeasurementTextBox = Measurand, ModuleMxB415, Motor, NORMAL_CONTROL, NORMAL_DISCONNECTOR, NonVll,
         None, OscillographyNode, PhaseCircuitBreaker, PhaseCurrentNode, PhaseCurrentNodeCT, PhaseTransformerWinding,
         Picture, PlaceHolderNodeGroup, Polyline, PowerTransformer2WWinding, PowerTransformer3WWinding,
         PowerTransformerNode3W_D_A_A, PowerTransformerNode3W_D_A_D, PowerTransformerWinding, ProfibusCapacitor,
         ProfibusDisturbanceRecorder, ProgressInformationNode, REACTOR, RELAY, RESISTOR, Reactance, Reactor,
         RecloserWithCB, Rectangle, Rectifier, RectifierInverter, RemanentMagnetismDC, SGEN, SVAR, SensorNode, Shield,
         SurgeArrester, Switch, SwitchDeviceNode, SynchroCheckNode, SystemApplication, TESTER_MAT, TRANSFORMER,
-        TRANSFORMER_3_WIND, TRANSFORMER_AUTO, Text, TextBox, ThreePhaseCurrentTransformerWithOnePriCoreAntiClockwise,
+        TRANSFORMER_3_WIND, TRANSFORMER_AUTO, Text, TextBox = Text, ThreePhaseCurrentTransformerWithOnePriCoreAntiClockwise,
         ThreePhaseCurrentTransformerWithOnePriCoreClockwise, ThreeWindingA, ThreeWindingB, ThreeWindingC, Transformer,
         TransformerArbitraryTaps, TransformerSideNode, TransformerWithFourWindings, Transparent, Undefined, Unknown,
         VOLT_REG, VoltageTransformer, VoltageTransformerAntiClockwise, VoltageTransformerWithOnePriCore, Vtr,
