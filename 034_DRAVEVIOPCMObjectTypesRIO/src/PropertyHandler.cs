@@ -7,8 +7,6 @@ using System.Resources;
 using System.Reflection;
 using System.ComponentModel;
 
-using DRAVEVIO.IED;
-using DRAVEVIO.IED.Settings;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO
 {

@@ -17,6 +17,8 @@ namespace DRAVEVIO.PCM.Host
         public string Description { get { return "RIO600"; } }
         public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
         public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
+        public void Initialize(IPCMKernel kernel) { }
+        public System.ComponentModel.PropertyDescriptorCollection GetProperties(IPCMNavigatorStructureObject nso) { return System.ComponentModel.TypeDescriptor.GetProperties(this); }
         public IPropertyDescriptor GetDescriptor() { return descriptor; }
 
         /// <summary>Makes nso a RIO IED of this object type, as the host does when it creates one.</summary>

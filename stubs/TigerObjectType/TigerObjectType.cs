@@ -39,6 +39,8 @@ namespace DRAVEVIO.PCM.Host
         public string Description { get; }
         public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
         public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
+        public void Initialize(IPCMKernel kernel) { }
+        public System.ComponentModel.PropertyDescriptorCollection GetProperties(IPCMNavigatorStructureObject nso) { return System.ComponentModel.TypeDescriptor.GetProperties(this); }
         public string OrderCode { get; set; }
         public string ProductTypeCode { get; set; }
         public string Caption { get; set; }

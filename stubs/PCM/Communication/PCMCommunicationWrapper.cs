@@ -93,6 +93,7 @@ namespace DRAVEVIO.PCM.Communication
     public class PCMCommManagementService : IPCMTool
     {
         public string Caption { get { return "PCMCommManagementService"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         public List<IPCMNavigatorStructureObject> Restarted { get; } = new List<IPCMNavigatorStructureObject>();
         public void RestartOPCServer(IPCMNavigatorStructureObject opcServer) { Restarted.Add(opcServer); }

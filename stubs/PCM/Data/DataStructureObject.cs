@@ -11,6 +11,24 @@ namespace DRAVEVIO.PCM.Data
         public string Name { get; }
         public Type Type { get; }
         public PropertySpec(string name, Type type) { Name = name; Type = type; }
+        public object DefaultValue { get; set; }
+        /// <summary>The attributes the host shows the property with (e.g. Browsable); an object type may change them.</summary>
+        public Attribute[] Attributes { get; set; } = { System.ComponentModel.BrowsableAttribute.Yes };
+    }
+
+    /// <summary>The host's view of a data structure object (what object types read of it).</summary>
+    public interface IDataStructureObject
+    {
+        bool HasProperty(string name);
+        object GetPropertyValue(string name);
+        object GetPropertyTable();
+    }
+
+    /// <summary>A property table as the host's property grid edits it, with the object that owns it.</summary>
+    public class PropertyTable
+    {
+        public PropertyTable(IDataStructureObject owner) { Owner = owner; }
+        public IDataStructureObject Owner { get; }
     }
 
     public class PropertyBag
@@ -22,7 +40,7 @@ namespace DRAVEVIO.PCM.Data
     }
 
     /// <summary>Property tables of one navigator object; the default table holds properties given without a table.</summary>
-    public class DataStructureObject
+    public class DataStructureObject : IDataStructureObject
     {
         public const string DefaultTable = "";
         readonly Dictionary<string, PropertyBag> tables = new Dictionary<string, PropertyBag>(StringComparer.Ordinal);
@@ -43,6 +61,7 @@ namespace DRAVEVIO.PCM.Data
         public bool HasPropertyTable(string table) { return Table(table) != null; }
         public void CreatePropertyTable(string table) { if (!HasPropertyTable(table)) tables[table] = new PropertyBag(table); }
         public PropertyBag GetPropertyTable(string table) { return Table(table); }
+        public object GetPropertyTable() { return Table(DefaultTable); }
 
         public bool HasProperty(string name) { return HasProperty(name, DefaultTable); }
         public bool HasProperty(string name, string table)

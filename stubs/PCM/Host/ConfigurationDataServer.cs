@@ -16,6 +16,7 @@ namespace DRAVEVIO.PCM.Host
     public class ConfigurationDataServer : IPCMConfigurationDataServer
     {
         public string Caption { get { return "ConfigurationDataServer"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, CdsIED> ieds = new Dictionary<Guid, CdsIED>();
 
@@ -30,7 +31,9 @@ namespace DRAVEVIO.PCM.Host
         public void Store(IPCMNavigatorStructureObject nso, object context)
         {
             int n; StoreCount.TryGetValue(nso.GuidValue, out n); StoreCount[nso.GuidValue] = n + 1;
+            CDSResyncControlsEvent?.Invoke(context as IPCMTool, nso.GuidValue);
         }
+        public event CDSResyncControlsEventHandler CDSResyncControlsEvent;
 
         /// <summary>The function blocks of the type in all applications of the IED the object belongs to.</summary>
         public IFunctionBlock[] LookupFunctionBlocksOfType(IPCMNavigatorStructureObject nso, IFunctionBlockType type)

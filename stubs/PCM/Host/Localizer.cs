@@ -8,6 +8,7 @@ namespace DRAVEVIO.PCM.Host
     public class Localizer : IIEDConfigurationLocalization
     {
         public string Caption { get { return "Localizer"; } }
+        public string Name { get { return Caption; } }
         public PCMToolType Type { get { return PCMToolType.Service; } }
         public CultureInfo Culture { get; set; } = CultureInfo.CurrentUICulture;
         public PCMCultureInfo GetCurrentIEDConfigurationCulture(IPCMNavigatorStructureObject nso) { return new PCMCultureInfo(Culture, null); }

@@ -17,6 +17,8 @@ namespace DRAVEVIO.PCM.Host
         public string Description { get; set; }
         public PCMVerbCollection Verbs { get; } = new PCMVerbCollection();
         public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso) { return Verbs; }
+        public void Initialize(IPCMKernel kernel) { }
+        public System.ComponentModel.PropertyDescriptorCollection GetProperties(IPCMNavigatorStructureObject nso) { return System.ComponentModel.TypeDescriptor.GetProperties(this); }
     }
 
     public class NavigatorStructureObject : IPCMNavigatorStructureObject
@@ -49,6 +51,7 @@ namespace DRAVEVIO.PCM.Host
             return null;
         }
         public IPCMNavigatorStructureObject[] GetAllNodesOnObject() { return children.ToArray(); }
+        internal void RemoveChild(NavigatorStructureObject child) { children.Remove(child); }
         /// <summary>The object's attributes (e.g. the project's "DataModelVersion"), set by the run; read up the parent chain.</summary>
         public Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
         public string GetAttribute(string name) { string v; return Attributes.TryGetValue(name, out v) ? v : Parent?.GetAttribute(name); }
@@ -61,6 +64,21 @@ namespace DRAVEVIO.PCM.Host
         public DataStructureType StructureType { get; }
         public IPCMNavigatorStructureObject GetObject(Guid guid) { return kernel.Objects.FirstOrDefault(o => o.GuidValue == guid); }
         public IPCMNavigatorStructureObject GetObject(DataStructureObject dso) { return GetObject(dso.GuidValue); }
+        /// <summary>The topmost object of the structure (the project's root).</summary>
+        public IPCMNavigatorStructureObject GetRoot()
+        {
+            return kernel.Objects.FirstOrDefault(o => o.Parent == null && (o.StructureType == StructureType || o.Dso.DataStructureTypeCollection.Contains(StructureType)))
+                ?? kernel.Objects.FirstOrDefault(o => o.Parent == null);
+        }
+        /// <summary>Deletes the object and everything below it from the project.</summary>
+        public void DeleteObject(IPCMNavigatorStructureObject nso)
+        {
+            var o = nso as NavigatorStructureObject;
+            if (o == null) return;
+            foreach (NavigatorStructureObject child in o.GetAllNodesOnObject()) DeleteObject(child);
+            o.Parent?.RemoveChild(o);
+            kernel.Objects.Remove(o);
+        }
     }
 
     public class PCMKernel : IPCMKernel, IPCMNavigator
@@ -84,6 +102,10 @@ namespace DRAVEVIO.PCM.Host
         public void AddConnPackInfo(string objectTypeName, ConnPackInfo info) { connPacks[objectTypeName] = info; }
         public ConnPackInfo GetConnPackInfo(IPCMObjectType objectType) { ConnPackInfo i; return connPacks.TryGetValue(objectType.Name, out i) ? i : null; }
         public IPCMNavigator Navigator { get { return this; } }
+        public DRAVEVIO.PCM.Data.ProjectDataServer ProjectDataServer { get; } = new DRAVEVIO.PCM.Data.ProjectDataServer();
+        object IPCMKernel.ProjectDataServer { get { return ProjectDataServer; } }
+        /// <summary>The structure the user is working in (set by the run).</summary>
+        public DataStructureType ActiveStructureType { get; set; } = DataStructureType.FUNC_STRUCTURE;
 
         internal void Register(NavigatorStructureObject nso) { Objects.Add(nso); }
         public void AddServiceTool(string name, IPCMTool tool) { services[name] = tool; }
@@ -99,7 +121,7 @@ namespace DRAVEVIO.PCM.Host
         public void CloseTool(IPCMNavigatorStructureObject nso, IPCMTool tool) { if (running.ContainsKey(nso)) running[nso].Remove(tool); }
         public IPCMTool[] GetRunningTools(IPCMNavigatorStructureObject nso) { return running.ContainsKey(nso) ? running[nso].ToArray() : new IPCMTool[0]; }
 
-        public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, DataStructureType.FUNC_STRUCTURE); } }
+        public IPCMNavigatorStructure ActiveStructure { get { return new NavigatorStructure(this, ActiveStructureType); } }
         public IPCMNavigatorStructure[] GetStructures()
         {
             return Objects.Select(o => o.StructureType).Concat(Objects.SelectMany(o => o.Dso.DataStructureTypeCollection.OfType<DataStructureType>())).Distinct().Select(t => (IPCMNavigatorStructure)new NavigatorStructure(this, t)).ToArray();

@@ -12,6 +12,7 @@ namespace DRAVEVIO.PCM.Host
     public class ParameterDataServer : IParameterDataServer, IPCMTool
     {
         public string Caption { get { return "ParameterDataServer"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<IPCMNavigatorStructureObject, List<StoredParameter>> parameters = new Dictionary<IPCMNavigatorStructureObject, List<StoredParameter>>();
 

@@ -9,6 +9,7 @@ namespace DRAVEVIO.PCM.Host
     public class ReportingService : IReportingService3
     {
         public string Caption { get { return "ReportingServiceTool"; } }
+        public string Name { get { return Caption; } }
         public PCMToolType Type { get { return PCMToolType.Service; } }
         public List<CPdfReport> Shown { get; } = new List<CPdfReport>();
         public void Show(CPdfReport report, IPCMNavigatorStructureObject nso, object owner) { Shown.Add(report); }

@@ -17,6 +17,7 @@ namespace DRAVEVIO.PCM.Host
         readonly Dictionary<Guid, List<IGooseReceiveIED>> received = new Dictionary<Guid, List<IGooseReceiveIED>>();
 
         public string Caption { get { return "SCLDataServer"; } }
+        public string Name { get { return Caption; } }
         public PCMToolType Type { get { return PCMToolType.Service; } }
 
         /// <summary>How often the data of each IED object was stored.</summary>

@@ -10,6 +10,7 @@ namespace DRAVEVIO.PCM.Host
     public class SCLHandler : IPCMSCLHandler
     {
         public string Caption { get { return "SCLHandler"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, string> sclByIed = new Dictionary<Guid, string>();
 

@@ -8,9 +8,11 @@ namespace DRAVEVIO.PCM.Host
     public class UserManagement : IPCMUserManagement_v3
     {
         public string Caption { get { return "UMS"; } }
+        public string Name { get { return Caption; } }
         public PCMToolType Type { get { return PCMToolType.Service; } }
         public CultureInfo Culture { get; set; } = CultureInfo.CurrentUICulture;
         public CultureInfo GetCurrentCulture() { return Culture; }
+        public bool ShowWizards { get; set; } = true;
         public FunctionNamingStyle NamingStyle { get; private set; } = FunctionNamingStyle.FB;
         public FunctionNamingStyle GetFunctionNamingStyle() { return NamingStyle; }
         public event SystemSettingChangedEventHandler systemSettingChanged;

@@ -11,4 +11,11 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
         WizardPage[] GetWizardPages();
         void SetWizardControl(IPCMConfigurationWizardControl wizardControl);
     }
+
+    /// <summary>The object type hands out its configuration wizard and imports the configuration the wizard made.</summary>
+    public interface IPCMConfigurationWizardBroker
+    {
+        IPCMConfigurationWizard GetConfigurationWizard();
+        void ImportConfigurationFromWizard(IPCMNavigatorStructureObject nso, string fileName);
+    }
 }

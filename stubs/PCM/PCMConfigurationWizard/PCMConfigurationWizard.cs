@@ -14,5 +14,9 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
             wizard.SetTargetObject(nso);
             wizardControl.WizardPages.AddRange(wizard.GetWizardPages());
         }
+
+        /// <summary>The frame for an object: its object type hands out the wizard.</summary>
+        public PCMConfigurationWizard(IPCMNavigatorStructureObject nso)
+            : this(((IPCMConfigurationWizardBroker)nso.PCMObjectType).GetConfigurationWizard(), nso) { }
     }
 }

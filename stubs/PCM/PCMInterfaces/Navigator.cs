@@ -9,6 +9,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
     public interface IPCMTool
     {
         string Caption { get; }
+        string Name { get; }
         PCMToolType Type { get; }
     }
 
@@ -23,12 +24,24 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         DataStructureObjectType Type { get; }
         string Description { get; }
         PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso);
+        /// <summary>Called once by the host after it creates the object type.</summary>
+        void Initialize(IPCMKernel kernel);
+        /// <summary>The object type's own properties as the host's property grid shows them.</summary>
+        System.ComponentModel.PropertyDescriptorCollection GetProperties(IPCMNavigatorStructureObject nso);
     }
 
     /// <summary>The data model of a project, read from its objects' "DataModelVersion" attribute.</summary>
     public enum DataModelVersion { BayObjBased }
 
-    public interface IPCMObjectType_v2 : IPCMObjectType { }
+    public interface IPCMObjectType_v2 : IPCMObjectType
+    {
+        string Caption { get; }
+        string Group { get; }
+        System.Drawing.Image Icon { get; }
+        string[] ObjectTools { get; }
+        DataStructureObjectType[] GetAcceptedParentsByType(DataStructureType dst);
+        string[] GetAcceptedParentsByName(DataStructureType dst);
+    }
 
     public interface IPCMObjectType_v3 : IPCMObjectType_v2
     {
@@ -55,6 +68,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         DataStructureType StructureType { get; }
         IPCMNavigatorStructureObject GetObject(Guid guid);
         IPCMNavigatorStructureObject GetObject(DataStructureObject dso);
+        IPCMNavigatorStructureObject GetRoot();
+        void DeleteObject(IPCMNavigatorStructureObject nso);
     }
 
     public interface IPCMNavigator
@@ -74,6 +89,8 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         Version ProductVersion { get; }
         int ProductBuildNumber { get; }
         IPCMNavigator Navigator { get; }
+        /// <summary>The host's project data server (project open/close events).</summary>
+        object ProjectDataServer { get; }
         IPCMTool GetServiceTool(string name);
         /// <summary>The tools open on the object.</summary>
         IPCMTool[] GetRunningTools(IPCMNavigatorStructureObject nso);

@@ -23,5 +23,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
     public interface IPCMUserManagement : IPCMTool
     {
         CultureInfo GetCurrentCulture();
+        /// <summary>The user's setting: open a package's wizard when an object is created.</summary>
+        bool ShowWizards { get; }
     }
 }

@@ -22,6 +22,7 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
     public class CommunicationManager : ICommunicationManager, IPCMTool
     {
         public string Caption { get { return "CommunicationManager"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         public IFtpClient GetFtpClient() { return new FtpClient(); }
     }

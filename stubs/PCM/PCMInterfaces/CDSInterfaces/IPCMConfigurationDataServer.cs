@@ -13,7 +13,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
         void Store(IPCMNavigatorStructureObject nso);
         void Store(IPCMNavigatorStructureObject nso, object context);
         IFunctionBlock[] LookupFunctionBlocksOfType(IPCMNavigatorStructureObject nso, IFunctionBlockType type);
+        /// <summary>Raised after a tool changed an IED's configuration, so other views resynchronise.</summary>
+        event CDSResyncControlsEventHandler CDSResyncControlsEvent;
     }
+
+    public delegate void CDSResyncControlsEventHandler(IPCMTool originatorTool, Guid rootObjectId);
 
     public interface IPCMConfigurationDataServer_v2 : IPCMConfigurationDataServer
     {

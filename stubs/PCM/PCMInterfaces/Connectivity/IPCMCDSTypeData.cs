@@ -78,4 +78,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
     {
         IPCMCDSTypeData GetCDSTypeData(IPCMNavigatorStructureObject nso);
     }
+
+    public interface IPCMCDSDispatcherBroker
+    {
+        IPCMConfigurationDispatcher GetPCMConfigurationDispatcher(IPCMNavigatorStructureObject nso);
+    }
 }

@@ -6,4 +6,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling
     {
         void ReleaseTypedataReferences(IPCMNavigatorStructureObject nso);
     }
+
+    public interface IPCMCDSMemoryHandling
+    {
+        void ReleaseTypedataReferences(IPCMNavigatorStructureObject nso);
+    }
 }

@@ -62,4 +62,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.CRW
         public CommonReadWriteException(string message, ExceptionSeverity severity) : base(message) { Severity = severity; }
         public ExceptionSeverity Severity { get; }
     }
+
+    public interface IPCMTransactionDispatcherBroker
+    {
+        ITransactionDispatcher GetTransactionDispatcher(IPCMNavigatorStructureObject nso);
+    }
 }

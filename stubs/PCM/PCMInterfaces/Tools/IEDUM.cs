@@ -48,6 +48,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
     public class IEDUMServiceTool : IIEDUMServiceTool
     {
         public string Caption { get { return "IEDUMServiceTool"; } }
+        public string Name { get { return Caption; } }
         public DRAVEVIO.PCM.PCMInterfaces.PCMToolType Type { get { return DRAVEVIO.PCM.PCMInterfaces.PCMToolType.Service; } }
         readonly Dictionary<Guid, IUser> users = new Dictionary<Guid, IUser>();
 
@@ -70,5 +71,17 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM
         {
             return loginType == LoginType.Refresh || loginType == LoginType.RenewCertificate || loginType == LoginType.InteractiveLogin;
         }
+    }
+
+    /// <summary>The IED user management configuration tool's dispatcher and type data of an object type (the tool's
+    /// side is not stood in; nothing here calls into them).</summary>
+    public interface IIEDUMDispatcher { }
+
+    public interface IIEDUMTypeDataBroker { }
+
+    public interface IIEDUMDispatcherBroker
+    {
+        IIEDUMDispatcher GetIEDUMDispatcher();
+        IIEDUMTypeDataBroker GetIEDUMTypeDataBroker();
     }
 }

@@ -41,4 +41,31 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.PST
     {
         bool HasFunctionSpecificSettingGroups();
     }
+
+    /// <summary>The object type hands out the parameter dispatcher of an IED.</summary>
+    public interface IPCMParameterDispatcherBrokerWithIedNso
+    {
+        IPCMParameterDispatcher GetParameterDispatcher(IPCMNavigatorStructureObject nso);
+    }
+
+    public enum IPCMParameterDispatcherInterfaceVersion { ETERLOGIC }
+
+    public interface IPCMParameterDispatcherInterfaceVersionBroker
+    {
+        IPCMParameterDispatcherInterfaceVersion GetSelectedIPCMParameterDispatcherInterfaceVersion();
+    }
+
+    /// <summary>The object type hands out the parameter type data and menu of a function object.</summary>
+    public interface IPCMParameterTypeDataBroker
+    {
+        IParameterTypeData[] GetParameters(IPCMNavigatorStructureObject nso);
+        IParameterMenu GetMenu(IPCMNavigatorStructureObject nso);
+    }
+
+    public enum ParameterTypeDataInterfaceVersion { ETERLOGIC }
+
+    public interface IPCMParameterTypeDataInterfaceVersionBroker
+    {
+        ParameterTypeDataInterfaceVersion GetSelectedInterfaceVersion(IPCMNavigatorStructureObject nso);
+    }
 }

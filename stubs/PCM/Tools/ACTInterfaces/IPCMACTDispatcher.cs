@@ -39,4 +39,9 @@ namespace DRAVEVIO.PCM.Tools.ACTInterfaces
         bool ForceValue(IPCMNavigatorStructureObject nso, List<IACTSignal> signals);
         bool IsForcingSupported(IPCMNavigatorStructureObject nso);
     }
+
+    public interface IPCMACTDispatcherBroker
+    {
+        IPCMACTDispatcher GetPCMACTDispatcher(IPCMNavigatorStructureObject nso);
+    }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the host's localizer tool (IED configuration culture) (DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer).
+// Stand-in for the host's localizer tool (IED configuration culture) (DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer) and
+// its culture/terminology pair (DRAVEVIO.PCM.PCMInterfaces).
 using System.Globalization;
 using DRAVEVIO.PCM.PCMInterfaces;
 
@@ -8,9 +9,15 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.Localizer
     {
         PCMCultureInfo GetCurrentIEDConfigurationCulture(IPCMNavigatorStructureObject nso);
     }
+}
+
+namespace DRAVEVIO.PCM.PCMInterfaces
+{
+    /// <summary>A culture with the terminology (symbol standard) its texts use.</summary>
     public class PCMCultureInfo
     {
         public PCMCultureInfo(CultureInfo culture, Terminology? terminology) { Culture = culture; Terminology = terminology; }
+        public PCMCultureInfo(Terminology terminology, CultureInfo culture) : this(culture, terminology) { }
         public CultureInfo Culture { get; }
         public Terminology? Terminology { get; }
     }
