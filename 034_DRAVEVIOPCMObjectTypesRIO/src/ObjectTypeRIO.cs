@@ -786,9 +786,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO
                 {
                     if (string.Compare(parentNso.Kernel.ProductID, "COM600", StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
-                        if (!parentNso.Dso.HasProperty("IsCompositionUpdateTool"))
-                            parentNso.Dso.CreatePropertySpec(new PropertySpec("IsCompositionUpdateTool", typeof(bool)));
-                        parentNso.Dso.SetPropertyValue("IsCompositionUpdateTool", false);
+                        if (!newNso.Dso.HasProperty("IsCompositionUpdateTool"))
+                            newNso.Dso.CreatePropertySpec(new PropertySpec("IsCompositionUpdateTool", typeof(bool)));
+                        newNso.Dso.SetPropertyValue("IsCompositionUpdateTool", false);
 
                         Dictionary<string, int> moduleInformation = new Dictionary<string, int>();
                         Dictionary<string, int> moduleposinformation = new Dictionary<string, int>();
@@ -920,7 +920,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO
         {
             IPCMNavigatorStructureObject iedNso = null;
             string protocol = "";
-            if (!nso.Kernel.Navigator.ActiveStructure.Equals(DataStructureType.PlantStructure))
+            if (!nso.Kernel.Navigator.ActiveStructure.StructureType.Equals(DataStructureType.PlantStructure))
             {
                 IPCMNavigatorStructure[] allStructures = nso.Kernel.Navigator.GetStructures();
                 IPCMNavigatorStructure plantStruct = null;
@@ -2030,7 +2030,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO
                  // later calls use the cache again.
                  if (iedNso.TryGetPropertyValue("lstModifiedModulesDuringCUT", ref lstModifiedModulesDuringCUT))
                     {
-                        ((List<string>)lstModifiedModulesDuringCUT).Remove(funcName);
+                        ((List<string>)lstModifiedModulesDuringCUT).Remove(funcName.Split('+')[0]);
                         iedNso.SetPropertyValue("lstModifiedModulesDuringCUT", typeof(List<string>), lstModifiedModulesDuringCUT);
                     }
                     // Returns null when the file had no parameters for the requested key.

@@ -429,7 +429,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ObjectType
       string protocol = "";
 
       //Select network Management
-      if (!nso.Kernel.Navigator.ActiveStructure.Equals(DataStructureType.NetworkObject))
+      if (!nso.Kernel.Navigator.ActiveStructure.StructureType.Equals(DataStructureType.NetworkObject))
       {
         IPCMNavigatorStructure[] structureArray = nso.Kernel.Navigator.GetStructures();
         IPCMNavigatorStructure structure = null;

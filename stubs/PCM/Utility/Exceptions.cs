@@ -34,7 +34,6 @@ namespace DRAVEVIO.PCM.Utility.Exceptions
         public Category Category { get; }
         public PCMToolException(string message) : base(message) { new PCMToolMessage(message, Category.Exception); }
         public PCMToolException(Exception inner) : base(inner?.Message, inner) { new PCMToolMessage(Message, Category.Exception); }
-        public PCMToolException(string message) : this(message, Category.Error) { }
         public PCMToolException(string message, Category category) : base(message) { Category = category; new PCMToolMessage(message, category); }
     }
 }
