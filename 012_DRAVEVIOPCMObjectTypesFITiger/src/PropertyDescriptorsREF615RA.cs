@@ -8,7 +8,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
     /// The REF615R PD implementation. This class is reponsible to provide all necessary information about type (IED, VMP).
     /// </summary>
     [PropertyDescriptor]
-    public class PropertyDescriptorsREF615RA : IPropertyDescriptor
+    public class PropertyDescriptorsREF615RA : IPropertyDescriptor_v2
     {
         #region Variables
         /// <summary>
