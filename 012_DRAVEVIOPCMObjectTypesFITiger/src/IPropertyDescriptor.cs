@@ -15,6 +15,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 
         bool IsAnsi();
 
+        /// <summary>
+        /// Whether the IED type's configuration wizard has the configuration selection page.
+        /// </summary>
+        bool IsConfigselecPage();
+
         String IedTypeName { get; }
 
         String DefaultOrderCode { get; }

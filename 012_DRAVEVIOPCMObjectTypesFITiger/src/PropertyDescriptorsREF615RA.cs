@@ -147,6 +147,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
         }
 
         /// <summary>
+        /// Whether the configuration wizard has the configuration selection page for this IED type: not for ANSI
+        /// types, whose configuration follows from the catalog number.
+        /// </summary>
+        public bool IsConfigselecPage()
+        {
+            return !ANSI;
+        }
+
+        /// <summary>
         /// Gets the IED type name.
         /// </summary>
         /// <value>The IED type name.</value>

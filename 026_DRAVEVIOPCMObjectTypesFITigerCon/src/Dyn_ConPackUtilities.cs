@@ -41,6 +41,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
             get { return ResourceManager.GetString("ManySignatures", resourceCulture); }
         }
 
+        internal static string MissingFile {
+            get { return ResourceManager.GetString("MissingFile", resourceCulture); }
+        }
+
+        internal static string FailedToLoad {
+            get { return ResourceManager.GetString("FailedToLoad", resourceCulture); }
+        }
+
         internal static string MissingImplementation {
             get { return ResourceManager.GetString("MissingImplementation", resourceCulture); }
         }

@@ -5,7 +5,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
     /// The order code kept by the model (ported from the RIO OrderNumber: Get, Set, Init_OrderCodeData).
-    /// The option lists per field that the RIO model also builds are not ported yet.
+    /// Set and Init_OrderCodeData also select and read the option lists per field (OrderNumber.Wizard.cs).
     /// </summary>
     public partial class OrderNumber
     {
@@ -19,9 +19,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         public void Set(string OrderNumber)
         {
             _OrderNumber = OrderNumber;
+            SelectFields(OrderNumber);
         }
 
-        /// <summary>Takes the order code of the IED that nso belongs to.</summary>
+        /// <summary>Takes the order code of the IED that nso belongs to, after reading the option lists of its product type.</summary>
         public void Init_OrderCodeData(IPCMNavigatorStructureObject nso)
         {
             nso = ConPackUtilities.GetParentNso(nso, DataStructureObjectType.IED);
@@ -31,6 +32,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             {
                 sOrderCode = ConPackUtilities.GetOrderCodePropertyValue(nso);
             }
+            InitOptions(nso);
             Set(sOrderCode);
         }
     }

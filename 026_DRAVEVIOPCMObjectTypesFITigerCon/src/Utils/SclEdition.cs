@@ -7,6 +7,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
     public partial class SclEdition
     {
         public const string PCM_61850_SCL_EDITION_PROPERTY = "SclVersion";
+
+        /// <summary>
+        /// The SCL edition of the configuration on the IED, read over its communication dispatcher (002); false when
+        /// it can't be read (as the RIO SclEdition.ReadIedSclEdition).
+        /// </summary>
+        public static bool ReadIedSclEdition(DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject nso, out Scl61850Editions iedSclEdition)
+        {
+            return DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity.CommunicationDispatcherExtensions
+                .GetCommunicationDispatcher(nso).ReadIedSclEdition(nso, out iedSclEdition);
+        }
         public const string IED_61850_SCL_EDITION = "IED_61850_SCL_EDITION";
         public const string PCM_61850_SCL_EDITION = "PCM_61850_SCL_EDITION";
 

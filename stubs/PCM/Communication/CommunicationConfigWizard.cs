@@ -6,8 +6,11 @@ using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.Communication
 {
-    public class CommunicationConfigWizard : IPCMConfigurationWizard
+    public class CommunicationConfigWizard : IPCMConfigurationWizard, System.IDisposable
     {
+        /// <summary>The wizard control holding its pages (none).</summary>
+        public WizardControl WizardControl { get; } = new WizardControl();
+        public void Dispose() { }
         public void SetTargetObject(IPCMNavigatorStructureObject nso) { }
         public WizardPage[] GetWizardPages() { return new WizardPage[0]; }
         public void SetWizardControl(IPCMConfigurationWizardControl wizardControl) { }

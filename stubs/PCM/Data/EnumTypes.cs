@@ -5,11 +5,12 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
     {
         Unknown, AG, AP_FB, Application, BAY, Bay, CanvasDataObject, Communication, DEVICE_OBJECT, Device, DisPolicy,
         FIConPackImportedCIDFolder, FUNCTION_GROUP, Function, FunctionGroup, FunctionNso, G5SDN, Group, HardwareModule,
-        HwModNso, ICMIED, IEC61850_IED, IED61850, IEDGroup, IEDinterface, Instance, LDDevice, LogicalDevice, ModelRoot,
+        HwModNso, ICMIED, IEC61850_IED, IED61850, IEDGroup, IEDinterface, Instance, LogicalDevice, ModelRoot,
         Navigator, PCMProject, ParentProject, ProIED, Project, ProjectData, Protocol, RSO, Root, RootObject, SAIED,
         SCLIEC61850SubNetwork, Station, SubStationUnit, Subnetwork, System, TOPLEVEL_IED, UDP, VLDialupCommunication,
         VLine, VoltageLevel, Wing,
-        IED = 400
+        IED = 400,
+        LDDevice = IED
     }
 
     public enum DataStructureType

@@ -17,6 +17,8 @@ namespace DRAVEVIO.PCM.Utility.Exceptions
 
         public PCMToolMessage(string message) : this(message, Category.Information) { }
         public PCMToolMessage(string message, Category category) : this(message, category, null, null, null) { }
+        /// <summary>A message for the platform's event log categories (logged as a trace).</summary>
+        public PCMToolMessage(string message, DRAVEVIO.PCM.Utility.PlatformEventLogging.Categories category) : this(message, Category.Trace, category.ToString(), null, null) { }
         public PCMToolMessage(string message, Category category, string source) : this(message, category, source, null, null) { }
         public PCMToolMessage(string message, Category category, string source, string caption) : this(message, category, source, caption, null) { }
         public PCMToolMessage(string message, Category category, string source, string caption, object sender)

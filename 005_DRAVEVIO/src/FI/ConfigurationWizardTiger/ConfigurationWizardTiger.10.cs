@@ -2,16 +2,9 @@ using System;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
-using DRAVEVIO.FI.ObjectTypes.Utilities.ReducedUI;
-using DRAVEVIO.FI.PropertyDefinitionsTiger;
 using DRAVEVIO.FI.REx611OrderCodePage;
-using DRAVEVIO.FI.REx670OrderCodePage;
-using DRAVEVIO.FI.REx650.OrderCode.UI;
-using DRAVEVIO.FIPCM.Services.Impl;
-using DRAVEVIO.PCM.ObjectTypes.FI.DevOrder;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Forms;
 
 using DRAVEVIO.PCM.Data;

@@ -12,9 +12,7 @@ using System.IO;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using System.Xml;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.PropertyDefinitions;
 using System.Threading;
-using DRAVEVIO.PCM.PCMInterfaces.Data.ProjectInterfaces.Providers;
 
 
 

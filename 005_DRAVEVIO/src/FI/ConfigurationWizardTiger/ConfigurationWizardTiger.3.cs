@@ -9,14 +9,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
     using System.Threading;
     using System.Windows.Forms;
     using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-    using DRAVEVIO.PCM.GenericPhysicalConnectionManagers.IedAbstract.CommunicationServer.Communication;
-    using IED_CommunicationTiger;
-    using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.UserRights;
     using DRAVEVIO.FI.REx611OrderCodePage;
-    using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Common;
     using DRAVEVIO.PCM.Utility.Exceptions;
     using DRAVEVIO.PCM.Utility.Logging;
-    using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Dialogs;
     using DRAVEVIO.PCM.PCMInterfaces;
 
     public partial class ConfigurationWizardTiger : WizardDialog, DRAVEVIO.PCM.PCMConfigurationWizard.IPCMConfigurationWizard, IProgressReportingDispatcher

@@ -6,15 +6,10 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 	using System.Resources;
 
 	using Crownwood.DotNetMagic.Forms;
-    using Crownwood.DotNetMagic.Common;
 
 	using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 	using DRAVEVIO.PCM.PCMInterfaces;
-	using DRAVEVIO.PCM.PCMInterfaces.Services;
-	using DRAVEVIO.PCM.PCMInterfaces.Functions;
 	using DRAVEVIO.PCM.PCMConfigurationWizard;
-	using DRAVEVIO.PCM.BaseServer.Communications;
-	using DRAVEVIO.PCM.BaseServer.Communications.ParameterClasses;
 	using DRAVEVIO.FI.ConfigurationWizardTiger.Utility;
 
 	public partial class ConfigurationWizardTiger : WizardDialog, IPCMConfigurationWizard, IProgressReportingDispatcher

@@ -2,34 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Crownwood.DotNetMagic.Forms;
-using PCMCompLib;
-using DRAVEVIO.PCM.WizardDialog;
 using PCMForms = DRAVEVIO.PCM.PCMConfigurationWizard;
-using PCM.Core.Interfaces.DataConversionProvider1_0;
 
 #region LocalNamespace
 
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.OrderNumber;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Wizards.Rex611OrderCodePage;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.PropertyDefinitionsTiger;
+using static DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.OrderNumber;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
-using DRAVEVIO.PCM.Utility.Controls;
-using DRAVEVIO.PCM.ProjectDataServivce;
-using DRAVEVIO.PCM.ProjectDataServivce.TreeProvider;
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.Utility.DataExchange;
-using DRAVEVIO.PCM.COMWrapper;
-using DRAVEVIO.PCM.CDSInterfaces;
-using DRAVEVIO.PCM.ObjectTypes.Common;
 
 
 #endregion
 #region PropHandler references
 
-using PCMUIInterface = DRAVEVIO.PCM.PCMConfigurationWizard.PCMUserInterface;
-using DictionaryPC = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<PropLdr.Property>>;
 
 #endregion
 

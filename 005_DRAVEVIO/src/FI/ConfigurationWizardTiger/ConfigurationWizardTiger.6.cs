@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Crownwood.DotNetMagic.Forms;
-using Crownwood.DotNetMagic.Docking;
-using Crownwood.DotNetMagic.Common;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.OrderNumber;
-using DRAVEVIO.PCM.PropertyDefinitionsTiger;
+using static DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.OrderNumber;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.FI.REx611OrderCodePage;
 using System.Windows.Forms;
 using System.Drawing;

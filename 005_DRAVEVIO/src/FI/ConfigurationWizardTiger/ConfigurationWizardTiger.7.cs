@@ -4,12 +4,8 @@ using DRAVEVIO.FI.CustomizedOrderCodePages;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using Crownwood.DotNetMagic.Forms;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.LoggingUtilities;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.Utility;
 using System.Linq;
-using DRAVEVIO.PCM.Data.ProjectDataServer;
-using Logger = DRAVEVIO.PCM.Utility.Logging.ClientLogger;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger
 {

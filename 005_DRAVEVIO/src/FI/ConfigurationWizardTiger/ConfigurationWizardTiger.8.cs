@@ -11,26 +11,18 @@ using System.Drawing;
 using Crownwood.DotNetMagic.Forms;
 
 //ConPack specific references
-using DRAVEVIO.ConPack.SclEngUtils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackServicesExtension;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Configuration;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.OrderCodeReading;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 
 
-using DRAVEVIO.PCM.PCMInterfaces.Navigator.Services;
-using DRAVEVIO.PCM.ProjectDataServer.Implementation;
 using PCMG = DRAVEVIO.PCM.PCMInterfaces;
-using IEDTypeFunctions = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.IEDTypeFunctions;
 using SclEdition = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
 
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackProject.Configuration;
-using DRAVEVIO.FI.REx611OrderCodePage;
-using PctfrmProgressBarDll;
 using DRAVEVIO.FI.ANSICatalogNumberPage;
+using DRAVEVIO.FI.REx611OrderCodePage;
 using DRAVEVIO.FI.CustomizedOrderCodePages;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger 
@@ -666,7 +658,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         #endregion
 
         #region private functions
-        private string remove_tabs(string t_text)
+        private static string remove_tabs(string t_text)
         {
             return t_text.Replace("\t", "");
         }

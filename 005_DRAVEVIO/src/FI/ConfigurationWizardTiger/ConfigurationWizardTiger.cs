@@ -4,26 +4,20 @@ using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using DRAVEVIO.PCM.ProjectDataServer;
 using System.IO;
 using DRAVEVIO.PCM.Communication;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using Crownwood.DotNetMagic.Controls;
-using DRAVEVIO.PCM.ProjectData.PDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.FI.ConfigurationWizardTiger.Utility;
 using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
-using DRAVEVIO.FI.ConfigurationPackages;
 using System.Xml;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
-using DRAVEVIO.PCM.PCMConfigurationWizard.PCMCommunicationWizard;
 using Crownwood.DotNetMagic.Forms;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger

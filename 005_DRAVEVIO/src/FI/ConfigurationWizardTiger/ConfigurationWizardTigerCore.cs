@@ -1,20 +1,13 @@
 using System.Windows.Forms;
 using System;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ConnPack.Services.V2;
-using DRAVEVIO.PCM.ConnPack.DataServices.V2;
-using DRAVEVIO.PCM.ConnPack.Interface.V2;
 using DRAVEVIO.FI.REx611OrderCodePage;
 using DRAVEVIO.FI.CustomizedOrderCodePages;
-using DRAVEVIO.FI.ANSICatalogNumber;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using Crownwood.DotNetMagic.Forms;
-using Crownwood.DotNetMagic.Docking;
-using XtraProgressBar;
 
 namespace DRAVEVIO.FI.ConfigurationWizardTiger
 {

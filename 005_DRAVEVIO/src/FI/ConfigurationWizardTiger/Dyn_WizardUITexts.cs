@@ -120,5 +120,114 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger {
         public static string rdTool_generatedOrderCode {
             get { return ResourceManager.GetString("rdTool_generatedOrderCode", resourceCulture); }
         }
+    
+
+        public static string lblNote_Text_Gen {
+            get { return ResourceManager.GetString("lblNote_Text_Gen", resourceCulture); }
+        }
+
+        public static string lblNote_Text_Sel {
+            get { return ResourceManager.GetString("lblNote_Text_Sel", resourceCulture); }
+        }
+
+        public static string OrderCodePage_CaptionTitle_Gen {
+            get { return ResourceManager.GetString("OrderCodePage_CaptionTitle_Gen", resourceCulture); }
+        }
+
+        public static string OrderCodePage_SubTitle_Gen {
+            get { return ResourceManager.GetString("OrderCodePage_SubTitle_Gen", resourceCulture); }
+        }
+
+        public static string OrderCodePage_CaptionTitle_Sel {
+            get { return ResourceManager.GetString("OrderCodePage_CaptionTitle_Sel", resourceCulture); }
+        }
+
+        public static string OrderCodePage_SubTitle_Sel {
+            get { return ResourceManager.GetString("OrderCodePage_SubTitle_Sel", resourceCulture); }
+        }
+
+        public static string OrderCodePage_Online_help {
+            get { return ResourceManager.GetString("OrderCodePage_Online_help", resourceCulture); }
+        }
+
+        public static string OrderCodePage_Offline_help {
+            get { return ResourceManager.GetString("OrderCodePage_Offline_help", resourceCulture); }
+        }
+
+        public static string lblEdition2Note_Text {
+            get { return ResourceManager.GetString("lblEdition2Note_Text", resourceCulture); }
+        }
+
+        public static string lblEdition2_Text {
+            get { return ResourceManager.GetString("lblEdition2_Text", resourceCulture); }
+        }
+
+        public static string lbl_ProductVersion_Text {
+            get { return ResourceManager.GetString("lbl_ProductVersion_Text", resourceCulture); }
+        }
+
+        public static string generatingFailed {
+            get { return ResourceManager.GetString("generatingFailed", resourceCulture); }
+        }
+
+        public static string generatingOrderCodeFunctionsFailed {
+            get { return ResourceManager.GetString("generatingOrderCodeFunctionsFailed", resourceCulture); }
+        }
+
+        public static string rebootingDeviceCaption {
+            get { return ResourceManager.GetString("rebootingDeviceCaption", resourceCulture); }
+        }
+
+        public static string rebootingDeviceHeaderPleaseWait {
+            get { return ResourceManager.GetString("rebootingDeviceHeaderPleaseWait", resourceCulture); }
+        }
+
+        public static string rebootingDevice {
+            get { return ResourceManager.GetString("rebootingDevice", resourceCulture); }
+        }
+
+        public static string invalid {
+            get { return ResourceManager.GetString("invalid", resourceCulture); }
+        }
+
+        public static string unknown {
+            get { return ResourceManager.GetString("unknown", resourceCulture); }
+        }
+
+        public static string invalidNumber {
+            get { return ResourceManager.GetString("invalidNumber", resourceCulture); }
+        }
+
+        public static string objectTypeWizard {
+            get { return ResourceManager.GetString("objectTypeWizard", resourceCulture); }
+        }
+
+        public static string readConf {
+            get { return ResourceManager.GetString("readConf", resourceCulture); }
+        }
+
+        public static string unknownIP {
+            get { return ResourceManager.GetString("unknownIP", resourceCulture); }
+        }
+
+        public static string sclTechKeyChangeOk {
+            get { return ResourceManager.GetString("sclTechKeyChangeOk", resourceCulture); }
+        }
+
+        public static string twoWithSameIEDName {
+            get { return ResourceManager.GetString("twoWithSameIEDName", resourceCulture); }
+        }
+
+        public static string SclEditionsDifferentTechnicalKeyText {
+            get { return ResourceManager.GetString("SclEditionsDifferentTechnicalKeyText", resourceCulture); }
+        }
+
+        public static string setIEDNameForCOM600Communication {
+            get { return ResourceManager.GetString("setIEDNameForCOM600Communication", resourceCulture); }
+        }
+
+        public static string setIEDNameForCommunication {
+            get { return ResourceManager.GetString("setIEDNameForCommunication", resourceCulture); }
+        }
     }
 }

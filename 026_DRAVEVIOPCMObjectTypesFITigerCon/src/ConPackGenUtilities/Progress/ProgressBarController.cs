@@ -19,6 +19,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress
         private Form form;
         private ProgressBar bar;
 
+        /// <summary>A controller for one operation (the older configuration wizard's form).</summary>
+        public ProgressBarController(bool showProgressBar) : this(showProgressBar, 1)
+        {
+        }
+
         public ProgressBarController(bool showProgressBar, int numberOfOperations)
         {
             this.showProgressBar = showProgressBar;

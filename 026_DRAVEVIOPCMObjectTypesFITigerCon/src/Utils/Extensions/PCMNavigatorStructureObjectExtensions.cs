@@ -42,6 +42,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions
             }
         }
 
+        /// <summary>Whether the host program is the station automation product (SAB600, now COM600) rather than PCM600.</summary>
+        public static bool IsSAB600(this IPCMNavigatorStructureObject nso)
+        {
+            string product = nso.Kernel.ProductID ?? string.Empty;
+            return string.Compare(product, "COM600", StringComparison.InvariantCultureIgnoreCase) == 0 ||
+                   string.Compare(product, "SAB600", StringComparison.InvariantCultureIgnoreCase) == 0;
+        }
+
         public static DataStructureObjectType GetDSOType(this IPCMNavigatorStructureObject nso)
         {
             // PCMObjectType is preferred when present; the DSO type is only the fallback.
