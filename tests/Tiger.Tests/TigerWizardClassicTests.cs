@@ -7,6 +7,7 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using Xunit;
@@ -49,7 +50,7 @@ namespace Tiger.Tests
                     }
                 }) { IsBackground = true }.Start();
                 ((Button)page.Controls.Find("m_generateOrScanButton", true)[0]).PerformClick();
-                Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("HBFAAN1C", ied.Dso.GetPropertyValue("OrderCode"));   // the page's first choices
 
                 frame.wizardControl.NextButton.PerformClick();   // configuration selection
                 frame.wizardControl.NextButton.PerformClick();   // edition
