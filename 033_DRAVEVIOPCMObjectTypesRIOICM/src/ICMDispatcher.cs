@@ -1257,6 +1257,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
                                 // UpdateServicesAndImportSCL, which reads it later. Its
                                 // product-type XML is released once the options are initialised.
                                 ConPackUtilitiesRIO.OrderNumber = new OrderNumber();
+                                ConPackUtilitiesRIO.OrderNumber.Init_ProductTypes(nso);
                                 ConPackUtilitiesRIO.OrderNumber.Xml_LoadProductTypeCodesDoc(nso);
                                 ConPackUtilitiesRIO.OrderNumber.InitOptions();
                                 ConPackUtilitiesRIO.OrderNumber.Xml_Dispose(); // release memory ...

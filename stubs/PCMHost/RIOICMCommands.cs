@@ -1,0 +1,44 @@
+// PCMHost command for the RIO ICM dispatcher (033): the host's IED configuration migration run on a RIO600 IED of the
+// in-memory project (RIO object type stand-in), one IIEDConfigurationMigration member after the other.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ICM;
+
+namespace PCMHost
+{
+    public static partial class Program
+    {
+        [Command("rio-icm", "<order code> [module order code ...]   033 ICM: IED versions offered, the IED migrated to the first, module order codes after it")]
+        static void RioIcm(string[] args)
+        {
+            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            AddRioTypes(cds);
+            foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" }) cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
+            ied.Kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
+            CdsIED model = cds.GetIED(ied);
+            model.AddApplication("Application");
+            model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
+            model.AddHardwareModule("BIO", 1, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.BIO1")).ModuleIdentifier = "LD0.BIO1";
+            ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), args.Skip(1).Select((c, i) => new { c, i }).ToDictionary(x => x.i + 1, x => x.c));
+            var icm = new ICMDispatcherV2();
+            Console.WriteLine("current IED version: " + icm.GetCurrentIEDVersion(ied));
+            string[] versions = icm.GetSupportedIEDVersions(ied);
+            Console.WriteLine("versions offered: " + string.Join(", ", versions));
+            if (versions.Length == 0) return;
+            Console.WriteLine("prepared: " + icm.PrepareForMigration(ied));
+            Console.WriteLine("version set: " + icm.SetCurrentIEDVersion(ied, versions[0]) + ", order code " + ied.Dso.GetPropertyValue("OrderCode") + ", ICM in progress " + ConPackUtilitiesRIO.ICMInProgress);
+            Console.WriteLine("configuration updated: " + icm.CompleteConfigurationUpdate(ied) + ", ICM performed " + ied.Dso.GetPropertyValue("IsICMPerformed"));
+            Console.WriteLine("hardware modules: " + string.Join(", ", model.Housing.HardwareModules.Select(m => m.Name + " in slot " + m.SlotIdentifier)));
+            Console.WriteLine("completed: " + icm.IEDConfigurationMigrationCompleted(ied, true) + ", IED version " + icm.GetCurrentIEDVersion(ied) + ", ICM in progress " + ConPackUtilitiesRIO.ICMInProgress);
+            object codes = null;
+            ied.TryGetPropertyValue("moduleOrderCodes", ref codes);
+            Console.WriteLine("module order codes: " + string.Join(", ", ((Dictionary<int, string>)codes).Select(p => p.Key + "=" + p.Value)));
+        }
+    }
+}
