@@ -7,6 +7,12 @@ using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.ConnPack;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.Utils;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.Utilities;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.WPF;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Controls;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WPF.ViewModel;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
@@ -64,6 +70,36 @@ namespace PCMHost
                     foreach (var channel in replacement.GetChannels(direction))
                         Console.WriteLine("  " + replacement.Name + "." + channel.Name + (direction == Direction.Input ? " -> " : " <- ") + string.Join(", ", channel.GetTargetObjects().Concat(channel.GetSourceObjects()).Select(o => "FB1." + ((ICDSObject)o).Name).DefaultIfEmpty("(none)")));
             }
+
+            [Command("tiger-lut-wizard", "<offline|device file> [<main code> [<options code>]]   010 WizardHandler_IEC_640 (xvfb-run -a): composition code defaults, the code chosen, the hardware update on leaving the option page, the summary")]
+            static void TigerLutWizard(string[] args)
+            {
+                var ied = TigerProject.NewIed(TigerOrderCode);
+                var cds = TigerProject.LutProject(ied);
+                bool online = Arg(args, 0, "offline|device file") != "offline";
+                if (online) TigerProject.AttachDevice(ied, args[0]);
+                ITigerWizardHandler handler = new WizardHandler_IEC_640(ied);
+                var models = TigerProject.LutWizardModels((WizardHandler_IEC_640)handler, online);
+                TigerWizardPage main = new TigerWizardPage("MainCodePage"), option = new TigerWizardPage("OptionCodePage"), summary = new TigerWizardPage("WizardSummaryPage");
+                handler.OnPageEnter(main);
+                var mainModel = (MainCodeSelectionViewModel)models["MainCodePage"];
+                Console.WriteLine("main code page " + (main.IsEnabled ? "enabled" : "disabled") + ": " + mainModel.MainCode + " (" + string.Join(" ", mainModel.SelectionDigits.Select(d => d.Name + ":" + string.Join("/", d.Options))) + ")");
+                if (!main.IsEnabled) return;
+                if (args.Length > 1) mainModel.MainCode = args[1];
+                handler.OnNextPageSelection(main);
+                handler.OnPageEnter(option);
+                var optionModel = (OptionCodeSelectionViewModel)models["OptionCodePage"];
+                Console.WriteLine("option code page: " + optionModel.OptionsCode + " (main code " + optionModel.MainCode + ")");
+                if (args.Length > 2) optionModel.OptionsCode = args[2];
+                foreach (var category in optionModel.SelectionCategories)
+                    Console.WriteLine("  " + category.Name + " slot " + category.Slot + ": " + category.SelectedOptionCode + (category.IsValidCategory ? "" : " (not valid)"));
+                handler.OnNextPageSelection(option);
+                foreach (var module in cds.GetIED(ied).Housing.HardwareModules.OrderBy(m => m.SlotIdentifier))
+                    Console.WriteLine("slot " + module.SlotIdentifier + ": " + module.GetTypeDescriptor().InternalTypeName + string.Concat(module.GetChannels(Direction.Any).Select(c => " " + c.Name + "->" + string.Join(",", c.GetTargetObjects().Select(o => ((ICDSObject)o).Name)))));
+                handler.OnPageEnter(summary);
+                Console.WriteLine("summary: order number " + ((WizardSelectionSummaryViewModel)models["WizardSummaryPage"]).OrderNumber + ", IED CompositionCode " + ied.Dso.GetPropertyValue("CompositionCode"));
+            }
+
         }
     }
 }

@@ -3,10 +3,13 @@
 // and a function object per commonSA function of the IED's SCL file, and that file installed where the package looks
 // for the IED's output SCL; the host's parameter data server holds the functions' parameters; the IED's device is
 // filled from a device file; a parameter dispatcher job is started and waited for as the host's tool does.
+// For the 640 wizard handler (010): hardware module types and a module wired to a function in the CDS, and the
+// handler's page view models made without its WPF views.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.Device;
@@ -16,7 +19,11 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.WPF;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using ParameterDispatcher.ParameterReader.ParameterFactory;
@@ -126,6 +133,32 @@ namespace PCMHost
             dispatcher.ParameterJobStatusEvent -= onStatus;
             status = jobStatus;
             return result;
+        }
+
+        /// <summary>The CDS of a Tiger IED: hand-made module types, slot 3 holding AIM0001 with its channel wired to FB1.</summary>
+        internal static ConfigurationDataServer LutProject(NavigatorStructureObject ied)
+        {
+            var cds = new ConfigurationDataServer();
+            ((PCMKernel)ied.Kernel).AddServiceTool("ConfigurationDataServer", cds);
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            var types = new[] { "AIM0001", "AIM0002", "BIO0001", "BIO0002" }.Select(n => new CdsType(n, n)).ToList();
+            types.ForEach(t => { t.Signals.Add(new CdsType("CH1", "CH1") { Direction = Direction.Input }); cds.TypeSystem.AddHardwareModuleType(t); });
+            var functionType = new CdsType("FB", "FB");
+            functionType.Signals.Add(new CdsType("I_A", "I_A") { Direction = Direction.Input });
+            var cdsIed = cds.GetIED(ied);
+            var block = cdsIed.AddApplication("App").AddTask("Task").AddPOU("POU").AddFunctionBlock("FB1", functionType);
+            cdsIed.AddHardwareModule("X3", 3, types[0]).GetChannels(Direction.Input)[0].Connect(block.GetSignals(Direction.Input)[0]);
+            return cds;
+        }
+
+        /// <summary>The handler's page view models as GetPages makes them, without its WPF views (Mono has no WPF).</summary>
+        internal static Dictionary<string, IViewModel> LutWizardModels(WizardHandler_IEC_640 handler, bool online)
+        {
+            var models = (Dictionary<string, IViewModel>)typeof(WizardHandler_IEC_640).GetField("_viewModels", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
+            models.Add("OnlineOfflinePage", new OnlineOfflineSelectionViewModel { OfflineMode = !online });
+            typeof(WizardHandler_IEC_640).GetMethod("CreateViewModels", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, null);
+            return models;
         }
     }
 }

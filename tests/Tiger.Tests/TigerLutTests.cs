@@ -5,6 +5,11 @@ using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.ConnPack;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.MVVM.Model.Utils;
 using DRAVEVIO.FI.Tiger.XhmiEventFilteringTool.Utilities;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Controls;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WPF.ViewModel;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
@@ -79,6 +84,44 @@ namespace Tiger.Tests
 
             Assert.Equal("I_A", ((ICDSObject)replacement.GetChannels(Direction.Input)[0].GetTargetObjects()[0]).Name);
             Assert.Equal("OPERATE", ((ICDSObject)replacement.GetChannels(Direction.Output)[0].GetSourceObjects()[0]).Name);
+        }
+
+        [Fact]
+        public void CompositionCodeChosenOfflineUpdatesTheHardware()
+        {
+            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var cds = TigerProject.LutProject(ied);
+            ITigerWizardHandler handler = new WizardHandler_IEC_640(ied);
+            var models = TigerProject.LutWizardModels((WizardHandler_IEC_640)handler, false);
+            TigerWizardPage main = new TigerWizardPage("MainCodePage"), option = new TigerWizardPage("OptionCodePage");
+            handler.OnPageEnter(main);
+            Assert.Equal("FC", ((MainCodeSelectionViewModel)models["MainCodePage"]).MainCode);
+            ((MainCodeSelectionViewModel)models["MainCodePage"]).MainCode = "TC";
+            handler.OnPageEnter(option);
+            var options = (OptionCodeSelectionViewModel)models["OptionCodePage"];
+            Assert.Equal("AIM1+BIO1", options.OptionsCode);
+            options.OptionsCode = "AIM2+BIO1+SW2";
+            handler.OnNextPageSelection(option);
+
+            var modules = cds.GetIED(ied).Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).ToList();
+            Assert.Equal("3:AIM0002,4:BIO0001", string.Join(",", modules.Select(m => m.SlotIdentifier + ":" + m.GetTypeDescriptor().InternalTypeName)));
+            Assert.Equal("I_A", ((ICDSObject)modules[0].GetChannels(Direction.Input)[0].GetTargetObjects().Single()).Name);
+            handler.OnPageEnter(new TigerWizardPage("WizardSummaryPage"));
+            Assert.Equal("TC+AIM2+BIO1+SW2", ied.Dso.GetPropertyValue("CompositionCode"));
+        }
+
+        [Fact]
+        public void CompositionCodeReadOnlineIsRefusedWithoutLicence()
+        {
+            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            TigerProject.LutProject(ied);
+            TigerProject.AttachDevice(ied, "Data/device-order.txt");
+            ITigerWizardHandler handler = new WizardHandler_IEC_640(ied);
+            TigerProject.LutWizardModels((WizardHandler_IEC_640)handler, true);
+            var main = new TigerWizardPage("MainCodePage");
+            handler.OnPageEnter(main);
+            Assert.False(main.IsEnabled);
+            Assert.Contains(PCMToolMessage.Log, m => m.Message == "The composition code HBFHAEAGNBA1BNN11G of TIGER1 is not valid.");
         }
     }
 }

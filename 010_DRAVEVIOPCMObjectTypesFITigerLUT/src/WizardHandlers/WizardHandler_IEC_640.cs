@@ -8,7 +8,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.WPF;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
@@ -23,6 +22,7 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Resources;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WPF.View;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WPF.ViewModel;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
 {
@@ -59,7 +59,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
 
       if(_iedNso != null)
       {
-        selectedVersinInfo = new VersionInfo((_iedNso.PCMObjectType as DRAVEVIO.PCM.PCMInterfaces.IPropertyDescriptorBroker).GetDescriptor() as DRAVEVIO.PCM.PCMInterfaces.IPropertyDescriptor_v2);
+        selectedVersinInfo = new VersionInfo((_iedNso.PCMObjectType as IPropertyDescriptorBroker).GetDescriptor() as IPropertyDescriptor_v2);
       }
 
       // The starting composition code comes from the database, or from the descriptor default if
@@ -509,7 +509,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
     /// <returns></returns>
     private string GetDefaultCompositionCode()
     {
-      var descriptorBroker = (DRAVEVIO.PCM.PCMInterfaces.IPropertyDescriptorBroker)_iedNso.PCMObjectType;
+      var descriptorBroker = (IPropertyDescriptorBroker)_iedNso.PCMObjectType;
       // If the object type is not a descriptor broker, an empty order code is returned.
       return descriptorBroker != null ? descriptorBroker.GetDescriptor().DefaultOrderCode : string.Empty;
     }
@@ -550,8 +550,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
       // inside a background task whose result is read through t.Result.
       try
       {
-        var iedType = _iedNso.PCMObjectType as DRAVEVIO.PCM.PCMInterfaces.IPropertyDescriptorBroker;
-        var selectedVersinInfo = new VersionInfo(iedType.GetDescriptor() as DRAVEVIO.PCM.PCMInterfaces.IPropertyDescriptor_v2);
+        var iedType = _iedNso.PCMObjectType as IPropertyDescriptorBroker;
+        var selectedVersinInfo = new VersionInfo(iedType.GetDescriptor() as IPropertyDescriptor_v2);
 
         var appUpdate = new ApplicationUpdate
         {

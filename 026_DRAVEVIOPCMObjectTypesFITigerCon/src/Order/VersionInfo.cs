@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order
@@ -6,6 +7,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order
     public interface IVersionInfo
     {
         Version PlatformVersion { get; }
+
+        string ConnPackDataVersion { get; }
     }
 
     /// <summary>
@@ -16,11 +19,51 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order
     {
         public Version PlatformVersion { get; private set; }
 
+        /// <summary>
+        /// The package data version (folder of the description files) of the version letters; null when unknown.
+        /// </summary>
+        public string ConnPackDataVersion { get; private set; }
+
         public static IVersionInfo GetForOrderDetails(IPCMNavigatorStructureObject nso, string orderCode)
         {
             string letters = orderCode != null && orderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH ? orderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2) : string.Empty;
             bool isAnsi = ((IPropertyDescriptorBroker)nso.PCMObjectType).GetDescriptor().IsAnsi();
-            return new VersionInfo { PlatformVersion = OrderCodeVersionInfo.GetPlatformIEDVersion(letters, isAnsi) };
+            return new VersionInfo { PlatformVersion = OrderCodeVersionInfo.GetPlatformIEDVersion(letters, isAnsi), ConnPackDataVersion = DataVersion(nso, letters) };
+        }
+
+        /// <summary>
+        /// The versions of an order code for an IED type: the revision of the descriptor whose order code version
+        /// is the code's version letters gives the package data version ("XE" is the two-character form of "E", as in
+        /// OrderCodeVersionInfo's table).
+        /// </summary>
+        public static IVersionInfo GetForOrderDetails(IPropertyDescriptor descriptor, string orderCode)
+        {
+            string letters = orderCode != null && orderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH ? orderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2) : string.Empty;
+            object revision = Enum.GetValues(descriptor.GetRevisionEnum()).Cast<object>().FirstOrDefault(r => letters == descriptor.GetOrderCodeVersion(r) || letters == "X" + descriptor.GetOrderCodeVersion(r));
+            return new VersionInfo { PlatformVersion = OrderCodeVersionInfo.GetPlatformIEDVersion(letters, descriptor.IsAnsi()), ConnPackDataVersion = revision != null ? descriptor.GetConnPackVersion(revision) : null };
+        }
+
+        /// <summary>
+        /// The versions of the IED's own order code (its OrderCode property).
+        /// </summary>
+        public static IVersionInfo Get(IPCMNavigatorStructureObject nso)
+        {
+            return Get(nso, ConPackUtilities.GetOrderCodeVersion(nso));
+        }
+
+        /// <summary>
+        /// The product version of the IED's order code version letters; empty when unknown.
+        /// </summary>
+        public static string GetProductVersion(IPCMNavigatorStructureObject nso)
+        {
+            OrderCodeVersionInfo info = ConPackUtilities.GetOrderCodeVersionInfo(nso);
+            return info != null ? info.Product_Version : string.Empty;
+        }
+
+        private static string DataVersion(IPCMNavigatorStructureObject nso, string letters)
+        {
+            OrderCodeVersionInfo info = ConPackUtilities.GetOrderCodeVersionInfo(nso, letters);
+            return info != null ? info.ConPack_Version : null;
         }
 
         /// <summary>
@@ -29,7 +72,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order
         public static IVersionInfo Get(IPCMNavigatorStructureObject nso, string versionLetters)
         {
             bool isAnsi = ((IPropertyDescriptorBroker)nso.PCMObjectType).GetDescriptor().IsAnsi();
-            return new VersionInfo { PlatformVersion = OrderCodeVersionInfo.GetPlatformIEDVersion(versionLetters, isAnsi) };
+            return new VersionInfo { PlatformVersion = OrderCodeVersionInfo.GetPlatformIEDVersion(versionLetters, isAnsi), ConnPackDataVersion = DataVersion(nso, versionLetters) };
         }
 
         /// <summary>

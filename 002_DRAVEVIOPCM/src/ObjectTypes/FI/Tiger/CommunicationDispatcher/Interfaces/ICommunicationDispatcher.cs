@@ -25,6 +25,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Interfaces
         bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath, bool silentMode);
         bool WriteFileToIED(IPCMNavigatorStructureObject nso, string localFilePath);
         bool RebootIED(IPCMNavigatorStructureObject nso, string caption, bool waitForIed);
+        T GetService<T>() where T : class;
     }
 
     public interface IICMPClient
