@@ -1,12 +1,13 @@
 // PCMHost command for the RIO ICM dispatcher (033): the host's IED configuration migration run on a RIO600 IED of the
-// in-memory project (RIO object type stand-in), one IIEDConfigurationMigration member after the other.
+// in-memory project, handed out by ObjectTypeRIO's ICM broker, one IIEDConfigurationMigration member after the other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ICM;
+using DRAVEVIO.PCM.ObjectTypes.RIO;
+using DRAVEVIO.PCM.Tools.ICMInterfaces;
 
 namespace PCMHost
 {
@@ -21,12 +22,16 @@ namespace PCMHost
             AddRioTypes(cds);
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" }) cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
             ied.Kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
+            var ums = new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") };
+            ied.Kernel.AddToolDescriptorInstance("UMS", ums);
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
             model.AddHardwareModule("BIO", 1, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.BIO1")).ModuleIdentifier = "LD0.BIO1";
             ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), args.Skip(1).Select((c, i) => new { c, i }).ToDictionary(x => x.i + 1, x => x.c));
-            var icm = new ICMDispatcherV2();
+            // The host asks the IED's object type (its ICM broker) for the migration.
+            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)new ObjectTypeRIO()).GetIEDConfigurationMigration();
             Console.WriteLine("current IED version: " + icm.GetCurrentIEDVersion(ied));
             string[] versions = icm.GetSupportedIEDVersions(ied);
             Console.WriteLine("versions offered: " + string.Join(", ", versions));

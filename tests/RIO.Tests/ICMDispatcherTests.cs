@@ -6,12 +6,14 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ICM;
+using DRAVEVIO.PCM.ObjectTypes.RIO;
+using DRAVEVIO.PCM.Tools.ICMInterfaces;
 using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO ICM dispatcher (033): an IED of version 1.7 migrated to 1.8 as the host's migration tool runs it.</summary>
+    /// <summary>The RIO ICM dispatcher (033): an IED of version 1.7 migrated to 1.8 as the host's migration tool runs it
+    /// (the dispatcher handed out by ObjectTypeRIO).</summary>
     public class ICMDispatcherTests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOICM_" + Guid.NewGuid().ToString("N"));
@@ -36,7 +38,7 @@ namespace RIO.Tests
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
-            var icm = new ICMDispatcherV2();
+            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)new ObjectTypeRIO()).GetIEDConfigurationMigration();
 
             Assert.Equal(new[] { "1.8" }, icm.GetSupportedIEDVersions(ied));
             Assert.True(icm.PrepareForMigration(ied));
