@@ -36,6 +36,7 @@ namespace PCMHost
             {
                 frame.Show();
                 Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Cast<Crownwood.DotNetMagic.Controls.WizardPage>().Select(p => p.CaptionTitle ?? p.Title)));
+                int logged = 0;
                 for (int page = -1; page != frame.wizardControl.SelectedIndex; )
                 {
                     page = frame.wizardControl.SelectedIndex;
@@ -54,9 +55,13 @@ namespace PCMHost
                         Console.WriteLine("Generate: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", Next " + frame.wizardControl.NextButton.Enabled);
                     }
                     if (!frame.wizardControl.NextButton.Enabled) break;
+                    logged = DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage.Log.Count;
                     frame.wizardControl.NextButton.PerformClick();
                     Console.WriteLine("Next: page " + frame.wizardControl.SelectedIndex + " " + (frame.wizardControl.SelectedPage.CaptionTitle ?? frame.wizardControl.SelectedPage.Title));
                 }
+                // What the code reported on the last Next (where the run stopped).
+                foreach (var message in DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage.Log.Skip(logged))
+                    Console.WriteLine("  " + message);
                 Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", OrderNumber " + ConPackUtilities.OrderNumber?.Get() + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
             }
         }

@@ -9,6 +9,8 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using Xunit;
 
@@ -18,7 +20,7 @@ namespace Tiger.Tests
     public class TigerWizardClassicTests
     {
         [Fact]
-        public void OfflineRunGoesFromTheCatalogNumberToTheConfigurationOfItsOrderCode()
+        public void OfflineRunGeneratesFromTheConfigurationOfTheCatalogNumbersOrderCode()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
@@ -57,10 +59,27 @@ namespace Tiger.Tests
                 Assert.Equal("Version Selection", frame.wizardControl.SelectedPage.CaptionTitle);
                 int logged = PCMToolMessage.Log.Count;
                 frame.wizardControl.NextButton.PerformClick();   // generation of the order code's configuration
-                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message == "Configuration not found");
+                // HBFAA#1C of the package's Configurations: its file, then the generation stops (the IED has no modules file).
+                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message.StartsWith("Using file ") && m.Message.EndsWith("AD_STD.XML"));
+                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message.StartsWith("Generating the configuration failed."));
                 Assert.Equal("Version Selection", frame.wizardControl.SelectedPage.CaptionTitle);
                 Assert.True(frame.wizardControl.NextButton.Enabled);
             }
+        }
+    
+        [Fact]
+        public void ConfigurationOfOrderCodeFollowsMaskAndProjectEdition()
+        {
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
+            var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit);
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, station) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            var orderNumber = new OrderNumber();
+
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1);
+            Assert.Equal("STD_ED1", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAA1C").Name);   // '#' stands for no character too
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2);
+            Assert.Equal("STD", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE1C").Name);
+            Assert.Null(orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE2C"));
         }
     }
 }
