@@ -373,18 +373,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         tConobj = null;
                         if (oldFBs.ContainsKey(sourceFBName))
                         {
-                            sConobj = GetMatchingSignal(oldFBs[sourceFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, sourceInternalName, sourceSignalName);
+                            sConobj = GetMatchingSignal(oldFBs[sourceFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, sourceInternalName, sourceSignalName);
                         }
                         if (oldFBs.ContainsKey(targetFBName))
                         {
-                            tConobj = GetMatchingSignal(oldFBs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetInternalName, targetSignalName);
+                            tConobj = GetMatchingSignal(oldFBs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetInternalName, targetSignalName);
                             if (tConobj == null)
                             {
                                 foreach (string fbKey in oldFBs.Keys)
                                 {
                                     if (fbKey.Contains(targetFBName))
                                     {
-                                        tConobj = GetMatchingSignal(oldFBs[fbKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetInternalName, targetSignalName);
+                                        tConobj = GetMatchingSignal(oldFBs[fbKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetInternalName, targetSignalName);
                                         if (tConobj != null)
                                         {
                                             break;
@@ -395,15 +395,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                         if (oldHWs.ContainsKey(sourceFBName))
                         {
-                            sConobj = GetMatchingChannel(oldHWs[sourceFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, sourceSignalName);
+                            sConobj = GetMatchingChannel(oldHWs[sourceFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, sourceSignalName);
                         }
                         if (oldHWs.ContainsKey(targetFBName))
                         {
-                            // The output channel is looked up unless both ends resolved and the
+                            // The input channel is looked up unless both ends resolved and the
                             // source is not a "Signal", or whenever the source is a "Channel".
                             if (!(sConobj != null && tConobj != null && string.Compare(sConobj.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) != 0) || string.Compare(sConobj.GetType().Name, "Channel", StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                tConobj = GetMatchingChannel(oldHWs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetSignalName);
+                                tConobj = GetMatchingChannel(oldHWs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetSignalName);
                             }
                         }
                         if (sConobj == null)
@@ -416,7 +416,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 {
                                     foreach (PCMInterfaces.CDSInterfaces.InstanceData.IFunctionBlock fb in oldFBs.Values)
                                     {
-                                        sConobj = GetMatchingSignal(fb, PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, sourceInternalName, sourceSignalName);
+                                        sConobj = GetMatchingSignal(fb, PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, sourceInternalName, sourceSignalName);
                                         if (sConobj != null)
                                         {
                                             break;
@@ -428,7 +428,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                         {
                                             foreach (PCMInterfaces.CDSInterfaces.InstanceData.IHardwareModule hwModule in oldHWs.Values)
                                             {
-                                                sConobj = GetMatchingChannel(hwModule, PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, sourceSignalName);
+                                                sConobj = GetMatchingChannel(hwModule, PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, sourceSignalName);
                                                 if (sConobj != null)
                                                 {
                                                     break;
@@ -450,7 +450,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     string hwFBKey = hwAssociatedFBs.SingleOrDefault(kvp => kvp.Value.Equals(sourceFBName)).Key;
                                     if (oldFBs.ContainsKey(hwFBKey))
                                     {
-                                        sConobj = GetMatchingSignal(oldFBs[hwFBKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, sourceInternalName, sourceSignalName);
+                                        sConobj = GetMatchingSignal(oldFBs[hwFBKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, sourceInternalName, sourceSignalName);
                                     }
                                 }
                             }
@@ -472,7 +472,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 {
                                     foreach (PCMInterfaces.CDSInterfaces.InstanceData.IFunctionBlock fb in oldFBs.Values)
                                     {
-                                        tConobj = GetMatchingSignal(fb, PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetInternalName, targetSignalName);
+                                        tConobj = GetMatchingSignal(fb, PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetInternalName, targetSignalName);
                                         if (tConobj != null)
                                         {
                                             break;
@@ -482,7 +482,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     {
                                         foreach (PCMInterfaces.CDSInterfaces.InstanceData.IHardwareModule hwModule in oldHWs.Values)
                                         {
-                                            tConobj = GetMatchingChannel(hwModule, PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetSignalName);
+                                            tConobj = GetMatchingChannel(hwModule, PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetSignalName);
                                             if (tConobj != null)
                                             {
                                                 break;
@@ -504,7 +504,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     string hwFBKey = hwAssociatedFBs.SingleOrDefault(kvp => kvp.Value.Equals(targetFBName)).Key;
                                     if (oldFBs.ContainsKey(hwFBKey))
                                     {
-                                        tConobj = GetMatchingSignal(oldFBs[hwFBKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetInternalName, targetSignalName, actualSignalNames);
+                                        tConobj = GetMatchingSignal(oldFBs[hwFBKey], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetInternalName, targetSignalName, actualSignalNames);
                                     }
                                 }
                                 else if (hwAssociatedFBs.ContainsKey(targetFBName))
@@ -513,7 +513,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     GetActualFBSignalInternalNames(nso, oldFBs, hwAssociatedFBs, ref actualSignalNames, targetFBName);
                                     if (oldFBs.ContainsKey(targetFBName))
                                     {
-                                        tConobj = GetMatchingSignal(oldFBs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Output, targetInternalName, targetSignalName, actualSignalNames);
+                                        tConobj = GetMatchingSignal(oldFBs[targetFBName], PCMInterfaces.CDSInterfaces.TypeData.Direction.Input, targetInternalName, targetSignalName, actualSignalNames);
                                     }
                                 }
                             }

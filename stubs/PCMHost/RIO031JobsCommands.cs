@@ -260,7 +260,7 @@ namespace PCMHost
             utils.AddGOOSEConnections(ied, removed);
             Console.WriteLine("added back; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
         }
-        /// <summary>The host's RIO type data in the configuration data server: housing RIO600, logic blocks AND and OR.</summary>
+        /// <summary>The host's RIO type data in the configuration data server: housing RIO600, logic blocks AND and OR (signals named by pin, as 029 names logic signals).</summary>
         public static void AddRioTypes(ConfigurationDataServer cds)
         {
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
@@ -270,36 +270,43 @@ namespace PCMHost
                 var rule = new CdsCreationRule(10, true);
                 rule.Instances.Add(new PIDFnInstance(1, false));
                 type.CreationRules.Add(rule);
-                foreach (string input in new[] { "IN1", "IN2" })
-                    type.Signals.Add(new CdsType(input, input) { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input });
-                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output });
+                foreach (string pin in new[] { "1", "2" })
+                    type.Signals.Add(new CdsType("IN" + pin, pin) { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "1") { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output });
                 cds.TypeSystem.AddFunctionType(type);
             }
         }
 
-        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back")]
+        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back, the written file read again")]
         static void RioLogic(string[] args)
         {
+            string written = Path.GetFullPath(Arg(args, 1, "written file"));
             var ied = NewRioProjectIed("RIO1", RioCode);
+            CdsIED model = ReadLogic(ied, Arg(args, 0, "SCL file"), written);
+            Console.WriteLine("written: " + new ConPackUtilitiesRIO().WriteAppToFileAsLogics(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
+            foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
+                Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name.LocalName + "=" + a.Value)));
+            ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null);
+        }
+        /// <summary>J3's read of a file into a new IED's configuration data; prints the blocks and their connections; copies the file to copyTo.</summary>
+        static CdsIED ReadLogic(NavigatorStructureObject ied, string path, string copyTo)
+        {
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             AddRioTypes(cds);
             CdsIED model = cds.GetIED(ied);
-            var utils = new ConPackUtilitiesRIO();
-            string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "SCL file")));
+            string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(path));
             Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
-            File.Copy(args[0], file);
-            Console.WriteLine("read: " + utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            File.Copy(path, file);
+            Console.WriteLine("read " + path + ": " + new ConPackUtilitiesRIO().ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
             foreach (var app in model.ApplicationList)
                 foreach (var task in app.TaskList)
                     foreach (var pou in task.POUList)
                         foreach (var fb in pou.FunctionBlockList)
                             Console.WriteLine(app.Name + "/" + task.Name + " " + task.CycleTimeMs + " ms/" + pou.Name + "/" + fb.Name + " #" + fb.InstanceNumber + " order " + fb.ExecutionOrder + ": "
-                                + string.Join(", ", fb.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Any).Where(g => g.IsConnected()).Select(g => g.Name + " <-> " + string.Join(" ", g.GetSourceObjects().Concat(g.GetTargetObjects()).OfType<DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal>().Select(o => o.FBlock.Name + "." + o.Name)))));
-            string written = Path.GetFullPath(Arg(args, 1, "written file"));
-            File.Copy(file, written, true);
-            Console.WriteLine("written: " + utils.WriteAppToFileAsLogics(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
-            foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
-                Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Select(a => a.Name.LocalName + "=" + a.Value)));
+                                + string.Join(", ", fb.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output).Where(g => g.IsConnected()).Select(g => g.Name + " -> " + string.Join(" ", g.GetTargetObjects().OfType<DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal>().Select(o => o.FBlock.Name + "." + o.Name)))));
+            if (copyTo != null)
+                File.Copy(file, copyTo, true);
+            return model;
         }
         [Command("rio-composition", "<SCL file> [+function|-function ...]   031 J4: after J3's read, functions created/removed for a composition update (UpdateFunctionsUsingCUT)")]
         static void RioComposition(string[] args)

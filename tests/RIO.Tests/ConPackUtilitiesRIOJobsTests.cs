@@ -236,8 +236,8 @@ namespace RIO.Tests
             utils.AddGOOSEConnections(ied, removed);
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
-        /// <summary>The host's type data (housing RIO600, blocks AND and OR) and the tACT logic of logic.cid read into the IED's CDS model (J3).</summary>
-        ConfigurationDataServer ReadLogic(NavigatorStructureObject ied)
+        /// <summary>The host's type data (housing RIO600, blocks AND and OR, signals named by pin) and the tACT logic of logic.cid (or of the given file) read into the IED's CDS model (J3).</summary>
+        ConfigurationDataServer ReadLogic(NavigatorStructureObject ied, string source = null)
         {
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
@@ -247,13 +247,13 @@ namespace RIO.Tests
                 var rule = new CdsCreationRule(10, true);
                 rule.Instances.Add(new PIDFnInstance(1, false));
                 type.CreationRules.Add(rule);
-                type.Signals.Add(new CdsType("IN1", "IN1") { Direction = Direction.Input });
-                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = Direction.Output });
+                type.Signals.Add(new CdsType("IN1", "1") { Direction = Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "1") { Direction = Direction.Output });
                 cds.TypeSystem.AddFunctionType(type);
             }
             Directory.CreateDirectory(temp);
-            string file = Path.Combine(temp, "logic.cid");
-            File.Copy(Data("logic.cid"), file);
+            string file = Path.Combine(temp, ied.GuidValue + ".cid");
+            File.Copy(source ?? Data("logic.cid"), file);
             cds.GetIED(ied);
             Assert.True(new ConPackUtilitiesRIO().ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
             return cds;
@@ -271,13 +271,12 @@ namespace RIO.Tests
         }
 
         [Fact]
-        public void TactLogicOfAFileBuildsTheConfigurationDataAndIsWrittenBack()
+        public void TactLogicOfAFileBuildsTheConfigurationDataIsWrittenBackAndReadAgain()
         {
             var ied = NewIed();
             var cds = ReadLogic(ied);
             CdsIED model = cds.GetIED(ied);
             var utils = new ConPackUtilitiesRIO();
-            string file = Path.Combine(temp, "logic.cid");
 
             Assert.Equal("RIO600", model.Housing.Name);
             var blocks = model.GetFunctions(model.Applications.Single()).ToDictionary(b => b.Name);
@@ -286,12 +285,18 @@ namespace RIO.Tests
             Assert.Equal(blocks["OR"].GetSignals(Direction.Input).Single(), blocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
 
             string written = Path.Combine(temp, "written.cid");
-            File.Copy(file, written);
+            File.Copy(Data("logic.cid"), written);
             Assert.True(utils.WriteAppToFileAsLogics(ied, model, model.Applications[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
             var logic = XDocument.Load(written).Descendants().Single(e => e.Name.LocalName == "LOGIC").Elements().ToList();
             Assert.Equal(new[] { "AND.1", "OR.1" }, logic.Where(e => e.Name.LocalName == "CALL").Select(e => (string)e.Attribute("Name")));
             var op = logic.Single(e => e.Name.LocalName == "OP");
-            Assert.Equal("AND.1.OOUT > OR.1.IIN1", (string)op.Attribute("s") + " > " + (string)op.Attribute("t"));
+            Assert.Equal("AND.1.O1 > OR.1.I1", (string)op.Attribute("s") + " > " + (string)op.Attribute("t"));
+
+            var again = NewIed();
+            CdsIED read = ReadLogic(again, written).GetIED(again);
+            var readBlocks = read.GetFunctions(read.Applications.Single()).ToDictionary(b => b.Name);
+            Assert.Equal(new[] { 3, 4 }, new[] { readBlocks["AND"].ExecutionOrder, readBlocks["OR"].ExecutionOrder });
+            Assert.Equal(readBlocks["OR"].GetSignals(Direction.Input).Single(), readBlocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
         }
 
         [Fact]
