@@ -2,7 +2,9 @@
 // in-memory project, handed out by ObjectTypeRIO's ICM broker, one IIEDConfigurationMigration member after the other.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
@@ -13,15 +15,24 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-icm", "<order code> [module order code ...]   033 ICM: IED versions offered, the IED migrated to the first, module order codes after it")]
+        [Command("rio-icm", "<order code> <SCL file of the IED> [module order code ...]   033 ICM: IED versions offered, the IED migrated to the first, module order codes after it")]
         static void RioIcm(string[] args)
         {
-            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
+            var cds = new ConfigurationDataServer();
+            kernel.AddServiceTool("ConfigurationDataServer", cds);
+            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.ParentProject));
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay1", DataStructureObjectType.BAY, system));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
+            ied.Dso.SetPropertyValue("OrderCode", Arg(args, 0, "order code"));
+            RIOObjectType.Assign(ied);
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             AddRioTypes(cds);
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" }) cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
-            ied.Kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
+            var sds = new SCLDataServer();
+            ied.Kernel.AddServiceTool("SCLDataServer", sds);
+            sds.Load(ied, Path.GetFullPath(Arg(args, 1, "SCL file of the IED")), "RIO1");
             var ums = new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") };
             ied.Kernel.AddToolDescriptorInstance("UMS", ums);
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
@@ -29,7 +40,7 @@ namespace PCMHost
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
             model.AddHardwareModule("BIO", 1, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.BIO1")).ModuleIdentifier = "LD0.BIO1";
-            ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), args.Skip(1).Select((c, i) => new { c, i }).ToDictionary(x => x.i + 1, x => x.c));
+            ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), args.Skip(2).Select((c, i) => new { c, i }).ToDictionary(x => x.i + 1, x => x.c));
             // The host asks the IED's object type (its ICM broker) for the migration.
             var icm = (IIEDConfigurationMigration_V4)((ICMBroker)new ObjectTypeRIO()).GetIEDConfigurationMigration();
             Console.WriteLine("current IED version: " + icm.GetCurrentIEDVersion(ied));
@@ -39,6 +50,8 @@ namespace PCMHost
             Console.WriteLine("prepared: " + icm.PrepareForMigration(ied));
             Console.WriteLine("version set: " + icm.SetCurrentIEDVersion(ied, versions[0]) + ", order code " + ied.Dso.GetPropertyValue("OrderCode") + ", ICM in progress " + ConPackUtilitiesRIO.ICMInProgress);
             Console.WriteLine("configuration updated: " + icm.CompleteConfigurationUpdate(ied) + ", ICM performed " + ied.Dso.GetPropertyValue("IsICMPerformed"));
+            var sclIed = sds.GetSCL(ied).Descendants().First(e => e.Name.LocalName == "IED");
+            Console.WriteLine("SCL of the IED: configVersion " + (string)sclIed.Attribute("configVersion") + ", services " + string.Join(" ", sclIed.Elements().First(e => e.Name.LocalName == "Services").Elements().Select(e => e.ToString(System.Xml.Linq.SaveOptions.DisableFormatting))));
             Console.WriteLine("hardware modules: " + string.Join(", ", model.Housing.HardwareModules.Select(m => m.Name + " in slot " + m.SlotIdentifier)));
             Console.WriteLine("completed: " + icm.IEDConfigurationMigrationCompleted(ied, true) + ", IED version " + icm.GetCurrentIEDVersion(ied) + ", ICM in progress " + ConPackUtilitiesRIO.ICMInProgress);
             object codes = null;

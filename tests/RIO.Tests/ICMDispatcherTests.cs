@@ -24,9 +24,10 @@ namespace RIO.Tests
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             var cds = new ConfigurationDataServer();
             kernel.AddServiceTool("ConfigurationDataServer", cds);
-            kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
-            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            var sds = new SCLDataServer();
+            kernel.AddServiceTool("SCLDataServer", sds);
+            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.ParentProject));
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay1", DataStructureObjectType.BAY, system));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAFBA-CA-------------------------");
@@ -35,6 +36,7 @@ namespace RIO.Tests
             RIOObjectType.Assign(ied);
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" })
                 cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
+            sds.Load(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "033", "RIO1.cid"), "RIO1");
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
@@ -47,6 +49,10 @@ namespace RIO.Tests
             Assert.True(icm.CompleteConfigurationUpdate(ied));
             // The products file of 1.8 (package data) lists BIO and AIM at positions 1 and 2: DIM goes, both come.
             Assert.Equal(new[] { "BIO 1", "AIM 2" }, model.Housing.HardwareModules.Select(m => m.Name + " " + m.SlotIdentifier));
+            // The IED's SCL exported, given the services of the 1.8 AD file and the new configVersion, and imported again.
+            var scl = sds.GetSCL(ied).Descendants().First(e => e.Name.LocalName == "IED");
+            Assert.Equal("G", (string)scl.Attribute("configVersion"));
+            Assert.Equal("8", (string)scl.Descendants().First(e => e.Name.LocalName == "GOOSE").Attribute("max"));
             Assert.False(icm.IEDConfigurationMigrationCompleted(ied, true));
             Assert.Equal("1.8", icm.GetCurrentIEDVersion(ied));
             Assert.False(ConPackUtilitiesRIO.ICMInProgress);

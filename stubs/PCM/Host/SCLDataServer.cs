@@ -1,6 +1,7 @@
 // Stand-in for the host's "SCLDataServer" service: the GOOSE receive model of each IED (sending IED → logical device →
 // logical node → data object → data attribute, each attribute connectable to the IED's CDS objects), built from the
-// ExtRef inputs of the IED in the SCL file the run loads for it.
+// ExtRef inputs of the IED in the SCL file the run loads for it. The loaded SCL is the IED's SCL: exported to a file as
+// it is, and an imported file becomes the IED's SCL (and its GOOSE receive model).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,9 +13,23 @@ using DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces;
 
 namespace DRAVEVIO.PCM.Host
 {
-    public class SCLDataServer : IPCMSCLDataServer
+    public class SCLDataServer : IPCMSCLDataServer, IPCMSCLDSExportImport
     {
         readonly Dictionary<Guid, List<IGooseReceiveIED>> received = new Dictionary<Guid, List<IGooseReceiveIED>>();
+        readonly Dictionary<Guid, XDocument> scl = new Dictionary<Guid, XDocument>();
+
+        /// <summary>The IED's SCL as last loaded or imported (null if none).</summary>
+        public XDocument GetSCL(IPCMNavigatorStructureObject ied) { XDocument d; return scl.TryGetValue(ied.GuidValue, out d) ? d : null; }
+
+        public void ExportSCL(IPCMNavigatorStructureObject nso, string fileName, DRAVEVIO.PCM.SCLHandlerCommon.SCLExportOptions options)
+        {
+            scl[nso.GuidValue].Save(fileName);
+        }
+
+        public void ImportSCL(IPCMNavigatorStructureObject nso, string fileName, DRAVEVIO.PCM.SCLHandlerCommon.SCLImportOptions options)
+        {
+            Load(nso, fileName, nso.Dso.GetPropertyValue("SCLTechnicalKey").ToString());
+        }
 
         public string Caption { get { return "SCLDataServer"; } }
         public string Name { get { return Caption; } }
@@ -26,7 +41,8 @@ namespace DRAVEVIO.PCM.Host
         /// <summary>The IED's GOOSE receive model from the ExtRefs (of other IEDs) under the IED of that name in the SCL file.</summary>
         public void Load(IPCMNavigatorStructureObject ied, string sclFile, string iedName)
         {
-            var extRefs = XDocument.Load(sclFile).Descendants().Where(e => e.Name.LocalName == "IED" && (string)e.Attribute("name") == iedName)
+            scl[ied.GuidValue] = XDocument.Load(sclFile);
+            var extRefs = scl[ied.GuidValue].Descendants().Where(e => e.Name.LocalName == "IED" && (string)e.Attribute("name") == iedName)
                 .Descendants().Where(e => e.Name.LocalName == "ExtRef" && (string)e.Attribute("iedName") != iedName);
             received[ied.GuidValue] = extRefs.GroupBy(e => (string)e.Attribute("iedName")).Select(i => (IGooseReceiveIED)new ReceiveIED
             {
