@@ -51,7 +51,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     /// Names the files and metadata of one option-set configuration. This constructor takes all
     /// seven values, including the layout and AdditionalSldFile that ValidOptionSet leaves empty.
     /// </summary>
-    public class OptionSetConfiguration
+    public partial class OptionSetConfiguration
     {
         private string _Name;
         private string _Version;

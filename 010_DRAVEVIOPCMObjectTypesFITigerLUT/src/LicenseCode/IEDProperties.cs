@@ -5,7 +5,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode
     /// <summary>
     /// The IED properties as the wizards fill them in.
     /// </summary>
-    public class IEDProperties : IIEDProperties
+    public class IEDProperties : IIEDProperties, Model.IIEDProperty
     {
         public IPropertyDescriptor IEDDescriptor { get; set; }
         public string ConnPackRootDirectory { get; set; }

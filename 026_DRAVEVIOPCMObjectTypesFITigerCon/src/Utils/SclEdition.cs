@@ -26,6 +26,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
             unknown = Unknown, edition1 = Edition1, Edition_1 = Edition1, edition2 = Edition2, Edition_2 = Edition2
         }
         public static readonly string[] Scl61850EditionDescriptions = new string[] { "Ed 1", "Ed 2" };
-        public enum Of { PCM, IED, ICD, CT, Ied, IEDNso, IedConfigurationTool, IedLevelSclEdition, StationLevelSclEdition }
+        public enum Of { PCM, IED, ICD, CT, IEDNso, IedConfigurationTool, IedLevelSclEdition, StationLevelSclEdition, Ied = IED, Default = PCM, ExplorerSelection = PCM }
     }
 }

@@ -27,6 +27,8 @@ namespace DRAVEVIO.PCM.Host
         public Status EnableNextButton { get { return wizardControl.EnableNextButton; } set { wizardControl.EnableNextButton = value; } }
         public Status EnableBackButton { get { return wizardControl.EnableBackButton; } set { wizardControl.EnableBackButton = value; } }
         public Status EnableCancelButton { get { return wizardControl.EnableCancelButton; } set { wizardControl.EnableCancelButton = value; } }
+        public Status EnableFinishButton { get { return wizardControl.EnableFinishButton; } set { wizardControl.EnableFinishButton = value; } }
+        public int SelectedIndex { get { return wizardControl.SelectedIndex; } set { wizardControl.SelectedIndex = value; } }
         public Status ShowNextButton { get { return wizardControl.ShowNextButton; } set { wizardControl.ShowNextButton = value; } }
         public Status ShowFinishButton { get { return wizardControl.ShowFinishButton; } set { wizardControl.ShowFinishButton = value; } }
         public Status ShowBackButton { get { return wizardControl.ShowBackButton; } set { wizardControl.ShowBackButton = value; } }

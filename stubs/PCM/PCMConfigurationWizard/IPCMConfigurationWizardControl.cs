@@ -18,6 +18,8 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
         Status EnableNextButton { get; set; }
         Status EnableBackButton { get; set; }
         Status EnableCancelButton { get; set; }
+        Status EnableFinishButton { get; set; }
+        int SelectedIndex { get; set; }
         Status ShowNextButton { get; set; }
         Status ShowFinishButton { get; set; }
         Status ShowBackButton { get; set; }

@@ -229,5 +229,117 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger {
         public static string setIEDNameForCommunication {
             get { return ResourceManager.GetString("setIEDNameForCommunication", resourceCulture); }
         }
+
+        public static string Config_Selection_Page_Caption {
+            get { return ResourceManager.GetString("Config_Selection_Page_Caption", resourceCulture); }
+        }
+
+        public static string Config_Selection_Page_Help {
+            get { return ResourceManager.GetString("Config_Selection_Page_Help", resourceCulture); }
+        }
+
+        public static string Config_Selection_Page_SubTitle {
+            get { return ResourceManager.GetString("Config_Selection_Page_SubTitle", resourceCulture); }
+        }
+
+        public static string Define_Communication_Page_Help {
+            get { return ResourceManager.GetString("Define_Communication_Page_Help", resourceCulture); }
+        }
+
+        public static string Define_IEC61850Comm_Page_Help {
+            get { return ResourceManager.GetString("Define_IEC61850Comm_Page_Help", resourceCulture); }
+        }
+
+        public static string Edition_Selection_Page_Caption {
+            get { return ResourceManager.GetString("Edition_Selection_Page_Caption", resourceCulture); }
+        }
+
+        public static string Edition_Selection_Page_Help {
+            get { return ResourceManager.GetString("Edition_Selection_Page_Help", resourceCulture); }
+        }
+
+        public static string Edition_Selection_Page_SubTitle {
+            get { return ResourceManager.GetString("Edition_Selection_Page_SubTitle", resourceCulture); }
+        }
+
+        public static string FinishPage_CaptionTitle {
+            get { return ResourceManager.GetString("FinishPage_CaptionTitle", resourceCulture); }
+        }
+
+        public static string FinishPage_SubTitle {
+            get { return ResourceManager.GetString("FinishPage_SubTitle", resourceCulture); }
+        }
+
+        public static string FinishPage_help {
+            get { return ResourceManager.GetString("FinishPage_help", resourceCulture); }
+        }
+
+        public static string MismatchConfig {
+            get { return ResourceManager.GetString("MismatchConfig", resourceCulture); }
+        }
+
+        public static string OnlineOfflinePage_CaptionTitle {
+            get { return ResourceManager.GetString("OnlineOfflinePage_CaptionTitle", resourceCulture); }
+        }
+
+        public static string OnlineOfflinePage_SubTitle {
+            get { return ResourceManager.GetString("OnlineOfflinePage_SubTitle", resourceCulture); }
+        }
+
+        public static string OnlineOfflinePage_Title {
+            get { return ResourceManager.GetString("OnlineOfflinePage_Title", resourceCulture); }
+        }
+
+        public static string OnlineOfflinePage_help {
+            get { return ResourceManager.GetString("OnlineOfflinePage_help", resourceCulture); }
+        }
+
+        public static string OrderPageOfflineInformation {
+            get { return ResourceManager.GetString("OrderPageOfflineInformation", resourceCulture); }
+        }
+
+        public static string OrderPageOnlineInformation {
+            get { return ResourceManager.GetString("OrderPageOnlineInformation", resourceCulture); }
+        }
+
+        public static string PcmiImport {
+            get { return ResourceManager.GetString("PcmiImport", resourceCulture); }
+        }
+
+        public static string WrongPcmiType {
+            get { return ResourceManager.GetString("WrongPcmiType", resourceCulture); }
+        }
+
+        public static string WrongPcmiVersion {
+            get { return ResourceManager.GetString("WrongPcmiVersion", resourceCulture); }
+        }
+
+        public static string applCreationFailure {
+            get { return ResourceManager.GetString("applCreationFailure", resourceCulture); }
+        }
+
+        public static string configurationWizard {
+            get { return ResourceManager.GetString("configurationWizard", resourceCulture); }
+        }
+
+        public static string label1_COM600_Text {
+            get { return ResourceManager.GetString("label1_COM600_Text", resourceCulture); }
+        }
+
+        public static string label1_Text {
+            get { return ResourceManager.GetString("label1_Text", resourceCulture); }
+        }
+
+        public static string noLocalization {
+            get { return ResourceManager.GetString("noLocalization", resourceCulture); }
+        }
+
+        public static string notValidOrdercode {
+            get { return ResourceManager.GetString("notValidOrdercode", resourceCulture); }
+        }
+
+        public static string wizPicNotFound {
+            get { return ResourceManager.GetString("wizPicNotFound", resourceCulture); }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Order;
+
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces
 {
     /// <summary>
@@ -6,5 +8,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces
     public interface IOrderInfo
     {
         string OrderDetails { get; }
+
+        /// <summary>Whether the details are an order code or a configuration (composition) code.</summary>
+        OrderType InfoType { get; }
+
+        /// <summary>The versions of the order (an IVersionInfo).</summary>
+        object VersionInfo { get; }
     }
 }

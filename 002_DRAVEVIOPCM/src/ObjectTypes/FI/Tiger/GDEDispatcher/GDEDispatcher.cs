@@ -17,5 +17,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher
         {
             throw new NotSupportedException("Reading the display configuration of " + deviceFilePath + " is not available.");
         }
+
+        /// <summary>
+        /// The single-line diagram of the pre-configuration into the configuration data: refused as well.
+        /// </summary>
+        public bool ReadSldPreConfigurationIntoCDS(IPCMNavigatorStructureObject nso, bool online, List<string> additionalSldFiles)
+        {
+            throw new NotSupportedException("Reading the single-line diagram of " + nso.Caption + " is not available.");
+        }
     }
 }

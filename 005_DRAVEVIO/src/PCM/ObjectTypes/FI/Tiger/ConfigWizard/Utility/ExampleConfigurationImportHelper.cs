@@ -1,5 +1,4 @@
 using DRAVEVIO.FI.ConfigurationWizardTiger;
-using DRAVEVIO.FI.ConPackGenUtilities.Services;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Core;
@@ -9,9 +8,8 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
+using static DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.ProjectDataServer;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using System;

@@ -18,7 +18,6 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher.GDEv2.Utility;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces;
 using System.IO;
@@ -26,6 +25,7 @@ using DRAVEVIO.PCM.ConnPackInterfaces.Services;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
 {
+    using Utils = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
     ///<summary> Contains logic methods for CommunicationWizard
     ///     </summary>   
     internal class FunctionGenerationHelp : IProgressReportingDispatcher

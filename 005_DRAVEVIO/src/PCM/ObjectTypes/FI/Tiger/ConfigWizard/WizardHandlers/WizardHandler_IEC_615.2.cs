@@ -1,6 +1,7 @@
 using DRAVEVIO.FI.ConfigurationWizardTiger;
 using DRAVEVIO.PCM.ConnPackInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Progress;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.WPF;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;

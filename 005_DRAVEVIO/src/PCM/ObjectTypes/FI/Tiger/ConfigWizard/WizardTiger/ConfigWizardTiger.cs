@@ -19,6 +19,7 @@ using Crownwood.DotNetMagic.Forms;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger
 {
+    using Utils = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils;
     /// <summary>
     /// Wizard implementation for Tiger IEDs
     /// </summary>
@@ -490,17 +491,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger
         /// </summary>
         private void SetDRAVEVIOLogo()
         {
-            string toSplitBy = "\\";
+            string toSplitBy = "\\" + Path.DirectorySeparatorChar;
             char[] chars = toSplitBy.ToCharArray();
             string[] pathArray = this.connPackPath.Split(chars);
             string previousFolder = string.Empty;
             if (pathArray.Length > 0)
-                previousFolder = string.Join("\\", pathArray, 0, pathArray.Length - 2);
+                previousFolder = string.Join(Path.DirectorySeparatorChar.ToString(), pathArray, 0, pathArray.Length - 2);
 
             try
             {
                 // Oberve the ConPack Folder Structure for the images
-                var image = Image.FromFile(previousFolder + "\\FI IED Common" + "\\Configuration Wizard" + "\\dravevio_logo.gif");
+                var image = Image.FromFile(Path.Combine(previousFolder, "FI IED Common", "Configuration Wizard", "dravevio_logo.gif"));
                 this.pcmWizardControl.Picture =
                     image.GetThumbnailImage(64, 32, null, new IntPtr());
             }

@@ -1,0 +1,29 @@
+// Stands in for the LicenseCode library's licence model of an IED type: one group per order-code digit of the
+// package's product file (<package root>/<product type>.xml, OrderCodes/Digit), at its character position,
+// with the digit's options. The library's own licence data (option validity and visibility rules) is not in
+// the code base, so the groups carry no rules.
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode
+{
+    public static class LicenseModelFactory
+    {
+        public static ILicenseModel GetModel(IIEDProperties iedProperties)
+        {
+            var file = Path.Combine(iedProperties.ConnPackRootDirectory, iedProperties.IEDDescriptor.ProductTypes[0] + ".xml");
+            int position = 0;
+            var groups = XDocument.Load(file).Descendants("OrderCodes").Elements("Digit").Select(digit =>
+            {
+                var options = digit.Elements("Option").Select(o => (ILicenseOption)new LicenseOption((string)o.Attribute("Id"))).ToList();
+                var group = new LicenseGroup((string)digit.Attribute("Name"), position, options);
+                position += options.Count > 0 ? options[0].Id.Length : 1;
+                return (ILicenseGroup)group;
+            }).ToList();
+            return new LicenseModel(groups);
+        }
+    }
+}
