@@ -17,7 +17,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode
     {
         public IOrderInfo GetOrderInfo(IPropertyDescriptor iedDescriptor, string orderCode)
         {
-            return new OrderInfo { OrderDetails = orderCode, InfoType = OrderType.OrderCode, VersionInfo = ConPackUtilities.Order.VersionInfo.GetForOrderDetails(iedDescriptor, orderCode) };
+            return new OrderInfo { OrderDetails = orderCode, InfoType = OrderType.OrderCode, VersionInfo = new Utility.VersionInfo(ConPackUtilities.Order.VersionInfo.GetForOrderDetails(iedDescriptor, orderCode)) };
         }
 
         public IConfiguration GetConfigurationHandler(IOrderInfo orderInfo)
@@ -29,7 +29,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode
         {
             public string OrderDetails { get; set; }
             public OrderType InfoType { get; set; }
-            public object VersionInfo { get; set; }
+            public Utility.VersionInfo VersionInfo { get; set; }
         }
 
         private class ConfigurationHandler : IConfiguration

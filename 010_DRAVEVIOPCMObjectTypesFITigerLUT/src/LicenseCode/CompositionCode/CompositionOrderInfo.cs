@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Order;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.CompositionCode.Model;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Utility;
@@ -14,6 +15,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.CompositionCode
         public string OrderDetails { get; set; }
 
         public VersionInfo VersionInfo { get; set; }
+
+        /// <summary>A composition code is a configuration order.</summary>
+        public OrderType InfoType { get { return OrderType.Configuration; } }
 
         public List<Option> Options { get; set; } = new List<Option>();
     }

@@ -1,4 +1,5 @@
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackGenUtilities.Order;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Utility;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces
 {
@@ -12,7 +13,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Interfaces
         /// <summary>Whether the details are an order code or a configuration (composition) code.</summary>
         OrderType InfoType { get; }
 
-        /// <summary>The versions of the order (an IVersionInfo).</summary>
-        object VersionInfo { get; }
+        /// <summary>The versions of the order.</summary>
+        VersionInfo VersionInfo { get; }
     }
 }
