@@ -67,9 +67,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         //Find the source, can be either Input or Output
                         if (oldFBs.ContainsKey(fbSourceName))
                         {
-                            // A source is looked up among the block's INPUT signals, while a
-                            // target is looked up among OUTPUT signals.
-                            foreach (ISignal signal in oldFBs[fbSourceName].GetSignals(Direction.INPUT))
+                            // A source is looked up among the block's OUTPUT signals, while a
+                            // target is looked up among INPUT signals.
+                            foreach (ISignal signal in oldFBs[fbSourceName].GetSignals(Direction.OUTPUT))
                             {
                                 // Logic blocks and conversion functions are matched on
                                 // "Type.Instance.Signal" against the streamlined name. Other
@@ -100,7 +100,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                         if (oldFBs.ContainsKey(fbTargetName))
                         {
-                            foreach (ISignal signal in oldFBs[fbTargetName].GetSignals(Direction.OUTPUT))
+                            foreach (ISignal signal in oldFBs[fbTargetName].GetSignals(Direction.INPUT))
                             {
                                 if (signal.FBlock.GetTypeDescriptor().LogicType != LogicType.NONE || conversionFunctions.Contains(signal.FBlock.GetTypeDescriptor().InternalTypeName))
                                 {
@@ -127,7 +127,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         // search, so it overwrites any signal found there.
                         if (oldHWs.ContainsKey(fbSourceName))
                         {
-                            foreach (IChannel channel in oldHWs[fbSourceName].GetChannels(Direction.INPUT))
+                            foreach (IChannel channel in oldHWs[fbSourceName].GetChannels(Direction.OUTPUT))
                             {
                                 if (!string.IsNullOrEmpty(channel.GetTypeDescriptor().InternalTypeName))
                                 {
@@ -140,12 +140,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                         if (oldHWs.ContainsKey(fbTargetName))
                         {
-                            // Output channels are searched only when an end is still missing or
-                            // when the source is a Signal. This lets a hardware output replace a
-                            // block output as target when the source is a signal.
+                            // Input channels are searched only when an end is still missing or
+                            // when the source is a Signal. This lets a hardware input replace a
+                            // block input as target when the source is a signal.
                             if (source == null || target == null || String.Compare(source.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
-                                foreach (IChannel channel in oldHWs[fbTargetName].GetChannels(Direction.OUTPUT))
+                                foreach (IChannel channel in oldHWs[fbTargetName].GetChannels(Direction.INPUT))
                                 {
                                     if (!string.IsNullOrEmpty(channel.GetTypeDescriptor().InternalTypeName))
                                     {
@@ -167,7 +167,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 foreach (IFunctionBlock fb in oldFBs.Values)
                                 {
 
-                                    foreach (ISignal signal in fb.GetSignals(Direction.INPUT))
+                                    foreach (ISignal signal in fb.GetSignals(Direction.OUTPUT))
                                     {
                                         if (fb.GetTypeDescriptor().LogicType != LogicType.NONE || conversionFunctions.Contains(fb.GetTypeDescriptor().InternalTypeName))
                                         {
@@ -206,7 +206,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     {
                                         foreach (IHardwareModule hw in oldHWs.Values)
                                         {
-                                            foreach (IChannel channel in hw.GetChannels(Direction.INPUT))
+                                            foreach (IChannel channel in hw.GetChannels(Direction.OUTPUT))
                                             {
                                                 if (!string.IsNullOrEmpty(channel.GetTypeDescriptor().InternalTypeName))
                                                 {
@@ -239,7 +239,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     foreach (IFunctionBlock fb in oldFBs.Values)
                                     {
 
-                                        foreach (ISignal signal in fb.GetSignals(Direction.OUTPUT))
+                                        foreach (ISignal signal in fb.GetSignals(Direction.INPUT))
                                         {
                                             if (fb.GetTypeDescriptor().LogicType != LogicType.NONE || conversionFunctions.Contains(fb.GetTypeDescriptor().InternalTypeName))
                                             {
@@ -276,7 +276,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                         {
                                             foreach (IHardwareModule hw in oldHWs.Values)
                                             {
-                                                foreach (IChannel channel in hw.GetChannels(Direction.OUTPUT))
+                                                foreach (IChannel channel in hw.GetChannels(Direction.INPUT))
                                                 {
                                                     if (!string.IsNullOrEmpty(channel.GetTypeDescriptor().InternalTypeName))
                                                     {

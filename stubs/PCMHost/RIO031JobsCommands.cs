@@ -277,19 +277,21 @@ namespace PCMHost
             }
         }
 
-        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back, the written file read again")]
+        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back, the written file read again (also as pre-configuration)")]
         static void RioLogic(string[] args)
         {
             string written = Path.GetFullPath(Arg(args, 1, "written file"));
             var ied = NewRioProjectIed("RIO1", RioCode);
-            CdsIED model = ReadLogic(ied, Arg(args, 0, "SCL file"), written);
+            CdsIED model = ReadLogic(ied, Arg(args, 0, "SCL file"), written, false);
             Console.WriteLine("written: " + new ConPackUtilitiesRIO().WriteAppToFileAsLogics(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
             foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
                 Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name.LocalName + "=" + a.Value)));
-            ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null);
+            ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null, false);
+            ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null, true);
         }
-        /// <summary>J3's read of a file into a new IED's configuration data; prints the blocks and their connections; copies the file to copyTo.</summary>
-        static CdsIED ReadLogic(NavigatorStructureObject ied, string path, string copyTo)
+        /// <summary>J3's read of a file into a new IED's configuration data (ReadConfigurationFromtACTToCDS, or PopulateCDSWithPreConfiguration
+        /// with the file's CALLs as block names); prints the blocks and their connections; copies the file to copyTo.</summary>
+        static CdsIED ReadLogic(NavigatorStructureObject ied, string path, string copyTo, bool preConfiguration)
         {
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             AddRioTypes(cds);
@@ -297,7 +299,10 @@ namespace PCMHost
             string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(path));
             Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
             File.Copy(path, file);
-            Console.WriteLine("read " + path + ": " + new ConPackUtilitiesRIO().ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            var utils = new ConPackUtilitiesRIO();
+            Console.WriteLine((preConfiguration ? "PopulateCDSWithPreConfiguration " : "ReadConfigurationFromtACTToCDS ") + path + ": " + (preConfiguration
+                ? utils.PopulateCDSWithPreConfiguration(ied, utils.GetDeviceBlockNamesFromtACTPrivate(file), "RIO600", file, null, false, false)
+                : utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null)));
             foreach (var app in model.ApplicationList)
                 foreach (var task in app.TaskList)
                     foreach (var pou in task.POUList)

@@ -236,8 +236,9 @@ namespace RIO.Tests
             utils.AddGOOSEConnections(ied, removed);
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
-        /// <summary>The host's type data (housing RIO600, blocks AND and OR, signals named by pin) and the tACT logic of logic.cid (or of the given file) read into the IED's CDS model (J3).</summary>
-        ConfigurationDataServer ReadLogic(NavigatorStructureObject ied, string source = null)
+        /// <summary>The host's type data (housing RIO600, blocks AND and OR, signals named by pin) and the tACT logic of logic.cid (or of the given file)
+        /// read into the IED's CDS model (J3), or taken as its pre-configuration with the file's CALLs as block names.</summary>
+        ConfigurationDataServer ReadLogic(NavigatorStructureObject ied, string source = null, bool preConfiguration = false)
         {
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
@@ -255,7 +256,9 @@ namespace RIO.Tests
             string file = Path.Combine(temp, ied.GuidValue + ".cid");
             File.Copy(source ?? Data("logic.cid"), file);
             cds.GetIED(ied);
-            Assert.True(new ConPackUtilitiesRIO().ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
+            var utils = new ConPackUtilitiesRIO();
+            Assert.True(preConfiguration ? utils.PopulateCDSWithPreConfiguration(ied, utils.GetDeviceBlockNamesFromtACTPrivate(file), "RIO600", file, null, false, false)
+                : utils.ReadConfigurationFromtACTToCDS(ied, "RIO600", file, null));
             return cds;
         }
 
@@ -297,6 +300,15 @@ namespace RIO.Tests
             var readBlocks = read.GetFunctions(read.Applications.Single()).ToDictionary(b => b.Name);
             Assert.Equal(new[] { 3, 4 }, new[] { readBlocks["AND"].ExecutionOrder, readBlocks["OR"].ExecutionOrder });
             Assert.Equal(readBlocks["OR"].GetSignals(Direction.Input).Single(), readBlocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
+        }
+
+        [Fact]
+        public void PreConfigurationConnectsTheSourceOutputToTheTargetInput()
+        {
+            var ied = NewIed();
+            CdsIED model = ReadLogic(ied, null, true).GetIED(ied);
+            var blocks = model.GetFunctions(model.Applications.Single()).ToDictionary(b => b.Name);
+            Assert.Equal(blocks["OR"].GetSignals(Direction.Input).Single(), blocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
         }
 
         [Fact]

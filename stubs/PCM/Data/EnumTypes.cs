@@ -3,7 +3,7 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
 {
     public enum DataStructureObjectType
     {
-        Unknown, AG, AP_FB, Application, BAY, Bay, CanvasDataObject, Communication, DEVICE_OBJECT, Device, DisPolicy,
+        Unknown, AG, AP_FB, Application, BAY, Bay = BAY, CanvasDataObject, Communication, DEVICE_OBJECT, Device, DisPolicy,
         FIConPackImportedCIDFolder, FUNCTION_GROUP, Function, FunctionGroup, FunctionNso, G5SDN, Group, HardwareModule,
         HwModNso, ICMIED, IEC61850_IED, IED61850, IEDGroup, IEDinterface, Instance, LogicalDevice, ModelRoot,
         Navigator, PCMProject, ParentProject, ProIED, Project, ProjectData, Protocol, RSO, Root, RootObject, SAIED,
