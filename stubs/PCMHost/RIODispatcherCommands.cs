@@ -1,5 +1,6 @@
 // PCMHost commands for the RIO dispatchers (036–039) the host gets for a RIO600 IED: signal matrix capability, parameter
-// read, common read/write transaction, SCL type data. The IED is a RIO600 object of a project of its own.
+// read, common read/write transaction, SCL type data. The IED is a RIO600 object of a project of its own; its object type
+// ObjectTypeRIO hands out the dispatchers.
 using System;
 using System.IO;
 using System.Linq;
@@ -14,6 +15,8 @@ using DRAVEVIO.PCM.ObjectTypes.RIO.SMTCapability;
 using DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 
 namespace PCMHost
 {
@@ -22,8 +25,8 @@ namespace PCMHost
         [Command("rio-smt-grids", "<order code>   038 SMTCapabilityRIO: signal matrix grids of the IED version (ACT/RIO_IEDCapability.xml)")]
         static void RioSmtGrids(string[] args)
         {
-            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
-            foreach (IPCMSMTGridSettings grid in new SMTCapabilityRIO().GetSMTGridSettings(ied))
+            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
+            foreach (IPCMSMTGridSettings grid in ((IPCMSMTCapabilityBroker)ied.PCMObjectType).PCMCapability().GetSMTGridSettings(ied))
                 Console.WriteLine(grid.GridOrder + " " + grid.GridName + " (" + grid.GridType + ", binary " + grid.BinaryGrid + "): "
                     + string.Join("+", grid.SourceModuleTypes.Select(t => t.Name)) + " [" + grid.SourceQuantity + "; " + string.Join("|", grid.SourceGooseDataTypes) + "] -> "
                     + string.Join("+", grid.TargetModuleTypes.Select(t => t.Name)) + " [" + grid.TargetQuantity + "]"
@@ -33,16 +36,16 @@ namespace PCMHost
         [Command("rio-transaction-read", "<order code>   039 TransactionDispatcherRIO: begin a common read of an IED that is offline (refused, also in debug mode)")]
         static void RioTransactionRead(string[] args)
         {
-            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
             ied.Kernel.DebugModeEnabled = true;
-            Console.WriteLine("read jobs: " + string.Join(", ", new TransactionDispatcherRIO().BeginReadTransaction(ied)));
+            Console.WriteLine("read jobs: " + string.Join(", ", ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied).BeginReadTransaction(ied)));
         }
 
         [Command("rio-parameter-read", "<order code> <parameter> ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped)")]
         static void RioParameterRead(string[] args)
         {
-            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
-            var dispatcher = new ParameterDispatcherRIO(ied);
+            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
+            var dispatcher = (IPCMParameterDispatcher_v11)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
             dispatcher.ParameterJobReadyEvent += (status, descriptions) => Console.WriteLine("job " + status + ": " + string.Join(", ", descriptions.Select(d => d.Name + "=" + d.Value)));
             try { dispatcher.BeginSession(ied); }
             catch (BeginSessionCancelledException) { Console.WriteLine("session: " + PCMToolMessage.Log.Last().Message); }

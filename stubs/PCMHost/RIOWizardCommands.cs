@@ -17,13 +17,11 @@ namespace PCMHost
         {
             // The host runs its wizards on its UI thread, inside its message loop.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            var ied = NewRioProjectIed("RIO1", Arg(args, 0, "order code"));
+            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
             ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
             ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
-            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            // The host's frame for the IED: its object type (ObjectTypeRIO) hands out the wizard.
+            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(ied))
             {
                 frame.Show();
                 Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));

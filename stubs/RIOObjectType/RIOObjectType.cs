@@ -1,6 +1,7 @@
-// Stand-in for the RIO object type (034 ObjectTypeRIO, not yet in the build), the class the host creates for a RIO IED
-// and registers as its object type descriptor. Like ObjectTypeRIO it names the IED type and hands out the package's
-// property descriptor (035). The host installs this assembly beside the package assembly (<package>/PCMFrame/CD_assemblies),
+// Stand-in for the RIO object type (034 ObjectTypeRIO), the class the host creates for a RIO IED and registers as its
+// object type descriptor. Like ObjectTypeRIO it names the IED type and hands out the package's property descriptor (035);
+// it stays for the PCMHost commands that run without a display (ObjectTypeRIO's import helper holds a file dialog, which
+// needs one). AssignPackageType gives an IED the real ObjectTypeRIO as the host does. The host installs this assembly beside the package assembly (<package>/PCMFrame/CD_assemblies),
 // so code that finds the package data from the object type's assembly finds it where the package is installed.
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions;
@@ -27,6 +28,19 @@ namespace DRAVEVIO.PCM.Host
             var type = new RIOObjectType();
             ied.PCMObjectType = type;
             ied.Kernel.AddObjectTypeDescriptorInstance(type.Name, type);
+        }
+
+        /// <summary>
+        /// Makes nso a RIO IED of the package's own object type (034 ObjectTypeRIO), as the host does: the type is
+        /// created, initialised with the kernel and registered as the IED type's object type descriptor.
+        /// </summary>
+        public static DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO AssignPackageType(NavigatorStructureObject ied)
+        {
+            var type = new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO();
+            ((IPCMObjectType)type).Initialize(ied.Kernel);
+            ied.PCMObjectType = type;
+            ied.Kernel.AddObjectTypeDescriptorInstance(type.Name, type);
+            return type;
         }
     }
 }

@@ -41,7 +41,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("SCLTechnicalKey", name);
             ied.Dso.SetPropertyValue("OrderCode", Code);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
-            RIOObjectType.Assign(ied);
+            RIOObjectType.AssignPackageType(ied);
             return ied;
         }
 

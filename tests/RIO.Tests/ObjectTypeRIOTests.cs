@@ -1,0 +1,127 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
+using Xunit;
+
+namespace RIO.Tests
+{
+    /// <summary>034 ObjectTypeRIO as the host uses it: descriptor and tools (J1), verbs (J2), structure hooks (J5),
+    /// parameter type data (J7), localization (J8) and the dispatchers it hands out (J13).</summary>
+    public class ObjectTypeRIOTests
+    {
+        const string Code18 = "---AA-LAGBA-CA-------------------------", Code16 = "---AA-LAEBA-CA-------------------------";
+        readonly string temp = Path.Combine(Path.GetTempPath(), "RIOType_" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>A RIO600 IED of a project with the host's tools, given ObjectTypeRIO as the host does.</summary>
+        NavigatorStructureObject NewIed(string orderCode, string design = null)
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            RIOObjectType.AssignPackageType(ied);
+            // The IED's design, as the package keeps its own copy in the project (IED guid, order code hash).
+            string file = design ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "Application Designs", "1.8", "RIO01_AD.xml");
+            string version = orderCode == Code18 ? "1.8" : "1.6";
+            string name = ied.GuidValue + "_" + orderCode.GetHashCode() + "_" + Path.GetFileName(file);
+            Directory.CreateDirectory(Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", version));
+            File.Copy(file, Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", version, name));
+            ied.SetPropertyValue("ConfigFileName", typeof(string), name);
+            return ied;
+        }
+
+        [Fact]
+        public void ToolsFollowTheIedVersion()
+        {
+            var ied = NewIed(Code16);
+            var type = (IPCMObjectType_v3)ied.PCMObjectType;
+            Assert.Equal("RIO600", type.Name);
+            Assert.Equal(new[] { DataStructureObjectType.Subnetwork }, ((IPCMObjectType_v2)type).GetAcceptedParentsByType(DataStructureType.PlantStructure));
+            ied.Kernel.ActiveStructureType = DataStructureType.IEDParameterDataHierarchy;
+            Assert.Equal(new[] { "PST", "SMT", "CMTFor61850", "IedUmConfigurationTool", "ACTMain", "ICM" }, type.GetObjectTools(ied));
+            Assert.DoesNotContain("ICM", type.GetObjectTools(NewIed(Code18)));
+        }
+
+        [Fact]
+        public void VerbsOfPcm600FollowTheIedVersionAndTheExportState()
+        {
+            var ied = NewIed(Code16);
+            Assert.Equal(3, ied.PCMObjectType.GetVerbs(ied).Count);
+            ied = NewIed(Code18);
+            ied.SetPropertyValue("ExportConfigurationFilesChecked", typeof(bool), true);
+            var verbs = ied.PCMObjectType.GetVerbs(ied);
+            Assert.Equal(4, verbs.Count);
+            Assert.True(verbs[3].Checked);
+            ied.Kernel.ProductFamilyCode = "";
+            Assert.Empty(ied.PCMObjectType.GetVerbs(ied));
+        }
+
+        [Fact]
+        public void PropertyChangeNormalisesTheTypeAndChecksTheMacFromVersion17()
+        {
+            var ied = NewIed(Code18);
+            var hooks = (IPCMStructureHooks)ied.PCMObjectType;
+            hooks.PropertyChange("", "IEDType", "RIO600", "rio600", ied);
+            Assert.Equal("RIO600", ied.Dso.GetPropertyValue("IEDType"));
+            hooks.PropertyChange("", "MacAddress", "00-11-22-33-44-55", "00-1A-2B", ied);
+            Assert.Equal("00-11-22-33-44-55", ied.Dso.GetPropertyValue("MacAddress"));
+            hooks.PropertyChange("", "MacAddress", "00-11-22-33-44-55", "00.1A.2B.3C.4D.5E", ied);
+            Assert.Equal("00.1A.2B.3C.4D.5E", ied.Dso.GetPropertyValue("MacAddress"));
+            var old = NewIed(Code16);
+            hooks.PropertyChange("", "MacAddress", null, "00-1A-2B-3C-4D-5E", old);
+            Assert.Equal("00-00-00-00-00-00", old.Dso.GetPropertyValue("MacAddress"));
+        }
+
+        [Fact]
+        public void ParameterTypeDataAndMenuOfAFunctionComeFromTheDesignPerSettingGroup()
+        {
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
+            function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
+            var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
+            Assert.Equal(new[] { "LD0.BIO1.Ch1Op_SG_1", "LD0.BIO1.Ch1Op_SG_2", "LD0.BIO1.Ch1Op_SG_3", "LD0.BIO1.Ch1Op_SG_4", "LD0.BIO1.FltTm" },
+                broker.GetParameters(function).Select(p => p.NativeName));
+            IParameterMenu menu = broker.GetMenu(function).Menus.Single();
+            Assert.Equal("LD0.BIO1.FltTm", menu.Menus[0].LinkedParameter);
+            Assert.Equal("LD0.BIO1.Ch1Op_SG_4", menu.Menus[4].Menus.Single().LinkedParameter);
+        }
+
+        [Fact]
+        public void TextsAndCulturesComeFromThePackagesLanguageFolders()
+        {
+            var ied = NewIed(Code18);
+            var localization = (IPCMLocalization_v3)ied.PCMObjectType;
+            Assert.Equal("Channel operation", localization.GetString("Operation", CultureInfo.GetCultureInfo("en-US"), Terminology.ANSI, ied));
+            Assert.Equal("Unknown", localization.GetString("Unknown", CultureInfo.GetCultureInfo("en-US"), Terminology.IEC, ied));
+            Assert.Contains("Filter time", ((IPCMLanguageMappingBroker)localization).GetCommunicationEventDescriptions(CultureInfo.GetCultureInfo("en-US"), "IEC").Keys.Cast<string>());
+        }
+
+        [Fact]
+        public void DispatchersHandedOutFollowTheIedAndFrameVersions()
+        {
+            var ied = NewIed(Code18);
+            object type = ied.PCMObjectType;
+            Assert.Equal("CDSTypeDataDispatcherRIO_v6", ((IPCMCDSTypeDataBroker)type).GetCDSTypeData(ied).GetType().Name);
+            Assert.Equal("ACTDispatcher", ((IPCMACTDispatcherBroker)type).GetPCMACTDispatcher(ied).GetType().Name);
+            ied.Kernel.PCMFrameVersion = new Version(4, 8);
+            Assert.Equal("ACTDispatcherV4", ((IPCMACTDispatcherBroker)type).GetPCMACTDispatcher(ied).GetType().Name);
+            Assert.Equal("SCLTypeData_9", ((ISCLTypeDataBroker)type).GetSCLTypeData(ied).GetType().Name);
+            var old = NewIed(Code16);
+            Assert.Equal("CDSTypeDataDispatcherRIO", ((IPCMCDSTypeDataBroker)type).GetCDSTypeData(old).GetType().Name);
+        }
+    }
+}
