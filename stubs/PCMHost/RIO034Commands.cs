@@ -81,8 +81,13 @@ namespace PCMHost
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
             string property = Arg(args, 1, "property");
-            ied.Dso.SetPropertyValue(property, Arg(args, 2, "old value"));
-            ((IPCMStructureHooks)ied.PCMObjectType).PropertyChange("", property, args[2], Arg(args, 3, "new value"), ied);
+            // The host has changed the value (its property spec defaults to the old one) and then calls the hook.
+            ied.Dso.CreatePropertySpec(new DRAVEVIO.PCM.Data.PropertySpec(property, typeof(string)) { DefaultValue = Arg(args, 2, "old value") });
+            ied.Dso.SetPropertyValue(property, Arg(args, 3, "new value"));
+            int logged = PCMToolMessage.Log.Count;
+            ((IPCMStructureHooks)ied.PCMObjectType).PropertyChange("", property, args[2], args[3], ied);
+            foreach (var message in PCMToolMessage.Log.Skip(logged).Where(m => m.Category == DRAVEVIO.PCM.Utility.Logging.Category.Error || m.Category == DRAVEVIO.PCM.Utility.Logging.Category.Exception))
+                Console.WriteLine(message.Message);
             Console.WriteLine(property + ": " + ied.Dso.GetPropertyValue(property));
         }
 
@@ -96,7 +101,7 @@ namespace PCMHost
             function.Dso.SetPropertyValue("FunctionRevision", "");
             var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
             IParameterTypeData[] parameters = broker.GetParameters(function);
-            if (parameters == null) { Console.WriteLine("no parameters: " + PCMToolMessage.Log.Last().Message); return; }
+            if (parameters == null) { Console.WriteLine("no parameter type data for " + args[1] + "+Settings"); return; }
             foreach (IParameterTypeData p in parameters)
                 Console.WriteLine(p.NativeName + " (" + ((IParameterTypeData_v11)p).Category + "): " + p.Caption);
             IParameterMenu menu = broker.GetMenu(function);
@@ -144,6 +149,131 @@ namespace PCMHost
             show("ACT dispatcher", () => ((IPCMACTDispatcherBroker)type).GetPCMACTDispatcher(ied));
             show("property descriptor", () => ((DRAVEVIO.PCM.ObjectTypes.RIO.PropertyDefinitions.IPropertyDescriptorBroker)type).GetDescriptor());
             show("configuration wizard", () => ((IPCMConfigurationWizardBroker)type).GetConfigurationWizard());
+        }
+
+        /// <summary>Runs the user's part once on the first form of type T the code shows (polled on this thread's loop).</summary>
+        public static System.Windows.Forms.Timer WhenShown<T>(Action<T> user) where T : System.Windows.Forms.Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                T form = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null) { timer.Stop(); user(form); }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Command("rio-export-window", "<export folder>   034 J3 (xvfb-run -a): verb 'export configuration files': devices of the project, same type checkable, folder, OK")]
+        static void RioExportWindow(string[] args)
+        {
+            var ied = NewRioTypedIed(RioCode);
+            var bay = (NavigatorStructureObject)ied.GetParent();
+            var rio2 = new NavigatorStructureObject(ied.Kernel, "RIO2", DataStructureObjectType.IED, bay) { PCMObjectType = ied.PCMObjectType };
+            new NavigatorStructureObject(ied.Kernel, "REF1", DataStructureObjectType.IED, bay) { PCMObjectType = new PCMObjectTypeInfo("REF615", DataStructureObjectType.IED) };
+            PCMVerb verb = ied.PCMObjectType.GetVerbs(ied).Last();
+            using (WhenShown<DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms.ExportConfigurationWindow>(window =>
+            {
+                // (no lambdas over the package's types here: PCMHost's shared lambda cache is loaded before the packages are)
+                var shown = new System.Collections.Generic.List<string>();
+                foreach (DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms.ExportConfigurationWindowTreeNode n in Flatten(Find<System.Windows.Forms.TreeView>(window, "treeView").Nodes))
+                {
+                    n.Checked = n.IsIED;
+                    shown.Add(n.Text + (n.IsIED ? (n.IsSameIED ? " (this IED)" : n.IsSameType ? " (same type)" : " (other type)") + (n.Checked ? " checked" : "") : ""));
+                }
+                Console.WriteLine(string.Join(", ", shown));
+                Find<System.Windows.Forms.TextBox>(window, "txtDirectory").Text = Path.GetFullPath(Arg(args, 0, "export folder"));
+                Find<System.Windows.Forms.Button>(window, "btnOk").PerformClick();
+            }))
+                verb.PerformClick(ied);
+            foreach (var device in new[] { ied, rio2 })
+            {
+                object state = null, folder = null;
+                device.TryGetPropertyValue("ExportConfigurationFilesChecked", ref state);
+                device.TryGetPropertyValue("ExportConfigurationDirectoryPath", ref folder);
+                Console.WriteLine(device.Caption + ": export " + state + " to " + folder + "; verb checked: " + device.PCMObjectType.GetVerbs(device).Last().Checked);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<System.Windows.Forms.TreeNode> Flatten(System.Windows.Forms.TreeNodeCollection nodes)
+        {
+            foreach (System.Windows.Forms.TreeNode node in nodes)
+            {
+                yield return node;
+                foreach (var child in Flatten(node.Nodes)) yield return child;
+            }
+        }
+
+        [Command("rio-modbus-verb", "<csv file> <module>=<position> ...   034 J3 (xvfb-run -a): verb 'Modbus point list': CSV chosen, file named, OK")]
+        static void RioModbusVerb(string[] args)
+        {
+            var ied = NewRioTypedIed(RioCode);
+            ied.Dso.SetPropertyValue("ModulesPosInformation", args.Skip(1).Select(a => a.Split('=')).ToDictionary(a => a[0], a => int.Parse(a[1])));
+            string report = Path.GetFullPath(Arg(args, 0, "csv file"));
+            PCMVerb verb = ied.PCMObjectType.GetVerbs(ied)[2];
+            Console.WriteLine("verb: " + verb.Text);
+            using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+            using (WhenShown<DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms.MBSFileTypeSelector>(selector =>
+            {
+                Console.WriteLine("report types: " + string.Join(", ", Find<System.Windows.Forms.ComboBox>(selector, "cmbFileType").Items.Cast<object>()));
+                Find<System.Windows.Forms.TextBox>(selector, "txtFileName").Text = report;
+                Find<System.Windows.Forms.Button>(selector, "btnOk").PerformClick();
+            }))
+                verb.PerformClick(ied);
+            if (File.Exists(report)) Console.Write(File.ReadAllText(report));
+        }
+
+        [Command("rio-wizard-cancel", "<order code> [composition]   034 J4/J5 (xvfb-run -a): a new IED (ObjectCreate) or composition update opens the wizard; Cancel")]
+        static void RioWizardCancel(string[] args)
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
+            ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
+            ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
+            bool shown = false;
+            using (WhenShown<PCMConfigurationWizard>(frame =>
+            {
+                shown = true;
+                Console.WriteLine("wizard: " + frame.wizardControl.WizardPages.Count + " pages; Cancel");
+                frame.wizardControl.CancelButton.PerformClick();
+            }))
+            {
+                if (args.Contains("composition"))
+                    ied.PCMObjectType.GetVerbs(ied)[1].PerformClick(ied);
+                else
+                {
+                    var hooks = (IPCMStructureHooks)ied.PCMObjectType;
+                    hooks.ObjectCreate(ied.GetParent(), ied, HookPhase.PRE);
+                    hooks.ObjectCreate(ied.GetParent(), ied, HookPhase.POST);
+                    Console.WriteLine("created: " + string.Join(", ", new[] { "ModulesInformation", "ModulesPosInformation", "ModulesPrevPosInformation", "LNFDMapping", "diffInComposition", "ismoduleRemoved", "IsCompositionUpdateTool" }.Where(ied.Dso.HasProperty)));
+                }
+                for (DateTime until = DateTime.Now.AddSeconds(60); DateTime.Now < until && !(shown && !System.Windows.Forms.Application.OpenForms.OfType<PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                    System.Windows.Forms.Application.DoEvents();
+            }
+            Console.WriteLine("IED in the project: " + (ied.Kernel.Navigator.ActiveStructure.GetObject(ied.GuidValue) != null));
+        }
+
+        [Command("rio-import", "<SCL file>   034 J6 (xvfb-run -a): the wizard's import of the IED's configuration through the host's SCL handler")]
+        static void RioImport(string[] args)
+        {
+            var ied = NewRioTypedIed(RioCode);
+            ied.StructureType = DataStructureType.ApplicationFunctionLogic;
+            ied.Dso.SetPropertyValue("RevisionRIO", "G");
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            string file = Path.Combine(ied.Kernel.PCMDataLocation, Path.GetFileName(Arg(args, 0, "SCL file")));
+            Directory.CreateDirectory(ied.Kernel.PCMDataLocation);
+            File.Copy(args[0], file);
+            int logged = PCMToolMessage.Log.Count;
+            using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+                ((IPCMConfigurationWizardBroker)ied.PCMObjectType).ImportConfigurationFromWizard(ied, file);
+            foreach (var message in PCMToolMessage.Log.Skip(logged).Where(m => m.Category == DRAVEVIO.PCM.Utility.Logging.Category.PCMToolStatus))
+                Console.WriteLine(message.Message);
+            string exported = file + ".exported";
+            ((IPCMSCLHandler)ied.Kernel.GetToolDescriptorInstance("SCLHandler")).ExportSCL(ied, exported);
+            var scl = System.Xml.Linq.XDocument.Load(exported);
+            Console.WriteLine("SCL handler holds IED " + string.Join(", ", scl.Descendants().Where(e => e.Name.LocalName == "IED").Select(e => (string)e.Attribute("name") + " (" + (string)e.Attribute("type") + "), access points "
+                + string.Join("/", e.Elements().Where(a => a.Name.LocalName == "AccessPoint").Select(a => (string)a.Attribute("name")))))
+                + "; IP " + ied.Dso.GetPropertyValue("IP"));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAFBA-CA-------------------------");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), new Dictionary<int, string> { { 1, "LAB-1" }, { 2, "FFAC-2" } });
-            RIOObjectType.Assign(ied);
+            RIOObjectType.AssignPackageType(ied);
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" })
                 cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
             sds.Load(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "033", "RIO1.cid"), "RIO1");

@@ -9,7 +9,10 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using Xunit;
 
@@ -122,6 +125,78 @@ namespace RIO.Tests
             Assert.Equal("SCLTypeData_9", ((ISCLTypeDataBroker)type).GetSCLTypeData(ied).GetType().Name);
             var old = NewIed(Code16);
             Assert.Equal("CDSTypeDataDispatcherRIO", ((IPCMCDSTypeDataBroker)type).GetCDSTypeData(old).GetType().Name);
+        }
+
+        /// <summary>Does the user's part once on the first form of type T the code shows (the test thread's message loop).</summary>
+        static Timer WhenShown<T>(Action<T> user) where T : Form
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null) { timer.Stop(); user(form); }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void ExportVerbStoresTheExportStateAndFolderOfTheCheckedDevicesOfTheSameType()
+        {
+            var ied = NewIed(Code18);
+            var other = new NavigatorStructureObject(ied.Kernel, "REF1", DataStructureObjectType.IED, (NavigatorStructureObject)ied.GetParent()) { PCMObjectType = new PCMObjectTypeInfo("REF615", DataStructureObjectType.IED) };
+            using (WhenShown<ExportConfigurationWindow>(window =>
+            {
+                foreach (TreeNode node in ((TreeView)window.Controls.Find("treeView", true)[0]).Nodes[0].Nodes[0].Nodes) node.Checked = true;
+                window.Controls.Find("txtDirectory", true)[0].Text = temp;
+                ((Button)window.Controls.Find("btnOk", true)[0]).PerformClick();
+            }))
+                ied.PCMObjectType.GetVerbs(ied).Last().PerformClick(ied);
+            object state = null, folder = null;
+            Assert.True(ied.TryGetPropertyValue("ExportConfigurationFilesChecked", ref state) && (bool)state);
+            Assert.True(ied.TryGetPropertyValue("ExportConfigurationDirectoryPath", ref folder) && (string)folder == temp);
+            Assert.False(other.TryGetPropertyValue("ExportConfigurationFilesChecked", ref state));
+        }
+
+        [Fact]
+        public void NewIedWhoseWizardIsCancelledIsDeletedButNotInACompositionUpdate()
+        {
+            var ied = NewIed(Code18);
+            ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
+            var hooks = (IPCMStructureHooks)ied.PCMObjectType;
+            Action run = () =>
+            {
+                bool shown = false;
+                using (WhenShown<PCMConfigurationWizard>(frame => { shown = true; frame.wizardControl.CancelButton.PerformClick(); }))
+                    for (DateTime until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !(shown && !Application.OpenForms.OfType<PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                        Application.DoEvents();
+            };
+            ied.PCMObjectType.GetVerbs(ied)[1].PerformClick(ied);
+            run();
+            Assert.NotNull(ied.Kernel.Navigator.ActiveStructure.GetObject(ied.GuidValue));
+            ied.Dso.SetPropertyValue("IsCompositionUpdateTool", true);
+            hooks.ObjectCreate(ied.GetParent(), ied, HookPhase.PRE);
+            hooks.ObjectCreate(ied.GetParent(), ied, HookPhase.POST);
+            Assert.False((bool)ied.Dso.GetPropertyValue("IsCompositionUpdateTool"));
+            Assert.False(ied.GetParent().Dso.HasProperty("IsCompositionUpdateTool"));
+            run();
+            Assert.Null(ied.Kernel.Navigator.ActiveStructure.GetObject(ied.GuidValue));
+        }
+
+        [Fact]
+        public void ImportFromTheWizardGoesThroughTheSclHandlerAndKeepsTheIp()
+        {
+            var ied = NewIed(Code18);
+            ied.Kernel.AddToolDescriptorInstance("SCLHandler", new SCLHandler());
+            ied.StructureType = DataStructureType.ApplicationFunctionLogic;
+            ied.Dso.SetPropertyValue("RevisionRIO", "G");
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            string file = Path.Combine(temp, "RIO7.cid"), exported = Path.Combine(temp, "exported.cid");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7.cid"), file);
+            ((IPCMConfigurationWizardBroker)ied.PCMObjectType).ImportConfigurationFromWizard(ied, file);
+            ((IPCMSCLHandler)ied.Kernel.GetToolDescriptorInstance("SCLHandler")).ExportSCL(ied, exported);
+            Assert.Equal(new[] { "LD0" }, System.Xml.Linq.XDocument.Load(exported).Descendants().Where(e => e.Name.LocalName == "AccessPoint").Select(e => (string)e.Attribute("name")));
+            Assert.Equal("127.0.0.1", ied.Dso.GetPropertyValue("IP"));
         }
     }
 }

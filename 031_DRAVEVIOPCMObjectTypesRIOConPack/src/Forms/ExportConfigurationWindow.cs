@@ -25,6 +25,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms
 
 		public ExportConfigurationWindow(IPCMNavigatorStructureObject nso)
 		{
+			treeView.Name = "treeView";
+			txtDirectory.Name = "txtDirectory";
+			btnBrowse.Name = "btnBrowse";
+			btnOk.Name = "btnOk";
+			btnClose.Name = "btnClose";
 			this.nso = nso;
 
 			Text = Dyn_ConPackUtilities.export;

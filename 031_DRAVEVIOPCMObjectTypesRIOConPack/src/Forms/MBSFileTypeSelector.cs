@@ -27,6 +27,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms
 
 		public MBSFileTypeSelector(IPCMNavigatorStructureObject nso, string masterXmlFile)
 		{
+			cmbFileType.Name = "cmbFileType";
+			txtFileName.Name = "txtFileName";
+			btnBrowse.Name = "btnBrowse";
+			btnOk.Name = "btnOk";
+			btnCancel.Name = "btnCancel";
 			this.nso = nso;
 			this.masterXmlFile = masterXmlFile;
 
