@@ -1,0 +1,85 @@
+// PCMHost command for the Tiger configuration wizard of 005 (ConfigWizard: ConfigWizardTiger, WizardHandler_IEC_615).
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Reflection;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Controls;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers;
+using DRAVEVIO.PCM.Host;
+using System.Linq;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.PCMConfigurationWizard;
+
+namespace PCMHost
+{
+    public static partial class Program
+    {
+        /// <summary>The host's project of a Tiger IED (TigerProject) with its user and localizer tools, no order code yet.</summary>
+        static NavigatorStructureObject NewWizardIed()
+        {
+            var ied = TigerProject.NewIed(string.Empty);
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            return ied;
+        }
+
+        [Command("tiger-config-wizard", "<order code>   005 ConfigWizardTiger (xvfb-run -a): the host's frame takes the wizard (its WPF pages fail under Mono); then WizardHandler_IEC_615 with its page models: order code page entered offline, the code typed, Next (next page, configuration generated through LicenseCode), summary page")]
+        static void TigerConfigWizard(string[] args)
+        {
+            TigerConfigWizardRun.Run(Arg(args, 0, "order code"), NewWizardIed());
+        }
+    }
+
+    static class TigerConfigWizardRun
+    {
+        public static void Run(string orderCode, NavigatorStructureObject ied)
+        {
+            using (var wizard = new ConfigWizardTiger())
+            {
+                try
+                {
+                    using (var frame = new PCMConfigurationWizard(wizard, ied))
+                        Console.WriteLine(frame.Title + ": " + frame.WizardControl.WizardPages.Count + " pages");
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("pages: " + e.Message);
+                }
+            }
+            using (var handler = (WizardHandler_IEC_615)WizardHandlerFactory.GetWizardHandler(ied))
+            {
+                var pages = CreatePageModels(handler);
+                ITigerWizardHandler wizardHandler = handler;
+                var orderCodePage = new TigerWizardPage("OrderCodePage");
+                wizardHandler.OnPageEnter(orderCodePage);
+                var model = (OptionSelectionViewModel)pages["OrderCodePage"];
+                Console.WriteLine(orderCodePage.CaptionTitle + ": " + model.OrderCode + " (" + model.PageInformation + ")");
+                model.OrderCode = orderCode;
+                Console.WriteLine("digits: " + string.Join(" ", model.SelectionDigits.Select(d => d.LicenseGroup.Id + "=" + string.Join("", d.GetSelectedOptions().Select(o => o.Id)) + (d.IsValid ? "" : "(invalid)"))));
+                int step = wizardHandler.OnNextPageSelection(orderCodePage);
+                Console.WriteLine("Next: " + (step < 0 ? "stays on the page" : "skips " + step + " page(s)"));
+                var summaryPage = new TigerWizardPage("WizardSummaryPage");
+                wizardHandler.OnPageEnter(summaryPage);
+                var summary = (WizardSelectionSummaryViewModel)pages["WizardSummaryPage"];
+                Console.WriteLine("summary: " + summary.IEDType + " " + summary.OrderNumber + " version " + summary.ProductVersion + "; IED OrderCode " + ied.Dso.GetPropertyValue("OrderCode"));
+            }
+        }
+
+        /// <summary>
+        /// The page models the handler's GetPages creates (the online/offline choice: offline; the others on its
+        /// CreateViewModels); GetPages itself also creates the WPF views, which Mono does not have.
+        /// </summary>
+        static IDictionary CreatePageModels(WizardHandler_IEC_615 handler)
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var models = (IDictionary)typeof(WizardHandler_IEC_615).GetField("viewModels", flags).GetValue(handler);
+            models.Add("OnlineOfflinePage", new OnlineOfflineSelectionViewModel { OfflineMode = true, IsPCM600 = true });
+            if (!(bool)typeof(WizardHandler_IEC_615).GetMethod("CreateViewModels", flags).Invoke(handler, null))
+                throw new InvalidOperationException("page models not created");
+            return models;
+        }
+    }
+}

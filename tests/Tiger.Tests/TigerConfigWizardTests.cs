@@ -1,0 +1,75 @@
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using DRAVEVIO.FI.ConfigurationWizardTiger;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Controls;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Interfaces;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.PCMConfigurationWizard;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using PCMHost;
+using Xunit;
+
+namespace Tiger.Tests
+{
+    [Collection("TigerWizard")]
+    public class TigerConfigWizardTests
+    {
+        static NavigatorStructureObject NewIed()
+        {
+            var ied = TigerProject.NewIed(string.Empty);
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            return ied;
+        }
+
+        [Fact]
+        public void OrderCodePageNextGeneratesTheConfigurationOnlyForALicensedCode()
+        {
+            var ied = NewIed();
+            using (var handler = (WizardHandler_IEC_615)WizardHandlerFactory.GetWizardHandler(ied))
+            {
+                // The page models GetPages creates (its WPF views do not load under Mono).
+                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                var models = (IDictionary)typeof(WizardHandler_IEC_615).GetField("viewModels", flags).GetValue(handler);
+                models.Add("OnlineOfflinePage", new OnlineOfflineSelectionViewModel { OfflineMode = true });
+                Assert.True((bool)typeof(WizardHandler_IEC_615).GetMethod("CreateViewModels", flags).Invoke(handler, null));
+
+                ITigerWizardHandler wizardHandler = handler;
+                var page = new TigerWizardPage("OrderCodePage");
+                wizardHandler.OnPageEnter(page);
+                var model = (OptionSelectionViewModel)models["OrderCodePage"];
+                Assert.Equal(new PropertyDescriptorsREF615RA().DefaultOrderCode, model.OrderCode);
+                model.OrderCode = "HBFABAANN1NNAXCAXE";
+                Assert.All(model.SelectionDigits, digit => Assert.True(digit.IsValid));
+
+                int logged = PCMToolMessage.Log.Count;
+                Assert.Equal(2, wizardHandler.OnNextPageSelection(page));   // no configuration/edition page: summary
+                Assert.Equal("HBFABAANN1NNAXCAXE", ied.Dso.GetPropertyValue("OrderCode"));
+                var messages = PCMToolMessage.Log.Skip(logged).Select(m => m.Message).ToList();
+                Assert.Contains("LicenseCode: no valid licence for order code HBFABAANN1NNAXCAXE.", messages);
+                Assert.Contains(Dyn_WizardUITexts.generatingFailed + " " + Dyn_WizardUITexts.generatingOrderCodeFunctionsFailed, messages);
+            }
+        }
+
+        [Fact]
+        public void WizardTakesTheHostFrameOnALinuxPackagePath()
+        {
+            // The logo fallback split the package path on '\' only (porting fault): SetWizardControl threw.
+            var ied = NewIed();
+            using (var wizard = new ConfigWizardTiger())
+            using (var frame = new ConfigurationWizardFrame())
+            {
+                IPCMConfigurationWizard hostView = wizard;
+                hostView.SetWizardControl(frame);
+                hostView.SetTargetObject(ied);
+                Assert.Equal("REF615R Configuration Wizard", frame.Title);
+            }
+        }
+    }
+}
