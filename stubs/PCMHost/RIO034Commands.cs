@@ -123,6 +123,16 @@ namespace PCMHost
             Console.WriteLine("event descriptions: " + string.Join(", ", descriptions.Keys.Cast<string>().OrderBy(k => k)));
         }
 
+        [Command("rio-health", "<IP or \"\"> [export]   034 J9 (xvfb-run -a): connection status and health of the IED (ping of its IP)")]
+        static void RioHealth(string[] args)
+        {
+            var ied = NewRioTypedIed(RioCode);
+            ied.Dso.SetPropertyValue("IP", Arg(args, 0, "IP"));
+            if (args.Contains("export")) ied.SetPropertyValue("ExportConfigurationFilesChecked", typeof(bool), true);
+            var status = (IPCMIEDConnectionStatus)ied.PCMObjectType;
+            Console.WriteLine("connected: " + status.GetConnectionStatus(ied) + ", health: " + status.GetIEDHealth(ied));
+        }
+
         [Command("rio-brokers", "<order code> [PCM frame version]   034 J13 (xvfb-run -a): the dispatchers ObjectTypeRIO hands out for the IED")]
         static void RioBrokers(string[] args)
         {

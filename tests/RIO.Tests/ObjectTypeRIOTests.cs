@@ -104,6 +104,22 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void ModuleChangedByACompositionUpdateIsReadAgainOnceThenCached()
+        {
+            // Slip 1 (notes H §6): the list holds module names; the entry was removed under "<func>+<category>", so it
+            // stayed and every call re-read the design.
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
+            function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
+            var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
+            IParameterTypeData first = broker.GetParameters(function)[0];
+            ied.SetPropertyValue("lstModifiedModulesDuringCUT", typeof(System.Collections.Generic.List<string>), new System.Collections.Generic.List<string> { "BIO1" });
+            IParameterTypeData reread = broker.GetParameters(function)[0];
+            Assert.NotSame(first, reread);
+            Assert.Same(reread, broker.GetParameters(function)[0]);
+        }
+
+        [Fact]
         public void TextsAndCulturesComeFromThePackagesLanguageFolders()
         {
             var ied = NewIed(Code18);
@@ -111,6 +127,19 @@ namespace RIO.Tests
             Assert.Equal("Channel operation", localization.GetString("Operation", CultureInfo.GetCultureInfo("en-US"), Terminology.ANSI, ied));
             Assert.Equal("Unknown", localization.GetString("Unknown", CultureInfo.GetCultureInfo("en-US"), Terminology.IEC, ied));
             Assert.Contains("Filter time", ((IPCMLanguageMappingBroker)localization).GetCommunicationEventDescriptions(CultureInfo.GetCultureInfo("en-US"), "IEC").Keys.Cast<string>());
+        }
+
+        [Fact]
+        public void HealthIsUpWhenTheIpAnswersAndDownWithoutIp()
+        {
+            var ied = NewIed(Code18);
+            var status = (IPCMIEDConnectionStatus)ied.PCMObjectType;
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            Assert.True(status.GetConnectionStatus(ied));
+            Assert.Equal(DRAVEVIO.PCM.PCMInterfaces.Communication.IEDHealthStatus.UP, status.GetIEDHealth(ied));
+            ied.Dso.SetPropertyValue("IP", "");
+            Assert.False(status.GetConnectionStatus(ied));
+            Assert.Equal(DRAVEVIO.PCM.PCMInterfaces.Communication.IEDHealthStatus.DOWN, status.GetIEDHealth(ied));
         }
 
         [Fact]
