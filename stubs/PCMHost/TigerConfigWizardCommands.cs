@@ -53,19 +53,44 @@ namespace PCMHost
             {
                 var pages = CreatePageModels(handler);
                 ITigerWizardHandler wizardHandler = handler;
-                var orderCodePage = new TigerWizardPage("OrderCodePage");
-                wizardHandler.OnPageEnter(orderCodePage);
-                var model = (OptionSelectionViewModel)pages["OrderCodePage"];
-                Console.WriteLine(orderCodePage.CaptionTitle + ": " + model.OrderCode + " (" + model.PageInformation + ")");
-                model.OrderCode = orderCode;
-                Console.WriteLine("digits: " + string.Join(" ", model.SelectionDigits.Select(d => d.LicenseGroup.Id + "=" + string.Join("", d.GetSelectedOptions().Select(o => o.Id)) + (d.IsValid ? "" : "(invalid)"))));
-                int step = wizardHandler.OnNextPageSelection(orderCodePage);
-                Console.WriteLine("Next: " + (step < 0 ? "stays on the page" : "skips " + step + " page(s)"));
-                var summaryPage = new TigerWizardPage("WizardSummaryPage");
-                wizardHandler.OnPageEnter(summaryPage);
-                var summary = (WizardSelectionSummaryViewModel)pages["WizardSummaryPage"];
-                Console.WriteLine("summary: " + summary.IEDType + " " + summary.OrderNumber + " version " + summary.ProductVersion + "; IED OrderCode " + ied.Dso.GetPropertyValue("OrderCode"));
+                // The wizard's page order; Next moves on by one plus what the handler returns (-1: stays).
+                string[] order = { "OnlineOfflinePage", "OrderCodePage", "ConfigurationSelectionPage", "EditionSelectionPage", "WizardSummaryPage" };
+                for (int i = 1; i < order.Length; )
+                {
+                    var page = new TigerWizardPage(order[i]);
+                    wizardHandler.OnPageEnter(page);
+                    Console.WriteLine(order[i] + ": " + Describe(pages[order[i]]));
+                    if (order[i] == "WizardSummaryPage")
+                        break;
+                    if (order[i] == "OrderCodePage")
+                    {
+                        var model = (OptionSelectionViewModel)pages[order[i]];
+                        model.OrderCode = orderCode;
+                        Console.WriteLine("  typed: " + Describe(model));
+                    }
+                    int step = wizardHandler.OnNextPageSelection(page);
+                    Console.WriteLine("  Next: " + (step < 0 ? "stays on the page" : "skips " + step + " page(s)"));
+                    if (step < 0)
+                        break;
+                    i += 1 + step;
+                }
+                Console.WriteLine("IED OrderCode " + ied.Dso.GetPropertyValue("OrderCode"));
             }
+        }
+
+        static string Describe(object model)
+        {
+            var order = model as OptionSelectionViewModel;
+            if (order != null)
+                return order.OrderCode + " " + string.Join(" ", order.SelectionDigits.Select(d => d.LicenseGroup.Id + "=" + string.Join("", d.GetSelectedOptions().Select(o => o.Id)) + (d.IsValid ? "" : "(invalid)")));
+            var configuration = model as ConfigurationSelectionViewModel;
+            if (configuration != null)
+                return configuration.IsStandardConfig ? "standard" : configuration.IsEmptyConfig ? "empty" : "example";
+            var edition = model as EditionSelectionViewModel;
+            if (edition != null)
+                return edition.SelectedEdition + (edition.IsEnabled ? "" : " (fixed)");
+            var summary = (WizardSelectionSummaryViewModel)model;
+            return summary.IEDType + " " + summary.OrderNumber + " version " + summary.ProductVersion;
         }
 
         /// <summary>
