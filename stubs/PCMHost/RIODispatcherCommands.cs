@@ -7,6 +7,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
 using DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -41,15 +42,46 @@ namespace PCMHost
             Console.WriteLine("read jobs: " + string.Join(", ", ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied).BeginReadTransaction(ied)));
         }
 
-        [Command("rio-parameter-read", "<order code> <parameter> ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped)")]
+        [Command("rio-parameter-read", "<order code> [online <device file> <device folder>] <parameter>[=<value>] ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped), or online: written, then read")]
         static void RioParameterRead(string[] args)
         {
-            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
-            var dispatcher = (IPCMParameterDispatcher_v11)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
-            dispatcher.ParameterJobReadyEvent += (status, descriptions) => Console.WriteLine("job " + status + ": " + string.Join(", ", descriptions.Select(d => d.Name + "=" + d.Value)));
-            try { dispatcher.BeginSession(ied); }
-            catch (BeginSessionCancelledException) { Console.WriteLine("session: " + PCMToolMessage.Log.Last().Message); }
-            dispatcher.StartParameterReadJob(args.Skip(1).Select(n => new PCMParameterDescription(n, "")).ToArray(), ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+            bool online = args.Length > 1 && args[1] == "online";
+            var ied = online ? NewRioIedWithoutAD(Arg(args, 0, "order code")) : NewRioTypedIed(Arg(args, 0, "order code"));
+            using (var ftp = online ? AttachRioDevice(ied, Arg(args, 2, "device file"), Directory.GetFiles(Arg(args, 3, "device folder"))) : null)
+            {
+                var dispatcher = (IPCMParameterDispatcher_v11)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
+                var done = new System.Threading.AutoResetEvent(false);
+                dispatcher.ParameterJobReadyEvent += (status, descriptions) => { Console.WriteLine("job " + status + ": " + string.Join(", ", descriptions.Select(d => d.Name + "=" + d.Value))); done.Set(); };
+                dispatcher.ParameterJobStatusEvent += (status, descriptions, index, count) => { };
+                try { dispatcher.BeginSession(ied); }
+                catch (BeginSessionCancelledException) { Console.WriteLine("session: " + PCMToolMessage.Log.Last().Message); }
+                if (online) Console.WriteLine("configured: " + Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied)) + ", modules " + string.Join(", ", ((Dictionary<string, int>)ied.Dso.GetPropertyValue("ModulesPosInformation")).Select(m => m.Key + " in slot " + m.Value)));
+                var parameters = args.Skip(online ? 4 : 1).Select(a => a.Split('=')).ToList();
+                var writes = parameters.Where(p => p.Length == 2).Select(p => new PCMParameterDescription(p[0], p[1])).ToArray();
+                if (writes.Length > 0)
+                {
+                    dispatcher.StartParameterWriteJob(writes, ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+                    WaitAnsweringMessageBoxes(done);
+                    string written = ftp == null ? "" : Path.Combine(ftp.Root, "IOParams.xml");
+                    Console.WriteLine("device's IOParams.xml: " + (File.Exists(written) ? string.Join(", ", XDocument.Load(written).Descendants("P").Select(p => (string)p.Attribute("name") + "=" + p.Value)) : "none"));
+                }
+                dispatcher.StartParameterReadJob(parameters.Select(p => new PCMParameterDescription(p[0], "")).ToArray(), ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+                WaitAnsweringMessageBoxes(done);
+            }
+        }
+
+        /// <summary>Waits (at most 3 minutes) for a job on another thread; the message boxes it shows meanwhile are printed and answered OK.</summary>
+        public static bool WaitAnsweringMessageBoxes(System.Threading.WaitHandle done)
+        {
+            using (new System.Threading.Timer(_ =>
+            {
+                foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.DialogResult == System.Windows.Forms.DialogResult.None).ToList())
+                {
+                    Console.WriteLine("message box " + box.Text + ": " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                    box.BeginInvoke((Action)(() => box.DialogResult = System.Windows.Forms.DialogResult.OK));
+                }
+            }, null, 200, 200))
+                return done.WaitOne(180000);
         }
 
         [Command("rio-scl-lntype", "<SCL file> <LN type>   037 SCLTypeDataRIO.GetLNTypeSCL: the LN type with the DO, DA and enum types it uses")]

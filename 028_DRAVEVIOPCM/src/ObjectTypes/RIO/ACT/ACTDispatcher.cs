@@ -627,7 +627,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ACT
             Dictionary<string, object> resultLogic = new Dictionary<string, object>();
 
             string functionalConstraint = string.Empty;
-            functionalConstraint = ConPackUtilities.ConPackUtilitiesRIO.GetFunctionalConstraint(this.debugParam, false, this.IEDNso);
 
             try
             {

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ACT;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
+using Xunit;
+
+namespace RIO.Tests
+{
+    /// <summary>The RIO dispatchers against the device: ACT layout and monitoring (028), parameters (036).</summary>
+    public class RIOOnlineDispatcherTests
+    {
+        const string Code = "---AA-LAGBA-CA-------------------------";
+        readonly string temp = Path.Combine(Path.GetTempPath(), "RIOOnline_" + Guid.NewGuid().ToString("N"));
+
+        static string Data(string part, string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", part, name); }
+
+        /// <summary>A new RIO600 IED of a station, without an AD file: the code makes it from the package's design.</summary>
+        NavigatorStructureObject NewIed(string orderCode = Code)
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.System, project);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.Dso.SetPropertyValue("ModulesInformation", new Dictionary<string, int>());
+            ied.Dso.SetPropertyValue("ModulesPosInformation", new Dictionary<string, int>());
+            RIOObjectType.Assign(ied);
+            return ied;
+        }
+
+        FtpDeviceServer AttachDevice(NavigatorStructureObject ied, string part, params string[] files)
+        {
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            var device = IedDevice.Attach(ied);
+            device.Status = IEDStatus.Ready;
+            device["LD0.DIGGIO1.Ind1.stVal"] = "True";
+            var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+            foreach (string file in files) File.Copy(Data(part, file), Path.Combine(ftp.Root, file), true);
+            ied.Dso.SetPropertyValue("IP", ftp.Address);
+            return ftp;
+        }
+
+        [Fact]
+        public void ActLayoutOfAnIedWithoutADFileGoesToTheDeviceAndBack()
+        {
+            var ied = NewIed();
+            var layout = new XmlDocument();
+            layout.Load(Data("028", "RIO_ACTLayout.xml"));
+            using (var ftp = AttachDevice(ied, "028"))
+            {
+                new ConPackUtilitiesRIO().SaveIedUserPassword(ied, "PD_IEDValue", "CRWUsername", "CRWPassword", ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+                ConPackUtilitiesRIO.SetCRWOngoing(ied, true);
+                var act = new ACTDispatcher(ied);
+                Assert.True(act.WriteGraphicalData(ied, layout));
+                Assert.StartsWith(Path.Combine(temp, "PCMData", "FIConPackImportedCID"), ConPackUtilitiesRIO.GetADFilePath(ied));
+                var onDevice = new XmlDocument();
+                onDevice.Load(Path.Combine(ftp.Root, "RIO_ACTLayout.xml"));
+                Assert.Equal(layout.OuterXml, onDevice.OuterXml);
+                XmlDocument read;
+                act.ReadGraphicalData(ied, out read);
+                Assert.Equal(layout.OuterXml, read.OuterXml);
+            }
+        }
+
+        [Fact]
+        public void ActMonitoringDeliversTheDeviceValuesOfHardwareChannels()
+        {
+            var ied = NewIed();
+            var module = new CdsType("BIO", "BIO");
+            module.Signals.Add(new CdsType("Ind1", "LD0.DIGGIO1.Ind1.stVal") { Visibility = SignalTypeVisibility.InsertableSignal });
+            ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).TypeSystem.AddHardwareModuleType(module);
+            var signal = new ACTSignal("Ind1", new ACTBlock(UserAction.None, module.TypeObjectId, 0, 0, "BIO1", 1, "BIO", Guid.NewGuid(), "", true), module.Signals[0].TypeObjectId, 0);
+            using (AttachDevice(ied, "028"))
+            {
+                var act = new ACTDispatcher(ied);
+                var polled = new ManualResetEvent(false);
+                act.SignalValueChangeEvent += (s, e) => polled.Set();
+                Assert.True(act.MonitorSignalValues(ied, new IACTSignal[0], new IACTSignal[] { signal }));
+                Assert.True(polled.WaitOne(10000));
+                act.StopMonitoring();
+            }
+            Assert.Equal(1, signal.SignalValue);
+        }
+
+        [Fact]
+        public void ParameterReadOnlineNamesTheDeviceParametersAfterTheConfiguredModules()
+        {
+            var ied = NewIed("---AA-LAGCA-BA-------------------------");
+            ConPackUtilitiesRIO.GetADFilePath(ied);
+            using (AttachDevice(ied, "036", "HWCompos.xml", "IOParams_Backup.xml", "RioConf_Backup.xml"))
+            {
+                var dispatcher = new ParameterDispatcherRIO(ied);
+                var done = new ManualResetEvent(false);
+                ParameterJobStatus? status = null;
+                dispatcher.ParameterJobReadyEvent += (s, d) => { status = s; done.Set(); };
+                dispatcher.ParameterJobStatusEvent += (s, d, index, count) => { };
+                dispatcher.BeginSession(ied);
+                var parameters = new[] { new PCMParameterDescription("General.IEDName", ""), new PCMParameterDescription("BIOGGIO1.Filter", ""), new PCMParameterDescription("BIOGGIO1.1.Inversion", "") };
+                dispatcher.StartParameterReadJob(parameters, ParameterJobControl.SyncNoSubstitution, new IEditedParameter[0]);
+                Assert.True(done.WaitOne(60000));
+                Assert.Equal(ParameterJobStatus.Success, status);
+                Assert.Equal(new object[] { "RIO1", "5", "0" }, parameters.Select(p => p.Value));
+            }
+        }
+    }
+}
