@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using DRAVEVIO.PCM.Host;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ACT;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
@@ -24,6 +23,9 @@ namespace PCMHost
         {
             var ied = NewRioProjectIed("RIO1", orderCode, "Station1");
             ied.Dso.DeletePropertySpec("ConfigFileName", "TIGER_CONF");
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            RIOObjectType.AssignPackageType(ied);
             // The module positions the object type gives a new IED (empty until the IED is configured).
             ied.Dso.SetPropertyValue("ModulesInformation", new System.Collections.Generic.Dictionary<string, int>());
             ied.Dso.SetPropertyValue("ModulesPosInformation", new System.Collections.Generic.Dictionary<string, int>());
@@ -36,7 +38,7 @@ namespace PCMHost
             var ied = NewRioIedWithoutAD();
             var layout = new XmlDocument();
             layout.Load(Arg(args, 0, "layout file"));
-            var act = new ACTDispatcher(ied);
+            var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
             if (Arg(args, 1, "local or device file") == "local")
             {
                 ied.SetPropertyValue(ConPackUtilitiesRIO.EXPORTCONFIGSTATUAPROPERTY, typeof(bool), true);
@@ -69,7 +71,7 @@ namespace PCMHost
             var signals = module.Signals.Select(s => new ACTSignal(s.Name, block, s.TypeObjectId, 0)).ToArray();
             using (AttachRioDevice(ied, Arg(args, 0, "device file")))
             {
-                var act = new ACTDispatcher(ied);
+                var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
                 var polled = new ManualResetEvent(false);
                 act.SignalValueChangeEvent += (s, e) => { foreach (IACTSignal signal in e.Signals) Console.WriteLine(signal.Name + " = " + signal.SignalValue); polled.Set(); };
                 Console.WriteLine("monitoring: " + act.MonitorSignalValues(ied, new IACTSignal[0], signals));

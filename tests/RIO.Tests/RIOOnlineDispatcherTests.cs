@@ -8,10 +8,9 @@ using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ACT;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
-using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
@@ -28,7 +27,7 @@ namespace RIO.Tests
 
         static string Data(string part, string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", part, name); }
 
-        /// <summary>A new RIO600 IED of a station, without an AD file: the code makes it from the package's design.</summary>
+        /// <summary>A new RIO600 IED of a station (object type ObjectTypeRIO), without an AD file: the code makes it from the package's design.</summary>
         NavigatorStructureObject NewIed(string orderCode = Code)
         {
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
@@ -41,7 +40,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("ModulesInformation", new Dictionary<string, int>());
             ied.Dso.SetPropertyValue("ModulesPosInformation", new Dictionary<string, int>());
-            RIOObjectType.Assign(ied);
+            RIOObjectType.AssignPackageType(ied);
             return ied;
         }
 
@@ -69,7 +68,7 @@ namespace RIO.Tests
             {
                 new ConPackUtilitiesRIO().SaveIedUserPassword(ied, "PD_IEDValue", "CRWUsername", "CRWPassword", ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
                 ConPackUtilitiesRIO.SetCRWOngoing(ied, true);
-                var act = new ACTDispatcher(ied);
+                var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
                 Assert.True(act.WriteGraphicalData(ied, layout));
                 Assert.StartsWith(Path.Combine(temp, "PCMData", "FIConPackImportedCID"), ConPackUtilitiesRIO.GetADFilePath(ied));
                 var onDevice = new XmlDocument();
@@ -91,7 +90,7 @@ namespace RIO.Tests
             var signal = new ACTSignal("Ind1", new ACTBlock(UserAction.None, module.TypeObjectId, 0, 0, "BIO1", 1, "BIO", Guid.NewGuid(), "", true), module.Signals[0].TypeObjectId, 0);
             using (AttachDevice(ied, "028"))
             {
-                var act = new ACTDispatcher(ied);
+                var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
                 var polled = new ManualResetEvent(false);
                 act.SignalValueChangeEvent += (s, e) => polled.Set();
                 Assert.True(act.MonitorSignalValues(ied, new IACTSignal[0], new IACTSignal[] { signal }));
@@ -108,7 +107,7 @@ namespace RIO.Tests
             ConPackUtilitiesRIO.GetADFilePath(ied);
             using (AttachDevice(ied, "036", "HWCompos.xml", "IOParams_Backup.xml", "RioConf_Backup.xml"))
             {
-                var dispatcher = new ParameterDispatcherRIO(ied);
+                var dispatcher = (IPCMParameterDispatcher_v11)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
                 var done = new ManualResetEvent(false);
                 ParameterJobStatus? status = null;
                 dispatcher.ParameterJobReadyEvent += (s, d) => { status = s; done.Set(); };
