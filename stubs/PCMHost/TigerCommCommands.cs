@@ -25,10 +25,10 @@ namespace PCMHost
 
         /// <summary>An IED at the given address with a device attached. Device file lines: "name=value" is a device
         /// parameter, "@status=Offline" the device status, "@Name=value" a property of the IED object.</summary>
-        static NavigatorStructureObject DeviceIed(string deviceFile, string address = "127.0.0.1")
+        static NavigatorStructureObject DeviceIed(string deviceFile, string address = "127.0.0.1", NavigatorStructureObject ied = null)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
+            ied = ied ?? new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());

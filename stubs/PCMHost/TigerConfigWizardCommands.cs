@@ -2,6 +2,9 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.IO;
+using DRAVEVIO.PCM.Device;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using System.Reflection;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Controls;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Interfaces;
@@ -21,21 +24,39 @@ namespace PCMHost
         {
             var ied = TigerProject.NewIed(string.Empty);
             ied.Kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            var ums = new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") };
+            ied.Kernel.AddToolDescriptorInstance("UMS", ums);
+            ied.Kernel.AddServiceTool("UMS", ums);
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
             return ied;
         }
 
-        [Command("tiger-config-wizard", "<order code>   005 ConfigWizardTiger (xvfb-run -a): the host's frame takes the wizard (its WPF pages fail under Mono); then WizardHandler_IEC_615 with its page models: order code page entered offline, the code typed, Next (next page, configuration generated through LicenseCode), summary page")]
+        [Command("tiger-config-wizard", "<order code> | online <device.txt> <device SCL>   005 ConfigWizardTiger (xvfb-run -a): the host's frame takes the wizard (its WPF pages fail under Mono); then WizardHandler_IEC_615 with its page models, page by page: order code typed (offline) or read from the device (online), Next (configuration generated through LicenseCode), summary")]
         static void TigerConfigWizard(string[] args)
         {
-            TigerConfigWizardRun.Run(Arg(args, 0, "order code"), NewWizardIed());
+            var ied = NewWizardIed();
+            if (Arg(args, 0, "order code") != "online")
+            {
+                TigerConfigWizardRun.Run(args[0], ied, false);
+                return;
+            }
+            string temp = Path.Combine(Path.GetTempPath(), "PCMHost-" + Guid.NewGuid().ToString("N"));
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), DeviceFtpUser, DeviceFtpPassword))
+            {
+                string gz, scl = Path.Combine(temp, "conf.xml");
+                File.Copy(Arg(args, 2, "device SCL"), scl);
+                ConPackUtilities.GZipCompress(scl, out gz);
+                File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
+                DeviceIed(Arg(args, 1, "device file"), ftp.Address, ied);
+                CloseMessageBoxes(() => { TigerConfigWizardRun.Run(null, ied, true); return 0; }, Console.WriteLine);
+            }
+            Directory.Delete(temp, true);
         }
     }
 
     static class TigerConfigWizardRun
     {
-        public static void Run(string orderCode, NavigatorStructureObject ied)
+        public static void Run(string orderCode, NavigatorStructureObject ied, bool online)
         {
             using (var wizard = new ConfigWizardTiger())
             {
@@ -52,6 +73,7 @@ namespace PCMHost
             using (var handler = (WizardHandler_IEC_615)WizardHandlerFactory.GetWizardHandler(ied))
             {
                 var pages = CreatePageModels(handler);
+                ((OnlineOfflineSelectionViewModel)pages["OnlineOfflinePage"]).OfflineMode = !online;
                 ITigerWizardHandler wizardHandler = handler;
                 // The wizard's page order; Next moves on by one plus what the handler returns (-1: stays).
                 string[] order = { "OnlineOfflinePage", "OrderCodePage", "ConfigurationSelectionPage", "EditionSelectionPage", "WizardSummaryPage" };
@@ -62,7 +84,7 @@ namespace PCMHost
                     Console.WriteLine(order[i] + ": " + Describe(pages[order[i]]));
                     if (order[i] == "WizardSummaryPage")
                         break;
-                    if (order[i] == "OrderCodePage")
+                    if (order[i] == "OrderCodePage" && !online)
                     {
                         var model = (OptionSelectionViewModel)pages[order[i]];
                         model.OrderCode = orderCode;
