@@ -133,6 +133,33 @@ namespace PCMHost
             Console.WriteLine("connected: " + status.GetConnectionStatus(ied) + ", health: " + status.GetIEDHealth(ied));
         }
 
+        /// <summary>A tool of the host by name (the one that stores an IED's configuration).</summary>
+        class NamedTool : IPCMTool
+        {
+            public NamedTool(string name) { Name = name; }
+            public string Caption { get { return Name; } }
+            public string Name { get; }
+            public PCMToolType Type { get { return PCMToolType.Object; } }
+        }
+
+        [Command("rio-project-open", "<AD file> <function> <tool>   034 J11 (xvfb-run -a): project opened; the tool stores the IED's configuration")]
+        static void RioProjectOpen(string[] args)
+        {
+            var ied = NewRioTypedIed(RioCode);
+            InstallRioDesign(ied, Arg(args, 0, "AD file"));
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.6");
+            ((IPCMProjectHooks)ied.PCMObjectType).ProjectOpen("", "Project", "", HookPhase.POST);
+            ied.Kernel.ProjectDataServer.OpenProject("Project");
+            Console.WriteLine("ConPackRevision after the project opened: " + ied.Dso.GetPropertyValue("ConPackRevision"));
+            var function = new NavigatorStructureObject(ied.Kernel, Arg(args, 1, "function"), DataStructureObjectType.Function, ied);
+            function.Dso.SetPropertyValue("FunctionID", args[1] + "+Settings");
+            var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
+            IParameterTypeData[] before = broker.GetParameters(function);
+            if (before == null) { Console.WriteLine("no parameter type data for " + args[1] + "+Settings"); return; }
+            ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).Store(ied, new NamedTool(Arg(args, 2, "tool")));
+            Console.WriteLine("stored by " + args[2] + "; parameter type data read again: " + !ReferenceEquals(before[0], broker.GetParameters(function)[0]));
+        }
+
         [Command("rio-brokers", "<order code> [PCM frame version]   034 J13 (xvfb-run -a): the dispatchers ObjectTypeRIO hands out for the IED")]
         static void RioBrokers(string[] args)
         {

@@ -119,6 +119,30 @@ namespace RIO.Tests
             Assert.Same(reread, broker.GetParameters(function)[0]);
         }
 
+        class IcmTool : IPCMTool
+        {
+            public string Caption { get { return "ICM"; } }
+            public string Name { get { return "ICM"; } }
+            public PCMToolType Type { get { return PCMToolType.Object; } }
+        }
+
+        [Fact]
+        public void ProjectOpenSetsTheConnPackRevisionAndAStoreByIcmDropsTheCachedParameters()
+        {
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.6");
+            ((IPCMProjectHooks)ied.PCMObjectType).ProjectOpen("", "P", "", HookPhase.POST);
+            Assert.Equal("1.8", ied.Dso.GetPropertyValue("ConPackRevision"));
+            ied.Kernel.ProjectDataServer.OpenProject("P");
+            var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
+            function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
+            var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
+            IParameterTypeData first = broker.GetParameters(function)[0];
+            Assert.Same(first, broker.GetParameters(function)[0]);
+            ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).Store(ied, new IcmTool());
+            Assert.NotSame(first, broker.GetParameters(function)[0]);
+        }
+
         [Fact]
         public void TextsAndCulturesComeFromThePackagesLanguageFolders()
         {
