@@ -75,5 +75,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities {
         internal static string CertificateValid {
             get { return ResourceManager.GetString("CertificateValid", resourceCulture); }
         }
+
+        internal static string NSONotInitialized {
+            get { return ResourceManager.GetString("NSONotInitialized", resourceCulture); }
+        }
+
+        internal static string UnableToConnectDisplayNode {
+            get { return ResourceManager.GetString("UnableToConnectDisplayNode", resourceCulture); }
+        }
     }
 }

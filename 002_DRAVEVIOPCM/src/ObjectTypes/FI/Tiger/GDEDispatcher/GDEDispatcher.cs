@@ -7,15 +7,16 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher
 {
     /// <summary>
-    /// The graphical display part. How the display configuration is laid out in the device file is not
-    /// in the code, so reading it is refused (the ANSI wizard logs this and goes on).
+    /// The graphical display part. The display configuration is the single-line diagram of the device file
+    /// (Substation with its DRAVEVIO SLD privates), read into the IED's LHMI display by ConPackUtilities as
+    /// the RIO package does it.
     /// </summary>
     public class GDEDispatcher
     {
         public void ReadDisplayConfigurationFromFile(IPCMNavigatorStructureObject nso, ICommunicationDispatcher communicationDispatcher,
             IDisplay display, IIED ied, string deviceFilePath, bool online, List<string> modifiedList)
         {
-            throw new NotSupportedException("Reading the display configuration of " + deviceFilePath + " is not available.");
+            new ConPackUtilities.ConPackUtilities().ReadDisplayConfigurationFromFile(nso, display, ied, deviceFilePath);
         }
 
         /// <summary>
