@@ -282,9 +282,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                 Thread.CurrentThread.CurrentCulture = ums.GetCurrentCulture();
                 Thread.CurrentThread.CurrentUICulture = ums.GetCurrentCulture();
                 Thread.CurrentThread.IsBackground = true;
-                // Post queues the delegate to the UI thread and returns without waiting. The
-                // generation itself therefore runs on the UI thread, not on the worker.
-                uiThreadContext.Post(state =>
+                // Send runs the delegate on the UI thread and waits for it, so result is set
+                // when it is read below. The generation itself runs on the UI thread, not on the worker.
+                uiThreadContext.Send(state =>
                 {
                     var catNoData = CatalogNoDataGenerator.GetOrderCodeForNso(nso);
                     // Data of length 2 or less counts as a failed generation.

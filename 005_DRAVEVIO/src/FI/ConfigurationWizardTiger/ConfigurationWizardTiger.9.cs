@@ -536,16 +536,16 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             if (nso.PCMObjectType.Name.EndsWith(IED_611_SERIES))
             {
                 SetComboBoxIndex(cmbMounting, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbStandard, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbFunctionalApp, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbAIO, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbCommEthernet, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbCommProtocol, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbLanguage, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbOption_1, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbOption_2, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbPowerSupply, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
-                SetComboBoxIndex(cmbVersion, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Mounting);
+                SetComboBoxIndex(cmbStandard, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Standard);
+                SetComboBoxIndex(cmbFunctionalApp, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.FunctionalApp);
+                SetComboBoxIndex(cmbAIO, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.AIO);
+                SetComboBoxIndex(cmbCommEthernet, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.CommEthernet);
+                SetComboBoxIndex(cmbCommProtocol, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.CommProtocol);
+                SetComboBoxIndex(cmbLanguage, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Language);
+                SetComboBoxIndex(cmbOption_1, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Option_1);
+                SetComboBoxIndex(cmbOption_2, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Option_2);
+                SetComboBoxIndex(cmbPowerSupply, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.PowerSupply);
+                SetComboBoxIndex(cmbVersion, DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Version);
             }
             else
             {

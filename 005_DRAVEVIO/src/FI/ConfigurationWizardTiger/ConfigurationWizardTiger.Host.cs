@@ -217,7 +217,35 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
             configSelectionPage = new ConfigurationSelectionPage(nso, helpProvider1);
             if (nso.PCMObjectType.Name.Contains(IED_611_SERIES))
+            {
+                // The 611 page forwards its fields' changes, its Scan/Generate and the online reads to the wizard.
                 rex611OrderCodePage = new REx611Page(nso, helpProvider1);
+                rex611OrderCodePage.cmbMounting_SelectedIndexChanged += cmbMounting_SelectedIndexChanged;
+                rex611OrderCodePage.cmbStandard_SelectedIndexChanged += cmbStandard_SelectedIndexChanged;
+                rex611OrderCodePage.cmbFunctionalApp_SelectedIndexChanged += cmbFunctionalApp_SelectedIndexChanged;
+                rex611OrderCodePage.cmbAIO_SelectedIndexChanged += cmbAIO_SelectedIndexChanged;
+                rex611OrderCodePage.cmbCommEthernet_SelectedIndexChanged += cmbCommEthernet_SelectedIndexChanged;
+                rex611OrderCodePage.cmbCommProtocol_SelectedIndexChanged += cmbCommProtocol_SelectedIndexChanged;
+                rex611OrderCodePage.cmbLanguage_SelectedIndexChanged += cmbLanguage_SelectedIndexChanged;
+                rex611OrderCodePage.cmbOption_1_SelectedIndexChanged += cmbOption_1_SelectedIndexChanged;
+                rex611OrderCodePage.cmbOption_2_SelectedIndexChanged += cmbOption_2_SelectedIndexChanged;
+                rex611OrderCodePage.cmbPowerSupply_SelectedIndexChanged += cmbPowerSupply_SelectedIndexChanged;
+                rex611OrderCodePage.cmbVersion_SelectedIndexChanged += cmbVersion_SelectedIndexChanged;
+                rex611OrderCodePage.txtMounting_TextChanged += txtMounting_TextChanged;
+                rex611OrderCodePage.txtStandard_TextChanged += txtStandard_TextChanged;
+                rex611OrderCodePage.txtFunctionalApp_TextChanged += txtFunctionalApp_TextChanged;
+                rex611OrderCodePage.txtAIO_TextChanged += txtAIO_TextChanged;
+                rex611OrderCodePage.txtCommEthernet_TextChanged += txtCommEthernet_TextChanged;
+                rex611OrderCodePage.txtCommProtocol_TextChanged += txtCommProtocol_TextChanged;
+                rex611OrderCodePage.txtLanguage_TextChanged += txtLanguage_TextChanged;
+                rex611OrderCodePage.txtOption_1_TextChanged += txtOption_1_TextChanged;
+                rex611OrderCodePage.txtOption_2_TextChanged += txtOption_2_TextChanged;
+                rex611OrderCodePage.txtPowerSupply_TextChanged += txtPowerSupply_TextChanged;
+                rex611OrderCodePage.txtVersion_TextChanged += txtVersion_TextChanged;
+                rex611OrderCodePage.SetTechnicalKey += SetSCLTechnicalKey_Click;
+                rex611OrderCodePage.ReadOrderCode += ReadOrderCode;
+                rex611OrderCodePage.GenerateOrderCodeFor611 += btnOrderCodeGenerate_Click;
+            }
             if (descriptor.IsAnsi())
             {
                 ANSICatalogNumberWizardPageManager.ConnPackPath = nso.ConnPackRootDirectory();
@@ -477,8 +505,8 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
         #region Generation
         /// <summary>
-        /// Generates the configuration of the IED's order code (as ConfigurationWizardRIO does on Next): Next is
-        /// disabled while it runs; the result of the generation is returned.
+        /// Generates the configuration of the IED's order code (as ConfigurationWizardRIO does on Next, through its
+        /// Generate handler): Next is disabled while it runs; the result of the generation is returned.
         /// </summary>
         private bool GenerateOnConfigurationSelection(object sender, EventArgs e)
         {
@@ -487,9 +515,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             try
             {
                 _IsEmptyConfig = configSelectionPage.rdbEmptyConfig.Checked;
-                var catNoData = CatalogNoDataGenerator.GetOrderCodeForNso(nso);
-                if (catNoData != null && catNoData.Length > 2)
-                    _isGenerateDefConfig = GenerateOrderCode(catNoData);
+                btnOrderCodeGenerate_Click(sender, e);
             }
             catch (Exception ex)
             {
@@ -500,25 +526,34 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
         /// <summary>
         /// The configuration of the catalog number's order code (CatalogNumberKeyValuesGeneration: order code, product
-        /// type code, IED type): its option set configuration, then the configuration generated into the tools.
+        /// type code, IED type): its option set configuration, then the configuration generated into the tools; the
+        /// progress bar of the generation is closed at its end (as ConfigurationWizardRIO's Generate handler does).
         /// </summary>
         private bool GenerateOrderCode(string[] catNoData)
         {
-            string orderCode = catNoData[0];
-            ConPackUtilities.OrderNumber.Set(orderCode);
-            OptionSetConfiguration osc = ConPackUtilities.OrderNumber.l_ProductTypeCodes != null
-                ? ConPackUtilities.OrderNumber.GetValidOptionsConfiguration(ConPackUtilities.OrderNumber.FormProductTypeCode())
-                : ConPackUtilities.OrderNumber.GetConfiguration_of_OrderCode(nso, orderCode);
-            if (osc == null)
+            try
             {
-                new PCMToolMessage("Configuration not found", Category.Informational);
-                return false;
+                string orderCode = catNoData[0];
+                ConPackUtilities.OrderNumber.Set(orderCode);
+                OptionSetConfiguration osc = ConPackUtilities.OrderNumber.l_ProductTypeCodes != null
+                    ? ConPackUtilities.OrderNumber.GetValidOptionsConfiguration(ConPackUtilities.OrderNumber.FormProductTypeCode())
+                    : ConPackUtilities.OrderNumber.GetConfiguration_of_OrderCode(nso, orderCode);
+                if (osc == null)
+                {
+                    new PCMToolMessage("Configuration not found", Category.Informational);
+                    return _isGenerateDefConfig = false;
+                }
+                OrderCodeVersion = ConPackUtilities.GetOrderCodeVersion(nso);
+                totalStepsInOperation = 2;
+                currentStepInOperation = 0;
+                List<string> functions = new List<string>();
+                return _isGenerateDefConfig = GenerateIedConfiguration(ref functions, osc, catNoData[2], SynchronizationContext.Current);
             }
-            OrderCodeVersion = ConPackUtilities.GetOrderCodeVersion(nso);
-            totalStepsInOperation = 2;
-            currentStepInOperation = 0;
-            List<string> functions = new List<string>();
-            return GenerateIedConfiguration(ref functions, osc, catNoData[2], SynchronizationContext.Current);
+            finally
+            {
+                if (progressBarController != null)
+                    progressBarController.CloseProgressBar();
+            }
         }
 
         /// <summary>As ConfigurationWizardRIO's: "2006" in the root attributes of the SCL file becomes "2003".</summary>
