@@ -2,8 +2,10 @@
 // them: the pages sit in the host's wizard frame, which raises their Enter and its Back/Next/Finish.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.RIO.CustomizedOrderCodePages;
@@ -12,31 +14,87 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-wizard", "<order code> [online|offline] [application type]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages")]
+        [Command("rio-wizard", "<order code> [online|offline] [application type]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish")]
         static void RioWizard(string[] args)
         {
             // The host runs its wizards on its UI thread, inside its message loop.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
-            ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
-            ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
-            // The host's frame for the IED: its object type (ObjectTypeRIO) hands out the wizard.
-            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(ied))
+            var ied = NewRioWizardIed(Arg(args, 0, "order code"));
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            // The host's CDS type data of the IED type: its housing, and a module type and a function type per module LN
+            // of the package's modules file.
+            AddRioTypes(cds);
+            foreach (string ln in System.Xml.Linq.XDocument.Load(Path.Combine(ConPackUtilitiesRIO.GetDescriptionFileDirectory(ied), "1.8", "RIO01_products.xml")).Descendants("LN").Select(l => (string)l.Attribute("name")).Distinct())
             {
-                frame.Show();
-                Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
-                Find<RadioButton>(frame, args.Length > 1 && args[1] == "online" ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
-                for (int page = -1; page != frame.wizardControl.SelectedIndex; )
-                {
-                    page = frame.wizardControl.SelectedIndex;
-                    foreach (DataGridViewRow row in Find<DataGridView>(frame, "dataGridApplicationType").Rows) row.Cells["cmb"].Value = args.Length > 2 ? args[2] : "1";
-                    if (!frame.wizardControl.NextButton.Enabled) break;
-                    frame.wizardControl.NextButton.PerformClick();
-                    Console.WriteLine("Next: page " + frame.wizardControl.SelectedIndex + " " + (frame.wizardControl.SelectedPage.CaptionTitle ?? frame.wizardControl.SelectedPage.Title) + "; order code fields " + string.Join(",", new[] { "cmbComMod", "cmbPosition1", "cmbPosition2", "cmbPosition3" }.Select(n => Find<ComboBox>(frame, n).Text)));
-                }
-                var types = ied.Dso.HasProperty("ApplicationTypes", "TIGER_CONF") ? (Dictionary<string, string>)ied.Dso.GetPropertyValue("ApplicationTypes", "TIGER_CONF") : new Dictionary<string, string>();
-                Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", IEDVersion " + (ied.Dso.HasProperty("IEDVersion") ? ied.Dso.GetPropertyValue("IEDVersion") : "-") + ", ApplicationTypes " + string.Join(",", types.Select(t => t.Key + "=" + t.Value)));
+                cds.TypeSystem.AddHardwareModuleType(new CdsType(ln, ln) { VariantName = ln.Substring(4).TrimEnd("0123456789".ToCharArray()) });
+                var function = new CdsType(ln, ln, false, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.LogicType.none);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.PIDFnInstance(1, false));
+                function.CreationRules.Add(rule);
+                cds.TypeSystem.AddFunctionType(function);
             }
+            // The host creates the IED: ObjectTypeRIO's ObjectCreate hook readies it and opens the wizard it hands out.
+            bool shown = false;
+            using (WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame => { shown = true; RunRioWizard(frame, ied, args); }))
+            {
+                var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
+                for (DateTime until = DateTime.Now.AddSeconds(120); DateTime.Now < until && !(shown && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+            }
+            var types = ied.Dso.HasProperty("ApplicationTypes", "TIGER_CONF") ? (Dictionary<string, string>)ied.Dso.GetPropertyValue("ApplicationTypes", "TIGER_CONF") : new Dictionary<string, string>();
+            Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", IEDVersion " + (ied.Dso.HasProperty("IEDVersion") ? ied.Dso.GetPropertyValue("IEDVersion") : "-") + ", ApplicationTypes " + string.Join(",", types.Select(t => t.Key + "=" + t.Value)));
+            object file = null;
+            DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions.PCMNavigatorStructureObjectExtensions.TryGetPropertyValue(ied, "ConfigFileName", ref file);
+            Console.WriteLine("configuration file " + file + ", AD file " + Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied, false)) + ", module positions " + string.Join(", ", ((Dictionary<string, int>)ied.Dso.GetPropertyValue("ModulesPosInformation")).Select(p => p.Key + "=" + p.Value)));
+            Console.WriteLine("hardware modules: " + (model.Housing == null ? "-" : model.Housing.Name + ": " + string.Join(", ", model.Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).Select(m => m.Name + " in slot " + m.SlotIdentifier))));
+            Console.WriteLine("functions: " + string.Join(", ", model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Select(f => f.Name + "." + f.InstanceNumber)));
+            Console.WriteLine("configuration data stored: " + (cds.StoreCount.ContainsKey(ied.GuidValue) ? cds.StoreCount[ied.GuidValue] : 0) + " times");
+        }
+
+        /// <summary>The user's part: offline or online, Next through the pages (the application type for each SCM slot), Finish.</summary>
+        static void RunRioWizard(DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard frame, NavigatorStructureObject ied, string[] args)
+        {
+            Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
+            Find<RadioButton>(frame, args.Length > 1 && args[1] == "online" ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
+            for (int page = -1; page != frame.wizardControl.SelectedIndex; )
+            {
+                page = frame.wizardControl.SelectedIndex;
+                foreach (DataGridViewRow row in Find<DataGridView>(frame, "dataGridApplicationType").Rows) row.Cells["cmb"].Value = args.Length > 2 ? args[2] : "1";
+                if (!frame.wizardControl.NextButton.Visible || !frame.wizardControl.NextButton.Enabled) break;
+                frame.wizardControl.NextButton.PerformClick();
+                Console.WriteLine("Next: page " + frame.wizardControl.SelectedIndex + " " + (frame.wizardControl.SelectedPage.CaptionTitle ?? frame.wizardControl.SelectedPage.Title) + "; order code fields " + string.Join(",", new[] { "cmbComMod", "cmbPosition1", "cmbPosition2", "cmbPosition3" }.Select(n => Find<ComboBox>(frame, n).Text)));
+            }
+            if (frame.wizardControl.FinishButton.Visible)
+            {
+                Console.WriteLine("Finish page: " + string.Join(" | ", frame.wizardControl.SelectedPage.Controls.OfType<TextBox>().Reverse().Select(t => t.Text.Trim().Replace("\r\n", "; "))));
+                frame.wizardControl.FinishButton.PerformClick();
+            }
+            else frame.wizardControl.CancelButton.PerformClick();
+        }
+
+        /// <summary>A RIO600 IED in a project as the host's plant structure has it (project, substation, bay), the project's
+        /// SCL version 2007B, the bay's data model BayObjBased.</summary>
+        public static NavigatorStructureObject NewRioWizardIed(string orderCode)
+        {
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            var project = new NavigatorStructureObject(kernel, "Project", DataStructureObjectType.ParentProject);
+            project.Dso.SetPropertyValue("SclVersion", "2007B");
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project));
+            bay.Attributes["DataModelVersion"] = "BayObjBased";
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, bay);
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.Dso.SetPropertyValue("RevisionRIO", "G");
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
+            kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            RIOObjectType.AssignPackageType(ied);
+            return ied;
         }
 
         [Command("rio-apptype", "<order code> [slot=application type ...]   032 (xvfb-run -a): application type of each SCM slot, Next on the wizard")]

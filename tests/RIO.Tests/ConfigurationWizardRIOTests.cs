@@ -21,7 +21,8 @@ namespace RIO.Tests
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, system));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
@@ -52,26 +53,51 @@ namespace RIO.Tests
         }
 
         [Fact]
-        public void WizardRunByTheHostOfflineTakesTheOrderCodeAndApplicationTypesToTheEditionPage()
+        public void WizardOfANewIedOfflineGeneratesTheModulesAndFunctionsOfTheOrderCodeAndApplicationTypes()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
-            ((NavigatorStructureObject)ied.GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
+            ((NavigatorStructureObject)ied.GetParent().GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
+            ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
+            ied.Dso.SetPropertyValue("RevisionRIO", "G");
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO();
-            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
+            foreach (string ln in new[] { "LD0.SCMC1", "LD0.SCMC2", "LD0.SCMCV1", "LD0.SCMCV2", "LD0.RTD1", "LD0.DIM1", "LD0.DIM2", "LD0.DIM3", "LD0.DIM4", "LD0.DIM5", "LD0.DIM6", "LD0.DIM7" })
             {
-                frame.Show();
+                cds.TypeSystem.AddHardwareModuleType(new CdsType(ln, ln) { VariantName = ln.Substring(4, ln.Length - 5) });
+                var function = new CdsType(ln, ln, false, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.LogicType.none);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.PIDFnInstance(1, false));
+                function.CreationRules.Add(rule);
+                cds.TypeSystem.AddFunctionType(function);
+            }
+            int finishPage = -1;
+            var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
+            using (ObjectTypeRIOTests.WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame =>
+            {
                 ((RadioButton)frame.Controls.Find("OfflineRadioButton", true).Single()).Checked = true;
                 frame.wizardControl.NextButton.PerformClick();
                 frame.wizardControl.NextButton.PerformClick();
-                Assert.Equal(2, frame.wizardControl.SelectedIndex);
                 foreach (DataGridViewRow row in ((DataGridView)frame.Controls.Find("dataGridApplicationType", true).Single()).Rows) row.Cells["cmb"].Value = "2";
                 frame.wizardControl.NextButton.PerformClick();
-                Assert.Equal(3, frame.wizardControl.SelectedIndex);
-                Assert.Equal("1.8", ied.Dso.GetPropertyValue("IEDVersion"));
+                frame.wizardControl.NextButton.PerformClick();
+                finishPage = frame.wizardControl.SelectedIndex;
+                frame.wizardControl.FinishButton.PerformClick();
+            }))
+            {
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
+                for (DateTime until = DateTime.Now.AddSeconds(60); DateTime.Now < until && !(finishPage >= 0 && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
             }
+            Assert.Equal(4, finishPage);
+            Assert.Equal("1.8", ied.Dso.GetPropertyValue("IEDVersion"));
+            Assert.Equal("SCMC@1 RTD@2 SCMC@3 DIM@4 DIM@5 DIM@6 DIM@7 DIM@8 DIM@9 DIM@10", string.Join(" ", model.Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).Select(m => m.Name + "@" + m.SlotIdentifier)));
+            Assert.Equal(10, model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Count());
         }
     }
 }

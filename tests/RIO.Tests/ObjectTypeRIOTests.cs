@@ -181,7 +181,7 @@ namespace RIO.Tests
         }
 
         /// <summary>Does the user's part once on the first form of type T the code shows (the test thread's message loop).</summary>
-        static Timer WhenShown<T>(Action<T> user) where T : Form
+        internal static Timer WhenShown<T>(Action<T> user) where T : Form
         {
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>

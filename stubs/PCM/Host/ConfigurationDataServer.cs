@@ -86,7 +86,8 @@ namespace DRAVEVIO.PCM.Host
         {
             return application.Tasks.SelectMany(t => t.POUs).SelectMany(p => p.FunctionBlocks).ToArray();
         }
-        public IApplication CreateApplication(string name) { return AddApplication(name); }
+        /// <summary>A new application of the IED, with its first worksheet.</summary>
+        public IApplication CreateApplication(string name) { var a = AddApplication(name); a.CreateWorksheet(name); return a; }
         public void RemoveApplication(IApplication application) { ApplicationList.Remove(application as CdsApplication); }
         public IHousing CreateHousing(ICDSTypeDescriptor type) { return HousingObject = new CdsHousing { Name = type.Name }; }
         public void RemoveHousing(IHousing housing) { if (HousingObject == housing) HousingObject = null; }
