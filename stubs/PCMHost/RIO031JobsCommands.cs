@@ -21,15 +21,14 @@ namespace PCMHost
     public static partial class Program
     {
         /// <summary>A RIO600 IED in a project of its own (data location in a new temp folder).</summary>
-        public static NavigatorStructureObject NewRioProjectIed(string caption, string orderCode, string system = null)
+        public static NavigatorStructureObject NewRioProjectIed(string caption, string orderCode)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             kernel.AddServiceTool("ReportingServiceTool", new ReportingService());
             kernel.AddToolDescriptorInstance("SCLHandler", new SCLHandler());
             var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay,
-                system == null ? project : new NavigatorStructureObject(kernel, system, DataStructureObjectType.System, project));
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project);
             var ied = new NavigatorStructureObject(kernel, caption, DataStructureObjectType.IED, bay);
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", caption);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
@@ -21,8 +22,18 @@ namespace PCMHost
         /// <summary>A RIO600 IED (in a station) with no AD file of its own: the code makes it from the package's design.</summary>
         public static NavigatorStructureObject NewRioIedWithoutAD(string orderCode = RioCode)
         {
-            var ied = NewRioProjectIed("RIO1", orderCode, "Station1");
-            ied.Dso.DeletePropertySpec("ConfigFileName", "TIGER_CONF");
+            // Project (SCL edition 1) > substation unit > system > bay > IED, with the host's services.
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
+            kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
+            kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
+            var project = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.ParentProject);
+            project.Dso.SetPropertyValue("SclVersion", "2003A");
+            var unit = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit, project);
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, unit));
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, bay);
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
+            ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             RIOObjectType.AssignPackageType(ied);

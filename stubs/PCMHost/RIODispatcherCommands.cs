@@ -7,10 +7,12 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
+using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher;
 using DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ObjectTypes.RIO.SMTCapability;
 using DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher;
@@ -34,12 +36,51 @@ namespace PCMHost
                     + (grid is IPCMSMTGridSettings_V2 ? ", more GOOSE connections: " + ((IPCMSMTGridSettings_V2)grid).IsGooseGridSupportMoreConnections : ""));
         }
     
-        [Command("rio-transaction-read", "<order code>   039 TransactionDispatcherRIO: begin a common read of an IED that is offline (refused, also in debug mode)")]
+        [Command("rio-transaction-read", "<order code> [online <device file> <device folder> [write <SCL file> <layout file>]]   039 TransactionDispatcherRIO: common read of an IED that is offline (refused, also in debug mode), or online: common read (or write) as the host runs it")]
         static void RioTransactionRead(string[] args)
         {
-            var ied = NewRioTypedIed(Arg(args, 0, "order code"));
-            ied.Kernel.DebugModeEnabled = true;
-            Console.WriteLine("read jobs: " + string.Join(", ", ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied).BeginReadTransaction(ied)));
+            bool online = args.Length > 1 && args[1] == "online", write = args.Length > 4 && args[4] == "write";
+            var ied = online ? NewRioIedWithoutAD(Arg(args, 0, "order code")) : NewRioTypedIed(Arg(args, 0, "order code"));
+            ied.Kernel.DebugModeEnabled = !online;
+            // The host's ACT is installed, the IED's tools are asked in its parameter view; the write runs on a host with
+            // its own FTP client (RIOFtpClient, of older hosts, wants a CRW user before the write has stored one).
+            ied.Kernel.AddToolDescriptorInstance("ACTMain", new ACTTool());
+            ied.Kernel.ActiveStructureType = DRAVEVIO.PCM.Data.EnumTypes.DataStructureType.IEDParameterDataHierarchy;
+            if (write) ied.Kernel.PCMFrameVersion = new Version(2, 9);
+            using (var ftp = online ? AttachRioDevice(ied, Arg(args, 2, "device file"), Directory.GetFiles(Arg(args, 3, "device folder"))) : null)
+            {
+                if (online) Console.WriteLine("configured: " + Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied)));
+                var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
+                var jobs = write ? crw.BeginWriteTransaction(ied) : crw.BeginReadTransaction(ied);
+                Console.WriteLine((write ? "write" : "read") + " jobs: " + string.Join(", ", jobs));
+                if (!online) return;
+                // The host runs each job (SCL through the object type's SCL dispatcher, the layout through its ACT dispatcher)
+                // and then tells the transaction; a write goes to the device at the transaction's write moment.
+                var scl = ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher();
+                var act = ((DRAVEVIO.PCM.Tools.ACTInterfaces.IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
+                try
+                {
+                    foreach (var job in jobs)
+                    {
+                        var layout = new XmlDocument();
+                        if (job == ConfigurationDataType.SCL && write)
+                        {
+                            string exported = Path.Combine(ied.Kernel.PCMDataLocation, "RIO1_export.xml");
+                            File.Copy(Arg(args, 5, "SCL file"), exported, true);
+                            scl.WriteIEDSCL(ied, new FileInfo(exported));
+                        }
+                        if (job == ConfigurationDataType.SCL && !write)
+                            Console.WriteLine("SCL read: " + string.Join(", ", XDocument.Load(scl.ReadIEDSCL(ied).FullName).Descendants().Where(e => e.Name.LocalName == "ConnectedAP")
+                                .Select(e => (string)e.Attribute("iedName") + " " + string.Join(" ", e.Descendants().Where(p => p.Name.LocalName == "P").Select(p => (string)p.Attribute("type") + "=" + p.Value)))));
+                        if (job == ConfigurationDataType.Reference && write) { layout.Load(Arg(args, 6, "layout file")); act.WriteGraphicalData(ied, layout); }
+                        if (job == ConfigurationDataType.Reference && !write) { act.ReadGraphicalData(ied, out layout); Console.WriteLine("layout read: " + (layout.DocumentElement == null ? "none" : layout.DocumentElement.Name)); }
+                        crw.JobReady(ied);
+                    }
+                    Console.WriteLine("committed: " + crw.Commit(ied));
+                }
+                catch (CommonReadWriteException e) { Console.WriteLine("job refused: " + e.Message + ", cancelled: " + crw.CancelTransaction(ied)); }
+                foreach (string file in Directory.GetFiles(ftp.Root)) Console.WriteLine("on the device: " + Path.GetFileName(file) + " (" + new FileInfo(file).Length + " bytes)");
+            }
         }
 
         [Command("rio-parameter-read", "<order code> [online <device file> <device folder>] <parameter>[=<value>] ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped), or online: written, then read")]

@@ -10,6 +10,8 @@ using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -19,7 +21,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO dispatchers against the device: ACT layout and monitoring (028), parameters (036).</summary>
+    /// <summary>The RIO dispatchers against the device: ACT layout and monitoring (028), parameters (036), common read (039).</summary>
     public class RIOOnlineDispatcherTests
     {
         const string Code = "---AA-LAGBA-CA-------------------------";
@@ -32,8 +34,11 @@ namespace RIO.Tests
         {
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
-            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.System, project);
+            kernel.AddServiceTool("SCLDataServer", new SCLDataServer());
+            var project = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.ParentProject);
+            project.Dso.SetPropertyValue("SclVersion", "2003A");
+            var unit = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit, project);
+            var station = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, unit);
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
@@ -118,6 +123,31 @@ namespace RIO.Tests
                 Assert.True(done.WaitOne(60000));
                 Assert.Equal(ParameterJobStatus.Success, status);
                 Assert.Equal(new object[] { "RIO1", "5", "0" }, parameters.Select(p => p.Value));
+            }
+        }
+
+        [Fact]
+        public void CommonReadOnlineRunsTheJobsAndTakesTheDeviceConfiguration()
+        {
+            var ied = NewIed("---AA-LAGCA-BA-------------------------");
+            ied.Kernel.AddToolDescriptorInstance("ACTMain", new ACTTool());
+            ied.Kernel.ActiveStructureType = DataStructureType.IEDParameterDataHierarchy;
+            ConPackUtilitiesRIO.GetADFilePath(ied);
+            using (AttachDevice(ied, "036", "HWCompos.xml", "RioConf.xml", "RioConf_Backup.xml", "RIO_ACTLayout.xml"))
+            {
+                var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
+                var jobs = crw.BeginReadTransaction(ied);
+                Assert.Equal(new[] { ConfigurationDataType.Reference, ConfigurationDataType.Application, ConfigurationDataType.SCL, ConfigurationDataType.CDS }, jobs);
+                XmlDocument layout;
+                ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied).ReadGraphicalData(ied, out layout);
+                crw.JobReady(ied);
+                crw.JobReady(ied);
+                FileInfo scl = ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().ReadIEDSCL(ied);
+                crw.JobReady(ied);
+                crw.JobReady(ied);
+                Assert.True(crw.Commit(ied));
+                Assert.Equal("GraphicalLayout", layout.DocumentElement.Name);
+                Assert.Contains("<P type=\"IP-GATEWAY\">192.0.2.254</P>", File.ReadAllText(scl.FullName));
             }
         }
     }
