@@ -78,7 +78,7 @@ namespace PCMHost
                     }
                     Console.WriteLine("committed: " + crw.Commit(ied));
                 }
-                catch (CommonReadWriteException e) { Console.WriteLine("job refused: " + e.Message + ", cancelled: " + crw.CancelTransaction(ied)); }
+                catch (Exception e) { Console.WriteLine("job failed: " + e.Message + ", cancelled: " + crw.CancelTransaction(ied)); }
                 foreach (string file in Directory.GetFiles(ftp.Root)) Console.WriteLine("on the device: " + Path.GetFileName(file) + " (" + new FileInfo(file).Length + " bytes)");
             }
         }
