@@ -40,7 +40,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         /// <summary>The order code version letters last read (see GetOrderCodeVersion).</summary>
         public static string OrderCodeVersion = string.Empty;
 
-        private static List<OrderCodeVersionInfo> OrderCodeVersions;
+        internal static List<OrderCodeVersionInfo> OrderCodeVersions;
 
         #region Paths
 

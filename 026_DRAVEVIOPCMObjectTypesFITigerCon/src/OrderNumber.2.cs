@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Xml;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 
@@ -33,7 +35,36 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 sOrderCode = ConPackUtilities.GetOrderCodePropertyValue(nso);
             }
             InitOptions(nso);
+            // As in RIO: the version list is read before the current order-code version is set.
+            Xml_ReadOrderCode_Versions(nso);
+            ConPackUtilities.OrderCodeVersion = ConPackUtilities.GetOrderCodeVersion(nso);
             Set(sOrderCode);
+        }
+
+        /// <summary>
+        /// Rebuilds the shared OrderCodeVersions list from the product type file (ported from RIO). Missing attributes
+        /// are stored as "", so every child element produces an entry; ANSI as the IED type's descriptor says.
+        /// </summary>
+        public void Xml_ReadOrderCode_Versions(IPCMNavigatorStructureObject nso)
+        {
+            ConPackUtilities.OrderCodeVersions = new List<OrderCodeVersionInfo>();
+            string sXPath = "//ProductTypeCode/OrderCodeVersions/*";
+            XmlNodeList oXMLNodeNameList = xDoc_ProductTypeCodePage.SelectNodes(sXPath);
+
+            foreach (XmlNode xmlNode in oXMLNodeNameList)
+            {
+                string sId = "";
+                string sIEDVersion = "";
+                string sConpackVersion = "";
+
+                if (xmlNode.Attributes["Id"] != null)              sId = xmlNode.Attributes["Id"].Value.ToString();
+                if (xmlNode.Attributes["IED_version"] != null)     sIEDVersion = xmlNode.Attributes["IED_version"].Value.ToString();
+                if (xmlNode.Attributes["Conpack_version"] != null) sConpackVersion = xmlNode.Attributes["Conpack_version"].Value.ToString();
+
+                // The file was loaded through the IED type's descriptor (Xml_LoadProductTypeCodesDoc), so it is there.
+                bool isAnsi = ((IPropertyDescriptorBroker)ConPackUtilities.GetParentNso(nso, DataStructureObjectType.IED).PCMObjectType).GetDescriptor().IsAnsi();
+                ConPackUtilities.OrderCodeVersions.Add(new OrderCodeVersionInfo(sId, sIEDVersion, sConpackVersion, null, isAnsi));
+            }
         }
     }
 }
