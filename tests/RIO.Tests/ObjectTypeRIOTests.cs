@@ -144,6 +144,18 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void HostsPaDSMemoryHandlingDropsTheCachedParameters()
+        {
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
+            function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
+            var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
+            IParameterTypeData first = broker.GetParameters(function)[0];
+            ((DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling.IPCMPaDSMemoryHandling)ied.PCMObjectType).ReleaseTypedataReferences(function);
+            Assert.NotSame(first, broker.GetParameters(function)[0]);
+        }
+
+        [Fact]
         public void TextsAndCulturesComeFromThePackagesLanguageFolders()
         {
             var ied = NewIed(Code18);
