@@ -14,7 +14,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-wizard", "<order code> [online|offline] [application type]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish")]
+        [Command("rio-wizard", "<order code> [online|offline] [application type] [device file] [device's file ...]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish")]
         static void RioWizard(string[] args)
         {
             // The host runs its wizards on its UI thread, inside its message loop.
@@ -34,6 +34,9 @@ namespace PCMHost
                 function.CreationRules.Add(rule);
                 cds.TypeSystem.AddFunctionType(function);
             }
+            // Online: the IED's device (its FTP side holds the given files).
+            using (args.Length > 3 ? AttachRioDevice(ied, args[3], args.Skip(4).ToArray()) : null)
+            {
             // The host creates the IED: ObjectTypeRIO's ObjectCreate hook readies it and opens the wizard it hands out.
             bool shown = false;
             using (WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame => { shown = true; RunRioWizard(frame, ied, args); }))
@@ -43,6 +46,7 @@ namespace PCMHost
                 hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
                 for (DateTime until = DateTime.Now.AddSeconds(120); DateTime.Now < until && !(shown && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
                     Application.DoEvents();
+            }
             }
             var types = ied.Dso.HasProperty("ApplicationTypes", "TIGER_CONF") ? (Dictionary<string, string>)ied.Dso.GetPropertyValue("ApplicationTypes", "TIGER_CONF") : new Dictionary<string, string>();
             Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", IEDVersion " + (ied.Dso.HasProperty("IEDVersion") ? ied.Dso.GetPropertyValue("IEDVersion") : "-") + ", ApplicationTypes " + string.Join(",", types.Select(t => t.Key + "=" + t.Value)));
@@ -75,7 +79,7 @@ namespace PCMHost
             else frame.wizardControl.CancelButton.PerformClick();
         }
 
-        /// <summary>A RIO600 IED in a project as the host's plant structure has it (project, substation, bay), the project's
+        /// <summary>A RIO600 IED in a project as the host's plant structure has it (project, substation, station unit, bay), the project's
         /// SCL version 2007B, the bay's data model BayObjBased.</summary>
         public static NavigatorStructureObject NewRioWizardIed(string orderCode)
         {
@@ -83,7 +87,8 @@ namespace PCMHost
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             var project = new NavigatorStructureObject(kernel, "Project", DataStructureObjectType.ParentProject);
             project.Dso.SetPropertyValue("SclVersion", "2007B");
-            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project));
+            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project);
+            var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, new NavigatorStructureObject(kernel, "Unit1", DataStructureObjectType.SubStationUnit, system));
             bay.Attributes["DataModelVersion"] = "BayObjBased";
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, bay);
             ied.Dso.SetPropertyValue("IEDType", "RIO600");

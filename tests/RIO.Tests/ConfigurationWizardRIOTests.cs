@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.RIO.CustomizedOrderCodePages;
@@ -21,8 +23,8 @@ namespace RIO.Tests
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project);
-            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, system));
+            var unit = new NavigatorStructureObject(kernel, "Unit1", DataStructureObjectType.SubStationUnit, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project));
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, unit));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
@@ -52,12 +54,12 @@ namespace RIO.Tests
             }
         }
 
-        [Fact]
-        public void WizardOfANewIedOfflineGeneratesTheModulesAndFunctionsOfTheOrderCodeAndApplicationTypes()
+        /// <summary>A new RIO600 IED of the project with the host's CDS types of the package's module LNs; the host's
+        /// ObjectCreate of it opens the wizard, which is run offline or online (application type 2) to Finish.</summary>
+        CdsIED RunWizardOfNewIed(NavigatorStructureObject ied, string mode, out int finishPage)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
-            ((NavigatorStructureObject)ied.GetParent().GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
+            ((NavigatorStructureObject)ied.GetParent().GetParent().GetParent().GetParent()).Dso.SetPropertyValue("SclVersion", "2007B");
             ((NavigatorStructureObject)ied.GetParent()).Attributes["DataModelVersion"] = "BayObjBased";
             ied.Dso.SetPropertyValue("RevisionRIO", "G");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
@@ -75,29 +77,58 @@ namespace RIO.Tests
                 function.CreationRules.Add(rule);
                 cds.TypeSystem.AddFunctionType(function);
             }
-            int finishPage = -1;
+            int page = -1;
             var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
             using (ObjectTypeRIOTests.WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame =>
             {
-                ((RadioButton)frame.Controls.Find("OfflineRadioButton", true).Single()).Checked = true;
+                ((RadioButton)frame.Controls.Find(mode + "RadioButton", true).Single()).Checked = true;
                 frame.wizardControl.NextButton.PerformClick();
                 frame.wizardControl.NextButton.PerformClick();
                 foreach (DataGridViewRow row in ((DataGridView)frame.Controls.Find("dataGridApplicationType", true).Single()).Rows) row.Cells["cmb"].Value = "2";
                 frame.wizardControl.NextButton.PerformClick();
                 frame.wizardControl.NextButton.PerformClick();
-                finishPage = frame.wizardControl.SelectedIndex;
+                page = frame.wizardControl.SelectedIndex;
                 frame.wizardControl.FinishButton.PerformClick();
             }))
             {
                 hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
                 hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
-                for (DateTime until = DateTime.Now.AddSeconds(60); DateTime.Now < until && !(finishPage >= 0 && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                for (DateTime until = DateTime.Now.AddSeconds(90); DateTime.Now < until && !(page >= 0 && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
                     Application.DoEvents();
             }
+            finishPage = page;
+            return model;
+        }
+
+        [Fact]
+        public void WizardOfANewIedOfflineGeneratesTheModulesAndFunctionsOfTheOrderCodeAndApplicationTypes()
+        {
+            var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
+            int finishPage;
+            CdsIED model = RunWizardOfNewIed(ied, "Offline", out finishPage);
             Assert.Equal(4, finishPage);
             Assert.Equal("1.8", ied.Dso.GetPropertyValue("IEDVersion"));
             Assert.Equal("SCMC@1 RTD@2 SCMC@3 DIM@4 DIM@5 DIM@6 DIM@7 DIM@8 DIM@9 DIM@10", string.Join(" ", model.Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).Select(m => m.Name + "@" + m.SlotIdentifier)));
             Assert.Equal(10, model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Count());
+        }
+
+        [Fact]
+        public void WizardOfANewIedOnlineTakesTheOrderCodeOfTheDevice()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "030", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
+                ied.Dso.SetPropertyValue("IP", ftp.Address);
+                int finishPage;
+                CdsIED model = RunWizardOfNewIed(ied, "Online", out finishPage);
+                Assert.Equal(4, finishPage);
+                Assert.Equal("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal(10, model.Housing.HardwareModules.Length);
+            }
         }
     }
 }
