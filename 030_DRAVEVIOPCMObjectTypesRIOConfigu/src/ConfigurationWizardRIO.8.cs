@@ -324,13 +324,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         {
             //if we find the character selected in the form on
             //the list, select the item with that character.
-            int index = cmbPowerSupply1.FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
+            int index = ((ComboBox)sender).FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
             // FindStringExact returns -1 when nothing matches. In that case the key is simply
             // ignored and the selection stays as it was.
             if (index >= 0)
             {
-                cmbPowerSupply1.SelectedIndex = index;
-                cmbPowerSupply1.SelectAll();
+                ((ComboBox)sender).SelectedIndex = index;
+                ((ComboBox)sender).SelectAll();
             }
             //notify parent to ignore event
             e.Handled = true;
@@ -494,11 +494,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         {
             //if we find the character selected in the form on
             //the list, select the item with that character.
-            int index = cmbHWPowerSupply1.FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
+            int index = ((ComboBox)sender).FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
             if (index >= 0)
             {
-                cmbHWPowerSupply1.SelectedIndex = index;
-                cmbHWPowerSupply1.SelectAll();
+                ((ComboBox)sender).SelectedIndex = index;
+                ((ComboBox)sender).SelectAll();
             }
             //notify parent to ignore event
             e.Handled = true;
@@ -662,11 +662,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         {
             //if we find the character selected in the form on
             //the list, select the item with that character.
-            int index = cmbSWPowerSupply1.FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
+            int index = ((ComboBox)sender).FindStringExact(e.KeyChar.ToString().ToUpperInvariant());
             if (index >= 0)
             {
-                cmbSWPowerSupply1.SelectedIndex = index;
-                cmbSWPowerSupply1.SelectAll();
+                ((ComboBox)sender).SelectedIndex = index;
+                ((ComboBox)sender).SelectAll();
             }
             //notify parent to ignore event
             e.Handled = true;

@@ -396,7 +396,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 			this.cmbSWPosition8.Size = new System.Drawing.Size(106, 23);
 			this.cmbSWPosition8.TabIndex = 33;
 			this.cmbSWPosition8.KeyDown += new System.Windows.Forms.KeyEventHandler(this.FilterDELkey);
-			this.cmbSWPosition8.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.cmbHWPosition8_KeyPress);
+			this.cmbSWPosition8.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.cmbSWPosition8_KeyPress);
 			// 
 			// cmbSWPosition5
 			// 
