@@ -365,9 +365,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
             else
             {
-                // The walk goes on through the connected inputs of the gate's block; unconnected
-                // inputs and null target lists are skipped.
-                foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Input))
+                // The walk goes on through the connected outputs of the gate's block to the signals
+                // they feed; unconnected outputs and null target lists are skipped.
+                foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Output))
                 {
                     if (sigTemp.IsConnected())
                     {

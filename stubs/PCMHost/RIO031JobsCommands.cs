@@ -266,7 +266,7 @@ namespace PCMHost
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
             foreach (string name in new[] { "AND", "OR" })
             {
-                var type = new CdsType(name, name);
+                var type = new CdsType(name, name, false, (LogicType)Enum.Parse(typeof(LogicType), name));
                 var rule = new CdsCreationRule(10, true);
                 rule.Instances.Add(new PIDFnInstance(1, false));
                 type.CreationRules.Add(rule);
@@ -275,19 +275,39 @@ namespace PCMHost
                 type.Signals.Add(new CdsType("OUT", "1") { Direction = DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output });
                 cds.TypeSystem.AddFunctionType(type);
             }
+            // 61850 blocks (no logic type), their signals named by data attribute: a binary input's indications (outputs), a control's outputs (inputs)
+            foreach (var block in new[] { new[] { "LD0.XGGIO1", "Ind1.stVal", "Ind2.stVal" }, new[] { "LD0.SPCGGIO1", "SPCSO1.stVal", "SPCSO2.stVal" } })
+            {
+                var type = new CdsType(block[0], block[0]);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new PIDFnInstance(1, false));
+                type.CreationRules.Add(rule);
+                foreach (string signal in block.Skip(1))
+                    type.Signals.Add(new CdsType(signal, block[0] + "." + signal) { Direction = block[0] == "LD0.XGGIO1" ? DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output : DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input });
+                cds.TypeSystem.AddFunctionType(type);
+            }
         }
 
-        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back, the written file read again (also as pre-configuration)")]
+        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back as logics and as ExtRefs, the written file read again (also as pre-configuration)")]
         static void RioLogic(string[] args)
         {
             string written = Path.GetFullPath(Arg(args, 1, "written file"));
             var ied = NewRioProjectIed("RIO1", RioCode);
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             CdsIED model = ReadLogic(ied, Arg(args, 0, "SCL file"), written, false);
             Console.WriteLine("written: " + new ConPackUtilitiesRIO().WriteAppToFileAsLogics(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
-            foreach (var e in System.Xml.Linq.XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LOGIC").SelectMany(l => l.Elements()))
-                Console.WriteLine(written + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name.LocalName + "=" + a.Value)));
+            PrintElements(written, "LOGIC");
+            Console.WriteLine("ExtRefs written: " + new ConPackUtilitiesRIO().WriteAppToFileAsExtRefs(ied, model, model.ApplicationList[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
+            PrintElements(written, "Inputs");
+            Console.WriteLine("application written: " + new ConPackUtilitiesRIO().WriteApplicationFromCDSToFile(model, ConPackUtilitiesRIO.GetADFilePath(ied), written, ied, false, "", "", "", "", ""));
+            PrintElements(written, "Inputs");
             ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null, false);
             ReadLogic(NewRioProjectIed("RIO1", RioCode), written, null, true);
+        }
+        static void PrintElements(string file, string parent)
+        {
+            foreach (var e in System.Xml.Linq.XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == parent).SelectMany(l => l.Elements()))
+                Console.WriteLine(file + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name.LocalName + "=" + a.Value)));
         }
         /// <summary>J3's read of a file into a new IED's configuration data (ReadConfigurationFromtACTToCDS, or PopulateCDSWithPreConfiguration
         /// with the file's CALLs as block names); prints the blocks and their connections; copies the file to copyTo.</summary>

@@ -244,12 +244,22 @@ namespace RIO.Tests
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
             foreach (string name in new[] { "AND", "OR" })
             {
-                var type = new CdsType(name, name);
+                var type = new CdsType(name, name, false, (LogicType)Enum.Parse(typeof(LogicType), name));
                 var rule = new CdsCreationRule(10, true);
                 rule.Instances.Add(new PIDFnInstance(1, false));
                 type.CreationRules.Add(rule);
                 type.Signals.Add(new CdsType("IN1", "1") { Direction = Direction.Input });
                 type.Signals.Add(new CdsType("OUT", "1") { Direction = Direction.Output });
+                cds.TypeSystem.AddFunctionType(type);
+            }
+            foreach (var block in new[] { new[] { "LD0.XGGIO1", "Ind1.stVal", "Ind2.stVal" }, new[] { "LD0.SPCGGIO1", "SPCSO1.stVal", "SPCSO2.stVal" } })
+            {
+                var type = new CdsType(block[0], block[0]);
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new PIDFnInstance(1, false));
+                type.CreationRules.Add(rule);
+                foreach (string signal in block.Skip(1))
+                    type.Signals.Add(new CdsType(signal, block[0] + "." + signal) { Direction = block[0] == "LD0.XGGIO1" ? Direction.Output : Direction.Input });
                 cds.TypeSystem.AddFunctionType(type);
             }
             Directory.CreateDirectory(temp);
@@ -300,6 +310,25 @@ namespace RIO.Tests
             var readBlocks = read.GetFunctions(read.Applications.Single()).ToDictionary(b => b.Name);
             Assert.Equal(new[] { 3, 4 }, new[] { readBlocks["AND"].ExecutionOrder, readBlocks["OR"].ExecutionOrder });
             Assert.Equal(readBlocks["OR"].GetSignals(Direction.Input).Single(), readBlocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
+        }
+
+        [Fact]
+        public void ConnectionsOf61850BlocksAreWrittenAsExtRefsDirectOrThroughAGate()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            CdsIED model = ReadLogic(ied, Data("extrefs.cid")).GetIED(ied);
+            string written = Path.Combine(temp, "extrefs.cid");
+            File.Copy(Data("extrefs.cid"), written);
+            Func<IEnumerable<string>> extRefs = () => XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "ExtRef")
+                .Select(e => string.Join(" ", new[] { "iedName", "ldInst", "prefix", "lnClass", "lnInst", "doName", "daName", "intAddr" }.Select(a => (string)e.Attribute(a))));
+            var expected = new[] { "RIO1 LD0 X GGIO 1 Ind1 stVal FF-FF-FF-FF-FF-FF,0,0,LD0.SPCGGIO1.SPCSO1.stVal,A,0,OR,Dynamic",
+                "RIO1 LD0 X GGIO 1 Ind2 stVal FF-FF-FF-FF-FF-FF,0,0,LD0.SPCGGIO1.SPCSO2.stVal,A,0,AND,Dynamic" };
+
+            Assert.True(new ConPackUtilitiesRIO().WriteAppToFileAsExtRefs(ied, model, model.Applications[0], ConPackUtilitiesRIO.GetADFilePath(ied), written));
+            Assert.Equal(expected, extRefs());
+            Assert.True(new ConPackUtilitiesRIO().WriteApplicationFromCDSToFile(model, ConPackUtilitiesRIO.GetADFilePath(ied), written, ied, false, "", "", "", "", ""));
+            Assert.Equal(expected, extRefs());
         }
 
         [Fact]

@@ -153,7 +153,7 @@ namespace DRAVEVIO.PCM.Host
         }
     }
 
-    /// <summary>A model object that takes part in connections (source → target, a block output → an input), kept on both ends.</summary>
+    /// <summary>A model object that takes part in connections (source → target), kept on both ends.</summary>
     public class CdsConnectable : CdsObject, IConnectableObject
     {
         readonly List<IConnectableObject> sources = new List<IConnectableObject>();
@@ -161,8 +161,6 @@ namespace DRAVEVIO.PCM.Host
         public PCMLockType InstanceLock { get; set; }
         public void Connect(IConnectableObject obj)
         {
-            // Signals are joined from output to input whichever end asks, as the host's model keeps them.
-            if ((this as Signal)?.Type.Direction == Direction.Input && (obj as Signal)?.Type.Direction == Direction.Output) { obj.Connect(this); return; }
             if (targets.Contains(obj)) return;
             targets.Add(obj);
             (obj as CdsConnectable)?.sources.Add(this);

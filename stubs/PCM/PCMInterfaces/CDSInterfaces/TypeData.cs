@@ -296,11 +296,18 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
 
     public enum PCMLockType { }
 
+    /// <summary>Logic type of a function block type. The packages name one host value by several spellings (the
+    /// type data sets one, the readers test another): these are aliases. A block that is no gate or timer (029's
+    /// Unknown, Undefined and Generic, 003's NoLogicType, Other and -1, read as NONE, none, TYPE_NONE, Default,
+    /// NO_LOGIC, Application) is -1, as 031 tests it; NOT, NEG, NEGATION, LOGICALNEG and NotGate name the inverter.
+    /// Declared in ascending (unsigned) order so that ToString gives the name the tACT file and the gate lookups use
+    /// (AND, OR, NOT, DELAY, XOR, NONE).</summary>
     public enum LogicType
     {
-        AND, And, AndGate, Application, COMPARISON, DELAY, Default, Generic, LOGICALNEG, NEG, NEGATION, NOT,
-        NO_LOGIC, NoLogicType, NotGate, OR, OrGate, Other, Timer, Undefined, Unknown, XOR, XorGate,
-        NONE = -1, none = -1, TYPE_NONE = -1
+        AndGate = 0, And = AndGate, AND = AndGate, OR = 1, OrGate = OR, NOT = 2, LOGICALNEG = NOT, NEG = NOT, NEGATION = NOT,
+        NotGate = NOT, DELAY = 3, Timer = DELAY, XOR = 4, XorGate = XOR, COMPARISON = 5,
+        Application = -1, Default = -1, Generic = -1, NO_LOGIC = -1, NONE = -1, NoLogicType = -1, none = -1, Other = -1,
+        TYPE_NONE = -1, Undefined = -1, Unknown = -1
     }
 
     /// <summary>Display node (symbol) types. The display reader's MeasurementTextBox and TextBox are the writer's
