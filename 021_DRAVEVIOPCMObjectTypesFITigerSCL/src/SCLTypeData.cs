@@ -1000,9 +1000,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                 // Dynamic mapping of goose data object to any of (*.Logics, *.Signal and *.Channel) instance must occur
                 if (signal.FBlock.GetTypeDescriptor().LogicType != LogicType.Unknown)
                 { 
-                    // An And block flips the inversion flag and keeps the default "OR". Any other
+                    // A NOT block flips the inversion flag and keeps the default "OR". Any other
                     // known logic type is written in upper case as logicType.
-                    if (signal.FBlock.GetTypeDescriptor().LogicType == LogicType.And)
+                    if (signal.FBlock.GetTypeDescriptor().LogicType == LogicType.NOT)
                         invertedSignal = !invertedSignal;
                     else
                         logicType = signal.FBlock.GetTypeDescriptor().LogicType.ToString().ToUpperInvariant();

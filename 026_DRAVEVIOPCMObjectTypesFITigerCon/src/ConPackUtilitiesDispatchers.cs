@@ -328,7 +328,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 conditionList[sig].Add(cond);
                 return;
             }
-            foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Input))
+            foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Output))
             {
                 if (!sigTemp.IsConnected() || sigTemp.GetTargetObjects() == null)
                     continue;
