@@ -161,16 +161,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 if (iedNso != null && iedNso.Kernel != null)
                 {
                     _kernelVersion = iedNso.Kernel.PCMFrameVersion;
-                    // Both checks need Major <= 2, and each compares Minor separately. Kernel 2.1
-                    // clears only _IFunctionBlockType_v2, while 2.3 clears only _ISignalType_v4.
                     // Both flags keep their prior values when the kernel or navigator object is
                     // null.
-                    if (_kernelVersion.Major <= 2 && _kernelVersion.Minor <= 1)
+                    if (_kernelVersion < new Version(2, 2))
                     {
                         //Leave the property as it is for PCM600 v2.1 and below versions.
                         _IFunctionBlockType_v2 = false;
                     }
-                    if (_kernelVersion.Major <= 2 && _kernelVersion.Minor <= 3)
+                    if (_kernelVersion < new Version(2, 4))
                     {
                         //Leave the property as it is for PCM600 v2.3 and below versions.
                         _ISignalType_v4 = false;
@@ -396,7 +394,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                         // Support". The ConPack version folder is placed between them:
                         // root\Application Designs\<version>\Language
                         // Support\<language>\<standard>\ad.resources.
-                        string[] resPath = RESOURCE_FILE_PATH.Split(Path.DirectorySeparatorChar);
+                        string[] resPath = RESOURCE_FILE_PATH.Split('\\');
                         _connpackVersion = orderCodeVersionInfo.ConPack_Version;
                         _resourceFilePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(nso), resPath[0]), orderCodeVersionInfo.ConPack_Version), resPath[1]), ConPackUtilitiesRIO.GetLanguage(nso)), "IEC61850"), "ad.resources");
                         // The IEC and ANSI resource paths are always built for the current
@@ -412,7 +410,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                     {
                         if (orderCodeVersionInfo != null)
                         {
-                            string[] resPath = RESOURCE_FILE_PATH.Split(Path.DirectorySeparatorChar);
+                            string[] resPath = RESOURCE_FILE_PATH.Split('\\');
                             _resourceFilePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(nso), resPath[0]), orderCodeVersionInfo.ConPack_Version), resPath[1]), ConPackUtilitiesRIO.GetLanguage(nso)), "IEC"), "ad.resources");
                             if (!File.Exists(_resourceFilePath))
                             {

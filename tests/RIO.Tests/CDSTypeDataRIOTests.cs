@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using Xunit;
+
+namespace RIO.Tests
+{
+    /// <summary>The RIO CDS type data (029) built from the package's ACT type files and the IED's AD file.</summary>
+    public class CDSTypeDataRIOTests
+    {
+        readonly string temp = Path.Combine(Path.GetTempPath(), "RIOCds_" + Guid.NewGuid().ToString("N"));
+
+        NavigatorStructureObject NewIedWithDesign()
+        {
+            var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
+            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("OrderCode", "---AA-LAGBA-CA-------------------------");
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
+            RIOObjectType.Assign(ied);
+            string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", "rio_ad.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(design));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "029", "rio_ad.xml"), design);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "rio_ad.xml");
+            return ied;
+        }
+
+        [Fact]
+        public void TypeDataHoldsTheFunctionBlocksAndHardwareModulesOfTheDesign()
+        {
+            var ied = NewIedWithDesign();
+            var typeData = new CDSTypeDataDispatcherRIO_v6();
+            Assert.True(typeData.InitializeTypeData(ied));
+            var blocks = typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().ToDictionary(f => f.InternalTypeName);
+            Assert.Equal(new[] { "AND gate", "LD0.BIOGGIO1" }, blocks.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "B1", "B2" }, blocks["AND gate"].GetSignalTypeDescriptors(Direction.Input).Select(s => s.Name));
+            Assert.Equal("Binary I/O module", blocks["LD0.BIOGGIO1"].CategoryName);
+            HardwareModule module = typeData.HardwareModuleTypes.Values.Cast<HardwareModule>().Single();
+            Assert.Equal("BIO", module.VariantName);
+            Assert.Equal(new[] { "BI1", "BO1" }, module.ChannelTypeDescriptors.Select(c => c.Name));
+            Assert.Equal(new[] { "RIO600" }, typeData.DeviceTypeEnums.Enums.Select(e => e.Value));
+        }
+
+        [Fact]
+        public void AFrameBelow22GetsTheFirstFunctionBlockTypeVersion()
+        {
+            // frame 1.5: the version was compared part by part (1 <= 2 but 5 > 1), so it got the v2 types
+            var ied = NewIedWithDesign();
+            ied.Kernel.PCMFrameVersion = new Version(1, 5);
+            var typeData = new CDSTypeDataDispatcherRIO_v6();
+            typeData.InitializeTypeData(ied);
+            Assert.All(typeData.FunctionBlockTypes.Values.Cast<object>(), f => Assert.IsNotType<FunctionBlockType_v2>(f));
+        }
+    }
+}
