@@ -1,28 +1,44 @@
 // PCMHost commands for the RIO CDS type data and CDS dispatcher (029): the type system the host's configuration data
-// server gets for a RIO600 IED (built from the package's ACT type files and the IED's AD file). The IED is a RIO600
-// object of a project of its own.
+// server gets for a RIO600 IED (built from the package's ACT type files and the IED's AD file), and the dispatcher's
+// reads from the IED. The IED is a RIO600 object in a project of its own (Substation1 > Station1 > Bay1 > RIO1).
 using System;
 using System.IO;
 using System.Linq;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.Utility.Exceptions;
 
 namespace PCMHost
 {
     public static partial class Program
     {
+        /// <summary>A RIO600 IED of ConPack 1.8 whose imported design is the given AD file.</summary>
+        static NavigatorStructureObject NewRioIedWithDesign(string adFile)
+        {
+            var project = (NavigatorStructureObject)NewRioProjectIed("RIO0", RioCode).GetParent().GetParent();
+            var kernel = (PCMKernel)project.Kernel;
+            var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.Station, project);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay1", DataStructureObjectType.Bay, station));
+            ied.Dso.SetPropertyValue("IEDType", "RIO600");
+            ied.Dso.SetPropertyValue("OrderCode", RioCode);
+            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
+            RIOObjectType.Assign(ied);
+            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", Path.GetFileName(adFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(design));
+            File.Copy(adFile, design);
+            ied.SetPropertyValue("ConfigFileName", typeof(string), Path.GetFileName(design));
+            return ied;
+        }
+
         [Command("rio-cds-typedata", "<AD file> [ConPack revision]   029 CDSTypeDataDispatcherRIO_v6.InitializeTypeData: function block, hardware module and housing types of the IED")]
         static void RioCdsTypeData(string[] args)
         {
-            var ied = NewRioProjectIed("RIO1", RioCode);
-            string design = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", Path.GetFileName(Arg(args, 0, "AD file")));
-            Directory.CreateDirectory(Path.GetDirectoryName(design));
-            File.Copy(args[0], design);
-            ied.SetPropertyValue("ConfigFileName", typeof(string), Path.GetFileName(design));
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.Dso.SetPropertyValue("ConPackRevision", args.Length > 1 ? args[1] : "1.8");
+            var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
+            if (args.Length > 1) ied.Dso.SetPropertyValue("ConPackRevision", args[1]);
             var typeData = new CDSTypeDataDispatcherRIO_v6();
             Console.WriteLine("initialized: " + typeData.InitializeTypeData(ied));
             foreach (IFunctionBlockType fb in typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().OrderBy(f => f.InternalTypeName))
@@ -33,6 +49,17 @@ namespace PCMHost
                 Console.WriteLine("hardware module " + hw.Name + " (variant " + hw.VariantName + ", " + hw.FunctionType.InternalTypeName + "): channels "
                     + string.Join(",", hw.ChannelTypeDescriptors.Select(c => c.Name + (c.Direction == Direction.Input ? " in" : " out"))));
             Console.WriteLine("housings " + typeData.HousingTypes.Count + ", displays " + typeData.DisplayTypes.Count + ", device types " + string.Join(",", typeData.DeviceTypeEnums.Enums.Select(e => e.Value)));
+        }
+
+        [Command("rio-cds-read", "<AD file>   029 CDSDispatcherRIO (xvfb-run -a): read the application and the display configuration of an IED that is offline")]
+        static void RioCdsRead(string[] args)
+        {
+            var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
+            CdsIED model = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied);
+            var dispatcher = new CDSDispatcherRIO();
+            Console.WriteLine("application read: " + dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")) + ", applications " + model.ApplicationList.Count);
+            try { Console.WriteLine("display read: " + dispatcher.ReadDisplayConfigurationFromIED(ied, null, model)); }
+            catch (PCMToolException e) { Console.WriteLine("display read: " + e.Message); }
         }
     }
 }

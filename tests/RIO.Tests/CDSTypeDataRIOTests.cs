@@ -6,11 +6,12 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.Utility.Exceptions;
 using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO CDS type data (029) built from the package's ACT type files and the IED's AD file.</summary>
+    /// <summary>The RIO CDS type data (029) built from the package's ACT type files and the IED's AD file; the CDS dispatcher.</summary>
     public class CDSTypeDataRIOTests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOCds_" + Guid.NewGuid().ToString("N"));
@@ -20,7 +21,8 @@ namespace RIO.Tests
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
+            var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.Station, project);
+            var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAGBA-CA-------------------------");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
@@ -57,6 +59,17 @@ namespace RIO.Tests
             var typeData = new CDSTypeDataDispatcherRIO_v6();
             typeData.InitializeTypeData(ied);
             Assert.All(typeData.FunctionBlockTypes.Values.Cast<object>(), f => Assert.IsNotType<FunctionBlockType_v2>(f));
+        }
+
+        [Fact]
+        public void ReadsFromAnIedThatIsOfflineGiveNothingOrTheOfflineMessage()
+        {
+            var ied = NewIedWithDesign();
+            var model = new ConfigurationDataServer().GetIED(ied);
+            var dispatcher = new CDSDispatcherRIO();
+            Assert.False(dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")));
+            var e = Assert.Throws<PCMToolException>(() => dispatcher.ReadDisplayConfigurationFromIED(ied, null, model));
+            Assert.Equal("The IED is offline.", e.Message);
         }
     }
 }
