@@ -9,6 +9,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
 namespace PCMHost
@@ -25,7 +26,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", RioCode);
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            RIOObjectType.Assign(ied);
+            RIOObjectType.AssignPackageType(ied);
             kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", Path.GetFileName(adFile));
             Directory.CreateDirectory(Path.GetDirectoryName(design));
@@ -34,12 +35,12 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("rio-cds-typedata", "<AD file> [ConPack revision]   029 CDSTypeDataDispatcherRIO_v6.InitializeTypeData: function block, hardware module and housing types of the IED")]
+        [Command("rio-cds-typedata", "<AD file> [ConPack revision]   029 CDS type data from ObjectTypeRIO (CDSTypeDataDispatcherRIO_v6), InitializeTypeData: function block, hardware module and housing types of the IED")]
         static void RioCdsTypeData(string[] args)
         {
             var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
             if (args.Length > 1) ied.Dso.SetPropertyValue("ConPackRevision", args[1]);
-            var typeData = new CDSTypeDataDispatcherRIO_v6();
+            var typeData = (CDSTypeDataDispatcherRIO)((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
             Console.WriteLine("initialized: " + typeData.InitializeTypeData(ied));
             foreach (IFunctionBlockType fb in typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().OrderBy(f => f.InternalTypeName))
                 Console.WriteLine("function " + fb.InternalTypeName + " (" + fb.Name + ", " + fb.CategoryName + "): in "
@@ -51,12 +52,12 @@ namespace PCMHost
             Console.WriteLine("housings " + typeData.HousingTypes.Count + ", displays " + typeData.DisplayTypes.Count + ", device types " + string.Join(",", typeData.DeviceTypeEnums.Enums.Select(e => e.Value)));
         }
 
-        [Command("rio-cds-read", "<AD file>   029 CDSDispatcherRIO (xvfb-run -a): read the application and the display configuration of an IED that is offline")]
+        [Command("rio-cds-read", "<AD file>   029 CDSDispatcherRIO from ObjectTypeRIO: read the application and the display configuration of an IED that is offline")]
         static void RioCdsRead(string[] args)
         {
             var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
             CdsIED model = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied);
-            var dispatcher = new CDSDispatcherRIO();
+            var dispatcher = (CDSDispatcherRIO)((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);
             Console.WriteLine("application read: " + dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")) + ", applications " + model.ApplicationList.Count);
             try { Console.WriteLine("display read: " + dispatcher.ReadDisplayConfigurationFromIED(ied, null, model)); }
             catch (PCMToolException e) { Console.WriteLine("display read: " + e.Message); }

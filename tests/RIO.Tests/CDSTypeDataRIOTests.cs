@@ -6,6 +6,7 @@ using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using Xunit;
 
@@ -26,7 +27,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAGBA-CA-------------------------");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            RIOObjectType.Assign(ied);
+            RIOObjectType.AssignPackageType(ied);
             string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", "rio_ad.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(design));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "029", "rio_ad.xml"), design);
@@ -38,7 +39,8 @@ namespace RIO.Tests
         public void TypeDataHoldsTheFunctionBlocksAndHardwareModulesOfTheDesign()
         {
             var ied = NewIedWithDesign();
-            var typeData = new CDSTypeDataDispatcherRIO_v6();
+            var typeData = (CDSTypeDataDispatcherRIO)((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
+            Assert.IsType<CDSTypeDataDispatcherRIO_v6>(typeData);
             Assert.True(typeData.InitializeTypeData(ied));
             var blocks = typeData.FunctionBlockTypes.Values.Cast<IFunctionBlockType>().ToDictionary(f => f.InternalTypeName);
             Assert.Equal(new[] { "AND gate", "LD0.BIOGGIO1" }, blocks.Keys.OrderBy(k => k));
@@ -66,7 +68,7 @@ namespace RIO.Tests
         {
             var ied = NewIedWithDesign();
             var model = new ConfigurationDataServer().GetIED(ied);
-            var dispatcher = new CDSDispatcherRIO();
+            var dispatcher = ((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);
             Assert.False(dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")));
             var e = Assert.Throws<PCMToolException>(() => dispatcher.ReadDisplayConfigurationFromIED(ied, null, model));
             Assert.Equal("The IED is offline.", e.Message);
