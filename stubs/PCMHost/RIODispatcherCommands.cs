@@ -50,6 +50,10 @@ namespace PCMHost
             using (var ftp = online ? AttachRioDevice(ied, Arg(args, 2, "device file"), Directory.GetFiles(Arg(args, 3, "device folder"))) : null)
             {
                 if (online) Console.WriteLine("configured: " + Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied)));
+                // The device's parameter file tells its own address (a write takes it as the IED's address after the reboot).
+                var io = online ? XDocument.Load(Path.Combine(ftp.Root, "IOParams_Backup.xml")) : null;
+                if (online) { io.Descendants("P").Single(p => (string)p.Attribute("name") == "eIp").Value = ftp.Address; io.Save(Path.Combine(ftp.Root, "IOParams_Backup.xml")); }
+                var before = online ? Directory.GetFiles(ftp.Root).ToDictionary(f => f, File.ReadAllText) : null;
                 var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
                 var jobs = write ? crw.BeginWriteTransaction(ied) : crw.BeginReadTransaction(ied);
                 Console.WriteLine((write ? "write" : "read") + " jobs: " + string.Join(", ", jobs));
@@ -66,7 +70,10 @@ namespace PCMHost
                         if (job == ConfigurationDataType.SCL && write)
                         {
                             string exported = Path.Combine(ied.Kernel.PCMDataLocation, "RIO1_export.xml");
-                            File.Copy(Arg(args, 5, "SCL file"), exported, true);
+                            // The host exports the IED's SCL with the IED's own address (the device stand-in's).
+                            var sclIn = XDocument.Load(Arg(args, 5, "SCL file"));
+                            foreach (var ip in sclIn.Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP")) ip.Value = ftp.Address;
+                            sclIn.Save(exported);
                             scl.WriteIEDSCL(ied, new FileInfo(exported));
                         }
                         if (job == ConfigurationDataType.SCL && !write)
@@ -79,7 +86,11 @@ namespace PCMHost
                     Console.WriteLine("committed: " + crw.Commit(ied));
                 }
                 catch (Exception e) { Console.WriteLine("job failed: " + e.Message + ", cancelled: " + crw.CancelTransaction(ied)); }
-                foreach (string file in Directory.GetFiles(ftp.Root)) Console.WriteLine("on the device: " + Path.GetFileName(file) + " (" + new FileInfo(file).Length + " bytes)");
+                // What the transaction wrote to the device: its IEDs, addresses and logical nodes, or its parameters.
+                foreach (string file in Directory.GetFiles(ftp.Root).Where(f => !before.ContainsKey(f) || before[f] != File.ReadAllText(f)))
+                    Console.WriteLine("written to the device: " + Path.GetFileName(file) + ": " + string.Join(" ", XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == "IED" && e.Attribute("name") != null || e.Name.LocalName == "ConnectedAP"
+                        || e.Name.LocalName.StartsWith("LN") || e.Name.LocalName == "P").Select(e => e.Name.LocalName.EndsWith("AP") ? "| " + e.Attribute("iedName").Value + ":" : e.Name.LocalName == "IED" ? "| IED " + e.Attribute("name").Value + ":" : e.Name.LocalName == "P"
+                        ? (string)e.Attribute("type") + (string)e.Attribute("name") + "=" + e.Value : (string)e.Attribute("prefix") + (string)e.Attribute("lnClass") + (string)e.Attribute("inst"))));
             }
         }
 

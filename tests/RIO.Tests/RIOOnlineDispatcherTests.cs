@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
+using System.Xml.Linq;
 using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
@@ -148,6 +149,35 @@ namespace RIO.Tests
                 Assert.True(crw.Commit(ied));
                 Assert.Equal("GraphicalLayout", layout.DocumentElement.Name);
                 Assert.Contains("<P type=\"IP-GATEWAY\">192.0.2.254</P>", File.ReadAllText(scl.FullName));
+            }
+        }
+
+        [Fact]
+        public void CommonWriteOnlineBuildsTheDeviceFileFromTheWrittenSclAndCommits()
+        {
+            var ied = NewIed("---AA-LAGCA-BA-------------------------");
+            ied.Kernel.AddToolDescriptorInstance("ACTMain", new ACTTool());
+            ied.Kernel.ActiveStructureType = DataStructureType.IEDParameterDataHierarchy;
+            ied.Kernel.PCMFrameVersion = new Version(2, 9);
+            ConPackUtilitiesRIO.GetADFilePath(ied);
+            using (var ftp = AttachDevice(ied, "036", "HWCompos.xml", "IOParams_Backup.xml", "RioConf.xml", "RioConf_Backup.xml"))
+            {
+                // The device's parameter file tells its own address (the write takes it as the IED's address after the reboot).
+                var io = XDocument.Load(Path.Combine(ftp.Root, "IOParams_Backup.xml"));
+                io.Descendants("P").Single(p => (string)p.Attribute("name") == "eIp").Value = ftp.Address;
+                io.Save(Path.Combine(ftp.Root, "IOParams_Backup.xml"));
+                var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
+                Assert.Equal(new[] { ConfigurationDataType.SCL, ConfigurationDataType.Reference, ConfigurationDataType.Application, ConfigurationDataType.CDS }, crw.BeginWriteTransaction(ied));
+                // The IED's SCL as the host exports it: with the IED's own address.
+                var scl = XDocument.Load(Data("036", "RioConf.xml"));
+                foreach (var ip in scl.Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP")) ip.Value = ftp.Address;
+                scl.Save(Path.Combine(temp, "RIO1_export.xml"));
+                ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().WriteIEDSCL(ied, new FileInfo(Path.Combine(temp, "RIO1_export.xml")));
+                for (int job = 0; job < 4; job++) crw.JobReady(ied);
+                Assert.True(crw.Commit(ied));
+                var written = XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().ToList();
+                Assert.Equal(new[] { "RIO1", "SNTPServer_Primary", "SNTPServer_Secondary" }, written.Where(e => e.Name.LocalName == "IED").Select(e => (string)e.Attribute("name")));
+                Assert.Equal(new[] { "LLN0", "LPHD1", "GGIO1", "GGIO2" }, written.Where(e => e.Name.LocalName.StartsWith("LN")).Select(e => (string)e.Attribute("lnClass") + (string)e.Attribute("inst")));
             }
         }
     }
