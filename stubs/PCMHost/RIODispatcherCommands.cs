@@ -79,6 +79,13 @@ namespace PCMHost
                         if (job == ConfigurationDataType.SCL && !write)
                             Console.WriteLine("SCL read: " + string.Join(", ", XDocument.Load(scl.ReadIEDSCL(ied).FullName).Descendants().Where(e => e.Name.LocalName == "ConnectedAP")
                                 .Select(e => (string)e.Attribute("iedName") + " " + string.Join(" ", e.Descendants().Where(p => p.Name.LocalName == "P").Select(p => (string)p.Attribute("type") + "=" + p.Value)))));
+                        // The host's CDS writes the IED's application through the object type's configuration dispatcher (029).
+                        if (job == ConfigurationDataType.Application && write)
+                        {
+                            var model = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied);
+                            Console.WriteLine("application written: " + ((DRAVEVIO.PCM.ObjectTypes.RIO.CDS.CDSDispatcherRIO)((DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS.IPCMCDSDispatcherBroker)ied.PCMObjectType)
+                                .GetPCMConfigurationDispatcher(ied)).WriteApplicationToIED(ied, model.ApplicationList.FirstOrDefault() ?? model.AddApplication("Application"), model));
+                        }
                         if (job == ConfigurationDataType.Reference && write) { layout.Load(Arg(args, 6, "layout file")); act.WriteGraphicalData(ied, layout); }
                         if (job == ConfigurationDataType.Reference && !write) { act.ReadGraphicalData(ied, out layout); Console.WriteLine("layout read: " + (layout.DocumentElement == null ? "none" : layout.DocumentElement.Name)); }
                         crw.JobReady(ied);
