@@ -726,9 +726,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 {
                     // Same as the online path, but it uses the offline offsets.
                     currentPage = wizardControl.SelectedIndex + wizardPageOfflineOffsetValues[wizardControl.SelectedIndex] + 1;
-                    if (IsFromCompositionUpdateTool() && currentPage < 4)
+                    // The order code page follows the communication pages (index 4 with the host's three; 1 without).
+                    int orderCodePageIndex = numOfCommunicationWizardPages + 1;
+                    if (IsFromCompositionUpdateTool() && currentPage < orderCodePageIndex)
                     {
-                        currentPage = 4;
+                        currentPage = orderCodePageIndex;
                     }
                     //Move on only when no imported wizard page still has to be completed
                     if (!((currentPage > 1) && (importedWizardPages != null) && (currentPage <= importedWizardPages.GetLength(0))))
@@ -736,14 +738,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                         //Push the current page value to backIndex stack before moving to next
                         backIndex.Push(wizardControl.SelectedIndex);
                         senderWizardControl.SelectedIndex += wizardPageOfflineOffsetValues[senderWizardControl.SelectedIndex] + 1;
-                        if (IsFromCompositionUpdateTool() && senderWizardControl.SelectedIndex < 4)
+                        if (IsFromCompositionUpdateTool() && senderWizardControl.SelectedIndex <= orderCodePageIndex)
                         {
-                            senderWizardControl.SelectedIndex = 4;
+                            senderWizardControl.SelectedIndex = orderCodePageIndex;
                             orderCodePage.Enter += OrderCodePage_Enter;
                             // The handler is called directly because setting SelectedIndex by code
                             // does not show its work having run. The Enter subscription covers
                             // later visits.
-                            OrderCodePage_Enter(senderWizardControl.WizardPages[4], EventArgs.Empty);
+                            OrderCodePage_Enter(senderWizardControl.WizardPages[orderCodePageIndex], EventArgs.Empty);
                         }
                         e.Cancel = true;
                     }

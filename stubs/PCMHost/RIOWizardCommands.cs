@@ -14,12 +14,14 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-wizard", "<order code> [online|offline] [application type] [device file] [device's file ...]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish")]
+        [Command("rio-wizard", "<order code> [online|offline] [application type] [device file] [device's file ...] [composition=<order code>]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish; composition=: then the composition update of the IED to the second order code, to Finish")]
         static void RioWizard(string[] args)
         {
+            string composition = args.FirstOrDefault(a => a.StartsWith("composition="));
+            args = args.Where(a => a != composition).ToArray();
             // The host runs its wizards on its UI thread, inside its message loop.
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            var ied = NewRioWizardIed(Arg(args, 0, "order code"));
+            var ied = NewRioWizardIed(Arg(args, 0, "order code"), composition != null);
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             CdsIED model = cds.GetIED(ied);
             // The host's CDS type data of the IED type: its housing, and a module type and a function type per module LN
@@ -38,14 +40,21 @@ namespace PCMHost
             using (args.Length > 3 ? AttachRioDevice(ied, args[3], args.Skip(4).ToArray()) : null)
             {
             // The host creates the IED: ObjectTypeRIO's ObjectCreate hook readies it and opens the wizard it hands out.
-            bool shown = false;
-            using (WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame => { shown = true; RunRioWizard(frame, ied, args); }))
+            var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
+            RunRioWizardUntilClosed(ied, args, () =>
             {
-                var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
                 hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
                 hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
-                for (DateTime until = DateTime.Now.AddSeconds(120); DateTime.Now < until && !(shown && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
-                    Application.DoEvents();
+            });
+            if (composition != null)
+            {
+                // The composition update tool (the IED's verb) on the IED made above, its order code changed.
+                Console.WriteLine("modules before: " + string.Join(", ", model.Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).Select(m => m.Name + "@" + m.SlotIdentifier)));
+                ied.Dso.SetPropertyValue("OrderCode", composition.Substring("composition=".Length));
+                var captions = new List<string>();
+                using (AnswerMessageBoxes(DialogResult.Yes, captions))
+                    RunRioWizardUntilClosed(ied, args, () => ied.PCMObjectType.GetVerbs(ied)[1].PerformClick(ied));
+                Console.WriteLine("answered Yes: " + string.Join(" | ", captions));
             }
             }
             var types = ied.Dso.HasProperty("ApplicationTypes", "TIGER_CONF") ? (Dictionary<string, string>)ied.Dso.GetPropertyValue("ApplicationTypes", "TIGER_CONF") : new Dictionary<string, string>();
@@ -58,10 +67,21 @@ namespace PCMHost
             Console.WriteLine("configuration data stored: " + (cds.StoreCount.ContainsKey(ied.GuidValue) ? cds.StoreCount[ied.GuidValue] : 0) + " times");
         }
 
+        static void RunRioWizardUntilClosed(NavigatorStructureObject ied, string[] args, Action open)
+        {
+            bool shown = false;
+            using (WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame => { shown = true; RunRioWizard(frame, ied, args); }))
+            {
+                open();
+                for (DateTime until = DateTime.Now.AddSeconds(120); DateTime.Now < until && !(shown && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+            }
+        }
+
         /// <summary>The user's part: offline or online, Next through the pages (the application type for each SCM slot), Finish.</summary>
         static void RunRioWizard(DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard frame, NavigatorStructureObject ied, string[] args)
         {
-            Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)));
+            Console.WriteLine(string.Join(" | ", frame.wizardControl.WizardPages.Select(p => p.CaptionTitle ?? p.Title)) + "; at page " + frame.wizardControl.SelectedIndex);
             Find<RadioButton>(frame, args.Length > 1 && args[1] == "online" ? "OnlineRadioButton" : "OfflineRadioButton").Checked = true;
             for (int page = -1; page != frame.wizardControl.SelectedIndex; )
             {
@@ -81,13 +101,14 @@ namespace PCMHost
 
         /// <summary>A RIO600 IED in a project as the host's plant structure has it (project, substation, station unit, bay), the project's
         /// SCL version 2007B, the bay's data model BayObjBased.</summary>
-        public static NavigatorStructureObject NewRioWizardIed(string orderCode)
+        public static NavigatorStructureObject NewRioWizardIed(string orderCode, bool inApplication = false)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             var project = new NavigatorStructureObject(kernel, "Project", DataStructureObjectType.ParentProject);
             project.Dso.SetPropertyValue("SclVersion", "2007B");
-            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project);
+            // The composition update names its files after the IED's Application object: one between project and substation.
+            var system = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, inApplication ? new NavigatorStructureObject(kernel, "Application", DataStructureObjectType.Application, project) : project);
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, new NavigatorStructureObject(kernel, "Unit1", DataStructureObjectType.SubStationUnit, system));
             bay.Attributes["DataModelVersion"] = "BayObjBased";
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, bay);

@@ -18,12 +18,12 @@ namespace RIO.Tests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOWizard_" + Guid.NewGuid().ToString("N"));
 
-        NavigatorStructureObject NewIed(string orderCode)
+        NavigatorStructureObject NewIed(string orderCode, bool inApplication = false)
         {
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
             var project = new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject);
-            var unit = new NavigatorStructureObject(kernel, "Unit1", DataStructureObjectType.SubStationUnit, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, project));
+            var unit = new NavigatorStructureObject(kernel, "Unit1", DataStructureObjectType.SubStationUnit, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.System, inApplication ? new NavigatorStructureObject(kernel, "Application", DataStructureObjectType.Application, project) : project));
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.BAY, unit));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
@@ -77,8 +77,19 @@ namespace RIO.Tests
                 function.CreationRules.Add(rule);
                 cds.TypeSystem.AddFunctionType(function);
             }
-            int page = -1;
             var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
+            finishPage = FinishWizard(mode, () =>
+            {
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
+                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
+            });
+            return model;
+        }
+
+        /// <summary>The user's part once <paramref name="open"/> opens the wizard: Next through its pages (application type 2), Finish.</summary>
+        static int FinishWizard(string mode, Action open)
+        {
+            int page = -1;
             using (ObjectTypeRIOTests.WhenShown<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>(frame =>
             {
                 ((RadioButton)frame.Controls.Find(mode + "RadioButton", true).Single()).Checked = true;
@@ -91,13 +102,23 @@ namespace RIO.Tests
                 frame.wizardControl.FinishButton.PerformClick();
             }))
             {
-                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
-                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
+                open();
                 for (DateTime until = DateTime.Now.AddSeconds(90); DateTime.Now < until && !(page >= 0 && !Application.OpenForms.OfType<DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard>().Any()); System.Threading.Thread.Sleep(20))
                     Application.DoEvents();
             }
-            finishPage = page;
-            return model;
+            return page;
+        }
+
+        [Fact]
+        public void CompositionUpdateOfflineGoesThroughTheOrderCodePageAndGeneratesTheChangedOrderCode()
+        {
+            var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-", true);
+            int finishPage;
+            RunWizardOfNewIed(ied, "Offline", out finishPage);
+            string changed = "---AA-LAGGA-CA-GA-BA-BA-CA-BA-BA-BA-BA-";
+            ied.Dso.SetPropertyValue("OrderCode", changed);
+            Assert.Equal(4, FinishWizard("Offline", () => ied.PCMObjectType.GetVerbs(ied)[1].PerformClick(ied)));
+            Assert.StartsWith(ied.GuidValue + "_" + changed.GetHashCode() + "_", Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied, false)));
         }
 
         [Fact]
