@@ -49,6 +49,10 @@ namespace PCMHost
             if (composition != null)
             {
                 // The composition update tool (the IED's verb) on the IED made above, its order code changed.
+                // The host's SCL data server holds the IED's SCL as the first run gave it (its AD file).
+                var sds = new SCLDataServer();
+                ied.Kernel.AddServiceTool("SCLDataServer", sds);
+                sds.Load(ied, ConPackUtilitiesRIO.GetADFilePath(ied), "RIO1");
                 Console.WriteLine("modules before: " + string.Join(", ", model.Housing.HardwareModules.OrderBy(m => m.SlotIdentifier).Select(m => m.Name + "@" + m.SlotIdentifier)));
                 ied.Dso.SetPropertyValue("OrderCode", composition.Substring("composition=".Length));
                 var captions = new List<string>();

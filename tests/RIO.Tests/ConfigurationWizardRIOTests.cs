@@ -68,7 +68,7 @@ namespace RIO.Tests
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
             CdsIED model = cds.GetIED(ied);
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
-            foreach (string ln in new[] { "LD0.SCMC1", "LD0.SCMC2", "LD0.SCMCV1", "LD0.SCMCV2", "LD0.RTD1", "LD0.DIM1", "LD0.DIM2", "LD0.DIM3", "LD0.DIM4", "LD0.DIM5", "LD0.DIM6", "LD0.DIM7" })
+            foreach (string ln in new[] { "LD0.SCMC1", "LD0.SCMC2", "LD0.SCMCV1", "LD0.SCMCV2", "LD0.RTD1", "LD0.RTD2", "LD0.DIM1", "LD0.DIM2", "LD0.DIM3", "LD0.DIM4", "LD0.DIM5", "LD0.DIM6", "LD0.DIM7" })
             {
                 cds.TypeSystem.AddHardwareModuleType(new CdsType(ln, ln) { VariantName = ln.Substring(4, ln.Length - 5) });
                 var function = new CdsType(ln, ln, false, DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.LogicType.none);
@@ -114,11 +114,15 @@ namespace RIO.Tests
         {
             var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-", true);
             int finishPage;
-            RunWizardOfNewIed(ied, "Offline", out finishPage);
+            CdsIED model = RunWizardOfNewIed(ied, "Offline", out finishPage);
+            var sds = new SCLDataServer();
+            ied.Kernel.AddServiceTool("SCLDataServer", sds);
+            sds.Load(ied, ConPackUtilitiesRIO.GetADFilePath(ied), "RIO1");
             string changed = "---AA-LAGGA-CA-GA-BA-BA-CA-BA-BA-BA-BA-";
             ied.Dso.SetPropertyValue("OrderCode", changed);
             Assert.Equal(4, FinishWizard("Offline", () => ied.PCMObjectType.GetVerbs(ied)[1].PerformClick(ied)));
             Assert.StartsWith(ied.GuidValue + "_" + changed.GetHashCode() + "_", Path.GetFileName(ConPackUtilitiesRIO.GetADFilePath(ied, false)));
+            Assert.Equal("RTD", model.Housing.HardwareModules.Single(m => m.SlotIdentifier == 6).Name);
         }
 
         [Fact]

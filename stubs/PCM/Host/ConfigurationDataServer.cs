@@ -13,7 +13,7 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 
 namespace DRAVEVIO.PCM.Host
 {
-    public class ConfigurationDataServer : IPCMConfigurationDataServer
+    public class ConfigurationDataServer : IPCMConfigurationDataServer_v2
     {
         public string Caption { get { return "ConfigurationDataServer"; } }
         public string Name { get { return Caption; } }
@@ -26,6 +26,8 @@ namespace DRAVEVIO.PCM.Host
         /// <summary>How often the model of each IED object was stored.</summary>
         public Dictionary<Guid, int> StoreCount { get; } = new Dictionary<Guid, int>();
 
+        /// <summary>The type data is held in memory as PCMHost and the tests filled it: nothing to reload.</summary>
+        public void ReLoadTypeData(IPCMNavigatorStructureObject nso) { }
         public ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso) { return TypeSystem; }
         public void Store(IPCMNavigatorStructureObject nso) { Store(nso, null); }
         public void Store(IPCMNavigatorStructureObject nso, object context)
