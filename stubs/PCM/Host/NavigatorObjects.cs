@@ -43,6 +43,18 @@ namespace DRAVEVIO.PCM.Host
         public PCMKernel Kernel { get; }
         IPCMKernel IPCMNavigatorStructureObject.Kernel { get { return Kernel; } }
         public IPCMObjectType PCMObjectType { get; set; }
+
+        /// <summary>
+        /// Makes this object an IED of the package's object type, as the host does when it creates one: the type is
+        /// initialised with the kernel, set as the object's type and registered as the IED type's object type descriptor.
+        /// </summary>
+        public T AssignObjectType<T>(T type) where T : IPCMObjectType
+        {
+            type.Initialize(Kernel);
+            PCMObjectType = type;
+            Kernel.AddObjectTypeDescriptorInstance(type.Name, type);
+            return type;
+        }
         public DataStructureType StructureType { get; set; }
         public IPCMNavigatorStructureObject GetParent() { return Parent; }
         public IPCMNavigatorStructureObject GetParent(DataStructureObjectType type)
