@@ -16,6 +16,8 @@ using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHelper;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Utility.Logging;
 using Xunit;
 
 namespace RIO.Tests
@@ -58,6 +60,21 @@ namespace RIO.Tests
             Assert.False(File.Exists(Path.Combine(folder, "RioConf.xml")));
             ConPackUtilitiesRIO.UnZipFiles(Path.Combine(export, "Substation1.zip"), Path.Combine(temp, "out"), null, false);
             Assert.Equal(File.ReadAllText(Data("RioConf.xml")), File.ReadAllText(Path.Combine(temp, "out", "RIO1_RIO1", "RioConf.xml")));
+        }
+
+        [Fact]
+        public void SclOfASwitchgearIedIsImportedAndExportedWithTheHostsOptions()
+        {
+            var ied = NewIed();
+            ied.StructureType = DataStructureType.SwitchgearIED;
+            string exported = Path.Combine(temp, "exported.cid");
+            Directory.CreateDirectory(temp);
+            int logged = PCMToolMessage.Log.Count;
+            Assert.True(ConPackUtilitiesRIO.ImportFile(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7.cid"), false));
+            Assert.True(ConPackUtilitiesRIO.ExportFile(ied, exported, false));
+            // The options come from the host's SCLHandlerCommon assembly; without it both log an error and fall back.
+            Assert.DoesNotContain(PCMToolMessage.Log.Skip(logged), m => m.Category == Category.Error);
+            Assert.Equal("RIO7", (string)XDocument.Load(exported).Descendants().First(e => e.Name.LocalName == "IED").Attribute("name"));
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the host's "SCLHandler" tool: keeps the SCL imported for each IED in memory and writes it back
-// on export (the host's SCL data of the IED, as the run put it in).
+// on export (the host's SCL data of the IED, as the run put it in), with or without the import/export options.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +27,16 @@ namespace DRAVEVIO.PCM.Host
                 throw new InvalidOperationException("No SCL data for " + nso.Caption);
             File.WriteAllText(fileName, scl);
             return true;
+        }
+
+        public bool ImportSCL(IPCMNavigatorStructureObject nso, string fileName, DRAVEVIO.PCM.SCLHandlerCommon.SCLImportOptions options)
+        {
+            return ImportSCL(nso, fileName);
+        }
+
+        public bool ExportSCL(IPCMNavigatorStructureObject nso, string fileName, DRAVEVIO.PCM.SCLHandlerCommon.SCLExportOptions options)
+        {
+            return ExportSCL(nso, fileName);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the options of the host's SCL import and export, and the import's progress event
-// (DRAVEVIO.PCM.SCLHandlerCommon).
+// (DRAVEVIO.PCM.SCLHandlerCommon, an assembly of that name: the packages load it by name).
 using System;
 
 namespace DRAVEVIO.PCM.SCLHandlerCommon
@@ -30,10 +30,15 @@ namespace DRAVEVIO.PCM.SCLHandlerCommon
     }
     public class SCLExportOptions
     {
-        public SCLExportOptions(SCLObjectNaming naming, bool exportPrivates, bool exportHistory, bool exportCommunication, bool exportDataTypeTemplates, SCLVersion Edition_2_Support)
+        public SCLExportOptions(SCLObjectNaming naming, bool exportPrivates, bool exportHistory, bool exportCommunication, bool exportDataTypeTemplates)
         {
             Naming = naming; ExportPrivates = exportPrivates; ExportHistory = exportHistory; ExportCommunication = exportCommunication;
-            ExportDataTypeTemplates = exportDataTypeTemplates; Version = Edition_2_Support;
+            ExportDataTypeTemplates = exportDataTypeTemplates;
+        }
+        public SCLExportOptions(SCLObjectNaming naming, bool exportPrivates, bool exportHistory, bool exportCommunication, bool exportDataTypeTemplates, SCLVersion Edition_2_Support)
+            : this(naming, exportPrivates, exportHistory, exportCommunication, exportDataTypeTemplates)
+        {
+            Version = Edition_2_Support;
         }
         public SCLObjectNaming Naming { get; }
         public bool ExportPrivates { get; }
@@ -42,7 +47,7 @@ namespace DRAVEVIO.PCM.SCLHandlerCommon
         public bool ExportDataTypeTemplates { get; }
         public SCLVersion Version { get; }
     }
-    public enum SCLObjectNaming { TechnicalKey, BusinessOriented }
+    public enum SCLObjectNaming { TechnicalKey, PCMTechnicalKey, BusinessOriented }
     public enum enumImportType { Mixed, Update, Partial }
     public enum SCLVersion { v2003, v2006, Edition1, Edition2 }
     public enum enumTechKeyDesignation { OnlyInTimeIndex, UseSCLNames, Host }

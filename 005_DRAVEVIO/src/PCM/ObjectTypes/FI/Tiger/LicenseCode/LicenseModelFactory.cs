@@ -1,7 +1,3 @@
-// Stands in for the LicenseCode library's licence model of an IED type: one group per order-code digit of the
-// package's product file (<package root>/<product type>.xml, OrderCodes/Digit), at its character position,
-// with the digit's options. The library's own licence data (option validity and visibility rules) is not in
-// the code base, so the groups carry no rules.
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -10,6 +6,11 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode.Model;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LicenseCode
 {
+    /// <summary>
+    /// The licence (order code) model of an IED type: one group per order-code digit of the package's product
+    /// file (&lt;package root&gt;/&lt;product type&gt;.xml, OrderCodes/Digit), at its character position, with the
+    /// digit's options. The product file holds no option validity or visibility rules, so the groups carry none.
+    /// </summary>
     public static class LicenseModelFactory
     {
         public static ILicenseModel GetModel(IIEDProperties iedProperties)
