@@ -282,11 +282,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
                             {
 
 
-                                // In this method the flags are passed as router, clock.
-                                // GetLNDefinitions passes them as clock, router.
                                 AccessPointServerDefinition serAccPointDef = new AccessPointServerDefinition(null, "",
 
-                                   bRouter, bClock, name);
+                                   bClock, bRouter, name);
 
 
 

@@ -62,6 +62,20 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void DataSetLnDefinitionsKeepTheAccessPointsClockAndRouterFlags()
+        {
+            // IED 1.0 reads the access point from the file: clock="true", no router
+            var ied = NewIed("---AA-LAABA-CA-------------------------");
+            var doc = new XmlDocument();
+            doc.LoadXml(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid")).Replace("<AccessPoint name=\"S1\"", "<AccessPoint name=\"S1\" clock=\"true\""));
+            var tempFolders = new List<string>();
+            var function = new CdsPOU(null).AddFunctionBlock("LD0.DIGGIO1", new CdsType("LD0.DIGGIO1", "LD0.DIGGIO1"));
+            var ap = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetDataSetLNDefinitions(ied, function).Single();
+            Assert.True(ap.IsClock);
+            Assert.False(ap.IsRouter);
+        }
+
+        [Fact]
         public void ReadOfAnOfflineIedIsRefusedAlsoInDebugMode()
         {
             var ied = NewIed("---AA-LAGBA-CA-------------------------");
