@@ -62,7 +62,7 @@ namespace RIO.Tests
             OrderNumber on = ConPackUtilitiesRIO.OrderNumber;
             Assert.Equal(Code, on.Get());
             Assert.Equal("C", ((OrderDisplayValuePair)on.asPosition2[on.Position2]).Value);
-            Assert.Equal(-1, on.Position3);
+            Assert.Equal("-", ((OrderDisplayValuePair)on.asPosition3[on.Position3]).Value);
             string code = Code;
             Assert.True(on.CheckFieldValidity(on.splitOrderCode(ref code)));
             // A gap in the positions makes the code invalid.

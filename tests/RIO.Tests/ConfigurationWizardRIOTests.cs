@@ -35,7 +35,7 @@ namespace RIO.Tests
         [Fact]
         public void ApplicationTypePageOffersTheScmSlotsAndEnablesNextOnceEachHasAType()
         {
-            var ied = NewIed("---AA-LAGGA-CA-GA-BA-BA-BA-BA-BA-BA-BA-");
+            var ied = NewIed("---AA-LAGGA-CA-GA----------------------");
             ConPackUtilitiesRIO.OrderNumber = new OrderNumber();
             ConPackUtilitiesRIO.OrderNumber.Init_OrderCodeData(ied);
             var page = new ApplicationTypeSelectionPage(ied, new HelpProvider());
