@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Utils;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 
@@ -37,7 +38,7 @@ namespace PCMHost
                 AnswerNotice();
                 ((Button)page.Controls.Find("m_generateOrScanButton", true)[0]).PerformClick();
                 Console.WriteLine("OrderCode = " + ied.Dso.GetPropertyValue("OrderCode") + ", ProductTypeCode = " + ied.Dso.GetPropertyValue("ProductTypeCode")
-                    + ", object type OrderCode = " + ((TigerObjectType)ied.PCMObjectType).OrderCode + ", OrderNumber = " + ConPackUtilities.OrderNumber?.Get());
+                    + ", object type OrderCode = " + ((ObjectTypeTiger)ied.PCMObjectType).OrderCode + ", OrderNumber = " + ConPackUtilities.OrderNumber?.Get());
                 Console.WriteLine("device file: " + ConPackUtilities.GetDeviceFilePath(ied) + ", Next: " + frame.EnableNextButton);
             }
         }
@@ -60,7 +61,7 @@ namespace PCMHost
                 frame.wizardControl.NextButton.PerformClick();   // the page is entered
                 frame.wizardControl.NextButton.PerformClick();   // and left: the configuration is written
                 Console.WriteLine("OrderCode = " + ied.Dso.GetPropertyValue("OrderCode") + ", ProductTypeCode = " + ied.Dso.GetPropertyValue("ProductTypeCode")
-                    + ", Caption = " + ((TigerObjectType)ied.PCMObjectType).Caption + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
+                    + ", Caption = " + ((ObjectTypeTiger)ied.PCMObjectType).Caption + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
             }
         }
 
@@ -96,7 +97,7 @@ namespace PCMHost
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder);
-            ied.PCMObjectType = new TigerObjectType(iedType, new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.PropertyDescriptorsREF615RA());
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", iedType);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");

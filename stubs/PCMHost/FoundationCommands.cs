@@ -76,11 +76,10 @@ namespace PCMHost
                 catch (Exception e) { Console.WriteLine(p.GetAttribute("name") + ": error: " + e.Message); }
         }
 
-        [Command("tiger-versions", "<revision> [data version]   012 Tiger descriptor found by its [PropertyDescriptor] mark: versions of a revision")]
+        [Command("tiger-versions", "<revision> [data version]   012 Tiger descriptor (the Tiger object type's, found by its [PropertyDescriptor] mark): versions of a revision")]
         static void TigerVersions(string[] args)
         {
-            Type type = typeof(Tiger.IPropertyDescriptor).Assembly.GetTypes().First(t => t.IsDefined(typeof(Tiger.PropertyDescriptorAttribute), false));
-            var d = (Tiger.IPropertyDescriptor)Activator.CreateInstance(type);
+            var d = NewIed("IED1", "REF615R").AssignObjectType(new Tiger.ObjectTypeTiger()).GetDescriptor();
             string revision = Arg(args, 0, "revision");
             Console.WriteLine(d.IedTypeName + (d.IsAnsi() ? " (ANSI)" : "") + ", default order code '" + d.DefaultOrderCode + "', revision " + d.GetDefaultRevision());
             Console.WriteLine("IED version: " + d.GetIedVersion(revision) + ", ConnPack version: " + d.GetConnPackVersion(revision) + ", order code version: " + d.GetOrderCodeVersion(revision));

@@ -97,10 +97,7 @@ namespace PCMHost
         static NavigatorStructureObject NewTigerIed(string caption, string iedType)
         {
             var ied = NewIed(caption, iedType);
-            var descriptor = (IPropertyDescriptor)Activator.CreateInstance(typeof(IPropertyDescriptor).Assembly.GetTypes().First(t => t.IsDefined(typeof(PropertyDescriptorAttribute), false)));
-            ied.PCMObjectType = new TigerObjectType(iedType, descriptor);
-            ied.Kernel.AddObjectTypeDescriptorInstance(iedType, ied.PCMObjectType);
-            ied.Dso.SetPropertyValue("ConPackRevision", descriptor.CurrentVersion);
+            ied.Dso.SetPropertyValue("ConPackRevision", ied.AssignObjectType(new ObjectTypeTiger()).GetDescriptor().CurrentVersion);
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
             return ied;

@@ -4,7 +4,8 @@ using System;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using ParameterDispatcher.ParameterReader.ParameterFactory;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using ParameterDispatcher.ParameterReader.Typedata;
 
 namespace PCMHost
@@ -20,9 +21,9 @@ namespace PCMHost
             foreach (var function in TigerProject.Functions(ied))
             {
                 Console.WriteLine("Function " + function.Caption);
-                IParameterMenu menu = PcmFactory.CreateParameterMenu(function);
+                IParameterMenu menu = ((IPCMParameterTypeDataBroker)ied.PCMObjectType).GetMenu(function);
                 if (menu != null) PrintMenu(menu, "  ");
-                foreach (ParameterTypeData t in PcmFactory.CreateParameterTypeData(function) ?? new IParameterTypeData[0])
+                foreach (ParameterTypeData t in ((IPCMParameterTypeDataBroker)ied.PCMObjectType).GetParameters(function) ?? new IParameterTypeData[0])
                 {
                     Console.WriteLine("  " + t.NativeName + ": " + t.Caption + " (" + t.Type + ", " + t.Category + ") " + t.MinimumValue + ".." + t.MaximumValue
                         + " step " + t.Step + " " + t.Unit + " format " + t.Format + " default " + t.DefaultValue);
@@ -32,7 +33,7 @@ namespace PCMHost
                         foreach (var p in g) Console.WriteLine("    condition (" + g.Key + ") on " + p.Name);
                 }
             }
-            var sg = PcmFactory.CreateSettingGroupTypeData(ied).GetSettingGroupControlTypeDescriptor(ied);
+            var sg = ((IPCMSettingGroupTypeData)ied.PCMObjectType).GetSettingGroupControlTypeDescriptor(ied);
             Console.WriteLine("Setting groups: active " + sg.ActiveSettingGroupParameter + ", number " + sg.NumberOfSettingGroupParameter);
         }
     
@@ -42,7 +43,8 @@ namespace PCMHost
             var ied = TigerProject.NewIed(Arg(args, 1, "scl file"), TigerOrderCode);
             TigerProject.AttachDevice(ied, Arg(args, 0, "device file"));
             var parameters = TigerProject.AddParameters(ied);
-            var dispatcher = new ParameterDispatcher.ParameterDispatcher(ied) { SilentMode = true };
+            var dispatcher = (IPCMParameterDispatcher_v13)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
+            dispatcher.SilentMode = true;
             dispatcher.BeginSession(ied);
             PrintJob("read", dispatcher, false, parameters);
             var written = args.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).Select(a => parameters.First(p => p.TypeData.NativeName == a[0]).WithValue(a[1])).ToList();
@@ -56,7 +58,7 @@ namespace PCMHost
             dispatcher.Exit();
         }
 
-        static void PrintJob(string job, ParameterDispatcher.ParameterDispatcher dispatcher, bool write, System.Collections.Generic.List<IEditedParameter> parameters)
+        static void PrintJob(string job, IPCMParameterDispatcher_v13 dispatcher, bool write, System.Collections.Generic.List<IEditedParameter> parameters)
         {
             ParameterJobStatus status;
             var result = TigerProject.RunJob(dispatcher, write, parameters, out status);

@@ -12,6 +12,7 @@ using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
@@ -28,7 +29,8 @@ namespace PCMHost
         static NavigatorStructureObject DeviceIed(string deviceFile, string address = "127.0.0.1", NavigatorStructureObject ied = null)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
-            ied = ied ?? new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
+            if (ied == null)
+                (ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit))).AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
@@ -134,6 +136,7 @@ namespace PCMHost
         static void TigerFtpMode(string[] args)
         {
             var ied = NewIed("IED1", "REF615");
+            ied.AssignObjectType(new ObjectTypeTiger());
             var nso = Arg(args, 0, "object") == "parent" ? (NavigatorStructureObject)ied.GetParent() : ied;
             if (Arg(args, 1, "mode") != "-") FTPMode.SetMode(nso, (FTPSecurityMode)Enum.Parse(typeof(FTPSecurityMode), args[1], true));
             Console.WriteLine("FTP mode: " + FTPMode.GetMode(nso, args.Length > 2 && args[2] == "secure"));

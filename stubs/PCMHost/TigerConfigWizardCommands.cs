@@ -11,7 +11,6 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers;
 using DRAVEVIO.PCM.Host;
 using System.Linq;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 
@@ -58,17 +57,15 @@ namespace PCMHost
     {
         public static void Run(string orderCode, NavigatorStructureObject ied, bool online)
         {
-            using (var wizard = new ConfigWizardTiger())
+            try
             {
-                try
-                {
-                    using (var frame = new PCMConfigurationWizard(wizard, ied))
-                        Console.WriteLine(frame.Title + ": " + frame.WizardControl.WizardPages.Count + " pages");
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("pages: " + e.Message);
-                }
+                // The host's frame for the IED: its object type hands out the wizard.
+                using (var frame = new PCMConfigurationWizard(ied))
+                    Console.WriteLine(frame.Title + ": " + frame.WizardControl.WizardPages.Count + " pages");
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("pages: " + e.Message);
             }
             using (var handler = (WizardHandler_IEC_615)WizardHandlerFactory.GetWizardHandler(ied))
             {

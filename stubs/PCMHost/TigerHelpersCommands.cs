@@ -93,10 +93,10 @@ namespace PCMHost
                 Console.WriteLine(e.Parent.Attribute("name")?.Value + "." + e.Attribute("name")?.Value + ": " + e.Attribute("sAddr").Value);
         }
 
-        [Command("tiger-lct", "   022 LCTDispatcherBroker: the LCT dispatcher the package hands out")]
+        [Command("tiger-lct", "   022 LCTDispatcherBroker: the LCT dispatcher the Tiger object type hands out")]
         static void TigerLct(string[] args)
         {
-            ILCTDispatcherBroker broker = new LCTDispatcherBroker();
+            var broker = (ILCTDispatcherBroker)TigerProject.NewIed(TigerOrderCode).PCMObjectType;
             ILCTDispatcher first = broker.GetLCTDispatcher();
             Console.WriteLine("LCT dispatcher " + first.GetType().FullName + ", a new one per call: " + !ReferenceEquals(first, broker.GetLCTDispatcher()));
         }

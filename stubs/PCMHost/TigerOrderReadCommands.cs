@@ -26,7 +26,6 @@ namespace PCMHost
                 ConPackUtilities.GZipCompress(scl, out gz);
                 File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
                 var ied = DeviceIed(Arg(args, 0, "device file"), ftp.Address);
-                ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
                 ied.Kernel.AddServiceTool("UMS", new UserManagement());
                 var reader = new OrderCodeReadHelper();
                 reader.InitializeReader(ied);

@@ -1,4 +1,4 @@
-// Stand-in for the host's project of a Tiger IED: the IED (object type TigerObjectType, REF615R descriptor; its output
+// Stand-in for the host's project of a Tiger IED (with the host's user and localizer tools): the IED (object type ObjectTypeTiger; its output
 // SCL kept in the project data) below a bay and a substation unit (SCL editions), a function group object
 // and a function object per commonSA function of the IED's SCL file, and that file installed where the package looks
 // for the IED's output SCL; the host's parameter data server holds the functions' parameters; the IED's device is
@@ -26,7 +26,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using ParameterDispatcher.ParameterReader.ParameterFactory;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 
 namespace PCMHost
 {
@@ -39,7 +39,10 @@ namespace PCMHost
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var station = new NavigatorStructureObject(kernel, "Station", DataStructureObjectType.SubStationUnit);
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station);
-            var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay);
+            ied.AssignObjectType(new ObjectTypeTiger());
+            kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.PCM);
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.IED);
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
@@ -98,7 +101,7 @@ namespace PCMHost
             ((PCMKernel)ied.Kernel).AddServiceTool("ParameterDataServer", server);
             var parameters = new List<IEditedParameter>();
             foreach (var function in Functions(ied))
-                foreach (var typeData in PcmFactory.CreateParameterTypeData(function) ?? new IParameterTypeData[0])
+                foreach (var typeData in ((IPCMParameterTypeDataBroker)ied.PCMObjectType).GetParameters(function) ?? new IParameterTypeData[0])
                 {
                     server.Add(function, typeData.NativeName, typeData.DefaultValue, typeData);
                     parameters.Add(server.GetEditedParameter(function, typeData.NativeName));
@@ -140,8 +143,6 @@ namespace PCMHost
         {
             var cds = new ConfigurationDataServer();
             ((PCMKernel)ied.Kernel).AddServiceTool("ConfigurationDataServer", cds);
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             var types = new[] { "AIM0001", "AIM0002", "BIO0001", "BIO0002" }.Select(n => new CdsType(n, n)).ToList();
             types.ForEach(t => { t.Signals.Add(new CdsType("CH1", "CH1") { Direction = Direction.Input }); cds.TypeSystem.AddHardwareModuleType(t); });
             var functionType = new CdsType("FB", "FB");

@@ -16,7 +16,6 @@ namespace PCMHost
         static void TigerNominal(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"));
-            ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
             ConPackUtilities.OrderNumber = new OrderNumber();
             ConPackUtilities.OrderNumber.Init_OrderCodeData(ied);
             var version = ConPackUtilities.GetOrderCodeVersionInfo(ied);

@@ -23,7 +23,7 @@ namespace PCMHost
             project.Dso.SetPropertyValue("SclVersion", "2007B");
             var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit, project);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Imported", DataStructureObjectType.FIConPackImportedCIDFolder, station));
-            ied.PCMObjectType = new TigerObjectType(iedType, new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.PropertyDescriptorsREF615RA());
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", iedType);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");

@@ -20,7 +20,8 @@ namespace Tiger.Tests
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder);
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
             return ied;
@@ -60,7 +61,7 @@ namespace Tiger.Tests
 
                 Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
-                Assert.Equal("HBFAAE1C", ((TigerObjectType)ied.PCMObjectType).OrderCode);
+                Assert.Equal("HBFAAE1C", ((ObjectTypeTiger)ied.PCMObjectType).OrderCode);
                 Assert.Equal("HBFAAE1C", ConPackUtilities.OrderNumber.Get());
                 Assert.Contains("PHLPTOC", File.ReadAllText(ConPackUtilities.GetDeviceFilePath(ied)));
                 Assert.Equal("C", manager.OrderCodeVersion);
@@ -85,7 +86,7 @@ namespace Tiger.Tests
 
                 Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
-                Assert.Equal("Feeder protection, standard ANSI", ((TigerObjectType)ied.PCMObjectType).Caption);
+                Assert.Equal("Feeder protection, standard ANSI", ((ObjectTypeTiger)ied.PCMObjectType).Caption);
             }
         }
 

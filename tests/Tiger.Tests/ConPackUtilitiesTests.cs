@@ -42,7 +42,7 @@ namespace Tiger.Tests
             var application = new NavigatorStructureObject(kernel, "Application", DataStructureObjectType.Application);
             var unit = new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit, application);
             var ied = new NavigatorStructureObject(kernel, "REF1", DataStructureObjectType.IED, unit);
-            ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "AD_STD.XML");

@@ -19,7 +19,8 @@ namespace Tiger.Tests
         {
             var kernel = new PCMKernel(System.IO.Path.GetTempPath()) { ProductIdentityCode = productIdentityCode };
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay);
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, bay) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, bay);
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615");
             kernel.AddObjectTypeDescriptorInstance("REF615", ied.PCMObjectType);
             kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });

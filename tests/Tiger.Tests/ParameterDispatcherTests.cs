@@ -1,5 +1,6 @@
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using PCMHost;
 using Xunit;
@@ -16,7 +17,8 @@ namespace Tiger.Tests
             var ied = TigerProject.NewIed("Data/TigerParameters.scd", OrderCode);
             var device = TigerProject.AttachDevice(ied, "Data/TigerDevice.txt");
             var parameters = TigerProject.AddParameters(ied);
-            var dispatcher = new ParameterDispatcher.ParameterDispatcher(ied) { SilentMode = true };
+            var dispatcher = (IPCMParameterDispatcher_v13)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
+            dispatcher.SilentMode = true;
             dispatcher.BeginSession(ied);
             ParameterJobStatus status;
 
@@ -46,7 +48,8 @@ namespace Tiger.Tests
         {
             var ied = TigerProject.NewIed("Data/TigerParameters.scd", OrderCode);
             TigerProject.AttachDevice(ied, "Data/TigerDeviceOffline.txt");
-            var dispatcher = new ParameterDispatcher.ParameterDispatcher(ied) { SilentMode = true };
+            var dispatcher = (IPCMParameterDispatcher_v13)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
+            dispatcher.SilentMode = true;
             Assert.Throws<BeginSessionCancelledException>(() => dispatcher.BeginSession(ied));
             lock (PCMToolMessage.Log)
                 Assert.Contains(PCMToolMessage.Log, m => m.Message == "The IED is offline. (Offline)");

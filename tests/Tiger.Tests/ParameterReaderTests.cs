@@ -1,7 +1,8 @@
 using System.IO;
 using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using ParameterDispatcher.ParameterReader.ParameterFactory;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using ParameterDispatcher.ParameterReader.Typedata;
 using PCMHost;
 using Xunit;
@@ -12,18 +13,20 @@ namespace Tiger.Tests
     {
         const string Scl = "Data/TigerParameters.scd";
 
+        static IPCMParameterTypeDataBroker Types(IPCMNavigatorStructureObject ied) { return (IPCMParameterTypeDataBroker)ied.PCMObjectType; }
+
         [Fact]
         public void MenuAndTypeDataFromScl()
         {
             var ied = TigerProject.NewIed(Scl, "HBFHACAANNA1BE1NNE");
             var function = TigerProject.Functions(ied).First(f => f.Caption == "PHLPTOC1");
 
-            IParameterMenu settings = PcmFactory.CreateParameterMenu(function).Menus.Single();
-            Assert.Equal(new[] { "Operation", "settingGroup 1", "settingGroup 2", "settingGroup 3", "settingGroup 4", "settingGroup 5", "settingGroup 6" },
+            IParameterMenu settings = Types(ied).GetMenu(function).Menus.Single();
+            Assert.Equal(new[] { "Operation", "Setting group 1", "Setting group 2", "Setting group 3", "Setting group 4", "Setting group 5", "Setting group 6" },
                 settings.Menus.Select(m => m.Name));
             Assert.Equal(new[] { "LD0.PHLPTOC1.StrVal_SG_6", "LD0.PHLPTOC1.TypCrv_SG_6", "LD0.PHLPTOC1.OpDlTmms_SG_6" }, settings.Menus[6].Menus.Select(m => m.LinkedParameter));
 
-            var types = PcmFactory.CreateParameterTypeData(function).Cast<ParameterTypeData>().ToList();
+            var types = Types(ied).GetParameters(function).Cast<ParameterTypeData>().ToList();
             Assert.Equal(19, types.Count);
             ParameterTypeData delay = types.Single(t => t.NativeName == "LD0.PHLPTOC1.OpDlTmms_SG_2");
             Assert.Equal(ParameterFunction.SettingGroup, delay.Category);
@@ -35,7 +38,7 @@ namespace Tiger.Tests
             Assert.True(start.Lockable);
 
             var sgcb = TigerProject.Functions(ied).First(f => f.Caption == "Setting groups");
-            Assert.Equal(new[] { "LD0.LLN0.SGCB.NumOfSG", "LD0.LLN0.SGCB.ActSG" }, PcmFactory.CreateParameterTypeData(sgcb).Select(t => t.NativeName));
+            Assert.Equal(new[] { "LD0.LLN0.SGCB.NumOfSG", "LD0.LLN0.SGCB.ActSG" }, Types(ied).GetParameters(sgcb).Select(t => t.NativeName));
         }
     }
 }

@@ -9,7 +9,8 @@ namespace Tiger.Tests
         [Fact]
         public void RevisionGivesAnsiVersions()
         {
-            IPropertyDescriptor d = new PropertyDescriptorsREF615RA();
+            // The descriptor the Tiger object type finds by its mark in the package assembly (which also holds WPF types).
+            IPropertyDescriptor d = new ObjectTypeTiger().GetDescriptor();
             Assert.True(d.IsAnsi());
             Assert.Equal("4.0", d.GetIedVersion("E"));
             Assert.Equal("E", d.GetOrderCodeVersion(PropertyDescriptorsREF615RA.Revision.E));

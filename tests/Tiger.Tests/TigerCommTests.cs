@@ -195,7 +195,7 @@ namespace Tiger.Tests
                 ConPackUtilities.GZipCompress(scl, out gz);
                 File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
                 var ied = Ied(ftp.Address);
-                ied.PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA());
+                ied.AssignObjectType(new ObjectTypeTiger());
                 ied.Kernel.AddServiceTool("UMS", new UserManagement());
                 ied.Dso.SetPropertyValue("IEDType", "REF615R");
                 ied.Dso.SetPropertyValue("SCLTechnicalKey", "");

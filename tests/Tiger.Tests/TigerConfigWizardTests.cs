@@ -62,7 +62,7 @@ namespace Tiger.Tests
         {
             // The logo fallback split the package path on '\' only (porting fault): SetWizardControl threw.
             var ied = NewIed();
-            using (var wizard = new ConfigWizardTiger())
+            using (var wizard = (ConfigWizardTiger)((IPCMConfigurationWizardBroker)ied.PCMObjectType).GetConfigurationWizard())
             using (var frame = new ConfigurationWizardFrame())
             {
                 IPCMConfigurationWizard hostView = wizard;

@@ -21,7 +21,8 @@ namespace Tiger.Tests
             var cds = new ConfigurationDataServer();
             kernel.AddServiceTool("ConfigurationDataServer", cds);
             var unit = new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit);
-            var ied = new NavigatorStructureObject(kernel, "REF1", DataStructureObjectType.IED, unit) { PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "REF1", DataStructureObjectType.IED, unit);
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", "HBFAAAAANBE1BAN1XE");
             foreach (LHMINodeType t in Enum.GetValues(typeof(LHMINodeType))) cds.TypeSystem.AddDisplayNodeType(new CdsDisplayNodeType(t));

@@ -96,7 +96,7 @@ namespace Tiger.Tests
         [Fact]
         public void LctBrokerHandsOutNewDispatcher()
         {
-            ILCTDispatcherBroker broker = new LCTDispatcherBroker();
+            var broker = (ILCTDispatcherBroker)TigerProject.NewIed("HBFHACAANNA1BE1NNC").PCMObjectType;
             ILCTDispatcher dispatcher = broker.GetLCTDispatcher();
             Assert.IsType<LCTDispatcher>(dispatcher);
             Assert.NotSame(dispatcher, broker.GetLCTDispatcher());

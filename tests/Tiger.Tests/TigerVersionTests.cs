@@ -17,8 +17,8 @@ namespace Tiger.Tests
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "TigerVersion-" + Guid.NewGuid().ToString("N")));
             kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit))
-                { PCMObjectType = new TigerObjectType("REF615R", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XE");
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);

@@ -27,8 +27,8 @@ namespace Tiger.Tests
             var project = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.Project);
             project.Dso.SetPropertyValue("SclVersion", "2007B");
             var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit, project);
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Imported", DataStructureObjectType.FIConPackImportedCIDFolder, station))
-                { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Imported", DataStructureObjectType.FIConPackImportedCIDFolder, station));
+            ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
             var ums = new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") };
@@ -72,7 +72,8 @@ namespace Tiger.Tests
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit);
-            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, station) { PCMObjectType = new TigerObjectType("REF615", new PropertyDescriptorsREF615RA()) };
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, station);
+            ied.AssignObjectType(new ObjectTypeTiger());
             var orderNumber = new OrderNumber();
 
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1);
