@@ -1,5 +1,5 @@
 // PCMHost commands for the RIO utilities library (031): file locations of a RIO IED, order code and versions, SCL
-// file editing. The IED is a RIO600 object of the RIO object type stand-in; its files live in the project folder
+// file editing. The IED is a RIO600 object of the package's object type ObjectTypeRIO; its files live in the project folder
 // (<PCMDataLocation>/FIConPackImportedCID/RIO600/...) unless the package ships them.
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace PCMHost
         public static NavigatorStructureObject NewRioIed(string caption, string orderCode)
         {
             var ied = NewIed(caption, "RIO600");
-            RIOObjectType.Assign(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             return ied;
         }

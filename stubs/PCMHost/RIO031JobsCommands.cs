@@ -1,5 +1,5 @@
 // PCMHost commands for the RIO utilities jobs of 031 that need the configuration data, the device or a dialog. The IED is
-// a RIO600 object (RIO object type stand-in) in a project Substation1 > Bay > IED, with the host's configuration data
+// a RIO600 object (object type ObjectTypeRIO) in a project Substation1 > Bay > IED, with the host's configuration data
 // server, SCL handler and reporting service registered in its kernel.
 using System;
 using System.Collections.Generic;
@@ -34,7 +34,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("SCLTechnicalKey", caption);
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
-            RIOObjectType.Assign(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

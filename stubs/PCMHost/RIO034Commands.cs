@@ -34,7 +34,6 @@ namespace PCMHost
             var ied = NewRioProjectIed("RIO1", orderCode);
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
-            RIOObjectType.AssignPackageType(ied);
             return ied;
         }
 

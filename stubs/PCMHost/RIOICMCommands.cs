@@ -26,7 +26,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", Arg(args, 0, "order code"));
-            RIOObjectType.Assign(ied);
+            ied.AssignObjectType(new ObjectTypeRIO());
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             AddRioTypes(cds);
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" }) cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
@@ -42,7 +42,7 @@ namespace PCMHost
             model.AddHardwareModule("BIO", 1, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.BIO1")).ModuleIdentifier = "LD0.BIO1";
             ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), args.Skip(2).Select((c, i) => new { c, i }).ToDictionary(x => x.i + 1, x => x.c));
             // The host asks the IED's object type (its ICM broker) for the migration.
-            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)new ObjectTypeRIO()).GetIEDConfigurationMigration();
+            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)ied.PCMObjectType).GetIEDConfigurationMigration();
             Console.WriteLine("current IED version: " + icm.GetCurrentIEDVersion(ied));
             string[] versions = icm.GetSupportedIEDVersions(ied);
             Console.WriteLine("versions offered: " + string.Join(", ", versions));

@@ -123,7 +123,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

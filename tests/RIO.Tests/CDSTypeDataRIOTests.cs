@@ -27,7 +27,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAGBA-CA-------------------------");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", "rio_ad.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(design));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "029", "rio_ad.xml"), design);

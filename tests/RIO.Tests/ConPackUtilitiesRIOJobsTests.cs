@@ -43,7 +43,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("SCLTechnicalKey", name);
             ied.Dso.SetPropertyValue("OrderCode", Code);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

@@ -24,7 +24,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", name);
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

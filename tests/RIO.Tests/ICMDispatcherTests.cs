@@ -33,14 +33,14 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAFBA-CA-------------------------");
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             ied.SetPropertyValue("moduleOrderCodes", typeof(Dictionary<int, string>), new Dictionary<int, string> { { 1, "LAB-1" }, { 2, "FFAC-2" } });
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new ObjectTypeRIO());
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" })
                 cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
             sds.Load(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "033", "RIO1.cid"), "RIO1");
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";
-            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)new ObjectTypeRIO()).GetIEDConfigurationMigration();
+            var icm = (IIEDConfigurationMigration_V4)((ICMBroker)ied.PCMObjectType).GetIEDConfigurationMigration();
 
             Assert.Equal(new[] { "1.8" }, icm.GetSupportedIEDVersions(ied));
             Assert.True(icm.PrepareForMigration(ied));

@@ -31,7 +31,7 @@ namespace RIO.Tests
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", "---AA-LAGBA-CA-------------------------");
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             CdsType and = new CdsType("AND", "AND"), or = new CdsType("OR", "OR");
             cds.TypeSystem.AddFunctionType(and);
             cds.TypeSystem.AddFunctionType(or);

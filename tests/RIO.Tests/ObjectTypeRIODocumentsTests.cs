@@ -20,7 +20,7 @@ namespace RIO.Tests
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Substation1", DataStructureObjectType.ParentProject));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", "---XA-LAGBA-CY-------------------------");
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             var verbs = ((IPCMDocumentViewer)ied.PCMObjectType).GetDocumentVerbs(ied);
             // No DE folder in the package: EN/IEC is used; the label argument is the order code's characters 3 and 13.
             string folder = Path.Combine(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..")), "Documents", "EN", "IEC") + Path.DirectorySeparatorChar;

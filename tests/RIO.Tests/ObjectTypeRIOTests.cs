@@ -36,7 +36,7 @@ namespace RIO.Tests
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, project));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             // The IED's design, as the package keeps its own copy in the project (IED guid, order code hash).
             string file = design ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "Application Designs", "1.8", "RIO01_AD.xml");
             string version = orderCode == Code18 ? "1.8" : "1.6";

@@ -46,7 +46,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("ModulesInformation", new Dictionary<string, int>());
             ied.Dso.SetPropertyValue("ModulesPosInformation", new Dictionary<string, int>());
-            RIOObjectType.AssignPackageType(ied);
+            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 
