@@ -470,7 +470,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 			string status = orderCode.Substring(17, 1);
 			if (status == "A" || status == "B")
 			{
-				string xPath = "/ns:SCL/ns:DataTypeTemplates";
+				string xPath = "/local:SCL/local:DataTypeTemplates";
 				try
 				{
 					foreach (XmlNode node in XMLHandler.GetXPathNodes(target, xPath))

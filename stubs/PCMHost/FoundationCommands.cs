@@ -24,7 +24,7 @@ namespace PCMHost
         static void TimeStampSubtract(string[] args)
         {
             DateTime d = DateTime.ParseExact(Arg(args, 0, "timestamp"), "yyyy-MM-dd HH:mm:ss.FFFFFF", CultureInfo.InvariantCulture);
-            var t = new TimeStamp { Year = d.Year, Month = d.Month, Day = d.Day, Hour = d.Hour, Minutes = d.Minute, Seconds = d.Second + d.Millisecond / 1000m };
+            var t = new TimeStamp { Year = d.Year, Month = d.Month, Day = d.Day, Hour = d.Hour, Minutes = d.Minute, Seconds = d.Second + d.Ticks % TimeSpan.TicksPerSecond / (decimal)TimeSpan.TicksPerSecond };
             t.subtract(decimal.Parse(Arg(args, 1, "seconds"), CultureInfo.InvariantCulture));
             Console.Write(t.ToString());
         }

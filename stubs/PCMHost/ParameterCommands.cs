@@ -37,17 +37,18 @@ namespace PCMHost
             Console.WriteLine("Setting groups: active " + sg.ActiveSettingGroupParameter + ", number " + sg.NumberOfSettingGroupParameter);
         }
     
-        [Command("tiger-parameter-session", "<device file> <scl file> [name=value ...]   024 ParameterDispatcher: session, read job of all parameters (_SG_n too), write job, read back, active setting group")]
+        [Command("tiger-parameter-session", "<device file> <scl file> [order code] [name=value ...]   024 ParameterDispatcher: session, read job of all parameters (_SG_n too), write job, read back, active setting group")]
         static void TigerParameterSession(string[] args)
         {
-            var ied = TigerProject.NewIed(Arg(args, 1, "scl file"), TigerOrderCode);
+            int values = args.Length > 2 && !args[2].Contains("=") ? 3 : 2;   // the order code's 18th character gives the setting groups
+            var ied = TigerProject.NewIed(Arg(args, 1, "scl file"), values == 3 ? args[2] : TigerOrderCode);
             TigerProject.AttachDevice(ied, Arg(args, 0, "device file"));
             var parameters = TigerProject.AddParameters(ied);
             var dispatcher = (IPCMParameterDispatcher_v13)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
             dispatcher.SilentMode = true;
             dispatcher.BeginSession(ied);
             PrintJob("read", dispatcher, false, parameters);
-            var written = args.Skip(2).Select(a => a.Split(new[] { '=' }, 2)).Select(a => parameters.First(p => p.TypeData.NativeName == a[0]).WithValue(a[1])).ToList();
+            var written = args.Skip(values).Select(a => a.Split(new[] { '=' }, 2)).Select(a => parameters.First(p => p.TypeData.NativeName == a[0]).WithValue(a[1])).ToList();
             if (written.Count > 0)
             {
                 PrintJob("write", dispatcher, true, written);

@@ -54,6 +54,7 @@ namespace PCMHost
         static void TigerMergeFunctionDesigns(string[] args)
         {
             FunctionDesignUtils.MergeFunctionDesigns(Arg(args, 0, "scl file"), Arg(args, 1, "output file"));
+            if (!File.Exists(args[1])) return;   // the merge failed and saved nothing; its message is logged
             var reader = new SclReader(args[1]);
             foreach (var f in reader.FindCommonSaFunctions())
                 Console.WriteLine(f.DocumentElement.FirstChild.InnerText + ": parameters " + Count(f, "Parameter") + ", menus " + Count(f, "Menu"));

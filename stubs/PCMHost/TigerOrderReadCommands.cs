@@ -15,7 +15,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-order-read", "<device.txt> <device SCL>   wizard order-code read (xvfb-run -a): device SCL, technical key, OrderCode, IEDSoftwareRevision, ProductVersion")]
+        [Command("tiger-order-read", "<device.txt> <device SCL>   wizard order-code read (xvfb-run -a): device SCL, technical key, OrderCode checked, IEDSoftwareRevision, ProductVersion read")]
         static void TigerOrderRead(string[] args)
         {
             string temp = Path.Combine(Path.GetTempPath(), "PCMHost-" + Guid.NewGuid().ToString("N"));
@@ -30,7 +30,7 @@ namespace PCMHost
                 var reader = new OrderCodeReadHelper();
                 reader.InitializeReader(ied);
                 Console.WriteLine("read: " + CloseMessageBoxes(reader.ReadOrderCode, Console.WriteLine));
-                Console.WriteLine("order code: '" + reader.OrderCode + "'");
+                Console.WriteLine("technical key: " + ied.Dso.GetPropertyValue("SCLTechnicalKey") + ", order code: '" + reader.OrderCode + "'");
             }
             Directory.Delete(temp, true);
         }

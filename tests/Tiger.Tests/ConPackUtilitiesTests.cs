@@ -113,13 +113,14 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void CleanupRemovesUnusedFcdasEmptiedDataSetsAndTheirReports()
+        public void CleanupRemovesUnusedFcdasEmptiedDataSetsTheirReportsAndTemplates()
         {
             string file = Copy("station.cid");
-            SclFileCleanupUtil.RemoveUnusedEntries(NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1), file);
+            SclFileCleanupUtil.RemoveUnusedEntries(NewIed("HBFAAAAANBE1BAN1XA", SclEdition.Scl61850Editions.Edition1), file);
             Assert.Equal(1, Count(file, "FCDA"));
             Assert.Equal(1, Count(file, "DataSet"));
             Assert.Equal(1, Count(file, "ReportControl"));
+            Assert.Equal(0, Count(file, "LNodeType"));   // status A (18th character): templates emptied
         }
 
         [Fact]

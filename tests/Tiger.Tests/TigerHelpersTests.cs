@@ -71,7 +71,7 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void CmtMappingsMigratedByRulesAndUnmappedModbusTakenOutOfUse()
+        public void CmtMappingsMigratedByRulesAndRenamesUnmappedModbusTakenOutOfUse()
         {
             var ied = TigerProject.NewIed(OrderCode);
             CMTHandler.SaveOriginalIedVersionInfo(ied, "5.0");
@@ -81,7 +81,8 @@ namespace Tiger.Tests
             string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
             File.Copy(Data("cmt-new.cid"), output);
             new CMTHandler().HandleCMTMappings(ied, Data("cmt-old.cid"), output, Data("cmt-rules.xml"), translation);
-            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,-5" },
+            // Ind2 was Ind3 before 5.0 (the package's CMT/CmtMigration.xml); Ind4 has no old mapping.
+            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,1750", "MBS:2,DA10,R,0,-5" },
                 XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value));
         }
 
