@@ -411,7 +411,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         /// <summary>
-        /// Finds the table row whose OrderCode_Version equals the given letters, or returns null.
+        /// Finds the table row whose OrderCode_Version equals the given letters, else the row of their platform version.
         /// </summary>
         public static OrderCodeVersionInfo GetOrderCodeVersionInfo(IPCMNavigatorStructureObject nso, string t_orderCodeVersion)
         {
@@ -426,7 +426,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     return orderCodeVInfo;
             }
 
-            return null;
+            return GetOrderCodeVersionInfoOfPlatformVersion(nso, t_orderCodeVersion);
+        }
+
+        /// <summary>
+        /// The row of the platform version the letters stand for, or null: an order code carries a version's two-letter
+        /// forms (XE, 1E, 2E, as the product type file lists them) where the IED type's revisions of an ANSI type carry
+        /// the letter alone (E); OrderCodeVersionInfo maps all of them to the platform version. Null without a descriptor.
+        /// </summary>
+        private static OrderCodeVersionInfo GetOrderCodeVersionInfoOfPlatformVersion(IPCMNavigatorStructureObject nso, string letters)
+        {
+            IPropertyDescriptorBroker broker = GetParentIEDNso(nso).PCMObjectType as IPropertyDescriptorBroker;
+            if (letters == null || broker == null)
+                return null;
+            bool isAnsi = broker.GetDescriptor().IsAnsi();
+            return OrderCodeVersions.FirstOrDefault(v => v.IEDVersion == OrderCodeVersionInfo.GetPlatformIEDVersion(letters, isAnsi));
         }
 
         /// <summary>
@@ -447,7 +461,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     return orderCodeVInfo;
             }
 
-            return null;
+            return GetOrderCodeVersionInfoOfPlatformVersion(nso, iedVersion);
         }
 
         /// <summary>

@@ -16,12 +16,12 @@ namespace PCMHost
     public static partial class Program
     {
         /// <summary>
-        /// A Tiger IED (order code version E) whose application design is the given file, installed where the package
+        /// A Tiger IED (order code version XE) whose application design is the given file, installed where the package
         /// keeps an IED's imported design (FIConPackImportedCID\REF615R\Application Designs\4.0 of the data location).
         /// </summary>
         static NavigatorStructureObject NewTigerIedWithDesign(string adFile)
         {
-            var ied = NewTigerIed("E", SclEdition.Scl61850Editions.Edition2);
+            var ied = NewTigerIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition2);
             string target = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", "REF615R", "Application Designs", "4.0", Path.GetFileName(adFile));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(adFile, target, true);

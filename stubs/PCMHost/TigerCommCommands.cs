@@ -30,7 +30,10 @@ namespace PCMHost
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData"));
             if (ied == null)
-                (ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit))).AssignObjectType(new ObjectTypeTiger());
+            {
+                ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
+                ied.Dso.SetPropertyValue("IEDType", ied.AssignObjectType(new ObjectTypeTiger()).Name);
+            }
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
             ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());

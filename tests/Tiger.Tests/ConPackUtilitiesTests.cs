@@ -105,8 +105,8 @@ namespace Tiger.Tests
         [Fact]
         public void ParameterNamesFollowEditionAndIedVersion()
         {
-            Assert.IsType<ParameterNamesEd2>(ParameterNamesFactory.GetParameterNamesInstance(NewIed("E", SclEdition.Scl61850Editions.Edition2), SclEdition.Of.PCM));
-            var ed1 = ParameterNamesFactory.GetParameterNamesInstance(NewIed("E", SclEdition.Scl61850Editions.Edition1), SclEdition.Of.PCM);
+            Assert.IsType<ParameterNamesEd2>(ParameterNamesFactory.GetParameterNamesInstance(NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition2), SclEdition.Of.PCM));
+            var ed1 = ParameterNamesFactory.GetParameterNamesInstance(NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1), SclEdition.Of.PCM);
             Assert.Equal("LD0.LLN0.NamPlt.eIp", ed1.IPAddress);
             var unknown = ParameterNamesFactory.GetParameterNamesInstance(NewIed("HBFAAAAANBE1BAN1XA", SclEdition.Scl61850Editions.Edition1), SclEdition.Of.PCM);   // XA: no version of the type
             Assert.Throws<MemberAccessException>(() => unknown.IPAddress);

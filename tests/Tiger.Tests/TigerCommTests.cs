@@ -32,6 +32,7 @@ namespace Tiger.Tests
         {
             var kernel = new PCMKernel(Path.Combine(temp, "PCMData"));
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
+            ied.Dso.SetPropertyValue("IEDType", ied.AssignObjectType(new ObjectTypeTiger()).Name);
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.SetPropertyValue("OrderCode", "HBFHAEAGNBA1BNN1XA");
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
@@ -195,9 +196,7 @@ namespace Tiger.Tests
                 ConPackUtilities.GZipCompress(scl, out gz);
                 File.Move(gz, Path.Combine(ftp.DriveC, "conf.xml.gz"));
                 var ied = Ied(ftp.Address);
-                ied.AssignObjectType(new ObjectTypeTiger());
                 ied.Kernel.AddServiceTool("UMS", new UserManagement());
-                ied.Dso.SetPropertyValue("IEDType", "REF615R");
                 ied.Dso.SetPropertyValue("SCLTechnicalKey", "");
                 device["LD0.LDEV1.OrdrNum.stVal"] = "HBFHAEAGNBA1BNN11G";
                 device["LD0.LPHD1.PhyNam.swRev"] = "6.1.0";

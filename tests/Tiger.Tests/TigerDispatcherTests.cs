@@ -37,7 +37,7 @@ namespace Tiger.Tests
         /// <summary>The IED with the given application design installed as its imported design.</summary>
         static NavigatorStructureObject NewIedWithDesign(string adFile)
         {
-            var ied = NewIed("E");
+            var ied = NewIed("HBFAAAAANBE1BAN1XE");
             string target = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", "REF615R", "Application Designs", "4.0", Path.GetFileName(adFile));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(adFile, target);
@@ -123,7 +123,7 @@ namespace Tiger.Tests
         [Fact]
         public void SmtCapabilityGivesTheGridsOfTheIedVersion()
         {
-            var ied = NewIed("E");
+            var ied = NewIed("HBFAAAAANBE1BAN1XE");
             ied.Kernel.PCMFrameVersion = new Version(2, 8);
             var grids = ((IPCMSMTCapabilityBroker)ied.PCMObjectType).PCMCapability().GetSMTGridSettings(ied);
             Assert.Equal(new[] { 10, 20 }, grids.Select(g => g.GridOrder));
