@@ -3,6 +3,7 @@
 // and a function object per commonSA function of the IED's SCL file, and that file installed where the package looks
 // for the IED's output SCL; the host's parameter data server holds the functions' parameters; the IED's device is
 // filled from a device file; a parameter dispatcher job is started and waited for as the host's tool does.
+// The CDS loaded with the IED's CDS type data for its display (002 GDE).
 // For the 640 wizard handler (010): hardware module types and a module wired to a function in the CDS, and the
 // handler's page view models made without its WPF views.
 using System;
@@ -25,6 +26,7 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 
@@ -151,6 +153,31 @@ namespace PCMHost
             var block = cdsIed.AddApplication("App").AddTask("Task").AddPOU("POU").AddFunctionBlock("FB1", functionType);
             cdsIed.AddHardwareModule("X3", 3, types[0]).GetChannels(Direction.Input)[0].Connect(block.GetSignals(Direction.Input)[0]);
             return cds;
+        }
+
+        /// <summary>
+        /// The host's CDS for a Tiger IED as it loads the CDS type data the IED's object type hands out (003 over the IED's
+        /// design): the display type (the IED's LHMI display) and a block per function block type of the design, with its
+        /// output signals; the display node types (symbols) are the host's own.
+        /// </summary>
+        public static CdsIED AddDisplay(NavigatorStructureObject ied, ConfigurationDataServer cds)
+        {
+            IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)ied.PCMObjectType).GetCDSTypeData(ied);
+            typeData.InitializeTypeData(ied);
+            foreach (LHMINodeType t in Enum.GetValues(typeof(LHMINodeType))) cds.TypeSystem.AddDisplayNodeType(new CdsDisplayNodeType(t));
+            var display = typeData.DisplayTypes.Values.Cast<IDisplayType>().First();
+            cds.TypeSystem.AddDisplayType(display);
+            CdsIED model = cds.GetIED(ied);
+            model.CreateDisplay(display);
+            var pou = model.AddApplication("REF615R").AddTask("REF615R task").AddPOU("REF615R POU");
+            foreach (IFunctionBlockType fb in typeData.FunctionBlockTypes.Values)
+            {
+                var type = new CdsType(fb.Name, fb.InternalTypeName);
+                foreach (ISignalType s in fb.GetSignalTypeDescriptors(Direction.Output))
+                    type.Signals.Add(new CdsType(s.Name, s.InternalTypeName) { Direction = Direction.Output, Visibility = s.Visibility, TypeObjectId = s.TypeObjectId });
+                pou.AddFunctionBlock(fb.InternalTypeName, type);
+            }
+            return model;
         }
 
         /// <summary>The handler's page view models as GetPages makes them, without its WPF views (Mono has no WPF).</summary>

@@ -35,7 +35,7 @@ namespace Tiger.Tests
         }
 
         /// <summary>The IED with the given application design installed as its imported design.</summary>
-        static NavigatorStructureObject NewIedWithDesign(string adFile)
+        internal static NavigatorStructureObject NewIedWithDesign(string adFile)
         {
             var ied = NewIed("HBFAAAAANBE1BAN1XE");
             string target = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", "REF615R", "Application Designs", "4.0", Path.GetFileName(adFile));

@@ -265,10 +265,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         public const PCMDataVisibility FunctionalSetting = (PCMDataVisibility)512;
     }
 
-    /// <summary>Visibility bits of a signal.</summary>
+    /// <summary>Visibility bits of a signal. A display node's signal has the bit the package's CDS type data gives the
+    /// signals of its display node types (003: VISIBILITY_SPECTOOL).</summary>
     public static class SignalVisibility
     {
-        public const PCMDataVisibility DisplayNode = (PCMDataVisibility)128;
+        public const PCMDataVisibility DisplayNode = PCMDataVisibility.VISIBILITY_SPECTOOL;
         public const PCMDataVisibility NotVisible = PCMDataVisibility.None;
         public const PCMDataVisibility ShowInExplorer = (PCMDataVisibility)256;
     }
