@@ -61,7 +61,11 @@ namespace PCMHost
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
             ied.StructureType = DataStructureType.SwitchgearIED;
-            Console.WriteLine("imported: " + ConPackUtilitiesRIO.ImportFile(ied, Path.GetFullPath(Arg(args, 0, "SCL file")), false));
+            bool imported;
+            // The user answers the code's message boxes (a file without an IED name) with OK; nothing imported, nothing to export.
+            using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+                Console.WriteLine("imported: " + (imported = ConPackUtilitiesRIO.ImportFile(ied, Path.GetFullPath(Arg(args, 0, "SCL file")), false)));
+            if (!imported) return;
             Console.WriteLine("exported: " + ConPackUtilitiesRIO.ExportFile(ied, Path.GetFullPath(Arg(args, 1, "exported file")), false));
             var exported = System.Xml.Linq.XDocument.Load(args[1]).Descendants().First(e => e.Name.LocalName == "IED");
             Console.WriteLine("exported IED: " + (string)exported.Attribute("name") + ", type " + (string)exported.Attribute("type"));
@@ -197,8 +201,9 @@ namespace PCMHost
                     dialog.ipTextBox.Text = second.Address;
                     Find<System.Windows.Forms.Button>(f, "okButton").PerformClick();
                 });
-                Console.WriteLine(result + ", IED IP " + ied.Dso.GetPropertyValue("IP") + ", device's RioConf.xml IP: " + string.Join(", ",
-                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP").Select(e => e.Value)));
+                // Where the code refused (Retry, Abort) it wrote nothing to the device.
+                Console.WriteLine(result + ", IED IP " + ied.Dso.GetPropertyValue("IP") + (result != System.Windows.Forms.DialogResult.OK ? "" : ", device's RioConf.xml IP: " + string.Join(", ",
+                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP").Select(e => e.Value))));
             }
         }
         [Command("rio-rename", "<device file> <device folder> <new name>   031 J8 (xvfb-run -a): IEDNameSetter reads the device's name, a custom name is written to the device")]
@@ -217,8 +222,8 @@ namespace PCMHost
                     Find<System.Windows.Forms.TextBox>(f, "customNameBox").Text = Arg(args, 2, "new name");
                     Find<System.Windows.Forms.Button>(f, "okButton").PerformClick();
                 });
-                Console.WriteLine(result + ", IED name " + ied.Dso.GetPropertyValue("SCLTechnicalKey") + ", device's RioConf.xml: " + string.Join(", ",
-                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "IED" || e.Name.LocalName == "ConnectedAP").Select(e => (string)e.Attribute("name") ?? (string)e.Attribute("iedName"))));
+                Console.WriteLine(result + ", IED name " + ied.Dso.GetPropertyValue("SCLTechnicalKey") + (result != System.Windows.Forms.DialogResult.OK ? "" : ", device's RioConf.xml: " + string.Join(", ",
+                    System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "IED" || e.Name.LocalName == "ConnectedAP").Select(e => (string)e.Attribute("name") ?? (string)e.Attribute("iedName")))));
             }
         }
         /// <summary>

@@ -155,8 +155,14 @@ namespace PCMHost
             var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
             IParameterTypeData[] before = broker.GetParameters(function);
             if (before == null) { Console.WriteLine("no parameter type data for " + args[1] + "+Settings"); return; }
-            ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).Store(ied, new NamedTool(Arg(args, 2, "tool")));
-            Console.WriteLine("stored by " + args[2] + "; parameter type data read again: " + !ReferenceEquals(before[0], broker.GetParameters(function)[0]));
+            // The IED's configuration data in the host's CDS: its application and housing.
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            model.CreateApplication("Application");
+            model.CreateHousing(new CdsType("RIO600", "RIO600"));
+            cds.Store(ied, new NamedTool(Arg(args, 2, "tool")));
+            Console.WriteLine("stored by " + args[2] + "; parameter type data read again: " + !ReferenceEquals(before[0], broker.GetParameters(function)[0])
+                + "; stores " + cds.StoreCount[ied.GuidValue] + ", modification time recorded: " + ied.Dso.HasProperty("LastModification"));
         }
 
         [Command("rio-brokers", "<order code> [PCM frame version]   034 J13 (xvfb-run -a): the dispatchers ObjectTypeRIO hands out for the IED")]

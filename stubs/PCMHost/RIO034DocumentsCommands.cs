@@ -88,7 +88,8 @@ namespace PCMHost
         /// <summary>The user's part in the file dialog: the file name typed, Open/Save.</summary>
         static void AcceptFileDialog(System.Windows.Forms.Form dialog, string file)
         {
-            if (dialog.GetType().Name != "DialogForm") { foreach (System.Windows.Forms.Control c in dialog.Controls) Console.WriteLine("DBG " + c.Text); var f = dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance); Console.WriteLine("DBG " + f?.GetValue(dialog)); dialog.DialogResult = System.Windows.Forms.DialogResult.OK; return; }
+            // A message box of the code instead: its text printed, answered OK.
+            if (dialog.GetType().Name != "DialogForm") { Console.WriteLine("message box " + dialog.Text + ": " + dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(dialog)); dialog.DialogResult = System.Windows.Forms.DialogResult.OK; return; }
             Console.WriteLine("dialog: " + dialog.Text);
             dialog.Controls.OfType<System.Windows.Forms.ComboBox>().First(c => c.GetType() == typeof(System.Windows.Forms.ComboBox) && c.DropDownStyle != System.Windows.Forms.ComboBoxStyle.DropDownList).Text = file;
             dialog.Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();

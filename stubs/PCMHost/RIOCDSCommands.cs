@@ -7,6 +7,7 @@ using System.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
@@ -52,15 +53,28 @@ namespace PCMHost
             Console.WriteLine("housings " + typeData.HousingTypes.Count + ", displays " + typeData.DisplayTypes.Count + ", device types " + string.Join(",", typeData.DeviceTypeEnums.Enums.Select(e => e.Value)));
         }
 
-        [Command("rio-cds-read", "<AD file>   029 CDSDispatcherRIO from ObjectTypeRIO: read the application and the display configuration of an IED that is offline")]
+        [Command("rio-cds-read", "<AD file> [online <device file> <device's configuration file>]   029 CDSDispatcherRIO from ObjectTypeRIO: read the application and the display configuration of an IED that is offline, or online from the device")]
         static void RioCdsRead(string[] args)
         {
             var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
-            CdsIED model = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied);
-            var dispatcher = (CDSDispatcherRIO)((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);
-            Console.WriteLine("application read: " + dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")) + ", applications " + model.ApplicationList.Count);
-            try { Console.WriteLine("display read: " + dispatcher.ReadDisplayConfigurationFromIED(ied, null, model)); }
-            catch (PCMToolException e) { Console.WriteLine("display read: " + e.Message); }
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            bool online = args.Length > 1 && args[1] == "online";
+            if (online) AddRioTypes(cds);
+            using (var ftp = online ? AttachRioDevice(ied, Arg(args, 2, "device file")) : null)
+            {
+                // The device holds its configuration as C:\RioConf_Backup.xml, which the read fetches.
+                if (online) File.Copy(Arg(args, 3, "device's configuration file"), Path.Combine(ftp.Root, "RioConf_Backup.xml"));
+                // The host's IED user management holds the IED's user, which the display read's login falls back on.
+                var users = new DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.IEDUMServiceTool();
+                users.StoreUser(ied.GuidValue, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+                ied.Kernel.AddServiceTool(DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.IEDUMToolIDs.IEDUMServicetoolID, users);
+                var dispatcher = (CDSDispatcherRIO)((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);
+                Console.WriteLine("application read: " + dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")) + ", applications " + model.ApplicationList.Count
+                    + ", blocks " + string.Join(" ", model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Select(f => f.Name + "." + f.InstanceNumber)));
+                try { Console.WriteLine("display read: " + dispatcher.ReadDisplayConfigurationFromIED(ied, null, model)); }
+                catch (PCMToolException e) { Console.WriteLine("display read: " + e.Message); }
+            }
         }
     }
 }

@@ -55,7 +55,10 @@ namespace PCMHost
                 if (online) { io.Descendants("P").Single(p => (string)p.Attribute("name") == "eIp").Value = ftp.Address; io.Save(Path.Combine(ftp.Root, "IOParams_Backup.xml")); }
                 var before = online ? Directory.GetFiles(ftp.Root).ToDictionary(f => f, File.ReadAllText) : null;
                 var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
-                var jobs = write ? crw.BeginWriteTransaction(ied) : crw.BeginReadTransaction(ied);
+                ConfigurationDataType[] jobs;
+                // The user answers the code's message boxes (a mismatch of the device) with OK.
+                using (AnswerMessageBoxes(System.Windows.Forms.DialogResult.OK))
+                    jobs = write ? crw.BeginWriteTransaction(ied) : crw.BeginReadTransaction(ied);
                 Console.WriteLine((write ? "write" : "read") + " jobs: " + string.Join(", ", jobs));
                 if (!online) return;
                 // The host runs each job (SCL through the object type's SCL dispatcher, the layout through its ACT dispatcher)

@@ -29,7 +29,9 @@ namespace PCMHost
             ied.AssignObjectType(new ObjectTypeRIO());
             ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
             AddRioTypes(cds);
-            foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" }) cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
+            // The host's CDS type data of the IED type: a module type per module LN of the package's 1.8 modules file.
+            foreach (string ln in System.Xml.Linq.XDocument.Load(Path.Combine(ConPackUtilitiesRIO.GetDescriptionFileDirectory(ied), "1.8", "RIO01_products.xml")).Descendants("LN").Select(l => (string)l.Attribute("name")).Distinct())
+                cds.TypeSystem.AddHardwareModuleType(new CdsType(ln, ln) { VariantName = ln.Substring(4).TrimEnd("0123456789".ToCharArray()) });
             var sds = new SCLDataServer();
             ied.Kernel.AddServiceTool("SCLDataServer", sds);
             sds.Load(ied, Path.GetFullPath(Arg(args, 1, "SCL file of the IED")), "RIO1");

@@ -41,11 +41,13 @@ namespace PCMHost
             {
             // The host creates the IED: ObjectTypeRIO's ObjectCreate hook readies it and opens the wizard it hands out.
             var hooks = (DRAVEVIO.PCM.PCMInterfaces.IPCMStructureHooks)ied.PCMObjectType;
-            RunRioWizardUntilClosed(ied, args, () =>
-            {
-                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
-                hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
-            });
+            // The user goes ahead (OK) where the code asks (the device's SCL edition differs from the project's).
+            using (AnswerMessageBoxes(DialogResult.OK))
+                RunRioWizardUntilClosed(ied, args, () =>
+                {
+                    hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.PRE);
+                    hooks.ObjectCreate(ied.GetParent(), ied, DRAVEVIO.PCM.PCMInterfaces.HookPhase.POST);
+                });
             if (composition != null)
             {
                 // The composition update tool (the IED's verb) on the IED made above, its order code changed.

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.RIO.CDS;
+using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
@@ -72,6 +75,38 @@ namespace RIO.Tests
             Assert.False(dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")));
             var e = Assert.Throws<PCMToolException>(() => dispatcher.ReadDisplayConfigurationFromIED(ied, null, model));
             Assert.Equal("The IED is offline.", e.Message);
+        }
+
+        [Fact]
+        public void ApplicationReadFromAnIedOnlineTakesTheTactLogicOfTheDevicesConfiguration()
+        {
+            var ied = NewIedWithDesign();
+            var cds = new ConfigurationDataServer();
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
+            cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
+            foreach (string name in new[] { "AND", "OR" })
+            {
+                var type = new CdsType(name, name, false, (LogicType)Enum.Parse(typeof(LogicType), name));
+                var rule = new CdsCreationRule(10, true);
+                rule.Instances.Add(new PIDFnInstance(1, false));
+                type.CreationRules.Add(rule);
+                type.Signals.Add(new CdsType("IN1", "1") { Direction = Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "1") { Direction = Direction.Output });
+                cds.TypeSystem.AddFunctionType(type);
+            }
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            {
+                // The device's configuration (C:\RioConf_Backup.xml) holds the tACT logic AND.1 -> OR.1.
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "031", "logic.cid"), Path.Combine(ftp.Root, "RioConf_Backup.xml"));
+                ied.Dso.SetPropertyValue("IP", ftp.Address);
+                CdsIED model = cds.GetIED(ied);
+                var dispatcher = ((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);
+                Assert.True(dispatcher.ReadApplicationFromIED(ied, model.AddApplication("Application")));
+                Assert.Equal(new[] { "AND.1", "OR.1" }, model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Select(f => f.Name + "." + f.InstanceNumber));
+            }
         }
     }
 }
