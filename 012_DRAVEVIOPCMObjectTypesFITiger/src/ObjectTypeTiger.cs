@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Resources;
 using System.Xml;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACT;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Caching;
@@ -21,7 +22,10 @@ using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
+using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.Tools.LCT;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Utility.Logging;
 using ParameterDispatcher.ParameterReader.ParameterCache;
 using ParameterDispatcher.ParameterReader.ParameterFactory;
 using ParameterDispatcher.ParameterReader.Typedata;
@@ -36,7 +40,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
     public class ObjectTypeTiger : IPCMObjectType, IPropertyDescriptorBroker, IParameterCacheBroker, IResourceManagerProvider,
         IPCMPaDSMemoryHandling, IPCMCDSTypeDataBroker, ISCLDispatcherBroker, ISCLTypeDataBroker, IPCMSMTCapabilityBroker,
         ISCLCapabilityTypeDataBroker, IPCMParameterDispatcherBrokerWithIedNso, IPCMParameterTypeDataBroker,
-        IPCMSettingGroupTypeData, IPCMConfigurationWizardBroker, ILCTDispatcherBroker
+        IPCMSettingGroupTypeData, IPCMConfigurationWizardBroker, ILCTDispatcherBroker, IPCMACTDispatcherBroker
     {
         private static ResourceManager resourceManager = new ResourceManager("DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Dyn_ObjectTypeTiger", Assembly.GetExecutingAssembly());
 
@@ -145,5 +149,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
         }
 
         public ILCTDispatcher GetLCTDispatcher() { return new LCTDispatcherBroker().GetLCTDispatcher(); }
+
+        /// <summary>None where the package has no application configuration (IsACTAvailable: PCM frame below 2.8, order code version XA, XB, XC).</summary>
+        public IPCMACTDispatcher GetPCMACTDispatcher(IPCMNavigatorStructureObject nso)
+        {
+            if (!Utilities.IsACTAvailable(nso))
+            {
+                new PCMToolMessage(resourceManager.GetString("ActNotSupported"), Category.Error);
+                return null;
+            }
+            return new ACTDispatcher_V2(nso);
+        }
     }
 }

@@ -1,22 +1,27 @@
-// PCMHost commands for the Tiger dispatcher helpers: 001 ACT dispatcher (composite function blocks), 004 CMT protocol
+// PCMHost commands for the Tiger dispatcher helpers: 001 ACT dispatcher (composite function blocks, graphical layout, online monitoring), 004 CMT protocol
 // instance, 008 event dispatcher utilities, 009 ICM protocol mapping migration, 022 LCT dispatcher broker.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Device;
+using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACT;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CMT;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.Tools.LCT;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Utility.Logging;
 using EventDispatcher;
 
 namespace PCMHost
@@ -28,8 +33,45 @@ namespace PCMHost
         {
             var ied = TigerProject.NewIed(TigerOrderCode);
             ((DRAVEVIO.PCM.Host.PCMKernel)ied.Kernel).PCMFrameVersion = new Version(Arg(args, 0, "PCM frame version"));
-            IPCMACTDispatcher_v2 dispatcher = new ACTDispatcher_V2(ied);
-            Console.WriteLine("IsCompositeFunctionblockSupported: " + dispatcher.IsCompositeFunctionblockSupported);
+            var dispatcher = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied) as IPCMACTDispatcher_v2;
+            Console.WriteLine(dispatcher == null ? "no ACT dispatcher: " + PCMToolMessage.Log.Last().Message : "IsCompositeFunctionblockSupported: " + dispatcher.IsCompositeFunctionblockSupported);
+        }
+
+        [Command("tiger-act-layout", "<device.txt> <layout file>   001 ACTDispatcher: ACT layout written to the device (C:\\ACTLayout.xml) and read back")]
+        static void TigerActLayout(string[] args)
+        {
+            var layout = new XmlDocument();
+            layout.Load(Arg(args, 1, "layout file"));
+            string temp = Path.Combine(Path.GetTempPath(), "PCMHost-" + Guid.NewGuid().ToString("N"));
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), DeviceFtpUser, DeviceFtpPassword))
+            {
+                var ied = DeviceIed(Arg(args, 0, "device file"), ftp.Address, TigerProject.NewIed(TigerOrderCode));
+                var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
+                string onDevice = Path.Combine(ftp.DriveC, "ACTLayout.xml");
+                XmlDocument read = null;
+                if (act == null) Console.WriteLine("no ACT dispatcher: " + PCMToolMessage.Log.Last().Message);
+                else Console.WriteLine("written: " + act.WriteGraphicalData(ied, layout) + ", on the device: " + (File.Exists(onDevice) ? new FileInfo(onDevice).Length + " bytes" : "none")
+                    + "\nread back: " + (act.ReadGraphicalData(ied, out read) && read.DocumentElement != null ? read.DocumentElement.Name + ", same: " + (read.OuterXml == layout.OuterXml) : "nothing"));
+            }
+            Directory.Delete(temp, true);
+        }
+
+        [Command("tiger-act-monitor", "<device.txt> <channel address> ...   001 ACTDispatcher: hardware channels monitored online (first poll after 6 s)")]
+        static void TigerActMonitor(string[] args)
+        {
+            var ied = DeviceIed(Arg(args, 0, "device file"), "127.0.0.1", TigerProject.NewIed(TigerOrderCode));
+            var cds = new ConfigurationDataServer();
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
+            var module = new CdsType("BIO", "BIO");
+            foreach (string address in args.Skip(1)) module.Signals.Add(new CdsType(address, address) { Visibility = SignalTypeVisibility.InsertableSignal });
+            cds.TypeSystem.AddHardwareModuleType(module);
+            var block = new ACTBlock(UserAction.None, module.TypeObjectId, 0, 0, "BIO1", 1, "BIO", Guid.NewGuid(), "", true);
+            var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
+            var polled = new ManualResetEvent(false);
+            act.SignalValueChangeEvent += (s, e) => { foreach (IACTSignal signal in e.Signals) Console.WriteLine(signal.Name + " = " + signal.SignalValue); polled.Set(); };
+            Console.WriteLine("monitoring: " + act.MonitorSignalValues(ied, new IACTSignal[0], module.Signals.Select(s => new ACTSignal(s.Name, block, s.TypeObjectId, 0)).ToArray()));
+            if (!polled.WaitOne(10000)) lock (PCMToolMessage.Log) Console.WriteLine("no values: " + PCMToolMessage.Log.Last(m => m.Category == Category.Error).Message);
+            act.StopMonitoring();
         }
 
         [Command("tiger-cmt-instance", "<DNP30|IEC101_104|IEC103|MODBUS> [short address id] [instance id]   004 CommProtocolInstance")]

@@ -3,14 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
+using DRAVEVIO.PCM.Communication.ICommunicationManager;
+using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.Host;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACT;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CMT;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
@@ -32,10 +35,52 @@ namespace Tiger.Tests
         {
             var ied = TigerProject.NewIed(OrderCode);
             ((PCMKernel)ied.Kernel).PCMFrameVersion = new Version(2, 8);
-            IPCMACTDispatcher_v2 dispatcher = new ACTDispatcher_V2(ied);
+            var dispatcher = (IPCMACTDispatcher_v2)((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
             Assert.False(dispatcher.IsCompositeFunctionblockSupported);
             ((PCMKernel)ied.Kernel).PCMFrameVersion = new Version(2, 9);
             Assert.True(dispatcher.IsCompositeFunctionblockSupported);
+        }
+
+        [Fact]
+        public void ActLayoutGoesToTheDeviceAndBack()
+        {
+            string temp = Path.Combine(Path.GetTempPath(), "TigerAct-" + Guid.NewGuid().ToString("N"));
+            var ied = TigerProject.NewIed(OrderCode);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            TigerProject.AttachDevice(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "TigerDevice.txt"));
+            var layout = new XmlDocument();
+            layout.Load(Data("ACTLayout.xml"));
+            using (var ftp = FtpDeviceServer.Start(temp, "ADMINISTRATOR", "PASSWORD_PLACEHOLDER"))
+            {
+                ied.Dso.SetPropertyValue("IP", ftp.Address);
+                var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
+                Assert.True(act.WriteGraphicalData(ied, layout));
+                XmlDocument read;
+                act.ReadGraphicalData(ied, out read);
+                Assert.Equal(layout.OuterXml, read.OuterXml);
+            }
+            Directory.Delete(temp, true);
+        }
+
+        [Fact]
+        public void ActMonitoringDeliversTheDeviceValuesOfHardwareChannels()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            var cds = new ConfigurationDataServer();
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            TigerProject.AttachDevice(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "TigerDevice.txt"));
+            var module = new CdsType("BIO", "BIO");
+            module.Signals.Add(new CdsType("Op", "LD0.PHLPTOC1.Op") { Visibility = SignalTypeVisibility.InsertableSignal });
+            cds.TypeSystem.AddHardwareModuleType(module);
+            var signal = new ACTSignal("Op", new ACTBlock(UserAction.None, module.TypeObjectId, 0, 0, "BIO1", 1, "BIO", Guid.NewGuid(), "", true), module.Signals[0].TypeObjectId, 0);
+            var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
+            var polled = new ManualResetEvent(false);
+            act.SignalValueChangeEvent += (s, e) => polled.Set();
+            Assert.True(act.MonitorSignalValues(ied, new IACTSignal[0], new IACTSignal[] { signal }));
+            Assert.True(polled.WaitOne(10000));
+            act.StopMonitoring();
+            Assert.Equal(1, signal.SignalValue);
         }
 
         [Fact]
