@@ -12,7 +12,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        const string TigerOrderCode = "HBFHACAANNA1BE1NNC";
+        const string TigerOrderCode = "HBFAAAAANBE1BAN1XE";
 
         [Command("tiger-parameter-menu", "<scl file> [order code]   024: parameter menu and type data of each function, setting group type data")]
         static void TigerParameterMenu(string[] args)

@@ -9,7 +9,7 @@ namespace Tiger.Tests
 {
     public class ParameterDispatcherTests
     {
-        const string OrderCode = "HBFHACAANNA1BE1NNC";
+        const string OrderCode = "HBFAAAAANBE1BAN1XE";
 
         [Fact]
         public void SessionReadsWritesAndCommitsSettingGroups()
@@ -39,7 +39,7 @@ namespace Tiger.Tests
             Assert.Equal(0, System.Convert.ToInt32(device["LD0.LLN0.SGCB.EditSG"]));
 
             Assert.Equal(1, dispatcher.GetActiveSettingGroup(ied));
-            Assert.Equal(4, dispatcher.SettingGroupsInUse());
+            Assert.Equal(6, dispatcher.SettingGroupsInUse());
             dispatcher.EndSession();
         }
 

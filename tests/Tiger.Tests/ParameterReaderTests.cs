@@ -18,7 +18,7 @@ namespace Tiger.Tests
         [Fact]
         public void MenuAndTypeDataFromScl()
         {
-            var ied = TigerProject.NewIed(Scl, "HBFHACAANNA1BE1NNE");
+            var ied = TigerProject.NewIed(Scl, "HBFAAAAANBE1BAN1XE");
             var function = TigerProject.Functions(ied).First(f => f.Caption == "PHLPTOC1");
 
             IParameterMenu settings = Types(ied).GetMenu(function).Menus.Single();

@@ -26,7 +26,7 @@ namespace Tiger.Tests
 {
     public class TigerHelpersTests
     {
-        const string OrderCode = "HBFHACAANNA1BE1NNC";
+        const string OrderCode = "HBFAAAAANBE1BAN1XE";
 
         static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "helpers", name); }
 
@@ -142,7 +142,7 @@ namespace Tiger.Tests
         [Fact]
         public void LctBrokerHandsOutNewDispatcher()
         {
-            var broker = (ILCTDispatcherBroker)TigerProject.NewIed("HBFHACAANNA1BE1NNC").PCMObjectType;
+            var broker = (ILCTDispatcherBroker)TigerProject.NewIed("HBFAAAAANBE1BAN1XE").PCMObjectType;
             ILCTDispatcher dispatcher = broker.GetLCTDispatcher();
             Assert.IsType<LCTDispatcher>(dispatcher);
             Assert.NotSame(dispatcher, broker.GetLCTDispatcher());

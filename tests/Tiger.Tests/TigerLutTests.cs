@@ -33,7 +33,7 @@ namespace Tiger.Tests
         [Fact]
         public void EventVisibilityStoredOnIedAndLoadedBack()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             var signals = new[] { new EventSignal(new EventType("40120032"), EventVisibility.Visible), new EventSignal(new EventType("40120033"), EventVisibility.Hidden) };
             var container = new ConnPackEventContainer(new EventContainer(null, signals, new CategoryContainer[0], 0));
             Assert.Equal("Visible,Hidden", string.Join(",", container.Signals.Select(e => e.Visibility)));
@@ -45,7 +45,7 @@ namespace Tiger.Tests
         [Fact]
         public void TwoLegacyConfigurationsAreRefused()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "a", new Dictionary<string, bool> { { "1", true } });
             ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "b", new Dictionary<string, bool> { { "2", false } });
             Assert.Empty(new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase().Events);
@@ -55,7 +55,7 @@ namespace Tiger.Tests
         [Fact]
         public void StoredConfigurationIsNotOverriddenByLegacyData()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             new DataStorage(ied, DatabaseType.XmlToByte).SaveToDatabase(new[] { new EventSignal(new EventType("1"), EventVisibility.Hidden) });
             ied.Dso.AddValueToPropertyTable(ToolConstants.ToolName, "old", new Dictionary<string, bool> { { "1", true } });
             Assert.False(new DataStorage(ied, DatabaseType.XmlToByte).LoadFromDatabase().Events.Single().IsVisible);
@@ -89,7 +89,7 @@ namespace Tiger.Tests
         [Fact]
         public void CompositionCodeChosenOfflineUpdatesTheHardware()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             var cds = TigerProject.LutProject(ied);
             ITigerWizardHandler handler = new WizardHandler_IEC_640(ied);
             var models = TigerProject.LutWizardModels((WizardHandler_IEC_640)handler, false);
@@ -113,7 +113,7 @@ namespace Tiger.Tests
         [Fact]
         public void CompositionCodeReadOnlineIsRefusedWithoutLicence()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             TigerProject.LutProject(ied);
             TigerProject.AttachDevice(ied, "Data/device-order.txt");
             ITigerWizardHandler handler = new WizardHandler_IEC_640(ied);

@@ -18,7 +18,7 @@ namespace Tiger.Tests
         [Fact]
         public void MonitoredSignalsFromApplicationDesignFilterAndGooseInputs()
         {
-            var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
             string ad = ConPackUtilities.GetADFilePath(ied);
             Directory.CreateDirectory(Path.GetDirectoryName(ad));
             File.Copy(Data("AD.xml"), ad, true);

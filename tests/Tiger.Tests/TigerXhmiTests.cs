@@ -47,7 +47,7 @@ namespace Tiger.Tests
                 string deviceFile = Path.Combine(ftp.DriveC, "config", "hmi.xml");
                 Directory.CreateDirectory(Path.GetDirectoryName(deviceFile));
                 File.Copy(hmi, deviceFile);
-                var ied = TigerProject.NewIed("HBFHACAANNA1BE1NNC");
+                var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
                 ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2);
                 ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.IED);
                 ied.Dso.SetPropertyValue("IP", ftp.Address);
