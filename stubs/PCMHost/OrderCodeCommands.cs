@@ -98,6 +98,12 @@ namespace PCMHost
         {
             var ied = NewIed(caption, iedType);
             ied.Dso.SetPropertyValue("ConPackRevision", ied.AssignObjectType(new ObjectTypeTiger()).GetDescriptor().CurrentVersion);
+            return WithUserCulture(ied);
+        }
+
+        /// <summary>The host's user management and localizer tools (en-US) in the IED's kernel.</summary>
+        static NavigatorStructureObject WithUserCulture(NavigatorStructureObject ied)
+        {
             ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
             return ied;

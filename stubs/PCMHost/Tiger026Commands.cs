@@ -33,9 +33,10 @@ namespace PCMHost
             ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
+            ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
             ied.SetPropertyValue("ConfigFileName", typeof(string), "AD_STD.XML");
             ied.SetSclEdition(edition);
-            return ied;
+            return WithUserCulture(ied);
         }
 
         static int Count(XmlDocument d, string localName) { return d.GetElementsByTagName(localName, "*").Count; }

@@ -33,6 +33,8 @@ namespace PCMHost
             {
                 ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
                 ied.Dso.SetPropertyValue("IEDType", ied.AssignObjectType(new ObjectTypeTiger()).Name);
+                ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
+                WithUserCulture(ied);
             }
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
