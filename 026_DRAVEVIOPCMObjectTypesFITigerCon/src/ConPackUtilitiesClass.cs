@@ -176,7 +176,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         /// <summary>
         /// The AD modules file of the IED: the stored ADModulesFileLocation (TIGER_CONF), looked up
-        /// again below the ConPack version folder when it has gone missing.
+        /// again below the ConPack version folder when it has gone missing; without it, the type's AD_modules.xml.
         /// </summary>
         public static string GetADModulesFilePath(IPCMNavigatorStructureObject nso)
         {
@@ -207,6 +207,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 }
                 else
                 {
+                    // As RIO's: with no stored property, the IED type's modules file in the description folder (as
+                    // GetADFilePath: in its ConPack version folder when the order code's version is known).
+                    strCompleteFilePath = Path.Combine(GetDescriptionFileDirectory(nso), orderCodeInfo == null ? "" : orderCodeInfo.ConPack_Version, "AD_modules.xml");
                     new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage("No ADModulesFileLocation property", DRAVEVIO.PCM.Utility.Logging.Category.Error);
                 }
             }

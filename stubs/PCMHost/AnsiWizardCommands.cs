@@ -18,7 +18,7 @@ namespace PCMHost
         [Command("tiger-ansi-wizard", "<IED type> <choice per field and option, in order> ...   002 ANSI order-code pages offline (xvfb-run -a): Generate")]
         static void TigerAnsiWizard(string[] args)
         {
-            var ied = NewAnsiIed(Arg(args, 0, "IED type"));
+            var ied = NewAnsiIed(Arg(args, 0, "IED type"), args.Last());
             ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
             var manager = new ANSICatalogNumberWizardPageManager(ied, new HelpProvider(), new Label());
             using (var frame = new ConfigurationWizardFrame(manager.GetOrderCodeWizardPage(), manager.GetSetupCompletePage()))
@@ -40,13 +40,64 @@ namespace PCMHost
                 Console.WriteLine("OrderCode = " + ied.Dso.GetPropertyValue("OrderCode") + ", ProductTypeCode = " + ied.Dso.GetPropertyValue("ProductTypeCode")
                     + ", object type OrderCode = " + ((ObjectTypeTiger)ied.PCMObjectType).OrderCode + ", OrderNumber = " + ConPackUtilities.OrderNumber?.Get());
                 Console.WriteLine("device file: " + ConPackUtilities.GetDeviceFilePath(ied) + ", Next: " + frame.EnableNextButton);
+                PrintTigerConfiguration(ied);
             }
+        }
+
+        [Command("tiger-generation", "<design file> [order code]   005 FunctionGenerationHelp's steps after the licence check (which refuses every code), from behind it: the design as its configuration result names it, the tools populated, the SLD read into the display, the configuration data stored")]
+        static void TigerGeneration(string[] args)
+        {
+            var ied = TigerProject.NewIed(args.Length > 1 ? args[1] : "HBFAAAAANBE1BAN1XE");
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
+            cds.GetIED(ied);
+            // The order code model of the IED's product type (options, versions), as the wizard's order code page has it.
+            ConPackUtilities.OrderNumber = new OrderNumber();
+            ConPackUtilities.OrderNumber.Init_OrderCodeData(ied);
+            string design = Path.GetFullPath(Arg(args, 0, "design file"));
+            // As GetConfFileName after CreateComplete: the design is the IED's AD file, its tACT blocks the functions.
+            var utils = new ConPackUtilities();
+            ConPackUtilities.SetADFilePath(ied, design);
+            var functions = utils.GetDeviceBlockNamesFromtACTPrivate(design);
+            // As GenerateIedConfiguration and LoadGdeConfiguration.
+            ConPackUtilities.DataTypeTemplates.Load(design, ied, true);
+            bool result = utils.PopulateToolsWithPreConfiguration(ied, functions, "REF615R", design, "", new System.Collections.Generic.List<string>(), System.Threading.SynchronizationContext.Current, false);
+            if (result && ConPackUtilities.IsNewTouchScreenLhmiSupported(ied))
+                DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher.GDEv2.Utility.GDEV2Utility.LoadLHMIConfiguration(ied, false);
+            else if (result)
+                result = new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher.GDEDispatcher().ReadSldPreConfigurationIntoCDS(ied, false, new System.Collections.Generic.List<string>());
+            Console.WriteLine("generated: " + (result && utils.StoreCDS(ied)));
+            PrintTigerConfiguration(ied);
+        }
+
+        /// <summary>The IED's configuration data as generated: housing, hardware modules, function blocks with their
+        /// connections, the display's symbols and how often the data was stored.</summary>
+        static void PrintTigerConfiguration(NavigatorStructureObject ied)
+        {
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
+            Console.WriteLine("housing " + model.Housing?.Name + ": " + string.Join(", ", model.Housing?.HardwareModules.Select(m => m.Name + " " + m.ModuleIdentifier + "@" + m.SlotIdentifier) ?? new string[0]));
+            foreach (var fb in model.ApplicationList.SelectMany(a => a.TaskList).SelectMany(t => t.POUList).SelectMany(p => p.FunctionBlockList))
+                Console.WriteLine("  " + fb.Name + " (" + fb.GetTypeDescriptor().Name + ", " + fb.POU.Task.CycleTimeMs + " ms, order " + fb.ExecutionOrder + ")"
+                    + string.Concat(fb.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input).SelectMany(s => s.GetSourceObjects().Select(o => " " + s.Name + " <- " + SourceName(o)))));
+            Console.WriteLine("display: " + (model.LHMIDisplay == null ? "none" : model.LHMIDisplay.Pages.Length + " page(s)"));
+            if (model.LHMIDisplay != null) PrintDisplay(model);
+            Console.WriteLine("stored " + (cds.StoreCount.ContainsKey(ied.GuidValue) ? cds.StoreCount[ied.GuidValue] : 0) + " time(s)");
+        }
+
+        static string SourceName(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IConnectableObject o)
+        {
+            var signal = o as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal;
+            var channel = o as DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IChannel;
+            return signal != null ? signal.FBlock.Name + "." + signal.Name : channel != null ? channel.HWModule.Name + "." + channel.Name : o.ToString();
         }
 
         [Command("tiger-ansi-wizard-legacy", "<IED type> <catalog number>   002 older ANSI wizard (xvfb-run -a): number typed, the host's Next writes it")]
         static void TigerAnsiWizardLegacy(string[] args)
         {
-            var ied = NewAnsiIed(Arg(args, 0, "IED type"));
+            var ied = NewAnsiIed(Arg(args, 0, "IED type"), Arg(args, 1, "catalog number").Substring(args[1].Length - 1));
             ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
             var wizard = new ANSICatalogNumberWizard(ied, new HelpProvider(), new Label());
             using (var frame = new ConfigurationWizardFrame(wizard.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage(), new Crownwood.DotNetMagic.Controls.WizardPage()))
@@ -58,8 +109,11 @@ namespace PCMHost
                 page.Controls.Find("m_orderCodeRichTextBox", true)[0].Text = Arg(args, 1, "catalog number");
                 for (int tick = 0; tick < 20; tick++, Thread.Sleep(20)) Application.DoEvents();
                 Console.WriteLine("basic unit: " + page.Controls.Find("m_basicUnitComboBox", true)[0].Text + ", plus code: " + page.Controls.Find("m_plusCodeTextBox", true)[0].Text);
-                frame.wizardControl.NextButton.PerformClick();   // the page is entered
-                frame.wizardControl.NextButton.PerformClick();   // and left: the configuration is written
+                using (AnswerMessageBoxes(DialogResult.OK))   // the code's box when the generation fails
+                {
+                    frame.wizardControl.NextButton.PerformClick();   // the page is entered
+                    frame.wizardControl.NextButton.PerformClick();   // and left: the configuration is written
+                }
                 Console.WriteLine("OrderCode = " + ied.Dso.GetPropertyValue("OrderCode") + ", ProductTypeCode = " + ied.Dso.GetPropertyValue("ProductTypeCode")
                     + ", Caption = " + ((ObjectTypeTiger)ied.PCMObjectType).Caption + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
             }
@@ -91,9 +145,14 @@ namespace PCMHost
             }
         }
 
-        /// <summary>An IED of the given type in a project folder of imported IEDs, with IP and property specs the wizards write.</summary>
-        static NavigatorStructureObject NewAnsiIed(string iedType)
+        /// <summary>
+        /// An IED of the given type in a project folder of imported IEDs, with IP and property specs the wizards write; the
+        /// host opens its configuration data (the type data of the IED type) for the version the catalog number names, as
+        /// the configuration wizard around the pages sets it (its Version Selection).
+        /// </summary>
+        static NavigatorStructureObject NewAnsiIed(string iedType, string version)
         {
+            ConPackUtilities.OrderCodeVersion = version;
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder);
@@ -101,6 +160,11 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", iedType);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
+            // The host's configuration data of the IED, typed by the IED type's own type data.
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            kernel.AddServiceTool("ConfigurationDataServer", cds);
+            cds.GetIED(ied);
+            cds.GetCDSTypeSystem(ied);
             return ied;
         }
     }

@@ -31,6 +31,13 @@ namespace PCMHost
             ied.Kernel.AddServiceTool("UMS", ums);
             ied.Kernel.AddToolDescriptorInstance("UMS", ums);
             ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
+            // The host's configuration data of the IED, typed by the IED type's own type data.
+            // The host opens it (its type data) before the pages, for the version the catalog number's last choice names.
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            kernel.AddServiceTool("ConfigurationDataServer", cds);
+            cds.GetIED(ied);
+            ConPackUtilities.OrderCodeVersion = args.Last();
+            cds.GetCDSTypeSystem(ied);
             var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
             {
@@ -47,6 +54,7 @@ namespace PCMHost
                         var combos = AllControls(frame.wizardControl.SelectedPage).OfType<ComboBox>().ToList();
                         for (int i = 1; i < args.Length && i <= combos.Count; i++)
                         {
+                            combos = AllControls(frame.wizardControl.SelectedPage).OfType<ComboBox>().ToList();   // a relay choice makes its own option combos
                             combos[i - 1].SelectedItem = combos[i - 1].Items.Cast<object>().FirstOrDefault(o => o.ToString().Split(' ')[0] == args[i]);
                             for (int tick = 0; tick < 20; tick++, System.Threading.Thread.Sleep(20)) Application.DoEvents();
                         }
@@ -63,6 +71,7 @@ namespace PCMHost
                 foreach (var message in DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage.Log.Skip(logged))
                     Console.WriteLine("  " + message);
                 Console.WriteLine("IED: OrderCode " + ied.Dso.GetPropertyValue("OrderCode") + ", OrderNumber " + ConPackUtilities.OrderNumber?.Get() + ", device file: " + ConPackUtilities.GetDeviceFilePath(ied));
+                PrintTigerConfiguration(ied);
             }
         }
     }

@@ -16,6 +16,7 @@ namespace Tiger.Tests
     [Collection("OrderCode")]
     public class AnsiWizardTests
     {
+        /// <summary>The IED with the host's configuration data, typed by the package's type data for version E (full functions).</summary>
         static NavigatorStructureObject NewIed()
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
@@ -24,6 +25,11 @@ namespace Tiger.Tests
             ied.AssignObjectType(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            kernel.AddServiceTool("ConfigurationDataServer", cds);
+            cds.GetIED(ied);
+            ConPackUtilities.OrderCodeVersion = "E";
+            cds.GetCDSTypeSystem(ied);
             return ied;
         }
 
@@ -33,9 +39,11 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void OfflineGenerateWritesChosenOrderCodeToIed()
+        public void OfflineGenerateWritesChosenOrderCodeToIedAndPopulatesItsConfigurationData()
         {
             var ied = NewIed();
+            var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");
+            CdsIED model = cds.GetIED(ied);
             ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
             var manager = new ANSICatalogNumberWizardPageManager(ied, new HelpProvider(), new Label());
             using (var frame = new ConfigurationWizardFrame(manager.GetOrderCodeWizardPage(), manager.GetSetupCompletePage()))
@@ -46,6 +54,8 @@ namespace Tiger.Tests
                 Control page = manager.GetOrderCodeWizardPage();
                 ComboBox[] combos = Descendants(page).OfType<ComboBox>().ToArray();
                 combos[5].SelectedItem = combos[5].Items.Cast<object>().First(o => o.ToString().StartsWith("E "));
+                Pump();
+                combos[7].SelectedItem = combos[7].Items.Cast<object>().First(o => o.ToString().StartsWith("E"));
                 Pump();
                 new Thread(() =>
                 {
@@ -59,12 +69,22 @@ namespace Tiger.Tests
                 }) { IsBackground = true }.Start();
                 ((Button)page.Controls.Find("m_generateOrScanButton", true)[0]).PerformClick();
 
-                Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("HBFAAE1E", ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
-                Assert.Equal("HBFAAE1C", ((ObjectTypeTiger)ied.PCMObjectType).OrderCode);
-                Assert.Equal("HBFAAE1C", ConPackUtilities.OrderNumber.Get());
+                Assert.Equal("HBFAAE1E", ((ObjectTypeTiger)ied.PCMObjectType).OrderCode);
+                Assert.Equal("HBFAAE1E", ConPackUtilities.OrderNumber.Get());
                 Assert.Contains("PHLPTOC", File.ReadAllText(ConPackUtilities.GetDeviceFilePath(ied)));
-                Assert.Equal("C", manager.OrderCodeVersion);
+                Assert.Equal("E", manager.OrderCodeVersion);
+                // AD_STD.XML's blocks and tACT logic: module, blocks, connections; its SLD's breaker shows CBCSWI1's position.
+                Assert.Equal("LD0.XGGIO1", model.Housing.HardwareModules.Single().ModuleIdentifier);
+                var blocks = model.ApplicationList.Single().TaskList.SelectMany(t => t.POUList).SelectMany(p => p.FunctionBlockList).ToDictionary(b => b.Name);
+                Assert.Equal(5, blocks.Count);
+                Assert.Same(blocks["OR.1"].GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Output)[0],
+                    blocks["LD0.CBCSWI1"].GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input)[0].GetSourceObjects().Single());
+                Assert.Equal("BI1", ((DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.IChannel)blocks["LD0.PHLPTOC1"].GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input)[0].GetSourceObjects().Single()).Name);
+                var breaker = model.LHMIDisplay.Pages.Single().Containers.SelectMany(c => c.Nodes).Cast<CdsDisplayNode>().Single(n => n.Name == "QA1");
+                Assert.Equal("POSITION", breaker.GetTargetObjects().OfType<DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal>().Single().Name);
+                Assert.True(cds.StoreCount[ied.GuidValue] > 0);
             }
         }
 
@@ -79,12 +99,12 @@ namespace Tiger.Tests
                 wizard.ParentWizardControl = frame;
                 wizard.SetOnlineMode(false);
                 frame.Show();
-                frame.wizardControl.WizardPages[0].Controls.Find("m_orderCodeRichTextBox", true)[0].Text = "HBFAAE1C";
+                frame.wizardControl.WizardPages[0].Controls.Find("m_orderCodeRichTextBox", true)[0].Text = "HBFAAE1E";
                 Pump();
                 frame.wizardControl.NextButton.PerformClick();
                 frame.wizardControl.NextButton.PerformClick();
 
-                Assert.Equal("HBFAAE1C", ied.Dso.GetPropertyValue("OrderCode"));
+                Assert.Equal("HBFAAE1E", ied.Dso.GetPropertyValue("OrderCode"));
                 Assert.Equal("EF21", ied.Dso.GetPropertyValue("ProductTypeCode"));
                 Assert.Equal("Feeder protection, standard ANSI", ((ObjectTypeTiger)ied.PCMObjectType).Caption);
             }

@@ -10,6 +10,9 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WPF.ViewModel;
+using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using PCMHost;
@@ -55,6 +58,37 @@ namespace Tiger.Tests
                 Assert.Contains("LicenseCode: no valid licence for order code HBFABAANN1NNAXCAXE.", messages);
                 Assert.Contains(Dyn_WizardUITexts.generatingFailed + " " + Dyn_WizardUITexts.generatingOrderCodeFunctionsFailed, messages);
             }
+        }
+
+        [Fact]
+        public void StepsAfterTheLicenceCheckPopulateTheToolsFromAPackageDesign()
+        {
+            // Behind the licence check (which refuses every code): the design its configuration result would name, then
+            // FunctionGenerationHelp's GenerateIedConfiguration and LoadGdeConfiguration steps.
+            var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
+            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
+            CdsIED model = cds.GetIED(ied);
+            ConPackUtilities.OrderNumber = new OrderNumber();
+            ConPackUtilities.OrderNumber.Init_OrderCodeData(ied);
+            string design = System.IO.Path.Combine(ConPackUtilities.GetDescriptionFileDirectory(ied), "4.0", "AD_ADV.XML");
+            var utils = new ConPackUtilities();
+            ConPackUtilities.SetADFilePath(ied, design);
+            ConPackUtilities.DataTypeTemplates.Load(design, ied, true);
+
+            Assert.True(utils.PopulateToolsWithPreConfiguration(ied, utils.GetDeviceBlockNamesFromtACTPrivate(design), "REF615R", design, "",
+                new System.Collections.Generic.List<string>(), System.Threading.SynchronizationContext.Current, false));
+            Assert.True(new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher.GDEDispatcher().ReadSldPreConfigurationIntoCDS(ied, false, new System.Collections.Generic.List<string>()));
+            Assert.True(utils.StoreCDS(ied));
+
+            var blocks = model.ApplicationList.Single().TaskList.SelectMany(t => t.POUList).SelectMany(p => p.FunctionBlockList).ToDictionary(b => b.Name);
+            Assert.Equal(new[] { "AND.1", "LD0.DCXSWI1", "LD0.DPHLPDOC1", "LD0.PHHPTOC1", "LD0.XGGIO1" }, blocks.Keys.OrderBy(k => k));
+            Assert.Equal("AND.1", ((ISignal)blocks["LD0.DCXSWI1"].GetSignals(Direction.Input).Single().GetSourceObjects().Single()).FBlock.Name);
+            var isolator = model.LHMIDisplay.Pages.Single().Containers.SelectMany(c => c.Nodes).Cast<CdsDisplayNode>().Single(n => n.Name == "QB1");
+            Assert.Same(blocks["LD0.DCXSWI1"].GetSignals(Direction.Output).Single(), isolator.GetTargetObjects().Single());
+            Assert.Equal(2, cds.StoreCount[ied.GuidValue]);   // by the population, and as the wizard stores after the display
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace Tiger.Tests
     public class TigerWizardClassicTests
     {
         [Fact]
-        public void OfflineRunGeneratesFromTheConfigurationOfTheCatalogNumbersOrderCode()
+        public void OfflineRunGeneratesTheConfigurationOfTheCatalogNumbersOrderCodeIntoTheTools()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
@@ -35,6 +35,12 @@ namespace Tiger.Tests
             kernel.AddServiceTool("UMS", ums);
             kernel.AddToolDescriptorInstance("UMS", ums);
             kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
+            // The host's configuration data of the IED, typed by the package's type data for version E.
+            var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
+            kernel.AddServiceTool("ConfigurationDataServer", cds);
+            CdsIED model = cds.GetIED(ied);
+            ConPackUtilities.OrderCodeVersion = "E";
+            cds.GetCDSTypeSystem(ied);
 
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger(), ied))
             {
@@ -51,22 +57,43 @@ namespace Tiger.Tests
                         if (ok != null) { notice.Invoke((MethodInvoker)ok.PerformClick); return; }
                     }
                 }) { IsBackground = true }.Start();
+                ComboBox[] combos = Descendants(page).OfType<ComboBox>().ToArray();
+                foreach (int i in new[] { 5, 7 })   // earth-fault E, version E (full functions)
+                {
+                    combos[i].SelectedItem = combos[i].Items.Cast<object>().First(o => o.ToString().StartsWith("E"));
+                    for (int tick = 0; tick < 20; tick++, Thread.Sleep(20)) Application.DoEvents();
+                }
                 ((Button)page.Controls.Find("m_generateOrScanButton", true)[0]).PerformClick();
-                Assert.Equal("HBFAAN1C", ied.Dso.GetPropertyValue("OrderCode"));   // the page's first choices
+                Assert.Equal("HBFAAE1E", ied.Dso.GetPropertyValue("OrderCode"));
 
                 frame.wizardControl.NextButton.PerformClick();   // configuration selection
                 frame.wizardControl.NextButton.PerformClick();   // edition
                 Assert.Equal("Version Selection", frame.wizardControl.SelectedPage.CaptionTitle);
                 int logged = PCMToolMessage.Log.Count;
                 frame.wizardControl.NextButton.PerformClick();   // generation of the order code's configuration
-                // HBFAA#1C of the package's Configurations: its file, then the generation stops (the IED has no modules file).
-                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message.StartsWith("Using file ") && m.Message.EndsWith("AD_STD.XML"));
-                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message.StartsWith("Generating the configuration failed."));
-                Assert.Equal("Version Selection", frame.wizardControl.SelectedPage.CaptionTitle);
-                Assert.True(frame.wizardControl.NextButton.Enabled);
+                // HBFAA#1E of the package's Configurations: its design and modules file; the sub-type file of the design
+                // populates the tools: module, blocks, tACT connections, the SLD's breaker; the configuration data stored.
+                Assert.Contains(PCMToolMessage.Log.Skip(logged), m => m.Message.StartsWith("Using file ") && m.Message.EndsWith(Path.Combine("4.0", "AD_STD.XML")));
+                Assert.Equal("Setup complete", frame.wizardControl.SelectedPage.CaptionTitle ?? frame.wizardControl.SelectedPage.Title);
+                Assert.Contains("AD_STD_" + ied.GuidValue, ConPackUtilities.GetDeviceFilePath(ied));
+                Assert.Equal("LD0.XGGIO1", model.Housing.HardwareModules.Single().ModuleIdentifier);
+                var blocks = model.ApplicationList.Single().TaskList.SelectMany(t => t.POUList).SelectMany(p => p.FunctionBlockList).ToDictionary(b => b.Name);
+                Assert.Equal(new[] { "LD0.PHLPTOC1", "LD0.EFLPTOC1" }, blocks["OR.1"].GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.Input)
+                    .Select(i => ((DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData.ISignal)i.GetSourceObjects().Single()).FBlock.Name));
+                Assert.Single(model.LHMIDisplay.Pages.Single().Containers.SelectMany(c => c.Nodes).Cast<CdsDisplayNode>().Single(n => n.Name == "QA1").GetTargetObjects());
+                Assert.Equal(3, cds.StoreCount[ied.GuidValue]);   // the catalog number page's generation (populated, display read) and this one
             }
         }
-    
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in Descendants(c)) yield return child;
+            }
+        }
+
         [Fact]
         public void ConfigurationOfOrderCodeFollowsMaskAndProjectEdition()
         {

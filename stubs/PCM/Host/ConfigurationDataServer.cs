@@ -26,9 +26,27 @@ namespace DRAVEVIO.PCM.Host
         /// <summary>How often the model of each IED object was stored.</summary>
         public Dictionary<Guid, int> StoreCount { get; } = new Dictionary<Guid, int>();
 
-        /// <summary>The type data is held in memory as PCMHost and the tests filled it: nothing to reload.</summary>
-        public void ReLoadTypeData(IPCMNavigatorStructureObject nso) { }
-        public ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso) { return TypeSystem; }
+        /// <summary>
+        /// Set (PCMHost's Tiger commands): the type system is the IED type's own type data, read from the IED's object
+        /// type (its CDS type data broker) when it is first asked for and the IED's files can be read, and on ReLoadTypeData.
+        /// </summary>
+        public bool TypeDataFromObjectType { get; set; }
+        bool typeDataLoaded;
+        /// <summary>Without TypeDataFromObjectType the type data is held in memory as PCMHost and the tests filled it: nothing to reload.</summary>
+        public void ReLoadTypeData(IPCMNavigatorStructureObject nso)
+        {
+            if (!TypeDataFromObjectType) return;
+            IPCMCDSTypeData typeData = ((IPCMCDSTypeDataBroker)nso.PCMObjectType).GetCDSTypeData(nso);
+            typeData.InitializeTypeData(nso);
+            TypeSystem.Load(typeData);
+            typeDataLoaded = true;
+        }
+        public ICDSTypeSystem GetCDSTypeSystem(IPCMNavigatorStructureObject nso)
+        {
+            try { if (TypeDataFromObjectType && !typeDataLoaded) ReLoadTypeData(nso); }
+            catch (Exception e) { new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage("Type data of " + nso.Caption + " not read: " + e.Message, DRAVEVIO.PCM.Utility.Logging.Category.Error); }
+            return TypeSystem;
+        }
         public void Store(IPCMNavigatorStructureObject nso) { Store(nso, null); }
         public void Store(IPCMNavigatorStructureObject nso, object context)
         {
@@ -281,6 +299,7 @@ namespace DRAVEVIO.PCM.Host
         public IChannelType[] AnalogOutputChannelTypeDescriptors { get { return Channels(true, Direction.Output); } }
         public IChannelType[] BinaryInputChannelTypeDescriptors { get { return Channels(false, Direction.Input); } }
         public IChannelType[] BinaryOutputChannelTypeDescriptors { get { return Channels(false, Direction.Output); } }
+        public IChannelType[] ChannelTypeDescriptors { get { return Signals.ToArray(); } }
         /// <summary>Analog (else binary), for channels.</summary>
         public bool IsAnalog { get; set; }
         IChannelType[] Channels(bool analog, Direction direction) { return Signals.Where(s => s.IsAnalog == analog && (s.Direction & direction) != 0).ToArray(); }
@@ -337,6 +356,30 @@ namespace DRAVEVIO.PCM.Host
         readonly TypeList functionTypes = new TypeList(), moduleTypes = new TypeList(), housingTypes = new TypeList();
 
         public void AddFunctionType(CdsType type) { functionTypes.Types.Add(type); }
+        /// <summary>The package's type data as the model's types: housings, hardware modules with their channels, function
+        /// blocks with their signals and creation rules, displays; a display node type per symbol type.</summary>
+        public void Load(IPCMCDSTypeData typeData)
+        {
+            functionTypes.Types.Clear(); moduleTypes.Types.Clear(); housingTypes.Types.Clear(); displayTypes.Clear(); displayNodeTypes.Clear();
+            Func<ISignalType, CdsType> signal = t => new CdsType(t.Name, t.InternalTypeName) { Direction = t.Direction, Visibility = t.Visibility, TypeObjectId = t.TypeObjectId };
+            Func<IChannelType, CdsType> channel = t => new CdsType(t.Name, t.InternalTypeName) { Direction = t.Direction, TypeObjectId = t.TypeObjectId };
+            foreach (EnumElement h in typeData.HousingTypeEnums.Enums) AddHousingType(new CdsType(h.Value, h.Value) { TypeObjectId = h.Id });
+            foreach (IHardwareModuleType m in typeData.HardwareModuleTypes.Values)
+            {
+                var type = new CdsType(m.Name, m.InternalTypeName) { VariantName = m.VariantName, TypeObjectId = m.TypeObjectId };
+                type.Signals.AddRange(m.ChannelTypeDescriptors.Select(channel));
+                AddHardwareModuleType(type);
+            }
+            foreach (IFunctionBlockType f in typeData.FunctionBlockTypes.Values)
+            {
+                var type = new CdsType(f.Name, f.InternalTypeName, f.IsSystemFunction, f.LogicType) { CategoryName = f.CategoryName, TypeObjectId = f.TypeObjectId, TypeData = typeData };
+                type.Signals.AddRange(f.SignalTypeDescriptors.Select(signal));
+                type.CreationRules.AddRange(f.GetCreationRules());
+                AddFunctionType(type);
+            }
+            foreach (IDisplayType d in typeData.DisplayTypes.Values) AddDisplayType(d);
+            foreach (LHMINodeType t in Enum.GetValues(typeof(LHMINodeType))) AddDisplayNodeType(new CdsDisplayNodeType(t));
+        }
         public void AddHardwareModuleType(CdsType type) { moduleTypes.Types.Add(type); }
         public void AddHousingType(CdsType type) { housingTypes.Types.Add(type); }
 
@@ -345,7 +388,8 @@ namespace DRAVEVIO.PCM.Host
         public ITypeEnumList HwModuleTypeEnums { get { return moduleTypes; } }
         public ITypeEnumList HousingTypeEnums { get { return housingTypes; } }
         public ITypeEnumList DisplayTypeEnums { get { return this; } }
-        public override EnumElement[] Enums { get { return new EnumElement[0]; } }
+        /// <summary>The display types (the type system is their list).</summary>
+        public override EnumElement[] Enums { get { return displayTypes.Select((t, i) => new EnumElement(Guid.Empty, i, t.Name)).ToArray(); } }
         public IDictionary<int, IFunctionBlockType> FunctionBlockTypes
         {
             get { return functionTypes.Types.Select((t, i) => new { t, i }).ToDictionary(x => x.i, x => (IFunctionBlockType)x.t); }

@@ -534,6 +534,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             try
             {
                 string orderCode = catNoData[0];
+                // The order code model of the IED's product type (its options and versions), as the order code page
+                // reads it; the ANSI catalog number page does not.
+                ConPackUtilities.OrderNumber.Init_OrderCodeData(nso);
                 ConPackUtilities.OrderNumber.Set(orderCode);
                 OptionSetConfiguration osc = ConPackUtilities.OrderNumber.l_ProductTypeCodes != null
                     ? ConPackUtilities.OrderNumber.GetValidOptionsConfiguration(ConPackUtilities.OrderNumber.FormProductTypeCode())

@@ -88,6 +88,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         IChannelType[] AnalogOutputChannelTypeDescriptors { get; }
         IChannelType[] BinaryInputChannelTypeDescriptors { get; }
         IChannelType[] BinaryOutputChannelTypeDescriptors { get; }
+        IChannelType[] ChannelTypeDescriptors { get; }
     }
 
     public interface ISignalType

@@ -20,11 +20,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher
         }
 
         /// <summary>
-        /// The single-line diagram of the pre-configuration into the configuration data: refused as well.
+        /// The single-line diagram of the pre-configuration (the IED's device file and the additional SLD files) into
+        /// the IED's display in the configuration data.
         /// </summary>
         public bool ReadSldPreConfigurationIntoCDS(IPCMNavigatorStructureObject nso, bool online, List<string> additionalSldFiles)
         {
-            throw new NotSupportedException("Reading the single-line diagram of " + nso.Caption + " is not available.");
+            return new ConPackUtilities.ConPackUtilities().ReadSldPreConfiguration(nso, additionalSldFiles);
         }
     }
 }

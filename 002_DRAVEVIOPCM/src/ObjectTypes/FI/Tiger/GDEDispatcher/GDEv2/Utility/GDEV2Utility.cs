@@ -1,17 +1,22 @@
 using System;
+using System.Collections.Generic;
 using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.GDEDispatcher.GDEv2.Utility
 {
     /// <summary>
-    /// The touch-screen local HMI part of the graphical display. Like the display configuration of GDEDispatcher,
-    /// the layout of its configuration is not in the code, so loading it is refused.
+    /// The touch-screen local HMI part of the graphical display.
     /// </summary>
     public static class GDEV2Utility
     {
+        /// <summary>
+        /// The configuration of the touch-screen display: the single-line diagram of the IED's pre-configuration (its
+        /// device file), as GDEDispatcher reads it; an empty configuration has none.
+        /// </summary>
         public static void LoadLHMIConfiguration(IPCMNavigatorStructureObject nso, bool isEmptyConfiguration)
         {
-            throw new NotSupportedException("Loading the local HMI configuration of " + nso.Caption + " is not available.");
+            if (!isEmptyConfiguration)
+                new GDEDispatcher().ReadSldPreConfigurationIntoCDS(nso, false, new List<string>());
         }
     }
 }
