@@ -379,9 +379,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         /// <summary>
-        /// Returns the version letters of the current order code (its last two characters) and
-        /// stores them in the static OrderCodeVersion. When none can be read, the last stored
-        /// letters are returned instead.
+        /// Returns the version letters of the current order code (its last two characters; of an ANSI catalog
+        /// number its last character, as the wizard takes it) and stores them in the static OrderCodeVersion.
+        /// When none can be read, the last stored letters are returned instead.
         /// </summary>
         public static string GetOrderCodeVersion(IPCMNavigatorStructureObject nso)
         {
@@ -394,9 +394,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 if (ied.Dso.HasProperty("OrderCode"))
                 {
                     version = GetOrderCodePropertyValue(nso);
-                    if (version.Length == ORDER_CODE_LENGTH)
+                    bool isCatalogNumber = version != "" && version.Length != ORDER_CODE_LENGTH && (ied.PCMObjectType as IPropertyDescriptorBroker)?.GetDescriptor().IsAnsi() == true;
+                    if (version.Length == ORDER_CODE_LENGTH || isCatalogNumber)
                     {
-                        version = version.Substring(VER_INFO_LOC, 2);
+                        version = isCatalogNumber ? version.Substring(version.Length - 1) : version.Substring(VER_INFO_LOC, 2);
                         OrderCodeVersion = version;
                     }
                 }

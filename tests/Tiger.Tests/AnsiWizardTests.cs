@@ -89,6 +89,21 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void CatalogNumberTheVersionListLacksHasTheVersionOfItsLastLetter()
+        {
+            var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
+            var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder));
+            ied.AssignObjectType(new ObjectTypeTiger());
+            ied.Dso.SetPropertyValue("IEDType", "REF615");
+            ied.Dso.SetPropertyValue("OrderCode", "HBFAAE2E");
+            ConPackUtilities.OrderNumber = new OrderNumber();
+            ConPackUtilities.OrderNumber.Init_OrderCodeData(ied);
+
+            Assert.Equal("E", ConPackUtilities.OrderCodeVersion);
+            Assert.Equal("4.0", ConPackUtilities.GetOrderCodeVersionInfo(ied).ConPack_Version);
+        }
+
+        [Fact]
         public void OlderWizardWritesTypedCatalogNumberOnTheHostsNext()
         {
             var ied = NewIed();
