@@ -44,6 +44,28 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void SettingGroupOnlyWriteIsCommitted()
+        {
+            var ied = TigerProject.NewIed("Data/TigerParameters.scd", OrderCode);
+            var device = TigerProject.AttachDevice(ied, "Data/TigerDevice.txt");
+            var parameters = TigerProject.AddParameters(ied);
+            var dispatcher = (IPCMParameterDispatcher_v13)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
+            dispatcher.SilentMode = true;
+            dispatcher.BeginSession(ied);
+            ParameterJobStatus status;
+            var group = parameters.Where(p => p.TypeData.NativeName == "LD0.PHLPTOC1.StrVal_SG_4").ToList();
+            TigerProject.RunJob(dispatcher, false, group, out status);
+            Assert.Equal(0, System.Convert.ToInt32(device["LD0.LLN0.SGCB.CnfEdit"]));   // a read releases (CnfEdit 0)
+
+            group[0].SetValue("7.50");
+            TigerProject.RunJob(dispatcher, true, group, out status);
+            Assert.Equal(ParameterJobStatus.Completed, status);
+            Assert.Equal("7.50", device["LD0.PHLPTOC1.StrVal_SG_4"]);
+            Assert.Equal(1, System.Convert.ToInt32(device["LD0.LLN0.SGCB.CnfEdit"]));
+            dispatcher.EndSession();
+        }
+
+        [Fact]
         public void OfflineDeviceCancelsTheSession()
         {
             var ied = TigerProject.NewIed("Data/TigerParameters.scd", OrderCode);

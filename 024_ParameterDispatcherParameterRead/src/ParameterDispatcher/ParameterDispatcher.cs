@@ -1427,6 +1427,7 @@ namespace ParameterDispatcher
                             // Read parameter from IED
                             descToAdd.FunctionalConstrait = ConPackUtilities.ConPackUtilities.GetFunctionalConstraint(item.Name, false, iedNavigatorStructureObject);
                             descToAdd.Value = this.ReadParameter(descToAdd);
+                            descToAdd.Status = this.readJobStatus;
                         }
                         else
                         {
@@ -1434,6 +1435,7 @@ namespace ParameterDispatcher
                             descToAdd.FunctionalConstrait = ConPackUtilities.ConPackUtilities.GetFunctionalConstraint(item.Name, true, iedNavigatorStructureObject);
                             descToAdd.Value = item.Value;
                             this.WriteParameter(descToAdd, false);
+                            descToAdd.Status = this.writeJobStatus;
 
                         }
                         // SG items never pass through ExternalStatusEvent, so the progress counter
