@@ -96,12 +96,12 @@ namespace Tiger.Tests
             var ied = NewIed();
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             var device = IedDevice.Attach(ied);
-            device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFAAE1C";
+            device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFAAE1E";
             using (var dispatcher = ied.GetCommunicationDispatcher())
             {
                 Assert.True(dispatcher.ICMPClient.IsOnline());
                 using (dispatcher.ParameterClient.StartNewSession(""))
-                    Assert.Equal("HBFAAE1C", dispatcher.ParameterClient.ReadParameters(ied, new System.Collections.Generic.List<string> { "LD0.LPHD1.PhyNam.eOrdNum" })[0].Value);
+                    Assert.Equal("HBFAAE1E", dispatcher.ParameterClient.ReadParameters(ied, new System.Collections.Generic.List<string> { "LD0.LPHD1.PhyNam.eOrdNum" })[0].Value);
                 device.Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Offline;
                 Assert.False(dispatcher.ICMPClient.IsOnline());
             }

@@ -17,8 +17,8 @@ namespace Tiger.Tests
         {
             using (var m = Load(new ComboBoxOptionManager(new GroupBox())))
             {
-                Assert.True(m.IsOrderingCodeValid("HBFAAE1C"));
-                m.OrderingCode = "HBFAAE1C";
+                Assert.True(m.IsOrderingCodeValid("HBFAAE1E"));
+                m.OrderingCode = "HBFAAE1E";
                 Assert.Equal("STDAF", m.SelectedRelay.ID);
                 Assert.Equal("EF21", m.SelectedRelay.PlusCode);
                 Assert.Equal("AD_STD.XML", m.SelectedConfigurationFile);
@@ -32,12 +32,12 @@ namespace Tiger.Tests
             var options = new ComboBoxOptionManager(new GroupBox());
             using (var m = Load(options))
             {
-                Assert.False(m.IsOrderingCodeValid("HBFADN1C"));
-                RelayType relay = options.RelayList.Find(r => r.IsMatchOfBasicRelayType("HBFADN1C"));
-                Assert.Equal(ValidationState.OptionNotAvailable, relay.ValidateCatalogNumber("HBFADN1C", new CatalogNumberTextFormatter()));
+                Assert.False(m.IsOrderingCodeValid("HBFADN1E"));
+                RelayType relay = options.RelayList.Find(r => r.IsMatchOfBasicRelayType("HBFADN1E"));
+                Assert.Equal(ValidationState.OptionNotAvailable, relay.ValidateCatalogNumber("HBFADN1E", new CatalogNumberTextFormatter()));
                 Assert.Equal("Option not currently available", relay.Options[0].ErrorText);
                 // HBTA is a relay of another IED type (id ending in AT), so it is not offered for REF615.
-                Assert.False(m.IsOrderingCodeValid("HBTAA1C"));
+                Assert.False(m.IsOrderingCodeValid("HBTAA1E"));
                 Assert.Equal(2, options.RelayList.Count);
             }
         }

@@ -103,11 +103,13 @@ namespace Tiger.Tests
             ied.AssignObjectType(new ObjectTypeTiger());
             var orderNumber = new OrderNumber();
 
-            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1);
-            Assert.Equal("STD_ED1", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAA1C").Name);   // '#' stands for no character too
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2);
-            Assert.Equal("STD", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE1C").Name);
-            Assert.Null(orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE2C"));
+            Assert.Equal("STD_NOEF", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAN2E").Name);   // the first pattern that matches
+            Assert.Equal("STD_FULL", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE2E").Name);
+            Assert.Equal("ADV_FULL", orderNumber.GetConfiguration_of_OrderCode(ied, "HBFBB1E").Name);   // '#' stands for no character too
+            Assert.Null(orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE1C"));
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1);
+            Assert.Null(orderNumber.GetConfiguration_of_OrderCode(ied, "HBFAAE1E"));   // the package's configurations are edition 2's
         }
     }
 }
