@@ -48,8 +48,6 @@ namespace PCMHost
         static void TigerGeneration(string[] args)
         {
             var ied = TigerProject.NewIed(args.Length > 1 ? args[1] : "HBFAAAAANBE1BAN1XE");
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
             var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
             ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
             cds.GetIED(ied);
@@ -156,7 +154,7 @@ namespace PCMHost
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder);
-            ied.AssignObjectType(new ObjectTypeTiger());
+            ied.HostIed(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", iedType);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");

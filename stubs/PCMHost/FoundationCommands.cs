@@ -79,7 +79,7 @@ namespace PCMHost
         [Command("tiger-versions", "<revision> [data version]   012 Tiger descriptor (the Tiger object type's, found by its [PropertyDescriptor] mark): versions of a revision")]
         static void TigerVersions(string[] args)
         {
-            var d = NewIed("IED1", "REF615R").AssignObjectType(new Tiger.ObjectTypeTiger()).GetDescriptor();
+            var d = NewIed("IED1", "REF615R").HostIed(new Tiger.ObjectTypeTiger()).GetDescriptor();
             string revision = Arg(args, 0, "revision");
             Console.WriteLine(d.IedTypeName + (d.IsAnsi() ? " (ANSI)" : "") + ", default order code '" + d.DefaultOrderCode + "', revision " + d.GetDefaultRevision());
             Console.WriteLine("IED version: " + d.GetIedVersion(revision) + ", ConnPack version: " + d.GetConnPackVersion(revision) + ", order code version: " + d.GetOrderCodeVersion(revision));

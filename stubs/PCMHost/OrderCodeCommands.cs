@@ -1,6 +1,5 @@
 // PCMHost commands for the order-code model and pages (025, 006, 019, 002).
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.FI.CustomizedOrderCodePages;
@@ -97,15 +96,7 @@ namespace PCMHost
         static NavigatorStructureObject NewTigerIed(string caption, string iedType)
         {
             var ied = NewIed(caption, iedType);
-            ied.Dso.SetPropertyValue("ConPackRevision", ied.AssignObjectType(new ObjectTypeTiger()).GetDescriptor().CurrentVersion);
-            return WithUserCulture(ied);
-        }
-
-        /// <summary>The host's user management and localizer tools (en-US) in the IED's kernel.</summary>
-        static NavigatorStructureObject WithUserCulture(NavigatorStructureObject ied)
-        {
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.HostIed(new ObjectTypeTiger());
             return ied;
         }
     }

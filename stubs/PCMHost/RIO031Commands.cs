@@ -18,7 +18,7 @@ namespace PCMHost
         public static NavigatorStructureObject NewRioIed(string caption, string orderCode)
         {
             var ied = NewIed(caption, "RIO600");
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             return ied;
         }

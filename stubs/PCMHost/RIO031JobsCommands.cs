@@ -34,7 +34,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("SCLTechnicalKey", caption);
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO01_AD.xml");
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

@@ -31,10 +31,7 @@ namespace PCMHost
         /// package's object type ObjectTypeRIO.</summary>
         public static NavigatorStructureObject NewRioTypedIed(string orderCode)
         {
-            var ied = NewRioProjectIed("RIO1", orderCode);
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
-            return ied;
+            return NewRioProjectIed("RIO1", orderCode);
         }
 
         /// <summary>Installs an SCL design file as the IED's own copy in the project (where the package looks when it ships

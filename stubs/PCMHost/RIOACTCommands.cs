@@ -34,9 +34,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             // The module positions the object type gives a new IED (empty until the IED is configured).
             ied.Dso.SetPropertyValue("ModulesInformation", new System.Collections.Generic.Dictionary<string, int>());
             ied.Dso.SetPropertyValue("ModulesPosInformation", new System.Collections.Generic.Dictionary<string, int>());

@@ -26,9 +26,7 @@ namespace PCMHost
             var ied = new NavigatorStructureObject(kernel, "RIO1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Bay1", DataStructureObjectType.Bay, station));
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("OrderCode", RioCode);
-            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
-            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", Path.GetFileName(adFile));
             Directory.CreateDirectory(Path.GetDirectoryName(design));
             File.Copy(adFile, design);

@@ -26,8 +26,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("IEDType", "RIO600");
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", Arg(args, 0, "order code"));
-            ied.AssignObjectType(new ObjectTypeRIO());
-            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
+            ied.HostIed(new ObjectTypeRIO());
             AddRioTypes(cds);
             // The host's CDS type data of the IED type: a module type per module LN of the package's 1.8 modules file.
             foreach (string ln in System.Xml.Linq.XDocument.Load(Path.Combine(ConPackUtilitiesRIO.GetDescriptionFileDirectory(ied), "1.8", "RIO01_products.xml")).Descendants("LN").Select(l => (string)l.Attribute("name")).Distinct())
@@ -35,9 +34,6 @@ namespace PCMHost
             var sds = new SCLDataServer();
             ied.Kernel.AddServiceTool("SCLDataServer", sds);
             sds.Load(ied, Path.GetFullPath(Arg(args, 1, "SCL file of the IED")), "RIO1");
-            var ums = new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") };
-            ied.Kernel.AddToolDescriptorInstance("UMS", ums);
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";

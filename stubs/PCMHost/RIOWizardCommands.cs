@@ -122,10 +122,7 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("SCLTechnicalKey", "RIO1");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("RevisionRIO", "G");
-            ied.Dso.SetPropertyValue("ConPackRevision", "1.8");
-            kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             return ied;
         }
 

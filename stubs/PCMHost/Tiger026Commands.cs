@@ -30,13 +30,12 @@ namespace PCMHost
             var application = new NavigatorStructureObject(kernel, "Application", DataStructureObjectType.Application);
             var unit = new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit, application);
             var ied = new NavigatorStructureObject(kernel, "REF1", DataStructureObjectType.IED, unit);
-            ied.AssignObjectType(new ObjectTypeTiger());
+            ied.HostIed(new ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
-            ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
             ied.SetPropertyValue("ConfigFileName", typeof(string), "AD_STD.XML");
             ied.SetSclEdition(edition);
-            return WithUserCulture(ied);
+            return ied;
         }
 
         static int Count(XmlDocument d, string localName) { return d.GetElementsByTagName(localName, "*").Count; }

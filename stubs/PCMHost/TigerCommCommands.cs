@@ -32,9 +32,7 @@ namespace PCMHost
             if (ied == null)
             {
                 ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Unit", DataStructureObjectType.SubStationUnit));
-                ied.Dso.SetPropertyValue("IEDType", ied.AssignObjectType(new ObjectTypeTiger()).Name);
-                ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
-                WithUserCulture(ied);
+                ied.Dso.SetPropertyValue("IEDType", ied.HostIed(new ObjectTypeTiger()).Name);
             }
             ied.Dso.SetPropertyValue("IP", address);
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
@@ -141,7 +139,7 @@ namespace PCMHost
         static void TigerFtpMode(string[] args)
         {
             var ied = NewIed("IED1", "REF615");
-            ied.AssignObjectType(new ObjectTypeTiger());
+            ied.HostIed(new ObjectTypeTiger());
             var nso = Arg(args, 0, "object") == "parent" ? (NavigatorStructureObject)ied.GetParent() : ied;
             if (Arg(args, 1, "mode") != "-") FTPMode.SetMode(nso, (FTPSecurityMode)Enum.Parse(typeof(FTPSecurityMode), args[1], true));
             Console.WriteLine("FTP mode: " + FTPMode.GetMode(nso, args.Length > 2 && args[2] == "secure"));

@@ -1,7 +1,6 @@
 // PCMHost command for the Tiger configuration wizard of 005 (ConfigWizard: ConfigWizardTiger, WizardHandler_IEC_615).
 using System;
 using System.Collections;
-using System.Globalization;
 using System.IO;
 using DRAVEVIO.PCM.Device;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
@@ -23,10 +22,7 @@ namespace PCMHost
         {
             var ied = TigerProject.NewIed(string.Empty);
             ied.Kernel.AddServiceTool("ConfigurationDataServer", new ConfigurationDataServer());
-            var ums = new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") };
-            ied.Kernel.AddToolDescriptorInstance("UMS", ums);
-            ied.Kernel.AddServiceTool("UMS", ums);
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
+            ied.Kernel.AddServiceTool("UMS", ied.Kernel.GetToolDescriptorInstance("UMS"));
             return ied;
         }
 

@@ -42,16 +42,13 @@ namespace PCMHost
             var station = new NavigatorStructureObject(kernel, "Station", DataStructureObjectType.SubStationUnit);
             var bay = new NavigatorStructureObject(kernel, "Bay", DataStructureObjectType.Bay, station);
             var ied = new NavigatorStructureObject(kernel, "TIGER1", DataStructureObjectType.IED, bay);
-            ied.AssignObjectType(new ObjectTypeTiger());
-            kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
-            kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") });
+            ied.HostIed(new ObjectTypeTiger());
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.PCM);
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition2, SclEdition.Of.IED);
             ied.Dso.SetPropertyValue("IEDType", "REF615R");
             ied.Dso.SetPropertyValue("OrderCode", orderCode);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("guidPairs", "");
-            ied.Dso.SetPropertyValue("ConPackRevision", "4.0");
             ied.Dso.SetPropertyValue("ADFileLocation", ConPackUtilities.TIGER_CONF, Path.Combine(kernel.PCMDataLocation, "4.0", ied.Caption + ".scd"));
             return ied;
         }

@@ -23,14 +23,11 @@ namespace PCMHost
             project.Dso.SetPropertyValue("SclVersion", "2007B");
             var station = new NavigatorStructureObject(kernel, "Station1", DataStructureObjectType.SubStationUnit, project);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, new NavigatorStructureObject(kernel, "Imported", DataStructureObjectType.FIConPackImportedCIDFolder, station));
-            ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectTypeTiger());
+            ied.HostIed(new DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ObjectTypeTiger());
             ied.Dso.SetPropertyValue("IEDType", iedType);
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
-            var ums = new UserManagement { Culture = System.Globalization.CultureInfo.GetCultureInfo("en-US") };
-            ied.Kernel.AddServiceTool("UMS", ums);
-            ied.Kernel.AddToolDescriptorInstance("UMS", ums);
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = ums.Culture });
+            ied.Kernel.AddServiceTool("UMS", ied.Kernel.GetToolDescriptorInstance("UMS"));
             // The host's configuration data of the IED, typed by the IED type's own type data.
             // The host opens it (its type data) before the pages, for the version the catalog number's last choice names.
             var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };

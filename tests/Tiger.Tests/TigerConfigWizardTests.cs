@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using DRAVEVIO.FI.ConfigurationWizardTiger;
@@ -23,18 +22,10 @@ namespace Tiger.Tests
     [Collection("TigerWizard")]
     public class TigerConfigWizardTests
     {
-        static NavigatorStructureObject NewIed()
-        {
-            var ied = TigerProject.NewIed(string.Empty);
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
-            return ied;
-        }
-
         [Fact]
         public void OrderCodePageNextGeneratesTheConfigurationOnlyForALicensedCode()
         {
-            var ied = NewIed();
+            var ied = TigerProject.NewIed(string.Empty);
             using (var handler = (WizardHandler_IEC_615)WizardHandlerFactory.GetWizardHandler(ied))
             {
                 // The page models GetPages creates (its WPF views do not load under Mono).
@@ -66,8 +57,6 @@ namespace Tiger.Tests
             // Behind the licence check (which refuses every code): the design its configuration result would name, then
             // FunctionGenerationHelp's GenerateIedConfiguration and LoadGdeConfiguration steps.
             var ied = TigerProject.NewIed("HBFAAAAANBE1BAN1XE");
-            ied.Kernel.AddToolDescriptorInstance("UMS", new UserManagement { Culture = CultureInfo.GetCultureInfo("en-US") });
-            ied.Kernel.AddToolDescriptorInstance("Localizer", new Localizer { Culture = CultureInfo.GetCultureInfo("en-US") });
             var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
             ied.Kernel.AddServiceTool("ConfigurationDataServer", cds);
             CdsIED model = cds.GetIED(ied);
@@ -95,7 +84,7 @@ namespace Tiger.Tests
         public void WizardTakesTheHostFrameOnALinuxPackagePath()
         {
             // The logo fallback split the package path on '\' only (porting fault): SetWizardControl threw.
-            var ied = NewIed();
+            var ied = TigerProject.NewIed(string.Empty);
             using (var wizard = (ConfigWizardTiger)((IPCMConfigurationWizardBroker)ied.PCMObjectType).GetConfigurationWizard())
             using (var frame = new ConfigurationWizardFrame())
             {
