@@ -18,7 +18,7 @@ namespace PCMHost
         [Command("tiger-ansi-wizard", "<IED type> <choice per field and option, in order> ...   002 ANSI order-code pages offline (xvfb-run -a): Generate")]
         static void TigerAnsiWizard(string[] args)
         {
-            var ied = NewAnsiIed(Arg(args, 0, "IED type"), args.Last());
+            var ied = NewAnsiIed(Arg(args, 0, "IED type"));
             ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
             var manager = new ANSICatalogNumberWizardPageManager(ied, new HelpProvider(), new Label());
             using (var frame = new ConfigurationWizardFrame(manager.GetOrderCodeWizardPage(), manager.GetSetupCompletePage()))
@@ -95,7 +95,7 @@ namespace PCMHost
         [Command("tiger-ansi-wizard-legacy", "<IED type> <catalog number>   002 older ANSI wizard (xvfb-run -a): number typed, the host's Next writes it")]
         static void TigerAnsiWizardLegacy(string[] args)
         {
-            var ied = NewAnsiIed(Arg(args, 0, "IED type"), Arg(args, 1, "catalog number").Substring(args[1].Length - 1));
+            var ied = NewAnsiIed(Arg(args, 0, "IED type"));
             ANSICatalogNumberWizardPageManager.ConnPackPath = Path.GetDirectoryName(typeof(ConPackUtilities).Assembly.Location);
             var wizard = new ANSICatalogNumberWizard(ied, new HelpProvider(), new Label());
             using (var frame = new ConfigurationWizardFrame(wizard.wizardControl.WizardPages[0], new Crownwood.DotNetMagic.Controls.WizardPage(), new Crownwood.DotNetMagic.Controls.WizardPage()))
@@ -145,12 +145,10 @@ namespace PCMHost
 
         /// <summary>
         /// An IED of the given type in a project folder of imported IEDs, with IP and property specs the wizards write; the
-        /// host opens its configuration data (the type data of the IED type) for the version the catalog number names, as
-        /// the configuration wizard around the pages sets it (its Version Selection).
+        /// host opens its configuration data (the type data of the IED type) for the version of the IED type's revision.
         /// </summary>
-        static NavigatorStructureObject NewAnsiIed(string iedType, string version)
+        static NavigatorStructureObject NewAnsiIed(string iedType)
         {
-            ConPackUtilities.OrderCodeVersion = version;
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData", Guid.NewGuid().ToString("N")));
             var folder = new NavigatorStructureObject(kernel, "Project1", DataStructureObjectType.FIConPackImportedCIDFolder);
             var ied = new NavigatorStructureObject(kernel, "IED1", DataStructureObjectType.IED, folder);
@@ -162,8 +160,17 @@ namespace PCMHost
             var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
             kernel.AddServiceTool("ConfigurationDataServer", cds);
             cds.GetIED(ied);
+            ConPackUtilities.OrderCodeVersion = IedTypeOrderCodeVersion(ied);
             cds.GetCDSTypeSystem(ied);
             return ied;
+        }
+
+        /// <summary>The order code version of the revision the host creates an IED of the type at (the type's default
+        /// revision): before the catalog number exists, the version the host opens the IED's type data for.</summary>
+        static string IedTypeOrderCodeVersion(NavigatorStructureObject ied)
+        {
+            var descriptor = ((IPropertyDescriptorBroker)ied.PCMObjectType).GetDescriptor();
+            return descriptor.GetOrderCodeVersion(descriptor.GetDefaultRevision());
         }
     }
 }

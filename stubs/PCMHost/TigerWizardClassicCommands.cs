@@ -29,11 +29,11 @@ namespace PCMHost
             ied.Dso.SetPropertyValue("ConfigFileName", ConPackUtilities.TIGER_CONF, "AD_STD.XML");
             ied.Kernel.AddServiceTool("UMS", ied.Kernel.GetToolDescriptorInstance("UMS"));
             // The host's configuration data of the IED, typed by the IED type's own type data.
-            // The host opens it (its type data) before the pages, for the version the catalog number's last choice names.
+            // The host opens it (its type data) before the pages, for the version of the IED type's revision.
             var cds = new ConfigurationDataServer { TypeDataFromObjectType = true };
             kernel.AddServiceTool("ConfigurationDataServer", cds);
             cds.GetIED(ied);
-            ConPackUtilities.OrderCodeVersion = args.Last();
+            ConPackUtilities.OrderCodeVersion = IedTypeOrderCodeVersion(ied);
             cds.GetCDSTypeSystem(ied);
             var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
