@@ -479,6 +479,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     // return this if techical key is for CUSTOM check
                     if (!SetandCheckUniqueTechnicalKey(iedNso, technicalKey))
                     {
+                        if (!string.IsNullOrEmpty(pcmTechnicalKey) && iedNso.Dso.HasProperty("SCLTechnicalKey")) iedNso.Dso.SetPropertyValue("SCLTechnicalKey", pcmTechnicalKey);
                         MessageBox.Show(AdditionalResources.technicalKeyNotUnique, AdditionalResources.dlgSetIEDName_caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         DialogResult = DialogResult.Retry;
                         EnableOrDisableButtons();
@@ -559,6 +560,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     // Only the ping check is used here, unlike Initialize.
                     if (!dispatcher.ICMPClient.IsOnline())
                     {
+                        if (!string.IsNullOrEmpty(pcmTechnicalKey) && iedNso.Dso.HasProperty("SCLTechnicalKey")) iedNso.Dso.SetPropertyValue("SCLTechnicalKey", pcmTechnicalKey);
                         MessageBox.Show(AdditionalResources.deviceOffline, AdditionalResources.dlgSetIEDName_caption, MessageBoxButtons.OK);
                         DialogResult = DialogResult.Retry;
                         return;
