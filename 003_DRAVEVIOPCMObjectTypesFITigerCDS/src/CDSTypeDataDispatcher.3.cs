@@ -61,10 +61,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 
                 XmlNode lastMatchingNode = null;
                 XmlNode lastDOINode = null;
-                // Only the third dot-separated part of the signal text is taken, so signal text
-                // with fewer than two dots throws here before any DOI is searched; the value is
-                // overwritten before it is read again.
-                tempString = signalNode.InnerText.Split('.')[2];
+                // Only the third dot-separated part of the signal text is taken, or an empty
+                // string when there is none; the value is overwritten before it is read again.
+                tempString = signalNode.InnerText.Split('.').Length > 2 ? signalNode.InnerText.Split('.')[2] : string.Empty;
                 foreach (XmlNode childNode in lnNode.ChildNodes)
                 {
                     if (childNode.Name.Equals("DOI",StringComparison.InvariantCultureIgnoreCase))
@@ -262,9 +261,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                     this._unitType = 1;
                     this._visibility = 1;
                     this._type = type;
-                    // Unlike the matched branch, this reads Default without a null check, so a
-                    // signal without a Default attribute throws here.
-                    this._defaultValue = signalNode.Attributes["Default"].Value;
+                    // Like the matched branch, a signal without a Default attribute gets "0".
+                    this._defaultValue = "0";
+                    if (signalNode.Attributes["Default"] != null)
+                        this._defaultValue = signalNode.Attributes["Default"].Value;
                     this._isConnectionMandatory = false;
                     if (signalNode.Attributes["mandatory"] != null)
                         this._isConnectionMandatory = bool.Parse(signalNode.Attributes["mandatory"].Value);
@@ -626,10 +626,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                 try
                 {
                     tempFuncName = tempFuncName.Substring(0, tempFuncName.LastIndexOf(underscore));
-                    // The substring is taken from the full funcName, not the shortened one, so
-                    // after dropping one numeric part the result still holds the rest, e.g.
-                    // "A_B_1_2" gives "B_1_2" and then "B_1_2" no longer parses.
-                    modFuncName = funcName.Substring(tempFuncName.LastIndexOf(underscore) + 1);
+                    // The next part is taken from the shortened name, e.g. "A_B_1_2" gives "1"
+                    // and then "B".
+                    modFuncName = tempFuncName.Substring(tempFuncName.LastIndexOf(underscore) + 1);
                 }
                 catch
                 {
