@@ -211,8 +211,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
             XmlNamespaceManager _nmspcMngr = GetNameSpaceMngr(testingNode.OwnerDocument);
             foreach (string lnStr in pSignalDictionary.Keys)
             {
-                // When the key is not found, node keeps the value from the previous group. It is
-                // not reset to null.
+                // When the key is not found, node is null for this group.
+                node = null;
                 if(lnHash[lnStr] != null)
                     node = (XmlNode)lnHash[lnStr];
 
@@ -262,15 +262,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                             lnType_test = node.Attributes["lnType"].Value;
                     }
                     catch { }
-                    // Unlike lnType, a missing desc attribute on the node is not caught and aborts
-                    // the whole method.
-                    if (!string.IsNullOrEmpty(resManager.GetString(node.Attributes["desc"].Value)))
-                    { _fnBlockDescription = resManager.GetString(node.Attributes["desc"].Value); }
-                    else if (!string.IsNullOrEmpty(resManager.GetString(node.Attributes["desc"].Value.ToLowerInvariant())))
-                    { _fnBlockDescription = resManager.GetString(node.Attributes["desc"].Value.ToLowerInvariant()); }
-                    else
+                    // A missing desc attribute on the node leaves the description empty.
+                    if (node.Attributes["desc"] != null)
                     {
-                        _fnBlockDescription = node.Attributes["desc"].Value;
+                        if (!string.IsNullOrEmpty(resManager.GetString(node.Attributes["desc"].Value)))
+                        { _fnBlockDescription = resManager.GetString(node.Attributes["desc"].Value); }
+                        else if (!string.IsNullOrEmpty(resManager.GetString(node.Attributes["desc"].Value.ToLowerInvariant())))
+                        { _fnBlockDescription = resManager.GetString(node.Attributes["desc"].Value.ToLowerInvariant()); }
+                        else
+                        {
+                            _fnBlockDescription = node.Attributes["desc"].Value;
+                        }
                     }
                 }
 
@@ -433,7 +435,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 
                         string descriptionStr = string.Empty, doPath = string.Empty;
                         XmlNode tempNode = node.SelectSingleNode(xPathStr, _nmspcMngr);
-                        if (tempNode != null)
+                        if (tempNode != null && tempNode.Attributes != null)
                         {
                             if (tempNode.Attributes["desc"] != null)
                             {
