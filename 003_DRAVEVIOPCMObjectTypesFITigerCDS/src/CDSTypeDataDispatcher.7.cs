@@ -61,6 +61,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 
                 foreach (XmlNode typeNode in typeNodeList)
                 {
+                    fonts = new List<DisplayFontType>();
                     _disName = typeNode.Attributes["Name"].Value;
                     _disTypeID = new Guid(typeNode.Attributes["TypeID"].Value);
                     _disNoOfLEDs = Convert.ToInt32(typeNode.Attributes["NoOfLEDs"].Value);
@@ -112,9 +113,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                                 typeId = new Guid(defNode.Attributes["TypeID"].Value);
                                 lhmiType = (LHMIFontType)nType;
                                 df = new DisplayFontType(fileName, id, nType, desc, type, this, typeId, lhmiType, type, false);
-                                // The fonts list is created once outside the loop and never
-                                // cleared. Each display type is therefore built from every font
-                                // read so far, including the fonts of earlier types.
+                                // The fonts list is created anew for each display type, so each
+                                // type is built only from the fonts read for it.
                                 fonts.Add(df);
                             }
                         }
