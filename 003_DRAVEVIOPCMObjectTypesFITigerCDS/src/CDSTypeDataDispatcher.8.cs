@@ -332,14 +332,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                 if (iedNso.Dso.GetPropertyValue("CMTGuids") != null)
                 {
                     string TmpCMTGuidsstr = iedNso.Dso.GetPropertyValue("CMTGuids").ToString();
-                    // Matching uses a substring test, so a short name such as "Trip" also matches
-                    // the entry for "TripA". The first entry that contains the name wins.
+                    // Matching compares the name part of each entry exactly. The first entry whose
+                    // name equals the name wins.
                     if (TmpCMTGuidsstr.Contains(modifiedNodeName))
                     {
                         string[] TmpCMTGuid = TmpCMTGuidsstr.Split(':');
                         for (int i = 0; i < TmpCMTGuid.Length; i++)
                         {
-                            if (TmpCMTGuid[i].Contains(modifiedNodeName))
+                            if (TmpCMTGuid[i].Split(',')[0] == modifiedNodeName)
                             {
                                 // Takes the text after the first comma in the entry. The name
                                 // cannot contain a comma because commas were stripped above.
@@ -439,7 +439,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                     string[] TmpCMTGuid = TmpCMTGuidsstr.Split(':');
                     for (int i = 0; i < TmpCMTGuid.Length; i++)
                     {
-                        if (TmpCMTGuid[i].Contains(modifiedNodeName))
+                        if (TmpCMTGuid[i].Split(',')[0] == modifiedNodeName)
                         {
                             digitalSignalGuid = new Guid(TmpCMTGuid[i].Split(',')[1]);
                             break;
