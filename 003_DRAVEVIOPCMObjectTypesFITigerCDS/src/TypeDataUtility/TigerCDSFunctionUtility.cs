@@ -229,9 +229,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.TypeDataUtility
                 if (isHWAssociatedFunction)
                 {
                     // This is recorded before the skip below, so HW blocks that are skipped stay
-                    // reachable through this map. A duplicate internal name throws from
-                    // Dictionary.Add.
-                    TACTFuncNameHwMapping.Add(fnBlockData.InternalTypeName, fnBlockData);
+                    // reachable through this map. A duplicate internal name keeps the first
+                    // entry.
+                    if (!TACTFuncNameHwMapping.ContainsKey(fnBlockData.InternalTypeName))
+                        TACTFuncNameHwMapping.Add(fnBlockData.InternalTypeName, fnBlockData);
 
                     // For FW <=6.0, skip adding HW only functions without input signals.
                     if (this.cdsTypeDataInfo.IEDOcvi.IEDVersion <= new Version(6, 0) &&
