@@ -634,8 +634,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.TypeDataUtility
             bool isMONPossible, ref List<string> protocolSignals, ref List<string> gdeSignals,
             ref Dictionary<string, bool> hidedSignals, ref List<string> addedProtocolSignals, ref List<string> addGDESignals)
         {
-            // The default starts with four flags. The steps below remove flags by subtraction, so
-            // each step assumes its flag is still set when it runs.
+            // The default starts with four flags. The view steps below remove the net flags by
+            // subtraction from this default; the library and monitoring flags are masked off.
             PCMDataVisibility pcmdataVisibiiltybyDefault = PCMDataVisibility.NetVisibleIn |
                                                            PCMDataVisibility.NetVisibleOut |
                                                            PCMDataVisibility.TypeLibraryVisible |
@@ -647,8 +647,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.TypeDataUtility
 
                 if (view.Equals("STA"))
                 {
-                    // An STA view clears every flag. If isSCLSignal or isMONPossible is then
-                    // false, the subtractions below run on 0 and go below zero.
+                    // An STA view clears every flag. The masking below then leaves it at 0.
                     pcmdataVisibiiltybyDefault = 0;
                 }
                 else if (view.Equals("GOOSE"))
@@ -666,13 +665,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.TypeDataUtility
                                                    (int)PCMDataVisibility.NetVisibleOut);
                 }
                
-                // Subtraction works here only because the flag is set by default, or is still set
-                // after an earlier view step.
+                // These flags are cleared by masking, so it does not matter whether an earlier
+                // view step already cleared them.
                 if (!isSCLSignal)
-                    pcmdataVisibiiltybyDefault -= (int)PCMDataVisibility.TypeLibraryVisible;
+                    pcmdataVisibiiltybyDefault &= ~PCMDataVisibility.TypeLibraryVisible;
 
                 if (!isMONPossible)
-                    pcmdataVisibiiltybyDefault -= (int)PCMDataVisibility.DoNotUseForMonitoringAndControl;
+                    pcmdataVisibiiltybyDefault &= ~PCMDataVisibility.DoNotUseForMonitoringAndControl;
 
                 if (protocolSignals != null)
                 {
