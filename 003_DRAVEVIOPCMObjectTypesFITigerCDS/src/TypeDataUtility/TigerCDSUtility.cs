@@ -316,11 +316,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS.TypeDataUtility
                 try
                 {
                     retfuncCat = retfuncCat.Substring(0, retfuncCat.LastIndexOf('_'));
-                    funcIndex = funcName.Substring(retfuncCat.LastIndexOf('_') + 1);
+                    funcIndex = retfuncCat.Substring(retfuncCat.LastIndexOf('_') + 1);
                 }
                 catch
                 {
                     new PCMToolMessage("Problematic category encountered in typedata.", Category.PCMToolError, "GetCommonSAFBCatFromName");
+                    break;
                 }
             }
             return funcIndex;
