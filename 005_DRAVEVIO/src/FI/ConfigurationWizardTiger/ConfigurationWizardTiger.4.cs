@@ -364,6 +364,10 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                         {
                             rex611OrderCodePage.comboBoxLanguage.Items.Clear();
                             rex611OrderCodePage.comboBoxLanguage.Items.AddRange(ConPackUtilities.OrderNumber.asLanguages.ToArray());
+                            string language = cmbLanguage.Text;
+                            cmbLanguage.Items.Clear();
+                            cmbLanguage.Items.AddRange(ConPackUtilities.OrderNumber.asLanguages.ToArray());
+                            cmbLanguage.SelectedIndex = Math.Max(0, cmbLanguage.FindStringExact(language));
                         }
             }
                 
@@ -487,6 +491,10 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
                     rex611OrderCodePage.comboBoxComProtocol.Items.Clear();
                     rex611OrderCodePage.comboBoxComProtocol.Items.AddRange(ConPackUtilities.OrderNumber.asCommProtocols.ToArray());
+                    string protocol = cmbCommProtocol.Text;
+                    cmbCommProtocol.Items.Clear();
+                    cmbCommProtocol.Items.AddRange(ConPackUtilities.OrderNumber.asCommProtocols.ToArray());
+                    cmbCommProtocol.SelectedIndex = Math.Max(0, cmbCommProtocol.FindStringExact(protocol));
                 }
             }
 		}
