@@ -320,6 +320,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                                 DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.SetADFilePath(nso, string.Empty);
                                 DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.SetADModulesFilePath(nso, string.Empty);
 
+                                DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.DataTypeTemplates.UnloadCache(nso);
                                 nso.SetSclEdition(pcmSCLEdition, SclEdition.Of.PCM);
                             }
                         }
@@ -361,7 +362,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
                         //  -      IED restart
 
-                        res = RebootIED();
+                        res = RebootIED() && res;
 
                         // Check if ied OPC name should be changged to project OPC name
 
