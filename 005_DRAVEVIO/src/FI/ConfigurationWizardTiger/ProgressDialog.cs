@@ -282,8 +282,12 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 						BindingFlags.Public | BindingFlags.NonPublic |
 						BindingFlags.InvokeMethod;
 				Object []paras = { _i_progress, _caption, _header, _message};
-				if (_progress == null || _progress.ProgUI == null) return;
-				_progress.ProgUI.BeginInvoke(new ShowDelegate(_progress.Show), paras);
+				ProgressDialogUI ui = _progress.ProgUI;
+				if (ui == null || ui.IsDisposed) return;
+				try {
+					ui.BeginInvoke(new ShowDelegate(_progress.Show), paras);
+				}
+				catch (InvalidOperationException) {}
 			}
 		}
 		
