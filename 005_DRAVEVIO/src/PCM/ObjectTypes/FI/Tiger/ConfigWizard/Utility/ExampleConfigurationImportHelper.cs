@@ -370,6 +370,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
                     {
                         SetTargetObjectChanged(IEDNso);
                     }
+                    DeleteTempNso(ref tempPcmiNSO);
                 }
             }
             return isSuccess;
