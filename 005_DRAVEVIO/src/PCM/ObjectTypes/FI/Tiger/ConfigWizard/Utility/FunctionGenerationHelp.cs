@@ -103,14 +103,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
             // As a background thread, it does not keep the process alive if the UI exits
             // mid-generation.
             functionGenerationWorker.IsBackground = true;
+            // The controller is read before Start, because the worker clears ProgressController
+            // when it ends.
+            ProgressBarController progressController = ProgressController;
             functionGenerationWorker.Start();
 
-
-            // The bar is shown after Start, so the worker can already be reporting progress or
-            // even close the bar first.
-            if (ProgressController != null)
+            // ShowProgressBar blocks until the worker closes the bar, also when the worker closed
+            // it before the bar was shown.
+            if (progressController != null)
             {
-                ProgressController.ShowProgressBar();
+                progressController.ShowProgressBar();
             }
         }
 
