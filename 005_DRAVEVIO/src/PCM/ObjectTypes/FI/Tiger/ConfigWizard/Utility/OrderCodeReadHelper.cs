@@ -439,6 +439,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
             if (!retVal)
             {
                 Utils.Log.Error(this.nso, Dyn_WizardUITexts.setIEDNameFailure);
+                return false;
             }
             // A file using the older type parameters forces the pre-Edition-2 order version, as
             // InitOrderCodeVersion does.
@@ -447,8 +448,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
                 PreDefinedOrderVersion.Set(this.nso, ConPackUtilities.GetPreEd2IEDVersion(this.nso, "1G"));
             }
             OnReportProgressEvent();
-            // The reboot result overrides the write result, so a failed write followed by a
-            // successful reboot still returns true. The failed write is only logged.
+            // The reboot is requested only after a successful write, and its result is returned.
             retVal = RebootIED(communicationDispatcher, technicalKey);
             OnReportProgressEvent();
             return retVal;
