@@ -141,6 +141,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger
                 {
                     this.UnRegisterEvents();
                 }
+
+                base.Dispose(isDisposing);
             }
 
             // The flag is set even when isDisposing is false, so a later disposing call will not
@@ -444,9 +446,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardTiger
         private void TigerObjectChanged(PCMInterfaces.IPCMNavigatorStructureObject nso)
         {
             this.iedNso = nso;
-            // This assumes a communication wizard exists, which is not the case for SAB600
-            // targets.
-            this.communicationWizard.SetTargetObject(nso);
+            // A communication wizard does not exist for SAB600 targets, so it is updated only
+            // when present.
+            this.communicationWizard?.SetTargetObject(nso);
         }
 
         private void SetWizardControlHelp(string helpFile, HelpNavigator helpNavigator, string helpKeyword)
