@@ -130,10 +130,10 @@ namespace DRAVEVIO.FI.CustomizedOrderCodePages
 
                     currForm.ResumeLayout();
                 }
-                // Every entry resets the stored type to "Factory" to match the designer default,
-                // where the factory option is checked. This happens even if another option was
-                // chosen on an earlier visit.
-                UpdateConfigSelectionTypetoNSO("Factory");
+                // Every entry writes the stored type to match the option that is currently
+                // checked. The factory option is checked by the designer default, and an option
+                // chosen on an earlier visit stays in effect.
+                UpdateConfigSelectionTypetoNSO(rdbExampleConfig.Checked ? "Example" : (rdbEmptyConfig.Checked ? "Empty" : "Factory"));
 
                 // Products whose identity code starts with "COM600" may only use the factory
                 // option. If the code is null, the product is treated as unrestricted and all
