@@ -418,7 +418,9 @@ namespace EventDispatcher
                 // check if daylight saving is used
                 if (IsDayLightSavingsInUse(dstParameters, internalIedVersion) &&
                      // check if the timeanddate is within the dst period
-                     (timeAndDate >= summerTimeActive && timeAndDate < winterTimeActive))
+                     (summerTimeActive <= winterTimeActive
+                          ? (timeAndDate >= summerTimeActive && timeAndDate < winterTimeActive)
+                          : (timeAndDate >= summerTimeActive || timeAndDate < winterTimeActive)))
                 {
                     // and substract the daylight time offset as well
                     timeAndDate = timeAndDate.Subtract(dayLightTimeOffzet);
