@@ -874,7 +874,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
         {
             // Only the first three characters are tested, so a segment is handled by this protocol
             // only when it starts with the protocol tag.
-            var instanceCorrespondsProtocol = instance.Substring(0, 3).Contains(protocolTag);
+            var instanceCorrespondsProtocol = instance.StartsWith(protocolTag, StringComparison.Ordinal);
             if (instanceCorrespondsProtocol)
             {
                 var instanceValues = instance.Split(',');
