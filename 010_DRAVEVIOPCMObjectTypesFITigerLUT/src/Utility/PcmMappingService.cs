@@ -74,8 +74,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
                 var oldHardwareModuleTypes = new Dictionary<IHardwareModule, IHardwareModuleType>();
                 
                 // Builds a fresh module for every changed card, keyed by TypeId. MigrateChannels
-                // later reads the channel type ids of the old card from these copies. Two changed
-                // cards with the same TypeId make ToDictionary throw and end this phase.
+                // later reads the channel type ids of the old card from these copies. Changed
+                // cards with the same TypeId share one copy.
                 var changedHwModulesCopy = CopyHwConnectionConfigurations(nso, ied, changedHwModules, changedHwModuleTypes);
 
                 // Compatibility table of old slot type to new slot types, read from the navigator
@@ -114,7 +114,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
                             // A card mapped onto a type that is neither in the replace list nor
                             // the target of a swap is also recreated in its original type after
                             // mapping. This runs even when no slot position matched above.
-                            if (!oldHwsToReplace.Contains(newHardwareModule.InternalTypeName) && !IsCardToBeSwapped(slotMigrations, newHardwareModule.TypeObjectId))
+                            if (!newHwModulesNotCompRetained.Contains(hwModuleConfig) && !oldHwsToReplace.Contains(newHardwareModule.InternalTypeName) && !IsCardToBeSwapped(slotMigrations, newHardwareModule.TypeObjectId))
                             {
                                 newHwModulesNotCompRetained.Add(hwModuleConfig);
                             }
@@ -126,9 +126,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
                     }
                 }
 
-                foreach (IHardwareModuleType newHwModule in newHwModules)
+                if (changedHwModules.Any(hwConf => !hardwareModuleInfo.ContainsKey(hwConf.HWModule)))
                 {
-                    hwInitializer.CreateHWModule(ied.Housing, newHwModule);
+                    foreach (IHardwareModuleType newHwModule in newHwModules.Where(hwType => !hardwareModuleInfo.Values.Any(info => info.Value.Equals(hwType))))
+                    {
+                        hwInitializer.CreateHWModule(ied.Housing, newHwModule);
+                    }
                 }
 
                 // On failure MapHardwareConfiguration has already rolled back its own changes.
@@ -234,7 +237,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
         {
             var hwInitializer = InstanceInitializerFactory.GetInstanceInitializer(nso.OrderCodeKind(), VersionInfo.GetPlatformVersion(nso));
             return
-                changedHwModules.Select(hwConfiguration => new { hwConfiguration, type = changedHwModuleTypes[hwConfiguration.TypeId] }).Select(
+                changedHwModules.GroupBy(hwConfiguration => hwConfiguration.TypeId).Select(group => group.First()).Select(hwConfiguration => new { hwConfiguration, type = changedHwModuleTypes[hwConfiguration.TypeId] }).Select(
                     c => new HWConnectionConfiguration
                     {
                         TypeId = c.hwConfiguration.TypeId,
@@ -247,8 +250,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
 
         /// <summary>
         /// A type is available when its full internal name is listed, or when the part after the
-        /// first dot is listed. The cut position is found in Name but applied to InternalTypeName.
-        /// For example, Name "A.X" gives index 2, so "IO.X" would be cut to "X".
+        /// first dot is listed. The cut position is found in InternalTypeName itself.
+        /// For example, "IO.X" is cut to "X".
         /// </summary>
         private static bool IsHwAvailable(IEnumerable<string> functionList, IHardwareModuleType hwt)
         {
@@ -260,7 +263,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
             // Materialises the list once because it is searched twice.
             var functions = functionList as string[] ?? functionList.ToArray();
             return functions.Contains(hwt.InternalTypeName) ||
-                   functions.Contains(hwt.InternalTypeName.Substring(hwt.Name.IndexOf(".", StringComparison.InvariantCulture) + 1));
+                   functions.Contains(hwt.InternalTypeName.Substring(hwt.InternalTypeName.IndexOf(".", StringComparison.InvariantCulture) + 1));
         }
 
         private static bool IsValidHwModuleType(IHardwareModuleType hwt)
@@ -418,7 +421,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
         /// For a migration that adds a card of this id (From is null), finds another migration
         /// whose source card has the same type. It returns the functions the added card brings that
         /// this source lacks. Any other migration with a null From throws when its From is read.
-        /// ToDictionary throws on a function named twice.
+        /// A function named twice is kept once.
         /// </summary>
         private static IDictionary<string, bool> GetMissingHwRelatedFunctions(Guid functionId, Dictionary<string, SlotMigration> slotMigrations)
         {
@@ -434,6 +437,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
                     from function in toSlot.HwRelatedFunctions
                     where !m.Value.From.HwRelatedFunctions.Contains(function)
                     select function)
+                .Distinct()
                 .ToDictionary(function => function, function => true);
         }
 
