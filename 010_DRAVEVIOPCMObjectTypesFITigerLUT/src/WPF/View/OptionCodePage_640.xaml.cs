@@ -24,7 +24,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WPF.View
 
             Loaded += new RoutedEventHandler((object s, RoutedEventArgs e) =>
             {
-                Matrix m = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
+                PresentationSource source = PresentationSource.FromVisual(this);
+                Matrix m = source != null && source.CompositionTarget != null ? source.CompositionTarget.TransformToDevice : Matrix.Identity;
                 // A frozen 1:1 scale keeps the page at a fixed scale; once frozen, the transform
                 // cannot change.
                 var tra = new ScaleTransform(1, 1);
