@@ -32,6 +32,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
   internal class WizardHandler_IEC_640 : ITigerWizardHandler, IUpdateWizardButtonStatus, IDisposable
   {
     private readonly Dictionary<string, IViewModel> _viewModels = new Dictionary<string, IViewModel>();
+    private readonly object _viewModelsLock = new object();
 
     private IPCMNavigatorStructureObject _iedNso;
     private readonly string _iedType;
@@ -149,15 +150,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
       // for that task first.
       WaitForViewModelCreation();
 
-      if (_isViewModelCreated == false && _viewModels.ContainsKey(pageId) == false)
+      IViewModel viewModel;
+      lock (_viewModelsLock)
       {
-        Log.Error(_iedNso, "Failed to add control to wizard page {0}.", pageId);
-        return;
-      }
+        if (_isViewModelCreated == false && _viewModels.ContainsKey(pageId) == false)
+        {
+          Log.Error(_iedNso, "Failed to add control to wizard page {0}.", pageId);
+          return;
+        }
 
-      // The online/offline page gets its control in GetPages, so only the three remaining page ids
-      // are handled in this switch. Any other id adds nothing.
-      IViewModel viewModel = _viewModels[pageId];
+        // The online/offline page gets its control in GetPages, so only the three remaining page ids
+        // are handled in this switch. Any other id adds nothing.
+        viewModel = _viewModels[pageId];
+      }
 
       switch (pageId)
       {
@@ -407,30 +412,36 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
 
     /// <summary>
     /// A handler is attached both to this handler's own event and to every view model that exposes
-    /// button status. Removing one detaches it from all of them. Only view models already in the
-    /// dictionary at that moment are affected.
+    /// button status. Removing one detaches it from all of them. View models added later receive
+    /// the handlers attached at that time.
     /// </summary>
     public event HandleWizardTrailerButtons WizardTrailerButtonHandler
     {
       add
       {
-        _wizardTrailerButtonHandler += value;
-        foreach (var vm in _viewModels)
+        lock (_viewModelsLock)
         {
-          if (vm.Value is IUpdateWizardButtonStatus)
+          _wizardTrailerButtonHandler += value;
+          foreach (var vm in _viewModels)
           {
-            ((IUpdateWizardButtonStatus)vm.Value).WizardTrailerButtonHandler += value;
+            if (vm.Value is IUpdateWizardButtonStatus)
+            {
+              ((IUpdateWizardButtonStatus)vm.Value).WizardTrailerButtonHandler += value;
+            }
           }
         }
       }
       remove
       {
-        _wizardTrailerButtonHandler -= value;
-        foreach (var vm in _viewModels)
+        lock (_viewModelsLock)
         {
-          if (vm.Value is IUpdateWizardButtonStatus)
+          _wizardTrailerButtonHandler -= value;
+          foreach (var vm in _viewModels)
           {
-            ((IUpdateWizardButtonStatus)vm.Value).WizardTrailerButtonHandler -= value;
+            if (vm.Value is IUpdateWizardButtonStatus)
+            {
+              ((IUpdateWizardButtonStatus)vm.Value).WizardTrailerButtonHandler -= value;
+            }
           }
         }
       }
@@ -566,13 +577,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
         var optionCodeOptions = CompositionOptionsHandler.FetchOptionCodeOptions(iedProperties);
 
         var mainCodeViewModel = new MainCodeSelectionViewModel(mainCodeOptions, defaultCompositionCode);
-        _viewModels.Add("MainCodePage", mainCodeViewModel);
+        AddViewModel("MainCodePage", mainCodeViewModel);
 
         var optionCategories = CompositionOptionsHandler.FetchOptionCodeOptions(iedProperties);
         var defaultOptionCode = CompositionOptionsHandler.FetchDefaultOptionsCode(iedProperties);
 
         var optionCodeViewModel = new OptionCodeSelectionViewModel(optionCategories, defaultOptionCode, optionCodeOptions);
-        _viewModels.Add("OptionCodePage", optionCodeViewModel);
+        AddViewModel("OptionCodePage", optionCodeViewModel);
 
         // The summary view model receives the IED type worked out in the constructor, which is
         // "Tiger" when the property is missing.
@@ -580,7 +591,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
         {
           IEDType = _iedType
         };
-        _viewModels.Add("WizardSummaryPage", finishPageViewModel);
+        AddViewModel("WizardSummaryPage", finishPageViewModel);
 
         return true;
       }
@@ -588,6 +599,24 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.WizardHandlers
       {
         Log.Error(_iedNso, ex, "Failed to create models for wizard pages.");
         return false;
+      }
+    }
+
+    /// <summary>
+    /// Adds a view model and attaches the button handlers already subscribed.
+    /// </summary>
+    private void AddViewModel(string pageId, IViewModel viewModel)
+    {
+      lock (_viewModelsLock)
+      {
+        _viewModels.Add(pageId, viewModel);
+        if (viewModel is IUpdateWizardButtonStatus buttonStatus && _wizardTrailerButtonHandler != null)
+        {
+          foreach (HandleWizardTrailerButtons handler in _wizardTrailerButtonHandler.GetInvocationList())
+          {
+            buttonStatus.WizardTrailerButtonHandler += handler;
+          }
+        }
       }
     }
 
