@@ -388,12 +388,12 @@ namespace PST
 
             IParameterMenu topMenu, icon;
             {
-                // If no menu was matched, the top menu is named "unknown". functionNode must still
-                // be non-null, because the recursive builder reads its ChildNodes and would throw
-                // on null.
+                // If no menu was matched, the top menu is named "unknown". Without a functionNode
+                // the top menu is returned with no entries.
                 topMenu = new ParameterMenu(iedMenuname);
                 ((ParameterMenu)topMenu).Caption = iedOldCaption;
-                MenuBuilderForSCL(functionNode, topMenu, resourceManager); //a recusive call to a function to add all the submenus to the topmenu.
+                if (functionNode != null)
+                    MenuBuilderForSCL(functionNode, topMenu, resourceManager); //a recusive call to a function to add all the submenus to the topmenu.
                 // Only the local reference is cleared; the built menu tree does not hold on to the
                 // XML node.
                 functionNode = null;
