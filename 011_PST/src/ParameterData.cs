@@ -102,7 +102,12 @@ namespace PST
                             {
                                 // If the owner has no such setting, the lookup falls back to
                                 // searching every function under the owner's parent IED.
-                                funcObj = this.GetDepencyEditedParameter(this.GetParentIEDNso(this.Parameter.Owner), (string)paramName);
+                                IPCMNavigatorStructureObject iedNso = this.GetParentIEDNso(this.Parameter.Owner);
+                                funcObj = iedNso != null ? this.GetDepencyEditedParameter(iedNso, (string)paramName) : null;
+                            }
+                            if (funcObj == null)
+                            {
+                                continue;
                             }
                             if (string.Compare(type, "VALUE", true) == 0)
                             {
@@ -124,7 +129,12 @@ namespace PST
                             {
                                 // The fallback searches the nodes below the parent IED for the
                                 // first function that yields the named setting.
-                                funcObj = this.GetDepencyParameter(this.GetParentIEDNso(this.Parameter.Owner), (string)paramName);
+                                IPCMNavigatorStructureObject iedNso = this.GetParentIEDNso(this.Parameter.Owner);
+                                funcObj = iedNso != null ? this.GetDepencyParameter(iedNso, (string)paramName) : null;
+                            }
+                            if (funcObj == null)
+                            {
+                                continue;
                             }
                             if (string.Compare(type, "VALUE", true) == 0)
                             {
@@ -227,7 +237,7 @@ namespace PST
                             break;
                     }
                 }
-                if (this.parameterReader.Type() != null && String.Compare(this.parameterReader.Type().ToUpperInvariant(),"NUMERICAL",true) == 0)
+                if (defaultValue != null && this.parameterReader.Type() != null && String.Compare(this.parameterReader.Type().ToUpperInvariant(),"NUMERICAL",true) == 0)
                 {
                     try
                     {
