@@ -37,7 +37,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
         /// <summary>
         /// The default order code.
         /// </summary>
-        private const string _defaultOrderCode = " HWFAAAAANBE1BAN1XE";
+        private const string _defaultOrderCode = "HWFAAAAANBE1BAN1XE";
 
         /// <summary>
         /// The default revision of the IED
