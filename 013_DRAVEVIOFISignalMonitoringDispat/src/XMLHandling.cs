@@ -621,9 +621,8 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
             string defaultNS = "local";
             string uri = null;
             string name = string.Empty;
-            // caseId is declared outside the signal loop and never reset. A signal where no case
-            // matches reuses the previous signal's case id. If it is still empty, the Case lookup
-            // below returns null.
+            // caseId is declared outside the signal loop and reset for each signal. If no case
+            // matches, it stays empty and the Case lookup below returns null.
             string caseId = string.Empty;
             int parCase = 0;
             int InvalidSignalsCount = 0;
@@ -768,6 +767,7 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
 
                     int parameters = 0;
                     string resultCase = string.Empty;
+                    caseId = string.Empty;
 
                     signal.ConfigReference = signalsObjectDescription.Attributes["name"].InnerText;
                     signal.Unit = string.Empty;
@@ -899,10 +899,10 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
                                 break;
                             // BWAND tests whether the read value and the predefined value share
                             // any set bit. For example, 6 & 2 = 2 > 0 matches, while 4 & 2 = 0
-                            // does not. Convert.ToByte throws for values outside 0..255.
+                            // does not. Both values are converted to long before the test.
                             case "BWAND":
-                                byte valueConvert = Convert.ToByte(checkValue);
-                                byte valueConvert2 = Convert.ToByte(predefinedValue);
+                                long valueConvert = Convert.ToInt64(checkValue);
+                                long valueConvert2 = Convert.ToInt64(predefinedValue);
                                 long valueSplit = valueConvert & valueConvert2;
                                 if (valueSplit > 0)
                                 {
@@ -920,8 +920,8 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
                     //Getting the value of the signal which the code shall obey and setting it in the variable range.
                     string range = "";
                     XmlNode correctCase = signalsObjectDescription.SelectSingleNode("commonSA:Case[@id = '" + caseId + "']/commonSA:Values", xmlNamespaceManager);
-                    // correctCase is null when no Case has caseId, and this line then throws.
-                    resultCase = correctCase.Attributes["type"].InnerText;
+                    // correctCase is null when no Case has caseId, and the signal is then rejected.
+                    resultCase = correctCase != null ? correctCase.Attributes["type"].InnerText : string.Empty;
 
                     // If signal type is numerical.
                     if (string.Compare(resultCase, "numerical", StringComparison.InvariantCultureIgnoreCase) == 0)
