@@ -360,6 +360,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.XHMIEventFiltering
                 File.Delete(_sclFilePath);
             }
             bool _returnValue = _communication.ReadFileFromIED(nso, _sclFilePath, userName, password,false); // send false to avoid GUI FTP thread locking issue from AOP RF615 abstract GUI map tab because other GUI in PCM600 session treats (calls) it as weakly owned one
+            if (!_returnValue)
+            {
+                throw new Exception("Reading the parameter file from the IED failed.");
+            }
 
             if (ConPackUtilities.LoadSclFile(nso, _sclFilePath, out _sclFile))
             {
