@@ -286,7 +286,8 @@ namespace DRAVEVIO.FI.REx611OrderCodePage
                                 strDigital += xmlChildNode.Attributes["Id"].Value;
                                 if (i == 1)
                                 {
-                                    strDigitalDescription = resource[xmlChildNode.Attributes["Description"].Value].ToString();
+                                    string strProductDescription = xmlChildNode.Attributes["Description"].Value;
+                                    strDigitalDescription = resource.Contains(strProductDescription) ? resource[strProductDescription].ToString() : strProductDescription;
                                 }
                             }
                             else
@@ -345,8 +346,8 @@ namespace DRAVEVIO.FI.REx611OrderCodePage
         private Hashtable GetResourceHashTable(string resourceFilePath)
         {
             IResourceReader reader = null; ;
-            Hashtable ht = null;
-            // Any read failure is swallowed. If the reader could not be created, null is returned;
+            Hashtable ht = new Hashtable();
+            // Any read failure is swallowed. If the reader could not be created, an empty table is returned;
             // if enumeration fails midway, a partial table is returned. Duplicate keys make Add
             // throw, which also ends with a partial table.
             try
