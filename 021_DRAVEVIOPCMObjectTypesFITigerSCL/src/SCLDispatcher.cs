@@ -378,9 +378,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                 {
                     XmlDocument document = new XmlDocument();
                     document.Load(zippedFile.FullName);
-                    // The client reference result overwrites any earlier status, so a pruning
-                    // failure is hidden when this step succeeds.
-                    sclReadStatus = conpackutilities.AddClientReferencesToFile(ref document, nso);
+                    // The client reference result is combined with any earlier status, so an
+                    // earlier failure is kept when this step succeeds.
+                    sclReadStatus &= conpackutilities.AddClientReferencesToFile(ref document, nso);
                     conpackutilities.RemovetACTSection(ref document);
                     // A ctlModel update failure is reported but does not change the read status.
                     if(!conpackutilities.UpdateCtlModel(ref document, nso))
@@ -399,9 +399,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
             }
             catch (Exception ex)
             {
-                // A failure here leaves sclReadStatus at its last value, so the file can still be
-                // returned.
+                // A failure here marks the read as failed, so no file is returned.
                 PCMToolMessage myMsg = new PCMToolMessage(ResourceManager.GetString("sclReadFailed") + ex.Message);
+                sclReadStatus = false;
                 
             }
             finally
