@@ -662,6 +662,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                                     // The data sets are located in the LN0 of LD0.
                                     xPath = "/SCL/IED/AccessPoint/Server/LDevice[@inst = '" + LDinst_00 + "']/LN0[@lnClass = 'LLN0']";
                                     XmlNodeList nl_LDinst00_LN0 = XMLHandler.GetXPathNodes(doc, xPath);
+                                    if (nl_LDinst00_LN0.Count == 0)
+                                    {
+                                        // Without the LN0 holding the data sets, this access point is skipped.
+                                        continue;
+                                    }
                                     if (nl_LDinst00_LN0[0].ParentNode.Attributes["desc"] != null) LDDesc = nl_LDinst00_LN0[0].ParentNode.Attributes["desc"].Value;
                                     if (nl_LDinst00_LN0[0].ParentNode.Attributes["inst"] != null) LDInst = nl_LDinst00_LN0[0].ParentNode.Attributes["inst"].Value;
                                     if (nl_LDinst00_LN0[0].Attributes["lnType"] != null) type_LN0 = nl_LDinst00_LN0[0].Attributes["lnType"].Value;
@@ -773,6 +778,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                                     if (int.TryParse(xn_FCDA.Attributes["lnInst"].Value, out fcdaLnInst))
                                     {
                                         lnRef += xn_FCDA.Attributes["lnInst"].Value;
+                                    }
+                                    else
+                                    {
+                                        fcdaLnInst = -1;
                                     }
                                 }
                                 // Locate the logical node the FCDA refers to
@@ -1318,13 +1327,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
             // SW_TechKey - Bug Fix 4385
             bool isTechkeyModified = false;
             // A changed SCLTechnicalKey is detected by comparing it with the static value and then
-            // storing the new value. Only the first call after a change sees isTechkeyModified as
-            // true.
+            // storing the new value. isTechkeyModified is set on every call where the property
+            // exists, so every cached file gets the current key.
             if (nso.Dso.HasProperty("SCLTechnicalKey"))
             {
+                isTechkeyModified = true;
                 if (!technicalKey.Equals(nso.Dso.GetPropertyValue("SCLTechnicalKey").ToString()))
                 {
-                    isTechkeyModified = true;
                     technicalKey = nso.Dso.GetPropertyValue("SCLTechnicalKey").ToString();
                 }
             }
