@@ -28,7 +28,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LCT
             this._partName = partName;
             this._version = version;
             this._buildDate = buildDate;
-            this._locationIed = LocationIed;
+            this._locationIed = slotDescription;
         }
 
         #region IFirmWareInformation Members
@@ -94,7 +94,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LCT
         }
 
         /// <summary>
-        /// The only way shown here to give this value is through the setter after construction.
+        /// This value is given by the constructor's slotDescription argument or through the setter after construction.
         /// </summary>
         public string LocationIed
         {
