@@ -607,6 +607,11 @@ namespace ParameterDispatcher.ParameterReader.MetadataProvider.Common
 				else
 				{
 					var guid = (string) functionNode.Attribute("guid");
+					if (guid == null)
+					{
+						new PCMToolMessage(string.Format("No conditional parameter id found..."), Category.Warning);
+						return;
+					}
 					string functionId = _functionIdManager.GetFunctionId(guid.ToLowerInvariant());
 					controllingParameter.Id = functionId;
 				}
