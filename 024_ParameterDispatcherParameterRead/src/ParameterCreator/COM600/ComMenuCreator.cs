@@ -119,7 +119,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.COM600
             {
                 var subMenu = new ParameterMenu(parentMenu)
                 {
-                    Name = GetLocalizedStringOrId(childMenu.NameId),
+                    Name = GetLocalizedStringOrId(childMenu.Name),
                     Caption = GetMenuCaption(childMenu),
                     LinkedParameter = childMenu.Link
                 };
