@@ -117,7 +117,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.COM600
         {
             if (useLocalization)
             {
-                return new ComParameterCreator(nso, _resourcesProvider, _parameterCache);
+                if (_resourcesProvider != null) return new ComParameterCreator(nso, _resourcesProvider, _parameterCache);
             }
             return new ComParameterCreator(nso, _parameterCache);
         }
@@ -126,7 +126,7 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.COM600
         {
             if (useLocalization)
             {
-                return new ComMenuCreator(nso, _resourcesProvider, _parameterCache);
+                if (_resourcesProvider != null) return new ComMenuCreator(nso, _resourcesProvider, _parameterCache);
             }
             return new ComMenuCreator(nso, _parameterCache);
         }
