@@ -423,9 +423,9 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.Common
     protected static object GetNumericDefaultValue(IMetaParameter metaParameter)
     {
       string defaultValue = metaParameter.DefaultValue;
-      // Format must not be null here. The parsed number is formatted again with the invariant
+      // A missing format uses the general number format. The parsed number is formatted again with the invariant
       // culture, so "1.50" with format "0.0" becomes "1.5".
-      var format = metaParameter.Values.Format.Format;
+      var format = GetFormat(metaParameter);
 
 
       double d;
@@ -612,8 +612,8 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.Common
         return false;
       }
       // Any access value containing "Lockable" marks the parameter lockable. A null Value here
-      // would throw.
-      bool isLockable = metaParameter.Accesses.Any(a => a.Value.Contains("Lockable"));
+      // counts as not lockable.
+      bool isLockable = metaParameter.Accesses.Any(a => a.Value != null && a.Value.Contains("Lockable"));
       return isLockable;
     }
   }
