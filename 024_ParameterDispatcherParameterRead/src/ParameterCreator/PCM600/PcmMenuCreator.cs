@@ -228,22 +228,22 @@ namespace ParameterDispatcher.ParameterReader.ParameterCreator.PCM600
             // setting-group links it holds.
             var allParents = menusWithSettingGroupParameterLink.DistinctBy(e => e.Parent).Select(e => e.Parent).Cast<ParameterMenu>();
             var numberOfSettingGroups = Utils.GetNumberOfSettingGroups(Nso);
-            var newParentMenuToTopLevelSettingGroupMenusMapping = new Dictionary<String, IList<ParameterMenu>>();
+            var newParentMenuToTopLevelSettingGroupMenusMapping = new Dictionary<ParameterMenu, IList<ParameterMenu>>();
             foreach (var parentMenu in allParents)
             {
                 var groupMenus = CreateTopLevelSettingGroupMenus(numberOfSettingGroups, parentMenu);
-                // Parents are keyed by Name, so two parents with the same name make Add throw.
-                newParentMenuToTopLevelSettingGroupMenusMapping.Add(parentMenu.Name, groupMenus);
+                // Parents are keyed by instance, so parents that share a name each get their own entry.
+                newParentMenuToTopLevelSettingGroupMenusMapping.Add(parentMenu, groupMenus);
             }
 
             foreach (var menuWithSettingGroupParameterLink in menusWithSettingGroupParameterLink)
             {
-                if (!newParentMenuToTopLevelSettingGroupMenusMapping.ContainsKey(menuWithSettingGroupParameterLink.Parent.Name))
+                if (!newParentMenuToTopLevelSettingGroupMenusMapping.ContainsKey((ParameterMenu)menuWithSettingGroupParameterLink.Parent))
                 {
                     continue;
                 }
 
-                var settingGroupMenus = newParentMenuToTopLevelSettingGroupMenusMapping[menuWithSettingGroupParameterLink.Parent.Name];
+                var settingGroupMenus = newParentMenuToTopLevelSettingGroupMenusMapping[(ParameterMenu)menuWithSettingGroupParameterLink.Parent];
                 // With 2 setting groups, a link "Foo" becomes "Foo_SG_1" under the first group
                 // menu and "Foo_SG_2" under the second.
                 for (var i = 0; i < numberOfSettingGroups; i++)
