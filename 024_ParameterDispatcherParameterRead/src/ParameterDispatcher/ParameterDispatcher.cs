@@ -1324,6 +1324,7 @@ namespace ParameterDispatcher
             // Error statuses report the caller's index taken from readWriteOrderDic, or the last
             // index of description when there is no entry. Progress statuses report the raw
             // counter.
+            if (this.ParameterJobStatusEvent != null)
             if (status != ParameterJobStatus.Requested && status != ParameterJobStatus.Executing && status != ParameterJobStatus.Completed)
             {
                 if (this.readWriteOrderDic.ContainsKey(this.readParametersCounter))
@@ -2785,6 +2786,7 @@ namespace ParameterDispatcher
         {
             string question = resourceManager.GetString("storeToMem");
             bool exitFailed = false;
+            Exception storeFailure = null;
             if (this.sendFlag && this.paramWritten)
             {
                 // Save changes or reject?
@@ -2814,7 +2816,8 @@ namespace ParameterDispatcher
                         }
                         else
                         {
-                            throw new Exception(msg);
+                            storeFailure = new Exception(msg);
+                            throw storeFailure;
                         }
                     }
 
@@ -2846,7 +2849,8 @@ namespace ParameterDispatcher
                                 }
                                 else
                                 {
-                                    throw new Exception(msg);
+                                    storeFailure = new Exception(msg);
+                                    throw storeFailure;
                                 }
                             }
                         }
@@ -2881,7 +2885,8 @@ namespace ParameterDispatcher
                                     }
                                     catch
                                     { }
-                                    throw new Exception(msg);
+                                    storeFailure = new Exception(msg);
+                                    throw storeFailure;
                                 }
                             }
                         }
@@ -2986,6 +2991,9 @@ namespace ParameterDispatcher
             //we have all the data cached inside each IPCMPaDS_v2Object and we need to export these caches now,
             //since the object is about to go down
             ReleaseParameterMetadataCache();
+
+            if (storeFailure != null)
+                throw storeFailure;
         }
 
         private void ReleaseParameterMetadataCache()
