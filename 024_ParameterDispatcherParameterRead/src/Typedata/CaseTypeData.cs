@@ -350,8 +350,8 @@ namespace ParameterDispatcher.ParameterReader.Typedata
                 HashIfNotNull(this.Unit, ref hash);
                 HashIfNotNull(this.Step, ref hash);
                 HashIfNotNull(this.IsPasswordProtected, ref hash);
-                HashIfNotNull(this.Accesses, ref hash);
-                HashIfNotNull(this.ValueChoices, ref hash);
+                HashIfNotNull(this.Accesses.Count, ref hash);
+                HashIfNotNull(this.ValueChoices.Count, ref hash);
                 HashIfNotNull(this.IsLockable, ref hash);
                 HashIfNotNull(this.Type, ref hash);
                 HashIfNotNull(this.IsParameterVisible, ref hash);
