@@ -93,6 +93,16 @@ namespace ParameterDispatcher.ParameterReader.Typedata
         }
 
         /// <summary>
+        /// Equals to.
+        /// </summary>
+        /// <param name="obj">The other object.</param>
+        /// <returns></returns>
+        public override bool Equals(object obj)
+        {
+            return this.Equals(obj as IConditionExpression);
+        }
+
+        /// <summary>
         /// Hashcode.
         /// </summary>
         /// <returns></returns>
