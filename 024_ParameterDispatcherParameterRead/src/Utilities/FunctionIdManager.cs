@@ -235,6 +235,10 @@ namespace ParameterDispatcher.ParameterReader.Utilities
         private static string _stripNamePostfix(string name)
         {
             int firstUnderscoreIdx = name.LastIndexOf(SEPARATOR);
+            if (firstUnderscoreIdx < 0)
+            {
+                return name;
+            }
             string lastPart = name.Substring(firstUnderscoreIdx + 1, name.Length - (firstUnderscoreIdx + 1));
 
             int result;
