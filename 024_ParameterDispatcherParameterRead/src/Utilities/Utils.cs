@@ -117,7 +117,7 @@ namespace ParameterDispatcher.ParameterReader.Utilities
             {
                 tmpReturnValue = (T)converter.ConvertFromString( null, CultureInfo.InvariantCulture, inValue );
             }
-            catch (NotSupportedException)
+            catch (Exception)
             {
                 var exc = new PCMToolMessage( string.Format( "Failed to convert string \"{0}\" to {1}.", inValue, typeof( T ) ), Category.Error );
             }
@@ -163,6 +163,7 @@ namespace ParameterDispatcher.ParameterReader.Utilities
                 catch (Exception ex)
                 {
                     Debug.WriteLine( ex.Message );
+                    throw;
                 }
             }
         }
