@@ -288,7 +288,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                     p_validationContext.State = ValidationState.Valid;
                     m_sErrorText = string.Empty;
                     // Substring needs at least as many characters as the code; a shorter non-empty
-                    // input that does not match reaches the error branch and throws there.
+                    // input that does not match reaches the error branch, which takes only what remains.
                     p_validationContext.TextFormatter.AppendText(workingSelection.Substring(0, m_onlyCatalogNumberOptionCode.Name.Length), 
                                                                  CatalogNumberTextFormatter.TextAppearanceType.Normal);
                 }
@@ -296,12 +296,12 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 {
                     p_validationContext.State = ValidationState.Error;
                     m_sErrorText = InvalidOptionMessage;
-                    p_validationContext.TextFormatter.AppendText(workingSelection.Substring(0, m_onlyCatalogNumberOptionCode.Name.Length), 
+                    p_validationContext.TextFormatter.AppendText(workingSelection.Substring(0, Math.Min(workingSelection.Length, m_onlyCatalogNumberOptionCode.Name.Length)), 
                                                                  CatalogNumberTextFormatter.TextAppearanceType.Error);
                 }
-                // Code-length characters are consumed on both match and mismatch, so the next
+                // Up to code-length characters are consumed on both match and mismatch, so the next
                 // option starts at the same position either way.
-                p_validationContext.WorkingCatalogNumber.Remove(0, m_onlyCatalogNumberOptionCode.Name.Length);
+                p_validationContext.WorkingCatalogNumber.Remove(0, Math.Min(p_validationContext.WorkingCatalogNumber.Length, m_onlyCatalogNumberOptionCode.Name.Length));
             }
             else
             {
@@ -351,9 +351,9 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 }
 
                 // Consumes the code length even on mismatch, keeping later options aligned;
-                // Substring on the next line throws if fewer characters remained.
-                p_catalogNumber.Remove(0, m_onlyCatalogNumberOptionCode.Name.Length);
-                p_formatter.AppendText(workingCatalogNumber.Substring(0, m_onlyCatalogNumberOptionCode.Name.Length),
+                // if fewer characters remained, only those are consumed and shown.
+                p_catalogNumber.Remove(0, Math.Min(p_catalogNumber.Length, m_onlyCatalogNumberOptionCode.Name.Length));
+                p_formatter.AppendText(workingCatalogNumber.Substring(0, Math.Min(workingCatalogNumber.Length, m_onlyCatalogNumberOptionCode.Name.Length)),
                                        returnState == ValidationState.Valid ?
                                            CatalogNumberTextFormatter.TextAppearanceType.Normal :
                                            CatalogNumberTextFormatter.TextAppearanceType.Error);
