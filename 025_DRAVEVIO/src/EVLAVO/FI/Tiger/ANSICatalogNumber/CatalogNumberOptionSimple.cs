@@ -346,7 +346,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                         break;
                     }
                 }
-                p_workingCatalogNumber.Remove(0, m_nOptionLength);
+                p_workingCatalogNumber.Remove(0, Math.Min(m_nOptionLength, p_workingCatalogNumber.Length));
             }
 
             return option;
