@@ -705,14 +705,13 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                     if (m_optionsDataGridView.ColumnCount > 2)
                     {
                         DataGridViewTextBoxCell functionDescriptionCell = new DataGridViewTextBoxCell();
-                        // The description cell starts from the first code, so an option with no
-                        // codes throws here when a third column exists.
-                        CatalogNumberOptionCode initialCode = option.OptionCodes[0];
+                        // The description cell starts from the first code, if the option has one.
+                        CatalogNumberOptionCode initialCode = option.OptionCodes.Count > 0 ? option.OptionCodes[0] : null;
                         if (option.SelectedOptionCode != null)
                         {
                             initialCode = option.SelectedOptionCode;
                         }
-                        functionDescriptionCell.Value = initialCode.Description;
+                        functionDescriptionCell.Value = initialCode != null ? initialCode.Description : String.Empty;
                         functionDescriptionCell.Style.BackColor = backgroundColor;
                         functionDescriptionCell.Style.ForeColor = foreColor;
                         row.Cells.Add(functionDescriptionCell);
@@ -854,7 +853,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             String sFileAsText = String.Empty;
             try
             {
-                stream = new FileStream(sFullPath, FileMode.Open);
+                stream = new FileStream(sFullPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 // Any extension other than .xml, checked without regard to case, is treated as raw
                 // Deflate data, so the .dat file must hold a bare Deflate stream with no gzip or
                 // zip header.
@@ -878,12 +877,16 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                     }
                     MemoryStream memoryStream = new MemoryStream(inputBuffer);
                     zipStream = new DeflateStream(memoryStream, CompressionMode.Decompress);
-                    // The decompressed text is assumed to fit in ten times the compressed size; a
-                    // single Read fills at most this buffer, so anything longer is cut off, and
-                    // the unused zero bytes after cbRead are also handed to the reader.
+                    // The decompressed text is read in chunks of ten times the compressed size
+                    // until the stream ends, and only the bytes read are handed to the reader.
                     byte[] outputBuffer = new byte[inputBuffer.Length * MAXCOMPRESSIONRATIO];
-                    int cbRead = zipStream.Read(outputBuffer, 0, outputBuffer.Length);
-                    MemoryStream tokenStream = new MemoryStream(outputBuffer);
+                    MemoryStream tokenStream = new MemoryStream();
+                    int cbRead;
+                    while ((cbRead = zipStream.Read(outputBuffer, 0, outputBuffer.Length)) > 0)
+                    {
+                        tokenStream.Write(outputBuffer, 0, cbRead);
+                    }
+                    tokenStream.Position = 0;
                     StreamReader streamReader = new StreamReader(tokenStream);
                     sFileAsText = streamReader.ReadToEnd();
                 }
@@ -1024,9 +1027,12 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
         private void ConfigureComboBoxForEditing(ComboBox p_comboBox)
         {
             p_comboBox.Text = m_optionsDataGridView.SelectedRows[0].Cells[1].Value.ToString();
+            p_comboBox.SelectedIndexChanged -= new EventHandler(OptionCodeComboBoxSelectedIndexChangedEventHandler);
             p_comboBox.SelectedIndexChanged += new EventHandler(OptionCodeComboBoxSelectedIndexChangedEventHandler);
+            p_comboBox.Enter -= new EventHandler(OptionCodeComboBoxEnterEventHandler);
             p_comboBox.Enter += new EventHandler(OptionCodeComboBoxEnterEventHandler);
             p_comboBox.DrawMode = DrawMode.OwnerDrawFixed;
+            p_comboBox.DrawItem -= new DrawItemEventHandler(OptionCodeComboBoxDrawItemEventHandler);
             p_comboBox.DrawItem += new DrawItemEventHandler(OptionCodeComboBoxDrawItemEventHandler);
         }
 
@@ -1056,10 +1062,10 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             RelayType relayType = FindMatchForCatalogNumber(m_catalogNumberRichTextBox.Text);
             if (relayType != null)
             {
-                m_basicTypeComboBox.SelectedItem = relayType;
                 // The stored catalog number is upper-cased and stripped of spaces, while the relay
                 // match above used the raw text.
                 relayType.CatalogNumber = m_catalogNumberRichTextBox.Text.ToUpper().Replace(" ", String.Empty);
+                m_basicTypeComboBox.SelectedItem = relayType;
                 foreach (DataGridViewRow row in m_optionsDataGridView.Rows)
                 {
                     if (row.Cells[1] is DataGridViewComboBoxCell)
