@@ -20,14 +20,14 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 CatalogNumberTextFormatter p_textFormatter,
                 RelayType p_relay)
             {
-                // The stored copy and the working copy are upper case, but the option lookup below
-                // is given the number as it was passed in.
+                // The stored copy and the working copy are upper case, and the option lookup below
+                // is given the upper-case number as well.
                 m_sCatalogNumberBeingValidated = p_sCatalogNumber.ToUpper();
                 m_workingCatalogNumber = new StringBuilder(m_sCatalogNumberBeingValidated);
                 m_textFormatter = p_textFormatter;
                 // The selected-option dictionary is complete when construction returns. If a
                 // dependent option can't be resolved, the constructor throws.
-                InitializeCatalogNumberSelectedOptionDictionary(p_sCatalogNumber, p_relay);
+                InitializeCatalogNumberSelectedOptionDictionary(m_sCatalogNumberBeingValidated, p_relay);
             }
 
             /// <summary>
