@@ -199,9 +199,12 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 float nMultiplier = 96.0f / nDpi;
                 g.Dispose();
 
-                // This moves the panel itself and is applied on every layout; at 96 DPI it is
-                // zero, and at 120 DPI it is 2 * 24 / 96 * 128 = 64 pixels.
-                m_orderCodePanel.Left -= (int)(2.0f * (nDpi - 96.0f) / 96.0f * 128.0f);
+                // This moves the panel itself, and only the difference from the shift already
+                // applied is added on each layout; at 96 DPI the shift is zero, and at 120 DPI it
+                // is 2 * 24 / 96 * 128 = 64 pixels.
+                int nPanelShift = (int)(2.0f * (nDpi - 96.0f) / 96.0f * 128.0f);
+                m_orderCodePanel.Left -= nPanelShift - m_nPanelShift;
+                m_nPanelShift = nPanelShift;
                 int nTabIndex = 0;
                 foreach (OrderingCodeField codeField in m_optionFieldList)
                 {
@@ -772,6 +775,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
         private RelayType m_relay = null;
         private Panel m_orderCodePanel = null;
         private bool m_bReadOnly = false;
+        private int m_nPanelShift = 0;
         #endregion
     }
 }
