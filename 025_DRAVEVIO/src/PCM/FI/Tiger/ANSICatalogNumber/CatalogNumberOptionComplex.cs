@@ -543,7 +543,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             }
 
             // The option's fixed width is removed whether or not a code matched.
-            p_catalogNumber.Remove(0, m_nOptionLength);
+            p_catalogNumber.Remove(0, Math.Min(m_nOptionLength, p_catalogNumber.Length));
 
         }
 
@@ -584,8 +584,8 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             string selectedOptionID = "?";
             if (!String.IsNullOrEmpty(workingCatalogNumberText))
             {
-                // When the text is shorter than the code length, Substring throws.
-                string optionCodeName = workingCatalogNumberText.Substring(0, m_nOptionLength);
+                // When the text is shorter than the code length, only the remaining text is taken.
+                string optionCodeName = workingCatalogNumberText.Substring(0, Math.Min(m_nOptionLength, workingCatalogNumberText.Length));
                 m_sErrorText = m_sInvalidOptionMessage;
                 validationState = ValidationState.Error;
 
