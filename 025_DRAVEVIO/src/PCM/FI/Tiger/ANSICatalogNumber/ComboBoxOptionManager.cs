@@ -185,6 +185,8 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 // add to form
                 foreach (ComboBoxOptionControl control in m_controlList)
                 {
+                    control.ReadOnly = m_bReadOnly;
+                    control.DisplayUnavailableOptionsInMessageBox = m_bDisplayUnavailableOptionsInMessageBox;
                     m_optionsPanel.Controls.Add(control);
                 }
             }
