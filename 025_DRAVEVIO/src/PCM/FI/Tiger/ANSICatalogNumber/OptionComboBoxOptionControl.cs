@@ -186,10 +186,10 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 List<CatalogNumberOptionCode> optionCodeList = m_option.OptionCodes;
                 // The item index is used as an index into OptionCodes, so the item order must
                 // match that list. SetOptions builds the items in that order.
-                CatalogNumberOptionCode tempOptionCode = optionCodeList[p_drawItemEventArgs.Index];
-                fEnabled = tempOptionCode.Enabled;
+                CatalogNumberOptionCode tempOptionCode = p_drawItemEventArgs.Index != -1 ? optionCodeList[p_drawItemEventArgs.Index] : null;
+                fEnabled = tempOptionCode == null || tempOptionCode.Enabled;
 
-                if (tempOptionCode.BackgroundColor != null)
+                if (tempOptionCode != null && tempOptionCode.BackgroundColor != null)
                 {
                     // A code's own background color is used only for unselected list items.
                     activeCBColor = (Color)tempOptionCode.BackgroundColor;
@@ -271,6 +271,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
         private void SetOptions(List<CatalogNumberOptionCode> p_optionList)
         {
             ComboBox.Items.Clear();
+            m_optionCodeDictionary.Clear();
 
             string sItemString;
 
