@@ -507,9 +507,14 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             // are removed.
             XmlNodeList xmlNodes = p_xmlDocument.SelectNodes("Items/Relay[substring(@id, string-length(@id)+1-" + lenght + ") != '" + suffixToKeep + "']");
 
+            List<XmlNode> nodesToRemove = new List<XmlNode>();
             foreach (XmlNode node in xmlNodes)
             {
-                // SelectNodes returns a snapshot, so removing nodes while iterating it is allowed.
+                nodesToRemove.Add(node);
+            }
+            foreach (XmlNode node in nodesToRemove)
+            {
+                // The matches are copied into a list first, so removing nodes while iterating it is allowed.
                 node.ParentNode.RemoveChild(node);
             }
         }
@@ -589,14 +594,17 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                     }
                     MemoryStream storageStream = new MemoryStream(zippedXmlBuffer);
                     decompressionStream = new DeflateStream(storageStream, CompressionMode.Decompress);
-                    // The output buffer is 10 times the compressed size, and only one Read is
-                    // made. XML that decompresses to more than that is truncated; for a 5,000 byte
-                    // file the limit is 50,000 bytes.
+                    // The read buffer is 10 times the compressed size, and reading repeats until
+                    // the decompressed data is exhausted.
                     byte[] temp = new byte[zippedXmlBuffer.Length * MAXCOMPRESSIONRATIO];
-                    int decodedBytes = decompressionStream.Read(temp, 0, temp.Length);
-                    // The whole buffer is wrapped, not just decodedBytes, so the unused tail of
-                    // zero bytes is also decoded into the text.
-                    MemoryStream resultStream = new MemoryStream(temp);
+                    MemoryStream resultStream = new MemoryStream();
+                    int decodedBytes;
+                    while ((decodedBytes = decompressionStream.Read(temp, 0, temp.Length)) > 0)
+                    {
+                        // Only the bytes actually decoded are kept.
+                        resultStream.Write(temp, 0, decodedBytes);
+                    }
+                    resultStream.Position = 0;
                     StreamReader streamReader = new StreamReader(resultStream);
                     sConfigurationXmlText = streamReader.ReadToEnd();
                 }
