@@ -735,6 +735,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
                 int length = this.m_sRelayID.Length;
                 if (length > 0)
                 {
+                    length = Math.Min(length, p_validationContext.CatalogNumber.Length);
                     p_validationContext.WorkingCatalogNumber.Remove(0, length);
                     p_validationContext.TextFormatter.AppendText(p_validationContext.CatalogNumber.Substring(0, length), CatalogNumberTextFormatter.TextAppearanceType.Error);
                 }
