@@ -510,8 +510,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             bool ret = false;
             try
             {
-                // An empty list leaves ret false. The returned value is the result of the last
-                // pair only.
+                // An empty list leaves ret false. The returned value is false if any pair failed.
+                bool anyFailed = false;
                 foreach (string[] namePair in remoteAndLocalFileNames)
                 {
 
@@ -534,7 +534,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                         _ftpHelper.ChangeDirectory(stringArr[i]);
 
                     ret = _ftpHelper.ReadFileFromIed(stringArr[stringArr.Length - 1], localFileName);
+                    anyFailed |= !ret;
                 }
+                ret = ret && !anyFailed;
             }
             catch (Exception e)
             {
@@ -814,7 +816,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             bool ret = false;
             try
             {
-                // An empty list leaves ret false. The result reflects the last pair only.
+                // An empty list leaves ret false. The result is false if any pair failed.
+                bool anyFailed = false;
                 foreach (string[] namePair in remoteAndLocalFileNames)
                 {
 
@@ -834,7 +837,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     for (int i = 0; i < stringArr.Length - 1; i++)
                         _ftpHelper.ChangeDirectory(stringArr[i]);
                     ret = _ftpHelper.WriteFileToIed(stringArr[stringArr.Length - 1], localFileName);
+                    anyFailed |= !ret;
                 }
+                ret = ret && !anyFailed;
             }
             catch (Exception e)
             {
