@@ -84,6 +84,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     DisplayPage displayPage = new DisplayPage
                                                   {
                                                       PageId = iDisplayPage.PageId,
+                                                      PageTypeEnum = iDisplayPage.PageTypeEnum,
                                                       PageCaption = DisplayCaption.CopyIDisplayCaption(iDisplayPage.PageCaption)
                                                   };
                     // The copied containers are built on the new page object itself, so they stay
