@@ -76,8 +76,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
                 ISignal signal;
 
-                // IsConnected is true whenever the target list exists, even when it is empty. An
-                // empty list makes the [0] index below throw, so the copy becomes null.
+                // IsConnected is true only when the target list exists and holds at least one
+                // target.
                 if (connectedDisplayNodeObject.IsConnected())
                 {
                     // Only the first target is taken, and it must be an ISignal; a channel or any
@@ -290,15 +290,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         void IConnectableObject.Disconnect(IConnectableObject obj)
         {
             // Call only while connected, because the list is null before the first Connect and
-            // after DisconnectAll. Removing the last target leaves an empty list, so IsConnected
-            // stays true.
+            // after DisconnectAll. Removing the last target leaves an empty list, and IsConnected
+            // then returns false.
             TargetObjects.Remove(obj);
         }
 
         void IConnectableObject.DisconnectAll()
         {
-            // Setting the list to null, rather than clearing it, is what makes IsConnected return
-            // false again.
+            // Setting the list to null makes IsConnected return false again.
             TargetObjects = null;
         }
 
@@ -323,7 +322,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         bool IConnectableObject.IsConnected()
         {
-            return TargetObjects != null;
+            return TargetObjects != null && TargetObjects.Count > 0;
 
         }
 
