@@ -627,6 +627,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
             if (!File.Exists(sourceFileName))
                 File.Create(sourceFileName).Close();
             var output = new FileStream(sourceFileName, FileMode.Open);
+            try
+            {
 
             if (_debug)
                 new PCMToolMessage("File stream open", Category.Verbose);
@@ -700,7 +702,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                     break;
                 }
             }
-            output.Close();
+            }
+            finally
+            {
+                output.Close();
+            }
 
             if (_debug)
                 new PCMToolMessage("File stream closed", Category.Verbose);
@@ -1055,7 +1061,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
             try
             {
                 SendFTPCommand("MKD " + dirName);
-                if (_retValue != 250)
+                if (_retValue != 250 && _retValue != 257)
                 {
                     throw new Exception(_resourceManager.GetString("ftpClientError") + " " + _reply.Substring(4));
                 }
