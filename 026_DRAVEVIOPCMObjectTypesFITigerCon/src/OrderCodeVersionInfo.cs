@@ -111,7 +111,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             {"XE", new Version(4, 0)}, {"1E", new Version(4, 1)}, {"2E", new Version(4, 2)}, {"XF", new Version(5, 0)},
             {"XG", new Version(6, 0)}, {"1G", new Version(6, 1)}, {"XH", new Version(7, 0)}, 
             {"A", new Version(1, 0)}, {"B", new Version(1, 1)}, {"C", new Version(2, 0)}, {"D", new Version(3, 0)},
-            {"E", new Version(4, 0)}, {"F", new Version(4, 9)}, {"G", new Version(6, 0)}, {"H", new Version(7, 0)}
+            {"E", new Version(4, 0)}, {"F", new Version(5, 0)}, {"G", new Version(6, 0)}, {"H", new Version(7, 0)}
         };
 
         /// <summary>
