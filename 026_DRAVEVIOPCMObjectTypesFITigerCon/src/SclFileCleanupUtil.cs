@@ -316,18 +316,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 		}
 
 		/// <summary>
-		/// The returned list is always empty, and items from allLnList are appended to usedLnList,
-		/// which changes the caller's list.
+		/// Returns the items of allLnList that are not in usedLnList; neither input list is changed.
 		/// </summary>
 		public static List<string> GetUnusedDoList(List<string> allLnList, List<string> usedLnList)
 		{
 			List<string> unusedList = new List<string>();
-			// Consolidate the two lists into one
+			// Collect the items that are not in the used list
 			foreach (string doElem in allLnList)
 			{
 				if (!usedLnList.Contains(doElem))
 				{
-					usedLnList.Add(doElem);
+					unusedList.Add(doElem);
 				}
 			}
 			return unusedList;
@@ -353,8 +352,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 				splitValue = doElem.Split('.');
 				// Keys have the form "ldInst.lnName.doName", so a key with fewer than three parts
 				// throws on splitValue[2].
-				XmlElement doNode = target.SelectSingleNode(String.Format("ns:SCL/ns:IED//ns:LDevice[@inst='{0}'/ns:LN[concat(@prefix,@lnClass,@inst)='{1}']/ns:DOI[@name='{2}']|ns:SCL/ns:IED//ns:LDevice[@inst='{0}'/ns:LN0[concat(@lnClass,@inst)='{1}']/ns:DOI[@name='{2}']", splitValue[0], splitValue[1], splitValue[2])) as XmlElement;
-				DisableChildDnpPoints(doNode);
+				XmlElement doNode = target.SelectSingleNode(String.Format("ns:SCL/ns:IED//ns:LDevice[@inst='{0}']/ns:LN[concat(@prefix,@lnClass,@inst)='{1}']/ns:DOI[@name='{2}']|ns:SCL/ns:IED//ns:LDevice[@inst='{0}']/ns:LN0[concat(@lnClass,@inst)='{1}']/ns:DOI[@name='{2}']", splitValue[0], splitValue[1], splitValue[2]), namespaceManager) as XmlElement;
+				if (doNode != null)
+				{
+					DisableChildDnpPoints(doNode);
+				}
 			}
 		}
 
@@ -367,8 +369,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 			// This will be used to validate DOs in the existing set of dataSets
 			List<string> doList = GetAllDo(target, namespachesLulz, GetLnForConfiguration(nso));
 
-			// Runs before the FCDA filtering below; doList may gain entries during this call,
-			// because GetUnusedDoList appends to it.
+			// Runs before the FCDA filtering below; doList is not changed by this call.
 			DisableUnusedDnpPoints(nso, target, namespachesLulz, doList);
 
 			List<XmlNode> nodesToRemove = new List<XmlNode>();
