@@ -23,11 +23,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 throw new System.ArgumentOutOfRangeException("totalProgress", "Max progress value is 100.");
             }
 
-            // Only zero and values above 100 are rejected, so negative values still reach
-            // TotalProgress.
-            if (totalProgress == 0)
+            // Zero and negative values are rejected, so only 1 to 100 reach TotalProgress.
+            if (totalProgress <= 0)
             {
-                throw new ArgumentOutOfRangeException("Arguments have to be non-zero.");
+                throw new ArgumentOutOfRangeException("Arguments have to be greater than zero.");
             }
 
             this.TotalProgress = totalProgress;
