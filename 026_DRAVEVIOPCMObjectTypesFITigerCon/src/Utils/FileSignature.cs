@@ -31,11 +31,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
                 }
                 else
                 {
-                    var nodeList = xmlToVerify.GetElementsByTagName("KeyValue");
-                    if (nodeList.Count > 0)
-                    {
-                        rsaKey.FromXmlString(nodeList[0].InnerXml);
-                    }
+                    // Without the package's certificate no signer is trusted; a key carried in the
+                    // file itself proves nothing, so the signature is never valid.
+                    rsaKey = null;
                 }
             }
 
@@ -51,7 +49,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
 
             var signedXml = new SignedXml(xmlToVerify);
             signedXml.LoadXml((XmlElement)signatureNodes[0]);
-            return signedXml.CheckSignature(rsaKey);
+            return rsaKey != null && signedXml.CheckSignature(rsaKey);
         }
 
         public static bool ContainsSignature(string xmlFilePath)
