@@ -1249,11 +1249,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
             {
                 if (ocvi == null)
                     throw new MemberAccessException("Cannot access Bay Name as Order code version info is not initialized");
-                // For versions below 6.1 this returns a single space, not an empty string. A
-                // caller that skips unsupported addresses with string.IsNullOrEmpty will still
-                // pass this value on.
+                // For versions below 6.1 there is no section-3 slope address, so this returns the
+                // empty string that marks "not available".
                 if (ocvi.IEDVersion < new Version(6, 1))
-                    return " ";
+                    return string.Empty;
                 else
                     return "LD0.MLPDIF1.SpeScn3.setMag.f";
             }
