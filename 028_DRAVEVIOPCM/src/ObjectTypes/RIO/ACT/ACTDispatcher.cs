@@ -797,7 +797,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ACT
         {
             try
             {
-                if (this._commHelper != null)
+                ConPackUtilities.CommunicationHelper commHelper = this._commHelper;
+                if (commHelper != null)
                 {
                     ManualResetEvent reset_event = new ManualResetEvent(false);
 
@@ -806,14 +807,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ACT
                     //gives the RIO time to finish its current requests before new sessions are closed.
                     reset_event.WaitOne(1000, false);
 
-                    lock (this._commHelper)
+                    lock (commHelper)
                     {
                         // The check is repeated inside the lock because another thread may have
                         // nulled the helper while this thread waited.
-                        if (this._commHelper != null)
+                        if (this._commHelper == commHelper)
                         {
                             PCMToolMessage message = new PCMToolMessage("Releasing Settings", Category.Debug);
-                            this._commHelper.EndSession();
+                            commHelper.EndSession();
                             this._commHelper = null;
                         }
                     }
