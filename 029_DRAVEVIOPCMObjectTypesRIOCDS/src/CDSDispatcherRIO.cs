@@ -190,6 +190,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 						// Overwrites the per-device local file so the parsing below treats a
 						// picked file the same as one read over FTP.
 						File.Copy(localIEDActPresent, localIEDDescFile, true);
+						result = true;
 						ConPackUtilitiesRIO manipulator = new ConPackUtilitiesRIO();
 						string frontPortIP = "";
 						frontPortIP = comm.GetIPAddress(IEDnso);
