@@ -129,6 +129,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                     _disSymbolSize = int.Parse(typeNode.Attributes["SymbolSize"].Value);
                     _disTextMaxChars = int.Parse(typeNode.Attributes["TextMaxChars"].Value);
                     DisplayType disp;
+                    displayFontTypes = new List<DisplayFontType>();
                     if (typeNode.HasChildNodes)
                     {
                         // The query starts with "//", so it searches the whole document by display
@@ -376,18 +377,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                     //Generate slots/cardcodictionaries/names. Get names. If none exits, make it undefined
                     if (slotNode.Attributes["Name"] == null)
                     {
-                        // Without a Name, the whole CardType value is parsed as one int, so a slot
-                        // without a name must list a single card type. "0,1" would throw a
-                        // FormatException.
+                        // Without a Name, one "Undefined" descriptor is added per listed card type.
+                        foreach (string newValue in arr)
+                        {
                         house.AddHousingConfiguration(new SlotConfigurationDescriptor(
                             bool.Parse(slotNode.Attributes["FixedPosition"].Value),
                             int.Parse(slotNode.Attributes["CardGroup"].Value),
-                            int.Parse(slotNode.Attributes["CardType"].Value),
+                            int.Parse(newValue),
                             bool.Parse(slotNode.Attributes["Optional"].Value),
                             int.Parse(slotNode.Attributes["No"].Value),
                             this, new Guid(slotNode.Attributes["TypeId"].Value),
                             "Undefined",
                             "Undefined"));
+                        }
                     }
                     else
                     {
