@@ -262,9 +262,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                     _unitType = 1;
                     _visibility = 1;
                     _type = type;
-                    // Unlike the matched branch, Default is read without a null check here. A
-                    // signal node lacking Default throws in this path.
-                    _defaultValue = signalNode.Attributes["Default"].Value;
+                    // As in the matched branch, Default is optional here and falls back to "0".
+                    _defaultValue = signalNode.Attributes["Default"] != null ? signalNode.Attributes["Default"].Value : "0";
                     _isConnectionMandatory = false;
 
                     typeString = signalNode.Attributes["Type"].Value;
@@ -401,9 +400,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 _signalPcmDataVisibility = FetchSignalVisibility(doin, view, ref protocolSignals, ref gdeSignals);
                 _signalObjOid = StoreGuid(signalNode, doin + "--" + _signalDirection.ToString(), false);
 
-                // This branch requires both EasyGooseName and a non-GOOSE parent, whereas the
-                // other branches accept either condition.
-                if (signalNode.Attributes["EasyGooseName"] != null && !signalNode.ParentNode.Attributes["Name"].Value.Contains("GOOSE"))
+                // As in the other branches, either EasyGooseName or a non-GOOSE parent is enough.
+                if (signalNode.Attributes["EasyGooseName"] != null || !signalNode.ParentNode.Attributes["Name"].Value.Contains("GOOSE"))
                 {
                     _signalPcmDataVisibility |= PCMDataVisibility.ExportConfigFile; //Enable Maptool option in Hierarchy Explorer
                     easyGooseEnable = GetSigEasyGooseSupport(doin, _signalDirection, _signalPcmDataVisibility);
