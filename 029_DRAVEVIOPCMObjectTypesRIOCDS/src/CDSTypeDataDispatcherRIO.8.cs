@@ -77,6 +77,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
             //Interate through all the LN's mapping
             foreach (string lnStr in lnMaps.Keys)
             {
+                lnNode = null;
                 if (lnHash[lnStr] != null)
                 {
                     lnNode = (XmlNode)lnHash[lnStr];
