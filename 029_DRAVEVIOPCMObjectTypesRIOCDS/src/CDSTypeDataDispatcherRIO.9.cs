@@ -281,6 +281,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                         catch (Exception ex)
                         {
                             PCMToolMessage objMsg = new PCMToolMessage("Getting HW block type failed. " + ex.Message, Category.Debug);
+                            _fnBlockType = -1;
                         }
 
                         _hwModuleFuncType = null;
