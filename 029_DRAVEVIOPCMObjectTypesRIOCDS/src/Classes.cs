@@ -266,7 +266,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
       _daName = daName;
       // Places the dotted path in the fourth comma slot with the logical condition and "Dynamic"
       // after it, matching the slots read by the other constructor.
-      _intAddr = ",,," + ldInst + "."+ prefix + lnClass + lnInst + "." + doName + "." + daName + "CONFREV,0," + _logicalCondition + ",Dynamic";
+      _intAddr = ",,," + ldInst + "."+ prefix + lnClass + lnInst + "." + doName + "." + daName + ",CONFREV,0," + _logicalCondition + ",Dynamic";
     }
 
     public ExtRefSignal(string intAddr,string iedName)
