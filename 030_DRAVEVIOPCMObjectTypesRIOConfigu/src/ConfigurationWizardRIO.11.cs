@@ -94,11 +94,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
                 Version IED_version = new Version("2.2");
                 try {
                     if (this.onlinePathSelected) {
-                        // result is still false at this point, since nothing before the thread
-                        // sets it, so this inventory read is skipped and IED_version keeps its
-                        // "2.2" default.
+                        // The version is read from the inventory. When the read fails, IED_version
+                        // keeps its "2.2" default.
+                        result = conpackUtilities.GetIEDVersionFromInventory(nso, false, ref t_IEDVersion);
                         if (result == true) {
-                            result = conpackUtilities.GetIEDVersionFromInventory(nso, false, ref t_IEDVersion);
                             IED_version = Version.Parse(t_IEDVersion);
                         }
                     } else {
@@ -231,7 +230,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
                                             // MAC.
                                             oldMAC = oldMACStr.Replace(":", "-");
                                         }, null);
-                                        strModuleComposition = GetModuleComposition(",");
+                                        uiThreadContext.Send((state) => {
+                                            strModuleComposition = GetModuleComposition(",");
+                                        }, null);
                                         List<NamedComponent> moduleCompos = new List<NamedComponent>();
                                         foreach (var module in strModuleComposition.Split(',')) {
                                             // Empty tokens come from consecutive separators, and
@@ -406,6 +407,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
                     if (false == result) {
                         Core.FileRemoveBestEffort(temp_FileLocation);
                         Core.FileRemoveBestEffort(tempFileLocation);
+                        parentWizard.EnableBackButton = Status.Yes;
+                        parentWizard.EnableCancelButton = Status.No;
+                        parentWizard.EnableNextButton = Status.Yes;
+                        this.progressBarController.HideProgressBar();
                     }
                 }
 
