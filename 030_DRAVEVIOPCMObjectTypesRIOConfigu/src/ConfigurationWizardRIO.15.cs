@@ -246,9 +246,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                             else
                             {
                                 // Shown when the composition file download fails. Unlike the
-                                // offline-device case below, it does not return, so result keeps
-                                // its earlier value.
+                                // offline-device case below, it does not return, and result is
+                                // set to false.
                                 MessageBox.Show(Res.connectionToIEDFailed, string.Format(Res.wizardControl_Title, parentWizard.Text), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                result = false;
 
                             }
 
@@ -657,8 +658,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             catch (Exception ex)
             {
-                // Exceptions are only logged, with no dialog. result keeps whatever value it had
-                // when the exception was thrown.
+                // Exceptions are only logged, with no dialog. result is set to false, because the
+                // run did not complete.
+                result = false;
                 new PCMToolMessage("btnOrderCodeGenerate_Click:" + ex.Message, Category.Information);
                 uiThreadContext.Send(o => this.Cursor = Cursors.Default, null);
 
@@ -674,9 +676,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 if (commHelper != null)
                 {
                     commHelper.FTPClose();
+                    // Dispose is called only when commHelper exists.
+                    commHelper.Dispose();
                 }
-                // Dispose is called even when commHelper is null, which would throw here.
-                commHelper.Dispose();
             }
         }
     }
