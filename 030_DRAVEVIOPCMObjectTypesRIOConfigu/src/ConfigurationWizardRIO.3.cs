@@ -667,15 +667,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             else
             {
                 confFile = Path.Combine(
-                  Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID"),
+                  Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID"),
                   "ADFile.xml");
 
                 menuFile = Path.Combine(
-                    Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID"),
+                    Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID"),
                     "deviceFile.xml");
                 
                 readmeFile = Path.Combine(
-                    Path.Combine(Assembly.GetExecutingAssembly().Location, "FIConPackImportedCID"),
+                    Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "FIConPackImportedCID"),
                     "menuFile.xml");
             }
             #endregion
