@@ -82,8 +82,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 						// Get the RIO600 version
 						orderCode = conpackUtilities.GetOrderCodeFrmHWCompos(nso);
 						// Version.Parse throws on a malformed version string; the outer catch
-						// swallows it and the method returns the current result, which is true at
-						// this point.
+						// logs it and the method returns false.
 						riosVersion = Version.Parse(ConPackUtilitiesRIO.GetIEDVersion(orderCode));
                         
                         // RIO600 1.1 or below (read config from version 1)
@@ -528,7 +527,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                 // Reboot IED to reflect the new SCL technical key
                                 try
                                 {
-									result = RebootIED();
+									result = result && RebootIED();
                                     if (result)
                                     {
 										conpackUtilities.DownloadHWComposFile(nso, out hwComposFile);
@@ -612,9 +611,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 					MessageBox.Show(resourceManager.GetString("connectionToIEDFailed"), string.Format(resourceManager.GetString("wizardControl.Title"), ((PCMConfigurationWizard)this.parentWizard).Text), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
-			catch
+			catch (Exception exception)
 			{
-				// Log nothing
+				new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage(resourceManager.GetString("setIEDNameFailure") + " " + exception.Message, Category.Error);
+				result = false;
 			} 
 			finally
 			{
