@@ -614,6 +614,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                             removedGooseConnections = this.conpackUtilities.RemoveGOOSEConnections(nso);
                                         }
 
+                                        try
+                                        {
                                         OnReportProgressEvent();
                                         UpdateHWModulesFromCUT(iedInstance, t_HousingName, l_ProductTypeCodeFunctions);
                                         OnReportProgressEvent();
@@ -721,10 +723,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                                 enumObjectTypeHandling.ProceedWithoutErrors, "", false, false);
 
                                             sclDataServerExportImport.ImportSCL(nso, bfrADFile, sclImportOptions);
-
-                                            /**Add the GOOSE Connections**/
-                                            this.conpackUtilities.AddGOOSEConnections(nso, removedGooseConnections);
-                                            OnReportProgressEvent();
+                                        }
+                                        }
+                                        finally
+                                        {
+                                            if (iedVersion >= new Version(1, 2))
+                                            {
+                                                /**Add the GOOSE Connections**/
+                                                this.conpackUtilities.AddGOOSEConnections(nso, removedGooseConnections);
+                                                OnReportProgressEvent();
+                                            }
                                         }
                                     }
                                 }
@@ -754,6 +762,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                             {
                                 PCMToolMessage PCMMessageVariable11A = new PCMToolMessage("GDE: " + ex.Message,
                                                                     Category.Error);
+                                retVal = false;
                             }
                         }
                     }
