@@ -32,6 +32,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             progressBarController = new ProgressBarController(true);
             progressBarController.SubscribeReporter(this);
+            ProgressBarController controller = progressBarController;
             totalStepsInOperation = 5;
             currentStepInOperation = 0;
 
@@ -85,8 +86,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 }
                 finally
                 {
-                    progressBarController.CloseProgressBar();
-                    progressBarController = null;
+                    if (uiThreadContext != null)
+                    {
+                        uiThreadContext.Post(state =>
+                        {
+                            controller.CloseProgressBar();
+                            progressBarController = null;
+                        }, null);
+                    }
+                    else
+                    {
+                        controller.CloseProgressBar();
+                        progressBarController = null;
+                    }
                 }
             });
             configurationWizardThread.Name = resourceManager.GetString("ConfigurationWizardWorker");
@@ -97,7 +109,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             // ShowProgressBar is called after the worker starts, on this thread; the worker's
             // finally block closes it, so a failed build still dismisses the bar.
-            progressBarController.ShowProgressBar();
+            controller.ShowProgressBar();
         }
 
         /// <summary>
