@@ -25,7 +25,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// <summary>
         /// The Resourcemanager
         /// </summary>
-        static System.Resources.ResourceManager resourceManager = null;
+        System.Resources.ResourceManager resourceManager = null;
         private ConPackUtilitiesRIO conpackUtilies = null;
         private PCMCommunicationWrapper communicationWrapper;
 
@@ -76,8 +76,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
         public CommunicationHelper(IPCMNavigatorStructureObject nso)
         {
-            // resourceManager is static, so every instance shares it. Each constructor replaces
-            // it, and Dispose sets it to null for all instances.
+            // Each instance creates its own resourceManager, and Dispose sets only this
+            // instance's one to null.
             resourceManager = new System.Resources.ResourceManager(
                                         "DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities",
                                         System.Reflection.Assembly.GetExecutingAssembly());
@@ -1774,7 +1774,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
 
             SendFTPCommand("MKD " + dirName);
-            if (retValue != 250)
+            if (retValue != 257 && retValue != 250)
                 throw new Exception(resourceManager.GetString("ftpClientError") + " " + reply.Substring(4));
         }
 
