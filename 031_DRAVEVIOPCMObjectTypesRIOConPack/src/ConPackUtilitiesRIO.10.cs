@@ -133,8 +133,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (extref.TargetSignal != null && extref.TargetSignal.IEDName != null && extref.SourceSignal != null && extref.SourceSignal.IEDName != null)
                 {
 
-                    if(extref.SourceSignal.IsDynamic || extref.TargetSignal.IsDynamic)
-
                     if (string.Compare(extref.TargetSignal.IEDName, extref.SourceSignal.IEDName, StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
                         if (string.IsNullOrEmpty(extref.TargetSignal.Prefix))
