@@ -355,6 +355,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 // means the ISignal cast is reached only when destSra is a
                                 // GooseConnectable.
                                 if (("GooseConnectable" != destSra.GetType().Name) ||
+                                    (string.Compare(destination.GetType().Name, "Channel", StringComparison.InvariantCultureIgnoreCase) == 0) ||
                                     (!gooseReceiveBlocks.Contains(((ISignal)destination).FBlock.GetTypeDescriptor().InternalTypeName)))
                                     CreateLogicalConnection(destSra, destination, includeLogicalCondition, ref doneConnList, ref oldFBs, ref oldHWs, ref doneSignalConnList, include_FB_oFB, conversionFunctions);
                             }
