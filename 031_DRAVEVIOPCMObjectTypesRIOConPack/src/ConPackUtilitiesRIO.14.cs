@@ -229,7 +229,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             {
                 string searchString = logicalCondition;
                 // A plain "OR" condition is built from the "OR6" block type.
-                if(String.Compare(logicalCondition,"OR",StringComparison.InvariantCultureIgnoreCase) == 0)
+                if(String.Compare(logicalConditionType,"OR",StringComparison.InvariantCultureIgnoreCase) == 0)
                     searchString = "OR6";
                 if (_kernelVersion != null && (_kernelVersion.Major != 2 || _kernelVersion.Minor != 0))
                 {
