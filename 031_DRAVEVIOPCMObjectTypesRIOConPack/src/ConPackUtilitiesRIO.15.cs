@@ -619,15 +619,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             if (orderCodeVersionInfo2 != null)
             {
                 object ConfigFileName = null;
-                // These assignments build a file path, not a folder, but the existence check below
-                // only looks at adFilePath, and both of its branches replace the value.
+                // These assignments build a file path, not a folder. The existence check below
+                // tests that path, and both of its branches replace the value.
                 if (ied.TryGetPropertyValue("ConfigFileName", ref ConfigFileName) && Path.GetFileName(adFilePath).Equals(Convert.ToString(ConfigFileName)))
                     adFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), orderCodeVersionInfo2.ConPack_Version), Convert.ToString(ConfigFileName));
                 else
                     adFileDirectory = Path.Combine(Path.Combine(GetDescriptionFileDirectory(nso), orderCodeVersionInfo2.ConPack_Version), Path.GetFileName(adFilePath));
                 // When the file is missing, the imported CID folder is returned without checking
                 // that it exists. Otherwise the file's own folder is returned.
-                if (!File.Exists((adFilePath)))
+                if (!File.Exists((adFileDirectory)))
                 {
                     string ied_Name = "RE_615";
                     if (ied.Dso.HasProperty("IEDType"))
@@ -638,7 +638,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
                 else
                 {
-                    adFileDirectory = Path.GetDirectoryName(adFilePath);
+                    adFileDirectory = Path.GetDirectoryName(adFileDirectory);
                 }
 
             }
