@@ -767,7 +767,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             if (firstNodeCount == 0)
                                 nodeToo.ParentNode.ReplaceChild(firstNode, nodeToo);
                             else
-                                nodeToo.ParentNode.RemoveChild(nodeToo);
+                            {
+                                if (firstNode != nodeToo)
+                                    nodeToo.ParentNode.RemoveChild(nodeToo);
+                            }
                             firstNodeCount++;
                         }
                         break;
@@ -815,16 +818,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             int i = 0;
             List<int> refVals = new List<int>();
             XmlNode parentNode = null;
+            Dictionary<XmlNode, XmlNode> lnParents = new Dictionary<XmlNode, XmlNode>();
             try
             {
                 foreach (XmlNode src in XMLHandler.GetXPathNodes(xpcmDoc, xpath))
                 {
-                    // parentNode keeps only the last LDevice visited, so the sorted nodes from
-                    // every LDevice are appended to that one; this is only a plain sort when the
-                    // document holds a single LDevice.
+                    // Each logical node's own LDevice is recorded, so the sorted nodes are
+                    // appended back to the LDevice they came from.
                     parentNode = src;
                     foreach (XmlNode node in src.ChildNodes)
                     {
+                        lnParents[node] = src;
                         // LLN0 and LPHD are collected first so they stay ahead of every other
                         // logical node; every other node must carry a numeric inst, and a missing
                         // lnClass or inst attribute throws and aborts the whole file.
@@ -869,7 +873,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
                 foreach (XmlNode node in attachedIEDNode)
                 {
-                    parentNode.AppendChild(node);
+                    lnParents[node].AppendChild(node);
                 }
             }
             catch (Exception ex)
