@@ -872,7 +872,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     // Restore from the backup when either document fails to load, because
                     // RemoveSubNetworks has already changed the target on disk. If the restore
                     // also fails, the target stays without its subnetworks and the error says so.
-                    System.IO.File.Copy((targetFileName + "_bak"), targetFileName);
+                    System.IO.File.Copy((targetFileName + "_bak"), targetFileName, true);
                 }
                 catch (Exception loadfaileden)
                 {
