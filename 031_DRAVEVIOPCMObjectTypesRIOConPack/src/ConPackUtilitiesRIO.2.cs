@@ -309,10 +309,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     // The signal name is rewritten to carry the instance number of the mapped
                     // internal type. A name without its own mapping entry tries the streamlined
                     // name as the key and, failing that, the streamlined name itself.
-                    if (!sourceMapping.ContainsKey(sourceSignalName))
+                    if (sourceMapping == null || !sourceMapping.ContainsKey(sourceSignalName))
                     {
                         string streamlinedSource = StreamlineActSignalName(sourceSignalName, not61850Functions).Trim();
-                        if (sourceMapping.ContainsKey(streamlinedSource))
+                        if (sourceMapping != null && sourceMapping.ContainsKey(streamlinedSource))
                         {
                             streamlinedSource = sourceMapping[streamlinedSource];
                         }
@@ -343,10 +343,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             targetFBName = targetMapping[targetName];
                         }
                         targetSignalName = targetName;
-                        if (!targetMapping.ContainsKey(targetSignalName))
+                        if (targetMapping == null || !targetMapping.ContainsKey(targetSignalName))
                         {
                             string streamlinedTarget = StreamlineActSignalName(targetSignalName, not61850Functions).Trim();
-                            if (targetMapping.ContainsKey(streamlinedTarget))
+                            if (targetMapping != null && targetMapping.ContainsKey(streamlinedTarget))
                             {
                                 streamlinedTarget = targetMapping[streamlinedTarget];
                             }
