@@ -231,10 +231,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
                             if (glueLogicFunctions.Contains(fnName))
                             {
-                                // Once switched to the glue logic POU, pout stays there for later
-                                // dotted names that are not glue logic, because only the non-logic
-                                // branch resets it to pout3.
+                                // Glue logic blocks go to the glue logic POU; other dotted names
+                                // use pout3.
                                 pout = pout2;
+                            }
+                            else
+                            {
+                                pout = pout3;
                             }
                         }
                         else
@@ -280,15 +283,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         //functional block instance Created here
                         try
                         {
-                            // If creation throws, the error is only reported and fb keeps the
-                            // block from the previous iteration (or null on the first). The
-                            // following assignments then act on that stale block or fail with a
-                            // NullReferenceException.
+                            // If creation throws, the error is reported and this block is
+                            // skipped.
                             fb = pout.CreateFunctionBlock(fb_type);
                         }
                         catch (Exception ex)
                         {
                             new PCMToolMessage("Wrong guid: " + fnName + " : " + fb_type.CategoryName + ": " + fb_type.TypeObjectId + ". Message : " + ex.Message, Category.Error);
+                            continue;
                         }
 
                         if (fnInstNo > -1)
@@ -535,6 +537,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         catch (Exception ex)
                         {
                             new PCMToolMessage("Wrong guid: " + fname + " : " + fb_type.CategoryName + ": " + fb_type.TypeObjectId + ". Message : " + ex.Message, Category.Error);
+                            continue;
                         }
 
                         if (fnInstNo > -1)
