@@ -208,15 +208,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             // This runs before any module or function block is removed, so the
                             // file still holds the connections of modules that are about to
                             // disappear.
-                            WriteAppToFileAsLogics(nso, Parent, application, oldIacFilePath, logicDetailsFilePath);
-                            if (isModulesPosInfoChanged)
+                            try
                             {
-                                if(prevModulesPosInfo != null)
-                                    nso.Dso.SetPropertyValue("ModulesPosInformation", prevModulesPosInfo);
+                                WriteAppToFileAsLogics(nso, Parent, application, oldIacFilePath, logicDetailsFilePath);
                             }
-                            if (isHardwareVariantsSaved)
+                            finally
                             {
-                                SetHwAssociatedFBCollection(nso, hwCurrentVariantNames);
+                                if (isModulesPosInfoChanged)
+                                {
+                                    if(prevModulesPosInfo != null)
+                                        nso.Dso.SetPropertyValue("ModulesPosInformation", prevModulesPosInfo);
+                                }
+                                if (isHardwareVariantsSaved)
+                                {
+                                    SetHwAssociatedFBCollection(nso, hwCurrentVariantNames);
+                                }
                             }
                         }
                     }
@@ -269,6 +275,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                                         if (((targetSignals[k] as IChannel)).HWModule.GetTypeDescriptor().InternalTypeName.Equals(lstModModuleRemovedList[i], StringComparison.InvariantCultureIgnoreCase))
                                                         {
                                                             gooseInputName[gooseInputName_device].Add((((targetSignals[k] as IChannel)).GetTypeDescriptor().InternalTypeName) + '_' + (((targetSignals[k] as IChannel)).HWModule.ModuleIdentifier));
+                                                            (gooseDA as IConnectableObject).Disconnect(targetSignals[k]);
 
                                                         }
                                                     }
@@ -281,9 +288,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                                         if ((((targetSignals[k] as ISignal)).FBlock.GetTypeDescriptor().InternalTypeName + "." + (targetSignals[k] as ISignal).FBlock.InstanceNumber).Equals(lstModModuleRemovedList[i], StringComparison.InvariantCultureIgnoreCase))
                                                         {
                                                             gooseInputName[gooseInputName_device].Add(((targetSignals[k] as ISignal).FBlock.GetTypeDescriptor().InternalTypeName) + "_" + ((targetSignals[k] as ISignal).FBlock.InstanceNumber));
+                                                            (gooseDA as IConnectableObject).Disconnect(targetSignals[k]);
                                                         }
                                                     }
-                                                    (gooseDA as IConnectableObject).Disconnect(targetSignals[k]);
 
                                                 }
                                             }
