@@ -186,10 +186,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     }
                 }
                 IHardwareModule[] hwList = iedHousingObject.HardwareModules;
-                // This map is keyed by module identifier, so two existing modules with the same
-                // identifier make ToDictionary throw. The catch below then reports it as a failed
-                // update.
-                curHWName_position = hwList.ToDictionary(hwName => hwName.ModuleIdentifier, hwName => hwName.Name);
+                // This map is keyed by module identifier. Modules without an identifier are
+                // skipped, and for a repeated identifier the first module is kept.
+                curHWName_position = hwList.Where(hwName => hwName.ModuleIdentifier != null).GroupBy(hwName => hwName.ModuleIdentifier).ToDictionary(g => g.Key, g => g.First().Name);
                 for (int i = 0; i < lstRemoveList.Count; i++)
                 {
                     // Every housing module whose type matches a name in the remove list is
@@ -432,10 +431,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 hwdifferentModulesName.Add(hwmod.InternalTypeName);
                             }
                             // A request may name the full internal type name or only the part
-                            // after the first dot. That offset is taken from Name but applied to
-                            // InternalTypeName, so the two strings are expected to share the same
-                            // prefix.
-                            if ((hwModuleNames.Contains(hwmod.InternalTypeName) || hwModuleNames.Contains(hwmod.InternalTypeName.Substring(hwmod.Name.IndexOf(".") + 1))))
+                            // after the first dot of the internal type name.
+                            if ((hwModuleNames.Contains(hwmod.InternalTypeName) || hwModuleNames.Contains(hwmod.InternalTypeName.Substring(hwmod.InternalTypeName.IndexOf(".") + 1))))
                             {
                                 hwModIstObject = iedHousingObject.CreateHardwareModule(hwmod);
                                 if (iedTypeVersion >= new System.Version(1, 2))
