@@ -145,7 +145,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 
                 foreach (IFunctionBlock glueLogicFunction in glueLogicFunctions)
                 {
-                    if (islandedFunctions.Contains(glueLogicFunction))
+                    if (islandedFunctions.Contains(glueLogicFunction) || !GetGlueLogicFunctionsFromApp(nso).Contains(glueLogicFunction))
                     {
                         continue;
                     }
