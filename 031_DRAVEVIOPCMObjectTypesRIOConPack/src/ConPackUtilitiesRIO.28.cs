@@ -169,8 +169,8 @@ public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposa
                     if (String.Compare(connSign.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0 && 
                         ((connSign as ISignal).FBlock.GetTypeDescriptor().LogicType != LogicType.COMPARISON || convFunctions.Contains((connSign as ISignal).FBlock.GetTypeDescriptor().InternalTypeName)))
                     {
-                        if ((String.Compare((connSign as ISignal).FBlock.GetTypeDescriptor().LogicType.ToString(), goodLogicalCondition, StringComparison.InvariantCultureIgnoreCase) != 0 || 
-                            convFunctions.Contains((connSign as ISignal).FBlock.GetTypeDescriptor().InternalTypeName)) && 
+                        if ((String.Compare((connSign as ISignal).FBlock.GetTypeDescriptor().LogicType.ToString(), goodLogicalCondition, StringComparison.InvariantCultureIgnoreCase) != 0 && 
+                            !convFunctions.Contains((connSign as ISignal).FBlock.GetTypeDescriptor().InternalTypeName)) && 
                             ((!isInverted) || ((connSign as ISignal).FBlock.GetTypeDescriptor().LogicType!=LogicType.LOGICALNEG)))
                         {
                             // A logic type mismatch is only logged. resultSignal stays null, so
