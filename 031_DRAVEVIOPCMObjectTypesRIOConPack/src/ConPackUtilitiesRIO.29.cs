@@ -639,6 +639,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             {
                 new PCMToolMessage("FTP read failed. " + ex.Message, Category.Error);
             }
+            finally
+            {
+                if (commObj != null)
+                {
+                    commObj.FTPClose();
+                }
+            }
 
             if (isSuccess)
             {
