@@ -436,10 +436,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     else if (query.Contains("NOT"))
                     {
                         // Pin names written with NOT are also tried with "!" in their place. If
-                        // that lookup also fails, SelectSingleNode returns null and this line
-                        // throws.
+                        // that lookup also fails, the pin name is used below.
                         query = query.Replace("NOT", "!");
-                        pinNum = nd.SelectSingleNode(query).Attributes["Pin"].Value;
+                        if (nd.SelectSingleNode(query) != null)
+                            pinNum = nd.SelectSingleNode(query).Attributes["Pin"].Value;
                     }
                     if (string.IsNullOrEmpty(pinNum))
                         pinNum = pinName;//even though pin number is not there, we should have the network written with pin name, for the user to rectify the error later
