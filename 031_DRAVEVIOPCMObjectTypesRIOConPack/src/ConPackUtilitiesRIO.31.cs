@@ -473,6 +473,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 OrderCodeVersions = GetOrderCodeVersionsInfoTable(nso);
             }
 
+            if (OrderCodeVersions == null)
+                return null;
+
             foreach (OrderCodeVersionInfo orderCodeVInfo in OrderCodeVersions)
             {
                 if (orderCodeVInfo.OrderCode_Version == t_orderCodeVersion)
@@ -494,6 +497,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             {
                 OrderCodeVersions = GetOrderCodeVersionsInfoTable(nso);
             }
+
+            if (OrderCodeVersions == null)
+                return null;
 
             foreach (OrderCodeVersionInfo orderCodeVInfo in OrderCodeVersions)
             {
@@ -598,6 +604,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         if (intAddrSplit.Length == 6)
                         {
                             iedName = extRefNode.Attributes["iedName"].Value;
+                            cbName = string.Empty;
+                            dataSetName = string.Empty;
+                            dataSetEntries = null;
+                            bPcmRefExists = false;
 
                             // Fields 0 and 1 are the sender's MAC address and APPID. They identify
                             // which GSE control block of the source IED feeds this ExtRef.
@@ -733,6 +743,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
                     }
                 }
+                sclFile.Save(SourceFile);
             }
             catch (System.Exception ex)
             {
@@ -741,9 +752,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
             finally
             {
-                // The file is written back even after an exception, with whatever ExtRefs were
-                // already updated.
-                sclFile.Save(SourceFile);
+                // The file is written back only when every ExtRef was processed without error.
                 sclFile = null;
             }
         }
@@ -946,6 +955,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                         foreach (string hwBlockName in _healthBlocks)
                         {
+                            if (CustomizedEntryElement == null)
+                                break;
                             instanceNo = GetFbInstNo(hwBlockName).ToString();
                             prefix = GetPrefix(hwBlockName);
                             
