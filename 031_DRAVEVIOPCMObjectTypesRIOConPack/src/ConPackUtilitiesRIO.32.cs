@@ -176,7 +176,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         String LNPrefixStr = string.Empty;
                         // Only one HealthDS is created, and only while the shared limit allows. If
                         // the limit is already reached, newLstElem stays null and the loop below
-                        // fails as soon as it appends to it.
+                        // adds no module.
                         if (dsCount <= 5)
                         {
                             newLstElem = cidXml.CreateElement("DataSet");
@@ -189,6 +189,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         // moves it back to the end; it does not copy it.
                         foreach (string doaStr in analog_aomLst)
                         {
+                            if (newLstElem == null)
+                                break;
                             fbNumStr = GetFbInstNo(doaStr).ToString();
                             LNPrefixStr = GetPrefix(doaStr);
 
