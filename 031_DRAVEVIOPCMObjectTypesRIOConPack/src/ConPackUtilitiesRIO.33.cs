@@ -465,6 +465,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 						}
 						foreach (IConnectableObject targetFunctionSignal in sourceConnObj.GetTargetObjects())
 						{
+							targetObjName = null;
 							if (targetFunctionSignal as ISignal != null)
 							{
 								ISignal tlsignal = targetFunctionSignal as ISignal;
@@ -524,6 +525,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 					}
 					foreach (IConnectableObject targetFunctionSignal in sourceConnObj.GetTargetObjects())
 					{
+						targetObjName = null;
 						if (targetFunctionSignal as ISignal != null)
 						{
 							ISignal tlsignal = targetFunctionSignal as ISignal;
