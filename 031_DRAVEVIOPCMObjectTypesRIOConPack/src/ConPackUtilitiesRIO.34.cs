@@ -247,9 +247,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         {
             
             Version ver = nso.Kernel.PCMFrameVersion;
-            // Accepts version 2.9 and any version with major above 2 and minor above 1; for
-            // example 3.1 returns false and 3.2 returns true.
-            if ((ver.Major > 2 && ver.Minor > 1) || (ver.Major == 2 && ver.Minor == 9))
+            // Accepts version 2.9 and any version with major above 2; for
+            // example 3.0, 3.1 and 4.0 return true.
+            if ((ver.Major > 2) || (ver.Major == 2 && ver.Minor == 9))
             {
                 return true;
             }
