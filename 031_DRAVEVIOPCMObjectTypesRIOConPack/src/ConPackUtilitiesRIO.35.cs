@@ -59,7 +59,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         // Only the first child decides the LN number. If its "name" attribute is
                         // "LNNO", its text is used; otherwise all keys of this position use "0".
                         XmlAttributeCollection xmlAttributeCollection = node.ChildNodes[0].Attributes;
-                        string positionLN = xmlAttributeCollection != null && xmlAttributeCollection["name"].Value.Equals("LNNO")
+                        string positionLN = xmlAttributeCollection != null && xmlAttributeCollection["name"] != null && xmlAttributeCollection["name"].Value.Equals("LNNO")
                             ? node.ChildNodes[0].InnerText
                             : "0";
 
@@ -899,16 +899,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 // "C".
                 if (ordercodeVersion.Length > 1)
                     ordercodeVersion = ordercodeVersion.Substring(ordercodeVersion.Length - 1);
-                // For versions A, B and C nothing is written, and the returned Result keeps the
-                // value it had from before.
+                // For versions A, B and C nothing is written, and the returned Result is true.
+                Result = true;
                 if (ordercodeVersion != "A" && ordercodeVersion != "B" && ordercodeVersion  != "C")
                 {
                     IPCMConfigurationDataServer configService = (IPCMConfigurationDataServer)nso.Kernel.GetServiceTool("ConfigurationDataServer");
                     IIED currentIED = configService.GetRootIEDObject(nso);
-                    WriteGdeToSclFile(nso, currentIED.LHMIDisplay, currentIED, targetFilePath, true);
+                    bool written = WriteGdeToSclFile(nso, currentIED.LHMIDisplay, currentIED, targetFilePath, true);
                     configService = null;
                     currentIED = null;
-                    Result = true;
+                    Result = written;
                 }
             }
             catch (Exception exception)
