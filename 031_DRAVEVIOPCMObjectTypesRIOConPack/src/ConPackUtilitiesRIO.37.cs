@@ -312,7 +312,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (m.Caption.Text == "")
                 {
                     string xpath = t_ld_inst + "." + t_prefix + t_ln_class + t_ln_inst + "." + t_do_name + "." + t_da_name;
-                    string XpathClientSCADA = "//commonSA:Menu/[@link='" + xpath + "']";
+                    string XpathClientSCADA = "//commonSA:Menu[@link='" + xpath + "']";
                     try
                     {
                         XmlNodeList nl = XMLHandler.GetXPathNodes(xdoc_scl, XpathClientSCADA);
