@@ -546,9 +546,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities {
                                 // when the busbar had at least two Busbar child entries in
                                 // ReadConnectivityNodes.
                                 DisplayNode2 = (IDisplayNode)displayNodePathTable[newNode1Path + "_BusbarEnd_1"]; // Connecting to this symbol
-                                DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
+                                if (DisplayNode2 != null) DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
                                 DisplayNode2 = (IDisplayNode)displayNodePathTable[newNode1Path + "_BusbarEnd_2"]; // Connecting to this symbol
-                                DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
+                                if (DisplayNode2 != null) DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
                                 }
                             }
                         }
