@@ -653,7 +653,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         try
         {
           // import SLD from old SCL into new SCL
-          string xpath = "/SCL/Substation[@name]";
+          string xpath = "/local:SCL/local:Substation[@name]";
           XmlNodeList xn_list = XMLHandler.GetXPathNodes(xmlDoc_old, xpath);
           foreach (XmlNode xn in xn_list)
           {
@@ -676,7 +676,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
           IPCMSCLDataServer SCLDS = (IPCMSCLDataServer)nso.Kernel.GetServiceTool("SCLDataServer");
           SCLDS.Store(nso);
         }
-        catch { }
+        catch { b = false; }
         finally
         {
           xmlDoc_new = null;
@@ -891,6 +891,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         if (xm_scl.Attributes["xmlns"].Value != XMLNS_NAMESPACE)
         {
           xdoc = Xml_ChangeDocumentNamespace(xdoc, xm_scl.Attributes["xmlns"].Value, XMLNS_NAMESPACE);
+          xm_scl = XMLHandler.GetXPathNodes(xdoc, "/SCL")[0];
         }
       }
 
