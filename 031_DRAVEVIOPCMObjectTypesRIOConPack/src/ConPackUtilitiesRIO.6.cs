@@ -459,6 +459,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     }
                 }
                 //Target Signal Function processing
+                positionNo = invalidPositionValue;
                 if (!IsLogicFunction(operation.TargetFBInternalName))
                 {
                     if (modulePositionInformation.ContainsKey(operation.TargetFBInternalName))
