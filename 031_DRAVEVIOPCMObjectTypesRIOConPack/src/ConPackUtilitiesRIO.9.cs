@@ -32,9 +32,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             List<string> usedSignalPaths = new List<string>();
             ExtRefSignal sigSrc = null;
             ExtRefSignal sigDst = null;
-            // fName is declared outside the loops and only set inside the logic branch. A target
-            // that does not take that branch keeps the function name from the previous target,
-            // starting with "OR".
+            // fName is declared outside the loops, reset to "OR" for each target and only changed
+            // inside the logic branch.
             string fName = "OR";
             Dictionary<string, List<string>> extRefsToCheck = new Dictionary<string, List<string>>();
             string[] pathSplit;
@@ -57,6 +56,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     else
                         cycleTime = 2.5;
                 }
+                double defaultCycleTime = cycleTime;
                 // Loop over all output channels
                 foreach (IChannel chn in hwMod.GetChannels(Direction.OUTPUT))
                 {
@@ -73,6 +73,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             // Exec order stays 0 for channel-to-channel targets. The source order
                             // then clamps to 0 as well.
                             int execOrder = 0;
+                            fName = "OR";
+                            cycleTime = defaultCycleTime;
                             // getting the source signal path
                             srcAddr = "";
                             sigSrc = null;
@@ -87,9 +89,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 pathSplit = dstAddr.Split(seperator);
                                 execOrder = ((ISignal)connObj).FBlock.ExecutionOrder;
                                 // Once the target is a logic signal, its task cycle time replaces
-                                // the default. Because cycleTime is declared per module and never
-                                // reset per target, a later channel target that is not a Signal
-                                // reuses the last task value taken in this module.
+                                // the default. cycleTime is reset to the module default for each
+                                // target, so a channel target that is not a Signal keeps that default.
                                 cycleTime = ((ISignal)connObj).FBlock.POU.Task.CycleTimeMs;
                                 // A destination with fewer than four dot-separated parts on a
                                 // logic block, or any conversion function, is addressed through
@@ -449,10 +450,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 {
                                     string gooseSrcAddr = gooseLd.LDInst + "." + gooseLn.LNName + "." + gooseDO.DOIName + "." + gooseDOI.DAIName;
 
-                                    // The source is named under the sending IED, not this one. The
-                                    // same source object is shared by every reference built from
-                                    // this ExtRef, so the exec order and cycle time set below
-                                    // overwrite it for all of them.
+                                    // The source is named under the sending IED, not this one. Each
+                                    // target below gets its own source object, so the exec order and
+                                    // cycle time set below apply to that target's references only.
                                     ExtRefSignal gooseExfSrc = new ExtRefSignal("FF-FF-FF-FF-FF-FF,0,0," + gooseSrcAddr + ",A,0,OR,Dynamic", gooseIed.IEDName);
                                     ExtRefSignal gooseExfDst = null;
 
@@ -471,6 +471,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     foreach (ISignal tgtSig in gooseDOI.GetTargetObjects())
                                     {
                                         string tgtSigPath = tgtSig.GetTypeDescriptor().InternalTypeName;
+                                        gooseExfSrc = new ExtRefSignal("FF-FF-FF-FF-FF-FF,0,0," + gooseSrcAddr + ",A,0,OR,Dynamic", gooseIed.IEDName);
 
                                         intAddr = gooseExtRef.InternalAddress;
                                         paramSplit = intAddr.Split(new char[] { ',' });
