@@ -114,8 +114,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         {
             LHMINodeType ConductingEquipmentType = ce.GetTypeDescriptor().Type;
             // xn_condEquip is a ref parameter and may be swapped for a winding element below; it
-            // is put back at the end so the caller's element is not replaced, but only on the
-            // non-duplicate path.
+            // is put back before returning so the caller's element is not replaced.
             XmlNode xn_condEquip_save = xn_condEquip;
 
             if (ConductingEquipmentType == LHMINodeType.PowerTransformerNode3W_D_A_A || ConductingEquipmentType == LHMINodeType.PowerTransformerNode3W_D_A_D)
@@ -252,6 +251,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             {
                 if(!JunctionPoints.Contains(link))
                     SkippedJunctionPoints.Add(link);
+                xn_condEquip = xn_condEquip_save;
             }
             else
             {
@@ -297,8 +297,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         if (cen.GetTypeDescriptor().Type == LHMINodeType.CircuitPath)
                         {
                             // A circuit path is expected to join exactly two bus nodes; ict caps
-                            // collection at two, and fewer than two leaves a null entry that the
-                            // comparison below dereferences.
+                            // collection at two, and fewer than two leaves a null entry, so such
+                            // a circuit path is skipped.
                             IDisplayNode[] CNarray = new IDisplayNode[2];
                             List<IDisplayNode>[] truckCN_viaPath = new List<IDisplayNode>[2] { new List<IDisplayNode>(), new List<IDisplayNode>() };
                             int ict = 0;
@@ -347,6 +347,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             // upper one for Normal, the lower one for Rotate180, the left one for
                             // Rotate90 and the right one for Rotate270; otherwise the second node.
                             // With several circuit paths the last one decides.
+                            if (CNarray[0] == null || CNarray[1] == null)
+                                continue;
                             if (groundOrientation == LHMISymbolOrientation.Normal && CNarray[0].YPos < CNarray[1].YPos)
                                 ce_nl = CNarray[0];
                             else if (groundOrientation == LHMISymbolOrientation.Rotate180 && CNarray[0].YPos > CNarray[1].YPos)
@@ -360,11 +362,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                     }
 
+                    if (ce_nl == null)
+                    {
+                        xn_condEquip = xn_condEquip_save;
+                        return;
+                    }
                     linkPath = ce_nl.Description;
                     // A description without "/" is not a full connectivity node path, so no second
                     // terminal is written.
                     if (!linkPath.Contains("/"))
+                    {
+                        xn_condEquip = xn_condEquip_save;
                         return;
+                    }
 
                     xn_Terminal = xdoc_scl.CreateElement(xn_condEquip.Prefix, "Terminal", null);
 
