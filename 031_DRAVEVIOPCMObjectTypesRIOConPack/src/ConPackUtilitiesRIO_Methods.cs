@@ -496,6 +496,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                     }
 
+                    // A match without ancestors is the root element, so it goes directly into the
+                    // document after the declaration.
+                    if (tmpParentNode == null)
+                    {
+                        xd.AppendChild(xd.CreateNode(XmlNodeType.XmlDeclaration, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>", ""));
+                        tmpParentNode = xd;
+                    }
+
                     // for each element found I want to retrieve its full element
                     foreach (XmlNode xn in xl_data)
                     {
