@@ -45,6 +45,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
         private const string FTP_ADMIN_USER = "ADMINISTRATOR";
         private const string FTP_FACTORY_USER = "FACTORY";
         private bool _disposed;
+        private bool _useEnteredCredentials;
         #endregion
 
         #region Constructor
@@ -82,7 +83,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
                         userName = "FACTORY1";
                     // This re-enters CreateAndConnect on the same _ftps instance, so a second
                     // authentication failure can prompt the user again.
-                    retval = CreateAndConnect(nso, host, ref userName, ref passWord, dispatcher, true);
+                    _useEnteredCredentials = true;
+                    try
+                    {
+                        retval = CreateAndConnect(nso, host, ref userName, ref passWord, dispatcher, true);
+                    }
+                    finally
+                    {
+                        _useEnteredCredentials = false;
+                    }
                 }
             }
             return retval;
@@ -588,8 +597,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
             }
             try
             {
-                // Stored project credentials take precedence over the values passed in.
-                GetUserNameAndPasswordFromProjectDataBase(nso, ref userName, ref passWord, dispatcher);
+                // Stored project credentials take precedence over the values passed in, unless the
+                // user has just entered new ones.
+                if (!_useEnteredCredentials)
+                    GetUserNameAndPasswordFromProjectDataBase(nso, ref userName, ref passWord, dispatcher);
                 _ftps.Connect(host, userName, passWord);
                 // The reset events are created only after a successful connect, so read, write and
                 // list operations need a connected client to have their events.
@@ -703,7 +714,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
                     // names that start with "abc" and end with ".xml". "*.xml" keeps names ending
                     // with ".xml", and "*" returns every name. Only the parts before the first two
                     // stars are used.
-                    if (string.IsNullOrEmpty(fileNameMask))
+                    if (string.IsNullOrEmpty(fileNameMask) || fileNameMask == "*.*")
                     {
                         fileList = _files;
                     }
@@ -719,6 +730,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
                                     if (!string.IsNullOrEmpty(nameSection[0]) && !string.IsNullOrEmpty(nameSection[1]))
                                     {
                                         if (name.StartsWith(nameSection[0], StringComparison.InvariantCultureIgnoreCase) && name.EndsWith(nameSection[1], StringComparison.InvariantCultureIgnoreCase))
+                                        {
+                                            fileList.Add(name);
+                                        }
+                                    }
+                                    else if (!string.IsNullOrEmpty(nameSection[0]) && string.IsNullOrEmpty(nameSection[1]))
+                                    {
+                                        if (name.StartsWith(nameSection[0], StringComparison.InvariantCultureIgnoreCase))
                                         {
                                             fileList.Add(name);
                                         }
