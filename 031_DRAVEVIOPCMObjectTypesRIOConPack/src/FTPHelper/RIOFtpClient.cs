@@ -880,7 +880,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
 
                 throw new Exception(_reply.Substring(4));
             }
-            var input = new FileStream(locFileName, FileMode.Open);
+            var input = new FileStream(locFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             if(offset != 0)
             {
                 input.Seek(offset,SeekOrigin.Begin);
@@ -1231,7 +1231,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
             {
                 SendFTPCommand("MKD " + dirName);
                 
-                if (_retValue != 250)
+                if (_retValue != 257 && _retValue != 250)
                 {
                     throw new Exception(_resourceManager.GetString("ftpClientError") + " " + _reply.Substring(4));
                 }
