@@ -178,17 +178,31 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Forms
             iedGOOSEConnections = new List<XmlNode>();
             iedSMVConnections = new List<XmlNode>();
 
-            foreach (var con in iedConnections)
+            if (iedConnections != null)
             {
-                iedGOOSEConnections.Add(con);
+                foreach (var con in iedConnections)
+                {
+                    iedGOOSEConnections.Add(con);
+                }
+            }
+            else
+            {
+                iedGOOSEConnections = null;
             }
 
             pcmGOOSEConnections = new List<XmlNode>();
             pcmSMVConnections = new List<XmlNode>();
 
-            foreach (var con in pcmConnections)
+            if (pcmConnections != null)
             {
-                pcmGOOSEConnections.Add(con);
+                foreach (var con in pcmConnections)
+                {
+                    pcmGOOSEConnections.Add(con);
+                }
+            }
+            else
+            {
+                pcmGOOSEConnections = null;
             }
 
             gooseDiff = !AreExtRefsEqual(pcmGOOSEConnections, iedGOOSEConnections);
