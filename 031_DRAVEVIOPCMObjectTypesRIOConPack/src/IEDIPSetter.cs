@@ -262,12 +262,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     if (oldConfFile)
                     {
                         ret = commHelper.WriteFileToIED(iedNso, CONFIG_REMOTEFILE, tempConfFileLocation, username, password, false);
-                        ret = commHelper.WriteFileToIED(iedNso, IOPARAM_FILETOWRITE, tempIOparamFileLocation, username, password, false);
+                        ret = commHelper.WriteFileToIED(iedNso, IOPARAM_FILETOWRITE, tempIOparamFileLocation, username, password, false) && ret;
                     }
                     else
                     {
                         ret = commHelper.WriteFileToIED(iedNso, tempConfFileLocation, username, password, false);
-                        ret = commHelper.WriteFileToIED(iedNso, tempIOparamFileLocation, username, password, false);  
+                        ret = commHelper.WriteFileToIED(iedNso, tempIOparamFileLocation, username, password, false) && ret;  
                     }
                     // Reached only when neither write threw. A false ret from the writes still
                     // takes the failure branch below.
@@ -534,6 +534,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     catch (Exception e)
                     {
                         PCMToolMessage pcmErr = new PCMToolMessage("FTP read failed. " + e.Message, Category.ERROR);
+                        ret = false;
                     }
 
                     //Display root message
