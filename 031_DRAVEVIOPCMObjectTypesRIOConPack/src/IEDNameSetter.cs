@@ -619,12 +619,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 									// Write conffile 
 									success = commHelper.WriteFileToIED(iedNso, CONFIG_REMOTEFILE, tempConfFileLocation, user, pass, false);
 									// Write IOParams.xml.
-									success = commHelper.WriteFileToIED(iedNso, IOPARAM_FILETOWRITE, tempIOparamFileLocation, user, pass, false);
+									success = success && commHelper.WriteFileToIED(iedNso, IOPARAM_FILETOWRITE, tempIOparamFileLocation, user, pass, false);
 								}
 								else
 								{
 									success = commHelper.WriteFileToIED(iedNso, tempConfFileLocation, user, pass, false);
-									success = commHelper.WriteFileToIED(iedNso, tempIOparamFileLocation, user, pass, false);
+									success = success && commHelper.WriteFileToIED(iedNso, tempIOparamFileLocation, user, pass, false);
 								}
 
 								// Set whenever both writes return without throwing; the reboot
@@ -643,6 +643,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 								new PCMToolMessage(resourceManager.GetString("setIEDNameFailure"), Category.WARNING);
 								new PCMToolMessage(resourceManager.GetString("establishCommunication"), Category.INFORMATION);
 								DialogResult = DialogResult.Abort;
+								operationReady = true;
+								updaterThread.Abort();
+								upd.Close();
+								upd.Dispose();
+								updaterThread = null;
 							}
 							else
 							{
