@@ -247,11 +247,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Importer
                     {
                         SCLImportOptions sclOptions = new SCLImportOptions(enumImportType.Mixed, enumTechKeyDesignation.OnlyInTimeIndex, enumObjectTypeHandling.UseCatalogIfPresent);
                         // The handler is attached only for the import call and detached
-                        // afterwards, so repeated imports do not stack handlers; an exception
-                        // skips the detach.
+                        // afterwards, so repeated imports do not stack handlers.
                         sclHandler.SCLImportProgressEvent += HandleSCLImportProgressEvent;
 
-                        sclHandler.ImportSCL(nso, sclFileName, sclOptions);
+                        try
+                        {
+                            sclHandler.ImportSCL(nso, sclFileName, sclOptions);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(resourceManager.GetString("operationWasCanceled") + "\n\n" + Helper.GetInnerErrors(ex),
+                                            resourceManager.GetString("import"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            error = false;
+                        }
 
                         sclHandler.SCLImportProgressEvent -= HandleSCLImportProgressEvent;
                     }
