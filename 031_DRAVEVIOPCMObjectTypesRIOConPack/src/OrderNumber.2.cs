@@ -480,7 +480,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             OrderDisplayValuePair odvPair;
             foreach (XmlNode xmlNode in oXMLNodeNameList)
             {
-                if (xmlNode.Attributes["value"] != null && xmlNode.Attributes["name"] != null)
+                if (xmlNode.Attributes["value"] != null && xmlNode.Attributes["name"] != null && xmlNode.Attributes["ManageType"] != null)
                 {
                     odvPair = new OrderDisplayValuePair(xmlNode.Attributes["ManageType"].Value.ToString(), xmlNode.Attributes["value"].Value.ToString());
                     YourDVPair.Add(odvPair);
