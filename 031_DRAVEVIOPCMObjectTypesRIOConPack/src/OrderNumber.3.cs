@@ -76,10 +76,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             bool exists = PCMNavigatorStructureObjectExtensions.TryGetPropertyValue(nso, "ApplicationTypes", ref cbLDs);
 
             // The order number is split at its midpoint: e.g. a 20-character code gives
-            // dataPointer 9 and a second segment of 12 characters (positions 9 to 20); a code
+            // dataPointer 9 and a second segment of 11 characters (positions 9 to 19); a code
             // shorter than 2 characters gives a negative pointer and Substring throws.
             dataPointer = orderNumberxx.Length / 2 - 1;
-            lastPointer = dataPointer + 3;
+            lastPointer = orderNumberxx.Length - dataPointer;
             XmlNodeList productNodeList = xmlDocument.SelectNodes("/xml/PRODUCT");
             List<string> productsList = new List<String>();
             string ldInst = string.Empty;
