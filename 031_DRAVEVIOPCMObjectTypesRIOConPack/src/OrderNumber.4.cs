@@ -106,7 +106,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (nso.Dso.HasProperty("ismoduleRemoved"))
                 {
                     isModuleRemoved = (bool)nso.Dso.GetPropertyValue("ismoduleRemoved");
-                    isModuleRemoved = true;
                 }
 
                 Object AppLocations = new Dictionary<string, string>();
