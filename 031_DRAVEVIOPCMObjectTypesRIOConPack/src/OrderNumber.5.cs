@@ -160,13 +160,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     }
 
                     // A 36-character product name paired with a 39-character order number uses a
-                    // fixed split of 17 + 19 characters instead of the length-derived one. The
-                    // override persists for every later product in the loop, because max_range and
-                    // min_range are not reset.
+                    // fixed split of 17 + 19 characters instead of the length-derived one. Every
+                    // other product uses the length-derived split.
                     if (module.Length == 36 && productName.Length == 39)
                     {
                         max_range = 17;
                         min_range = 36 - max_range;
+                    }
+                    else
+                    {
+                        max_range = (order_number.Length / 2) - 1;
+                        min_range = max_range + 3;
                     }
                     // In the product name, '#' becomes an optional single character after
                     // escaping, so "AB#C" matches "ABC" or "ABxC". Because of the anchors, the
@@ -188,6 +192,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     continue;
 
                                 string curr_module = moduleNode.Attributes["name"].Value.ToString();
+                                value = string.Empty;
                                 // The module name is concatenated straight into the XPath. A name
                                 // containing an apostrophe produces an invalid expression.
                                 string xpath = "/xml/MODULE[@name='" + curr_module + "']/LN";
@@ -445,9 +450,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
                                 XmlNodeList moduleNodeList;
                                 string fd_ln = string.Empty;
-                                // value still holds the last LN processed, even one from an
-                                // earlier module or product, because it is declared outside the
-                                // loops. DA rows are then read from whichever MODULE owns that FD.
+                                // value holds the FD of the last LN processed in this module, or
+                                // is empty if none was. DA rows are then read from whichever
+                                // MODULE owns that FD.
                                 if (string.IsNullOrEmpty(value) || curr_module.Equals("NotConfigured"))
                                 { fd_ln = curr_module; }
                                 else
@@ -641,7 +646,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (nso.Dso.HasProperty("ModulesPosInformation"))
                     nso.Dso.SetPropertyValue("ModulesPosInformation", modulesPosInfoDic);
 
-                if (nso.Dso.HasProperty("ModulesPrevPosInformation"))
+                if (!isCUTOperated && nso.Dso.HasProperty("ModulesPrevPosInformation"))
                     nso.Dso.SetPropertyValue("ModulesPrevPosInformation", modulesPosInfoDic);
 
                 if (nso.Dso.HasProperty("SimModulesInformation"))
