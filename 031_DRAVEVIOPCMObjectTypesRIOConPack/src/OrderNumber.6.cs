@@ -64,10 +64,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
             t_String_Ln = order_number.Get();
             // The order number is split into two slices that are checked on their own. For a
-            // 20-character order number, A = 9 and the second slice starts at 9 and is 12
+            // 20-character order number, A = 9 and the second slice starts at 9 and is 11
             // characters long.
             order_number_partionA = t_String_Ln.Length / 2 - 1;
-            order_number_partionB = order_number_partionA + 3;
+            order_number_partionB = t_String_Ln.Length - order_number_partionA;
 
             XmlNodeList xl_Prodnode = t_ConfModulesFile.SelectNodes("/xml/PRODUCT");
             List<string> productList = new List<string>();
