@@ -175,7 +175,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     XmlNode n2 = ((XmlNode)l_node_delete_list[0]).ParentNode;
                                     foreach (XmlNode n in l_node_delete_list)
                                     {
-                                        if (n2 != null) { n2.RemoveChild(n); }
+                                        if (n.ParentNode != null) { n.ParentNode.RemoveChild(n); }
                                     }
                                 }
 
@@ -229,7 +229,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                     XmlNode n2 = ((XmlNode)l_node_delete_list[0]).ParentNode;
                                     foreach (XmlNode n in l_node_delete_list)
                                     {
-                                        if (n2 != null) { n2.RemoveChild(n); }
+                                        if (n.ParentNode != null) { n.ParentNode.RemoveChild(n); }
                                     }
                                 }
                             }
@@ -398,7 +398,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         XmlNode n2 = ((XmlNode)l_node_delete_list[0]).ParentNode;
                         foreach (XmlNode n in l_node_delete_list)
                         {
-                            if (n2 != null) n2.RemoveChild(n);
+                            if (n.ParentNode != null) n.ParentNode.RemoveChild(n);
                         }
                     }
 
@@ -522,9 +522,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             XmlNode n2 = ((XmlNode)l_node_delete_list[0]).ParentNode;
                             foreach (XmlNode n in l_node_delete_list)
                             {
-                                if (n2 != null)
+                                if (n.ParentNode != null)
                                 {
-                                    n2.RemoveChild(n);
+                                    n.ParentNode.RemoveChild(n);
                                 }
                             }
                         }
