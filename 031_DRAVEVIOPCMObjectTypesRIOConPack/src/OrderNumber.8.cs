@@ -864,6 +864,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 t_IEDType = t_IEDNso.Dso.GetPropertyValue("IEDType").ToString().ToUpperInvariant();
 
             t_ActLayoutFileName = ConPackUtilitiesRIO.GetACTLayoutFilePath(nso);
+            if (t_OptionSet == null)
+                return false;
             string t_ActLayoutTemplateFileName;
             t_ActLayoutTemplateFileName = Path.Combine(Path.Combine(ConPackUtilitiesRIO.GetDescriptionFileDirectory(nso),
                 ConPackUtilitiesRIO.GetOrderCodeVersionInfo(nso).ConPack_Version), t_OptionSet.LayoutFile);
