@@ -38,8 +38,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             string filePath = string.Empty;
             string state = string.Empty;
             string structDataConfig = string.Empty;
-            // Every generated signal starts with the fixed instance "LD0", whichever LDevice held
-            // the node.
+            // Every generated signal starts with the inst of the LDevice that holds the node, or
+            // "LD0" when that LDevice has no inst.
             string strPrefix = "LD0";
             List<string> l_LNTypes = new List<string>();
             XmlDocument signalsDoc = null;
@@ -65,6 +65,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 
                 foreach (XmlNode lnNode in XMLHandler.GetXPathNodes(adDeviceDoc, structDataConfig))
                 {
+                    XmlAttribute ldInstAttr = lnNode.ParentNode.Attributes["inst"];
+                    strPrefix = ldInstAttr != null ? ldInstAttr.Value : "LD0";
                     // LNName is prefix plus lnClass, for example "LD0.QXCBR". The dedupe key also
                     // appends lnType, for example "LD0.QXCBR.MyType".
                     if (lnNode.Attributes["prefix"] != null && lnNode.Attributes["lnClass"] != null)
