@@ -364,7 +364,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.Extensions
             // Fallback for the PCM edition only: when no valid edition is stored, it is derived
             // from the root's SclVersion, where "2003A" maps to Edition1 and any other non-empty
             // value maps to Edition2.
-            if (outVal == SclEdition.Scl61850Editions.Unknown && sclEditionProperty == "PCM_61850_SCL_EDITION")
+            if (outVal == SclEdition.Scl61850Editions.Unknown && sclEditionProperty == "PCM_61850_SCL_EDITION" && stationUnit != null)
             {
                 // Just for update scenario igore this check.
                 string sclVersion = GetRootPropertyValue(stationUnit, "SclVersion");
