@@ -133,7 +133,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Utils.ModbusReportingHel
                                 var moduleName = string.Empty;
                                 // Dual-direction modules take their name parts from the simulation
                                 // information when it has an entry for this key.
-                                string[] module_names = (position.Key.Contains("PWRRDIR") ? (dualDirModules.ContainsKey(position.Key) ? dualDirModules[position.Key].Item1.Split('.') : position.Key.Split('.')) : position.Key.Split('.'));
+                                string[] module_names = (position.Key.Contains("PWRRDIR") ? (dualDirModules != null && dualDirModules.ContainsKey(position.Key) ? dualDirModules[position.Key].Item1.Split('.') : position.Key.Split('.')) : position.Key.Split('.'));
                                 if (module_names.Count() > 1)
                                 {
                                     // Trailing digits are stripped so an instance name such as a
