@@ -102,17 +102,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 {
                     if (path.Length == 1)
                     {
-                        // Value of an element node is null in XmlReader, so a one-part path
-                        // returns null, not the text content.
-                        returnValue = xmlIM.Value;
+                        // Value of an element node is empty in XmlReader, so the text content is
+                        // read from the element itself.
+                        returnValue = xmlIM.ReadElementContentAsString();
                         break;
                     }
                     else
                     {
-                        // Deeper paths are handed to GetAttributeValue, so the remaining path is
-                        // treated as attribute lookup rules, not element text.
+                        // Deeper paths ending in an attribute are handed to GetAttributeValue;
+                        // other paths recurse into the inner XML for the element text.
                         absXPath = string.Join(delimStr, path, 1, path.Length - 1);
-                        returnValue = GetAttributeValue(xmlIM.ReadInnerXml(), absXPath);
+                        if (path[path.Length - 1].StartsWith("@"))
+                            returnValue = GetAttributeValue(xmlIM.ReadInnerXml(), absXPath);
+                        else
+                            returnValue = GetElementValue(xmlIM.ReadInnerXml(), absXPath);
                         break;
                     }
                 }
@@ -216,9 +219,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     path = xPath.Split(delimiter);
                     foreach (string dir in path)
                     {
-                        // Empty steps keep leading "/" and "//" intact; attribute and wildcard
-                        // steps must not get a prefix.
-                        if (string.IsNullOrEmpty(dir))
+                        // Empty steps keep leading "/" and "//" intact; attribute, wildcard,
+                        // node test and "."/".." steps must not get a prefix.
+                        if (dir.StartsWith(".") || dir.StartsWith("text()") || dir.StartsWith("node()"))
+                            tmpPath.Add(dir);
+                        else if (string.IsNullOrEmpty(dir))
                             tmpPath.Add(dir);
                         else if (dir.StartsWith("@"))
                             tmpPath.Add(dir);
@@ -294,7 +299,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     path = xPath.Split(delimiter);
                     foreach (string dir in path)
                     {
-                        if (string.IsNullOrEmpty(dir))
+                        if (dir.StartsWith(".") || dir.StartsWith("text()") || dir.StartsWith("node()"))
+                            tmpPath.Add(dir);
+                        else if (string.IsNullOrEmpty(dir))
                             tmpPath.Add(dir);
                         else if (dir.StartsWith("@"))
                             tmpPath.Add(dir);
@@ -308,8 +315,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Support for SCD file
                 if (localXPath.Contains( "!" ))
                 {
-                    // Every "!" is replaced, so "!=" also becomes "NOT=".
-                    localXPath = localXPath.Replace( "!","NOT");
+                    // "!=" is kept; any other "!" becomes the XPath not function.
+                    localXPath = localXPath.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
                 }
                 else if(localXPath.Contains( "&&" ))
                 {
@@ -368,7 +375,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     path = xPath.Split(delimiter);
                     foreach (string dir in path)
                     {
-                        if (string.IsNullOrEmpty(dir))
+                        if (dir.StartsWith(".") || dir.StartsWith("text()") || dir.StartsWith("node()"))
+                            tmpPath.Add(dir);
+                        else if (string.IsNullOrEmpty(dir))
                             tmpPath.Add(dir);
                         else if (dir.StartsWith("@"))
                             tmpPath.Add(dir);
@@ -382,7 +391,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Support for SCD file
                 if (localXPath.Contains( "!" ))
                 {
-                    localXPath = localXPath.Replace( "!","NOT");
+                    localXPath = localXPath.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
                 }
                 else if(localXPath.Contains( "&&" ))
                 {
@@ -439,7 +448,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     path = xPath.Split(delimiter);
                     foreach (string dir in path)
                     {
-                        if (string.IsNullOrEmpty(dir))
+                        if (dir.StartsWith(".") || dir.StartsWith("text()") || dir.StartsWith("node()"))
+                            tmpPath.Add(dir);
+                        else if (string.IsNullOrEmpty(dir))
                             tmpPath.Add(dir);
                         else if (dir.StartsWith("@"))
                             tmpPath.Add(dir);
@@ -453,7 +464,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 //Support for SCD file
                 if (localXPath.Contains( "!" ))
                 {
-                    localXPath = localXPath.Replace( "!","NOT");
+                    localXPath = localXPath.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
                 }
                 else if(localXPath.Contains( "&&" ))
                 {
