@@ -1374,7 +1374,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
         /// Rebuilds the SCL for the new version. It creates the subtype configuration file, prunes
         /// it to the mandatory functions, and exports the object. For 1.2 and above it replaces the
         /// Services section. It stamps configVersion and then re-imports the file as an update.
-        /// Errors are only traced, so the caller cannot tell whether this step failed.
+        /// Errors are traced and then rethrown to the caller.
         /// </summary>
         void UpdateServicesAndImportSCL(IPCMNavigatorStructureObject nso)
         {
@@ -1491,6 +1491,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ICM
             catch (Exception ex)
             {
                 new PCMToolMessage(ex.Message, DRAVEVIO.PCM.Utility.Logging.Category.Trace);
+                throw;
             }
         }
 
