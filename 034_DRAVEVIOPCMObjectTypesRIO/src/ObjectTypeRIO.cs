@@ -1291,6 +1291,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO
 
             foreach (XmlNode node1 in addNodes.Keys)
             {
+                if (markedNodes.Contains(node1))
+                    continue;
                 foreach (XmlNode node2 in addNodes[node1])
                 {
                     node1.AppendChild(node2);
