@@ -1656,7 +1656,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                         else
                         {
                             ParameterJobStatusEvent(ParameterJobStatus.Aborted, description, ++count, description.Length);
-                            break;
+                            throw new Exception(resourceManager.GetString("writeOperationCancelled"));
                         }
 
                         // When the new installation is the only edited parameter, only the special
@@ -1836,6 +1836,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                 // duplicates. funcName is not cleared.
                 if (fbNSOCollection.Count > 0)
                     fbNSOCollection.Clear();
+                mvgapcFbNsoCollection.Clear();
 
                 GetFBNsos(_NSO);
                 iedVer = Version.Parse(ConPackUtilitiesRIO.GetIEDVersion(_NSO));
