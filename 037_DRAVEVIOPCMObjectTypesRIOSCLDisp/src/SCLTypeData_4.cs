@@ -113,9 +113,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
             {
                 // The rack position is the address's module field plus the count of modules whose
                 // key contains "PSM", plus one; e.g. field 2 with one PSM gives position 4. The
-                // module name is then looked up by the key at that position, which throws if no
+                // module name is then looked up by the key at that position; null is returned if no
                 // key matches.
-                moduleName = Convert.ToString(ModulesPresentInRackInfo[modulesPosInformation.Where(x => x.Value.Equals(int.Parse(paramValue[1]) + modulesPosInformation.Count(c => c.Key.Contains("PSM")) + 1)).FirstOrDefault().Key]);
+                string moduleKey = modulesPosInformation.Where(x => x.Value.Equals(int.Parse(paramValue[1]) + modulesPosInformation.Count(c => c.Key.Contains("PSM")) + 1)).FirstOrDefault().Key;
+                if (moduleKey == null)
+                    return null;
+                moduleName = Convert.ToString(ModulesPresentInRackInfo[moduleKey]);
             }
             else
                 moduleName = paramValue[1];
