@@ -138,11 +138,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SMTCapability
                         targetMatchingConfig = Configuration;
                         break;
                     }
-                // Fallback: both parts must be no higher than the device's and no lower than the
-                // current best. For device 2.3, file entries 1.1 and then 2.0 keep 2.0, but an
-                // entry 1.5 is never chosen, because 5 is above 3.
-                if(Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value) <= iedVerMajor && major <= Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value))
-                    if (Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMinVersionAttr].Value) <= iedVerMinor && minor <= Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMinVersionAttr].Value))
+                // Fallback: the version, compared major first and then minor, must be no higher
+                // than the device's and no lower than the current best. For device 2.3, file
+                // entries 1.1 and then 2.0 keep 2.0, and an entry 1.5 also qualifies, being below 2.3.
+                if (Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value) < iedVerMajor || (Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value) == iedVerMajor && Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMinVersionAttr].Value) <= iedVerMinor))
+                    if (Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value) > major || (Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value) == major && Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMinVersionAttr].Value) >= minor))
                     {
                         major = Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMajVersionAttr].Value);
                         minor = Int32.Parse(Configuration.Attributes[SMTCapabilityConstantsRIO.IEDCapabilityMinVersionAttr].Value);
