@@ -121,6 +121,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
             // Read jobs count from 0. JobReady uses jobCounter only for timing log text, because
             // writing is skipped on read.
             jobCounter = 0;
+            breaker = false;
+            isModuleMismatch = false;
+            isAuthentic = true;
             bool? orderNumbersMatcch = false;
             string userName = ConPackUtilitiesRIO.FTP_USER_NAME;
             string passwd = ConPackUtilitiesRIO.FTP_PASSWORD;
@@ -461,6 +464,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.TransactionDispatcher
             // Write jobs count from 1, so with writeMoment 2, 3 or 4 the device write happens
             // after the job at that position, and the SCL job always finishes first.
             jobCounter = 1;
+            breaker = false;
             bool? orderNumbersMatch = false;
             writeDone = false;
             string userName = ConPackUtilitiesRIO.FTP_USER_NAME;
