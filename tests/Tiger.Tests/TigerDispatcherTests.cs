@@ -66,6 +66,14 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void SclReadOfflineGivesNoFileWhenTheIedHasNoConfiguration()
+        {
+            // an IED whose configuration was never made: the read fails and no file is handed out
+            var ied = NewIed("HBFAAAAANBE1BAN1XE");
+            Assert.Null(((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().ReadIEDSCL(ied));
+        }
+
+        [Fact]
         public void DataSetLnDefinitionsKeepTheAccessPointsClockAndRouterFlags()
         {
             var ied = NewIedWithDesign(SclData("station.scd"));
