@@ -30,6 +30,17 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void FunctionWithoutMenuGivesAnEmptyMenu()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<commonSA:Description xmlns:commonSA=\"commonSA.dravevio.com\"><commonSA:Object type=\"Function\"><commonSA:Name>PHLPTOC</commonSA:Name>" +
+                "<commonSA:Node id=\"PHLPTOC\" descId=\"Overcurrent\"/></commonSA:Object></commonSA:Description>");
+            IParameterMenu menu = new MenuBuilder().GetMenu(doc, null);
+            Assert.Equal("Overcurrent", menu.Caption);
+            Assert.Empty(menu.Menus);
+        }
+
+        [Fact]
         public void NestedConditionPicksCaseAndFollowsValueChanges()
         {
             // The fragment is compact (no whitespace), as XmlDocument serializes it: the node after a nested condition must still be read.
