@@ -254,14 +254,14 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
         }
 
         /// <summary>
-        /// Always consumes the shared code length, even when no code matches and the selection is
-        /// left unchanged; the first code in list order that matches wins.
+        /// Always consumes the shared code length (what is left, if shorter), even when no code
+        /// matches and the selection is left unchanged; the first code in list order that matches wins.
         /// </summary>
         protected override void SetOptionBasedOnCatalogNumber(StringBuilder p_catalogNumberStringBuilder, int p_pass)
         {
             string workingSelection = p_catalogNumberStringBuilder.ToString();
 
-            p_catalogNumberStringBuilder.Remove(0, m_nOptionLength);
+            p_catalogNumberStringBuilder.Remove(0, Math.Min(m_nOptionLength, p_catalogNumberStringBuilder.Length));
 
             foreach (CatalogNumberOptionCode optionCode in m_lsOptions)
             {
