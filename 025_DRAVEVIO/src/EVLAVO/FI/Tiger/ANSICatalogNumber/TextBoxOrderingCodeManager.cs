@@ -171,6 +171,7 @@ namespace DRAVEVIO.PCM.FI.Tiger.ANSICatalogNumber
             if (m_relay != null)
             {
                 PopulateOrderingCodeFieldList();
+                ReadOnly = m_bReadOnly;
                 SetControlLocations();
                 AddEventHandlers();
             }
