@@ -233,8 +233,9 @@ namespace DRAVEVIO.PCM.US.Tiger.ANSICatalogNumber
 				control.DisplayOption = false;
 			}
 
-			// apply the readOnly setting to the dropdowns.
+			// apply the readOnly and message box settings to the dropdowns.
 			ReadOnly = _readOnly;
+			DisplayUnavailableOptionsInMessageBox = _bDisplayUnavailableOptionsInMessageBox;
 		}
 		#endregion
 
