@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
@@ -39,6 +40,29 @@ namespace Tiger.Tests
 
             var sgcb = TigerProject.Functions(ied).First(f => f.Caption == "Setting groups");
             Assert.Equal(new[] { "LD0.LLN0.SGCB.NumOfSG", "LD0.LLN0.SGCB.ActSG" }, Types(ied).GetParameters(sgcb).Select(t => t.NativeName));
+        }
+
+        [Fact]
+        public void MenusOfTheSameNameEachGetTheirSettingGroups()
+        {
+            // Two stages of the function, each with its own "Settings" menu holding setting-group parameters.
+            XNamespace sa = "commonSA.dravevio.com";
+            var scl = XDocument.Load(Scl);
+            XElement settings = scl.Descendants(sa + "Menu").First(m => (string)m.Attribute("name") == "Settings");
+            XElement delay = settings.Elements().Last();
+            delay.Remove();
+            settings.ReplaceWith(
+                new XElement(sa + "Menu", new XAttribute("id", "Stage 1"), new XAttribute("name", "Stage 1"), new XElement(settings)),
+                new XElement(sa + "Menu", new XAttribute("id", "Stage 2"), new XAttribute("name", "Stage 2"),
+                    new XElement(sa + "Menu", new XAttribute("id", "Settings"), new XAttribute("name", "Settings"), delay)));
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".scd");
+            scl.Save(file);
+            var ied = TigerProject.NewIed(file, "HBFAAAAANBE1BAN1XE");
+            var function = TigerProject.Functions(ied).First(f => f.Caption == "PHLPTOC1");
+
+            IParameterMenu[] stages = Types(ied).GetMenu(function).Menus;
+            Assert.Equal("LD0.PHLPTOC1.StrVal_SG_6", stages[0].Menus.Single().Menus[6].Menus[0].LinkedParameter);
+            Assert.Equal("LD0.PHLPTOC1.OpDlTmms_SG_6", stages[1].Menus.Single().Menus[5].Menus.Single().LinkedParameter);
         }
     }
 }
