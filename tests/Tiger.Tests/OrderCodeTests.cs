@@ -41,5 +41,16 @@ namespace Tiger.Tests
                 Assert.Equal(2, options.RelayList.Count);
             }
         }
+
+        [Fact]
+        public void ShortCodeSelectsTheOptionsItHolds()
+        {
+            using (var m = Load(new ComboBoxOptionManager(new GroupBox())))
+            {
+                m.OrderingCode = "HBFAA";
+                Assert.Equal("STDAF", m.SelectedRelay.ID);
+                Assert.Equal("A", m.SelectedRelay.Options[0].SelectedOptionCode.Name);
+            }
+        }
     }
 }
