@@ -349,6 +349,23 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void WrittenDeviceFileKeepsTheLogicalNodesOfEachLogicalDevice()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("IP", "127.0.0.1");
+            CdsIED model = ReadLogic(ied, Data("extrefs.cid")).GetIED(ied);
+            string written = Path.Combine(temp, "twoldevices.cid");
+            File.WriteAllText(written, File.ReadAllText(Data("extrefs.cid")).Replace("</LDevice>",
+                "</LDevice><LDevice inst=\"LD1\"><LN0 lnClass=\"LLN0\" inst=\"\" lnType=\"LLN0_T\" /><LN prefix=\"Y\" lnClass=\"GGIO\" inst=\"2\" lnType=\"GGIO_I\" /></LDevice>"));
+
+            Assert.True(new ConPackUtilitiesRIO().WriteApplicationFromCDSToFile(model, ConPackUtilitiesRIO.GetADFilePath(ied), written, ied, false, "", "", "", "", ""));
+            var lns = XDocument.Load(written).Descendants().Where(e => e.Name.LocalName == "LDevice")
+                .ToDictionary(d => (string)d.Attribute("inst"), d => string.Join(" ", d.Elements().Where(e => e.Name.LocalName.StartsWith("LN")).Select(e => (string)e.Attribute("prefix") + (string)e.Attribute("lnClass") + (string)e.Attribute("inst"))));
+            Assert.Equal("LLN0 XGGIO1 SPCGGIO1", lns["LD0"]);
+            Assert.Equal("LLN0 YGGIO2", lns["LD1"]);
+        }
+
+        [Fact]
         public void PreConfigurationConnectsTheSourceOutputToTheTargetInput()
         {
             var ied = NewIed();
