@@ -406,5 +406,17 @@ namespace RIO.Tests
             Assert.True(utils.ReadDisplayConfigurationFromFile(ied, model.LHMIDisplay, model, written));
             Assert.Equal(read, display());
         }
+
+        [Fact]
+        public void DisplayIsNotWrittenForAnIedOfVersionCAndTheWriteSucceeds()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("OrderCode", Code.Replace("LAG", "LAC"));
+            Directory.CreateDirectory(temp);
+            string written = Path.Combine(temp, "display.cid");
+            File.Copy(Data("display.cid"), written);
+            Assert.True(new ConPackUtilitiesRIO().WriteGdeToSclFile(ied, written));
+            Assert.Equal(File.ReadAllText(Data("display.cid")), File.ReadAllText(written));
+        }
     }
 }
