@@ -73,9 +73,9 @@ namespace Tiger.Tests
         }
 
         [Fact]
-        public void SignatureIsValidOnlyForUnchangedFile()
+        public void SignatureIsNotTrustedWithoutPackageCertificate()
         {
-            Assert.True(FileSignature.IsSignatureValid(Data("signed.xml")));
+            Assert.False(FileSignature.IsSignatureValid(Data("signed.xml")));
             string changed = Copy("signed.xml");
             File.WriteAllText(changed, File.ReadAllText(changed).Replace("id=\"1\"", "id=\"2\""));
             Assert.True(FileSignature.ContainsSignature(changed));
