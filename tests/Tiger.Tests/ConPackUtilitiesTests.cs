@@ -124,6 +124,21 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void CleanupRemovesFcdasOfDesignLnsTheConfigurationLeavesOut()
+        {
+            // The IED's node list configures LLN0 only, so PHLPTOC1 of the design is unused: its FCDAs go, and so
+            // does the data set they emptied.
+            var ied = NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1);
+            string folder = Path.Combine(ied.Kernel.PCMDataLocation, "FIConPackImportedCID", ied.PCMObjectType.Name, "Application Designs", ied.GuidValue + "_Application");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "HBFAAAAANBE1BAN1XE_NodeList.txt"), "LD0.LLN0");
+            string file = Copy("station.cid");
+            SclFileCleanupUtil.RemoveUnusedEntries(ied, file);
+            Assert.Equal(0, Count(file, "FCDA"));
+            Assert.Equal(0, Count(file, "DataSet"));
+        }
+
+        [Fact]
         public void ValidatorReportsFunctionWhoseLnIsMissingFromCid()
         {
             var ied = NewIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1);
