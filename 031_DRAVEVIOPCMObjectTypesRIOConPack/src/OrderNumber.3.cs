@@ -97,12 +97,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (productsList.Contains(productName)) continue;
 
                 // A 36-character product entry against a 39-character order number uses a fixed
-                // split: the first 17 characters, then the next 19. Once set, these values stay
-                // for every later product in the loop.
+                // split: the first 17 characters, then the next 19. Every other product uses the
+                // split at the midpoint.
                 if (productName.Length == 36 && orderNumberxx.Length == 39)
                 {
                     dataPointer = 17;
                     lastPointer = 36 - dataPointer;
+                }
+                else
+                {
+                    dataPointer = orderNumberxx.Length / 2 - 1;
+                    lastPointer = orderNumberxx.Length - dataPointer;
                 }
                 
                 // In a product name "#" is a wildcard for at most one character; every other
