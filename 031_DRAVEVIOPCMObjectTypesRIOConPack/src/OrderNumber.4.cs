@@ -155,10 +155,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 // Splits the order number into two windows that are matched separately. The first
                 // window is select1 characters long. The second starts at select1 and is select2
                 // characters long. For a 20-character order number, select1 is 9 and select2 is
-                // 12. The product name must be at least select1 + select2 characters long, or
+                // 11. The product name must be at least select1 + select2 characters long, or
                 // Substring throws.
                 select1 = orderNumber.Length / 2 - 1;
-                select2 = select1 + 3;
+                select2 = orderNumber.Length - select1;
 
                 XmlNodeList allProducts = XmlDOMDoc.SelectNodes("/xml/PRODUCT");
                 List<string> establishedProducts = new List<string>();
@@ -178,13 +178,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         continue;
                     // For a 36-character product name and a 39-character order number, the windows
                     // become 17 and 19 characters. 17 + 19 = 36, so the whole product name is
-                    // compared and the last 3 order-number characters are ignored. select1 and
-                    // select2 are never reset, so this split stays in force for later products and
-                    // for the second product pass.
+                    // compared and the last 3 order-number characters are ignored. Every other
+                    // product uses the split at the midpoint.
                     if (nodeName.Length == 36 && orderNumber.Length == 39)
                     {
                         select1 = 17;
                         select2 = 36 - select1;
+                    }
+                    else
+                    {
+                        select1 = orderNumber.Length / 2 - 1;
+                        select2 = orderNumber.Length - select1;
                     }
                     // In a product name '#' is a wildcard. Regex.Escape turns it into "\#", which
                     // is then replaced by ".?", so it matches any one character or none. Because
@@ -1356,6 +1360,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     }
                     if (establishedProducts.Contains(nodeName))
                         continue;
+                    if (nodeName.Length == 36 && orderNumber.Length == 39)
+                    {
+                        select1 = 17;
+                        select2 = 36 - select1;
+                    }
+                    else
+                    {
+                        select1 = orderNumber.Length / 2 - 1;
+                        select2 = orderNumber.Length - select1;
+                    }
                     string sPattern = "^" + Regex.Escape(nodeName.Trim().Substring(0, select1)).Replace("\\#", ".?") + "$";
                     Regex rxIni1 = new Regex(sPattern);
 
