@@ -136,11 +136,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 List<string> gooseContribNodes = new List<string>();
 
                 // The order number is split into two compared parts. For a 20-character order
-                // number, max_range = 9 and min_range = 12, so characters 0–8 form the loose
-                // prefix and the next 12 characters form the exact part. Substring throws if the
-                // product name or order number is shorter than max_range + min_range.
+                // number, max_range = 9 and min_range = 11, so characters 0–8 form the loose
+                // prefix and the other 11 characters form the exact part. Substring throws if the
+                // product name is shorter than max_range + min_range.
                 max_range = (order_number.Length / 2) - 1;
-                min_range = max_range + 3;
+                min_range = order_number.Length - max_range;
 
                 XmlNodeList product_nodelist = xd.SelectNodes("/xml/PRODUCT");
 
@@ -170,7 +170,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     else
                     {
                         max_range = (order_number.Length / 2) - 1;
-                        min_range = max_range + 3;
+                        min_range = order_number.Length - max_range;
                     }
                     // In the product name, '#' becomes an optional single character after
                     // escaping, so "AB#C" matches "ABC" or "ABxC". Because of the anchors, the
