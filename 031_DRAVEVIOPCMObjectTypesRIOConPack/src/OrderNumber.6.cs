@@ -91,9 +91,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                     order_number_partionA = 17;
                     order_number_partionB = 36 - order_number_partionA;
                 }
+                else
+                {
+                    order_number_partionA = t_String_Ln.Length / 2 - 1;
+                    order_number_partionB = t_String_Ln.Length - order_number_partionA;
+                }
 
-                // The partition lengths set at 67 or 86 carry over to every later product and to
-                // the second loop, because nothing resets them per product. Regex.Escape turns '#'
+                // The partition lengths are set per product. Regex.Escape turns '#'
                 // into "\#", which becomes ".?", so each '#' in the pattern matches one character
                 // or none. The ^ and $ anchors force the whole slice to match.
                 string strTempLocalVar = "^" + System.Text.RegularExpressions.Regex.Escape(can_value.Trim().Substring(0, order_number_partionA)).Replace("\\#", ".?") + "$";
@@ -169,6 +173,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (productList.Contains(can_value))
                 {
                     continue;
+                }
+
+                if (can_value.Length == 36 && t_String_Ln.Length == 39)
+                {
+                    order_number_partionA = 17;
+                    order_number_partionB = 36 - order_number_partionA;
+                }
+                else
+                {
+                    order_number_partionA = t_String_Ln.Length / 2 - 1;
+                    order_number_partionB = t_String_Ln.Length - order_number_partionA;
                 }
 
                 string strTempLocalVar = "^" + System.Text.RegularExpressions.Regex.Escape(can_value.Trim().Substring(0, order_number_partionA)).Replace("\\#", ".?") + "$";
