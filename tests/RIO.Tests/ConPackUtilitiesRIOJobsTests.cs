@@ -124,6 +124,21 @@ namespace RIO.Tests
             }
         }
 
+        [Fact]
+        public void AHelperStillGivesItsMessagesAfterAnotherHelperIsDisposed()
+        {
+            var ied = NewIed();
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = IEDStatus.Offline;
+            using (var comm = new CommunicationHelper(ied))
+            {
+                new CommunicationHelper(ied).Dispose();
+                var e = Assert.ThrowsAny<Exception>(() => comm.BeginSession(ied));
+                Assert.Equal(Dyn("deviceOffline") + " (Offline)", e.Message);
+            }
+        }
+
         static string Dyn(string key)
         {
             return new System.Resources.ResourceManager("DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.Dyn_ConPackUtilities", typeof(CommunicationHelper).Assembly).GetString(key);
