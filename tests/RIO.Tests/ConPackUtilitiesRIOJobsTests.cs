@@ -95,6 +95,22 @@ namespace RIO.Tests
             Assert.Equal("LD0.BIO1.Ind1", oneX.Rows[1]["Signal Name"]);
         }
         [Fact]
+        public void ModbusPointListOfAnIedWithoutSimulationInformationListsItsDualDirectionModule()
+        {
+            var ied = NewIed();
+            ied.Dso.SetPropertyValue("ModulesPosInformation", new Dictionary<string, int> { { "LD0.PSM1", 1 }, { "LD0.PWRRDIR1", 2 }, { "LD0.BIO1", 3 } });
+            Directory.CreateDirectory(temp);
+            string types = Path.Combine(temp, "MbsTypes.xml");
+            File.WriteAllText(types, "<MBSTypes><MBS1xMappings><Module name=\"PWRRDIR\" desc=\"Power direction\"><Signal instNo=\"1\" address=\"150\" access=\"R\" desc=\"Forward\" name=\"DirFw\" useModuleName=\"true\" /></Module>" +
+                "<Module name=\"BIO\" desc=\"Binary inputs\"><Signal instNo=\"1\" address=\"100\" access=\"R\" desc=\"Input 1\" name=\"Ind1\" useModuleName=\"true\" /></Module></MBS1xMappings></MBSTypes>");
+            string csv = Path.Combine(temp, "points.csv");
+            Assert.True(MBSReportFactory.GetMBSReportHelper("Csv files (*.csv)|*.csv").SaveReport(ied, csv, types));
+            string[] lines = File.ReadAllLines(csv);
+            Assert.Contains(lines, l => l.Contains(", Power direction, 150, LD0.PWRRDIR1.DirFw,"));
+            Assert.Contains("LD0.BIO1, Binary inputs, 100, LD0.BIO1.Ind1, Input 1, 1, R", lines);
+        }
+
+        [Fact]
         public void DeviceParametersAndFilesAreWrittenAndReadBackAndAnOfflineDeviceIsRefused()
         {
             var ied = NewIed();
