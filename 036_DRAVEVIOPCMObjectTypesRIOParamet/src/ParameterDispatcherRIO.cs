@@ -519,7 +519,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                                         if (!stopParameterJob)
                                                         {
                                                             desc.Value = (object)Convert.ToString(paramDic[desc.Name]);                                                         
-                                                            ParameterJobStatusEvent(ParameterJobStatus.Progress, descriptionList, ++count, descriptionList.Length);
+                                                            if (ParameterJobStatusEvent != null)
+                                                                ParameterJobStatusEvent(ParameterJobStatus.Progress, descriptionList, ++count, descriptionList.Length);
                                                             desc.Status = ParameterJobStatus.Progress;
                                                         }
                                                         else
@@ -743,7 +744,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                 if (!parameterData.Equals(string.Empty, StringComparison.InvariantCultureIgnoreCase) && !stopParameterJob)
                 {
                     parameter.Value = (object)parameterData;
-                    ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++index, description.Length);
+                    if (ParameterJobStatusEvent != null)
+                        ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++index, description.Length);
                     parameter.Status = ParameterJobStatus.Progress;
                 }
                 else if (stopParameterJob)
@@ -1172,7 +1174,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                 }
                                 else
                                 {
-                                    ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++count, description.Length);
+                                    if (ParameterJobStatusEvent != null)
+                                        ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++count, description.Length);
                                     desc.Status = ParameterJobStatus.Progress;
                                 }
                             }
@@ -1264,7 +1267,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                 }
                                 else
                                 {
-                                    ParameterJobStatusEvent(ParameterJobStatus.Stopped, description, description.Length, description.Length);
+                                    if (ParameterJobStatusEvent != null)
+                                        ParameterJobStatusEvent(ParameterJobStatus.Stopped, description, description.Length, description.Length);
 
                                     // If acceptance was not confirmed, any IP, subnet or gateway
                                     // already changed on the object is set back to the value read
@@ -1655,7 +1659,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                         }
                         else
                         {
-                            ParameterJobStatusEvent(ParameterJobStatus.Aborted, description, ++count, description.Length);
+                            if (ParameterJobStatusEvent != null)
+                                ParameterJobStatusEvent(ParameterJobStatus.Aborted, description, ++count, description.Length);
                             throw new Exception(resourceManager.GetString("writeOperationCancelled"));
                         }
 
@@ -1718,7 +1723,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                     if (tmpStr_1[1].Equals("eIpGateWay", StringComparison.InvariantCultureIgnoreCase))
                         _Gateway = desc.Value.ToString();
 
-                    ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++count, description.Length);
+                    if (ParameterJobStatusEvent != null)
+                        ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++count, description.Length);
                 }
 
                 if (ConPackUtilitiesRIO.AllowConfigurationWriteToLocalDisk(_NSO))
