@@ -21,9 +21,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 throw new ArgumentOutOfRangeException("totalProgress", string.Format("{0}", Dyn_ConPackUtilities.MaxProgressValue));
             }
 
-            // Zero is rejected as well as values above 100, so no event ever reports 0; only these
-            // two cases throw.
-            if (totalProgress == 0)
+            // Zero and negative values are rejected as well as values above 100, so only 1 to 100
+            // reach TotalProgress.
+            if (totalProgress <= 0)
             {
                 throw new ArgumentOutOfRangeException(string.Format("{0}", Dyn_ConPackUtilities.ArgToBeNonZero));
             }
