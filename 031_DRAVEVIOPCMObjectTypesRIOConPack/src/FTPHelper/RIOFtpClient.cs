@@ -711,6 +711,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
                 st.Close();
             }
             var output = new FileStream(locFileName, FileMode.Open);
+            try
+            {
             if(_debug)
                 new PCMToolMessage("File stream open", Category.Communication);
 
@@ -796,7 +798,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.FTPHelper
                     break;
                 }
             }
-            output.Close();
+            }
+            finally
+            {
+                output.Close();
+            }
             if(_debug)
                 new PCMToolMessage("File stream closed", Category.Communication);
 
