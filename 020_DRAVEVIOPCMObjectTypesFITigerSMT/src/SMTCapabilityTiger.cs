@@ -49,7 +49,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability
 
         /// <summary>
         /// The Version element whose major.minor equals the IED version, else the highest one not
-        /// above it (both parts compared as in SMTCapabilityRIO).
+        /// above it (compared major first, then minor, as in SMTCapabilityRIO).
         /// </summary>
         private XmlNode FetchCapabilityInfo(IPCMNavigatorStructureObject nso)
         {
@@ -81,7 +81,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SMTCapability
                     targetMatchingConfig = configuration;
                     break;
                 }
-                if (confMajor <= iedVersion.Major && major <= confMajor && confMinor <= iedVersion.Minor && minor <= confMinor)
+                if ((confMajor < iedVersion.Major || (confMajor == iedVersion.Major && confMinor <= iedVersion.Minor))
+                    && (confMajor > major || (confMajor == major && confMinor >= minor)))
                 {
                     major = confMajor;
                     minor = confMinor;
