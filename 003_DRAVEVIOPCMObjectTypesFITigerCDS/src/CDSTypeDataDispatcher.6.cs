@@ -231,12 +231,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 						catch (Exception ex)
 						{
 							new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage("Getting HW block type failed. " + ex.Message, DRAVEVIO.PCM.Utility.Logging.Category.Info);
+							_fnBlockType = -1;
 						}
 						
 
 						// A type index of -1 means the block is not a known hardware module type,
 						// so nothing is created for it. If the lookup throws, the exception is
-						// logged as info and _fnBlockType keeps its value from the previous block.
+						// logged as info and the block is skipped the same way.
 						if(_fnBlockType == -1)
 						{
 							continue;
