@@ -103,10 +103,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     // The lowercase forms are searched first, and a hit at index 0 counts as a
                     // miss. For example, "data.gz" gives index 4 and the output "data", while
                     // ".gz" alone falls through to ".gz_decompressed".
-                    int index = fileName.LastIndexOf(".gz");
-                    if (index < 1) index = fileName.LastIndexOf(".zip");
-                    if (index < 1) index = fileName.LastIndexOf(".GZ");
-                    if (index < 1) index = fileName.LastIndexOf(".ZIP");
+                    int index = fileName.EndsWith(".gz") ? fileName.LastIndexOf(".gz") : -1;
+                    if (index < 1 && fileName.EndsWith(".zip")) index = fileName.LastIndexOf(".zip");
+                    if (index < 1 && fileName.EndsWith(".GZ")) index = fileName.LastIndexOf(".GZ");
+                    if (index < 1 && fileName.EndsWith(".ZIP")) index = fileName.LastIndexOf(".ZIP");
                     if (index > 0) fileNameAsDeCompressed = fileName.Substring(0, index);
                     else fileNameAsDeCompressed = fileName + "_decompressed";
                 }
