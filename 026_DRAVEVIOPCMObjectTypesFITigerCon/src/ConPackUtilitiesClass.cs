@@ -424,6 +424,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 OrderCodeVersions = GetOrderCodeVersionsInfoTable(nso);
             }
 
+            if (OrderCodeVersions == null)
+                return null;
+
             foreach (OrderCodeVersionInfo orderCodeVInfo in OrderCodeVersions)
             {
                 if (orderCodeVInfo.OrderCode_Version == t_orderCodeVersion)
@@ -458,6 +461,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             {
                 OrderCodeVersions = GetOrderCodeVersionsInfoTable(nso);
             }
+
+            if (OrderCodeVersions == null)
+                return null;
 
             foreach (OrderCodeVersionInfo orderCodeVInfo in OrderCodeVersions)
             {
@@ -564,7 +570,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         public static bool IsNewPCMFeaturesSupported(IPCMNavigatorStructureObject nso)
         {
             Version ver = nso.Kernel.PCMFrameVersion;
-            if ((ver.Major > 2 && ver.Minor > 1) || (ver.Major == 2 && ver.Minor == 9))
+            if ((ver.Major > 2) || (ver.Major == 2 && ver.Minor == 9))
             {
                 return true;
             }
