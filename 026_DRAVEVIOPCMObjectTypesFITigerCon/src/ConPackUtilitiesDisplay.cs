@@ -1052,9 +1052,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                                 // when the busbar had at least two Busbar child entries in
                                 // ReadConnectivityNodes.
                                 DisplayNode2 = (IDisplayNode)displayNodePathTable[newNode1Path + "_BusbarEnd_1"]; // Connecting to this symbol
-                                DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
+                                if (DisplayNode2 != null) DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
                                 DisplayNode2 = (IDisplayNode)displayNodePathTable[newNode1Path + "_BusbarEnd_2"]; // Connecting to this symbol
-                                DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
+                                if (DisplayNode2 != null) DisplayNode1.CreateLink(DisplayNode2, DisplayNode1.XPos, DisplayNode1.YPos, DisplayNode2.XPos, DisplayNode2.YPos, linknumber);
                                 }
                             }
                         }
@@ -1454,6 +1454,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         if (xm_scl.Attributes["xmlns"].Value != XMLNS_NAMESPACE)
         {
           xdoc = Xml_ChangeDocumentNamespace(xdoc, xm_scl.Attributes["xmlns"].Value, XMLNS_NAMESPACE);
+          xm_scl = XMLHandler.GetXPathNodes(xdoc, "/SCL")[0];
         }
       }
 
