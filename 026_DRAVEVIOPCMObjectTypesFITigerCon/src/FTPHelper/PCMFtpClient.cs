@@ -905,7 +905,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                     // An empty mask returns the listed collection itself, not a copy. A mask
                     // without * is matched as a case-insensitive suffix, so "xml" matches
                     // "config.xml".
-                    if (string.IsNullOrEmpty(fileNameMask))
+                    if (string.IsNullOrEmpty(fileNameMask) || fileNameMask == "*.*")
                     {
                         procFiles = this._files;
                     }
@@ -923,6 +923,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                                 {
                                     if (fileItem.StartsWith(filter[0], StringComparison.InvariantCultureIgnoreCase) &&
                                         fileItem.EndsWith(filter[1], StringComparison.InvariantCultureIgnoreCase))
+                                    {
+                                        procFiles.Add(fileItem);
+                                    }
+                                }
+                                else if (!string.IsNullOrEmpty(filter[0]) && string.IsNullOrEmpty(filter[1]))
+                                {
+                                    if (fileItem.StartsWith(filter[0], StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         procFiles.Add(fileItem);
                                     }
