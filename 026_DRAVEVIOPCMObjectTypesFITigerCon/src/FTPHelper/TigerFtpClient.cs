@@ -780,7 +780,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.FTPHelper
                 throw new Exception(_reply.Substring(4));
             }
 
-            var locStream = new FileStream(locFileName, FileMode.Open);
+            var locStream = new FileStream(locFileName, FileMode.Open, FileAccess.Read);
 
             if (offset != 0)
             {
