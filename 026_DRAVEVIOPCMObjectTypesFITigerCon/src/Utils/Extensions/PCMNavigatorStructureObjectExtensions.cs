@@ -127,7 +127,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions
             // Fallback for the PCM edition only: when no valid edition is stored, it is derived
             // from the root's SclVersion, where "2003A" maps to Edition1 and any other non-empty
             // value maps to Edition2.
-            if (outVal == SclEdition.Scl61850Editions.Unknown && sclEditionProperty == SclEdition.PCM_61850_SCL_EDITION)
+            if (outVal == SclEdition.Scl61850Editions.Unknown && sclEditionProperty == SclEdition.PCM_61850_SCL_EDITION && stationUnit != null)
             {
                 string sclVersion = GetRootPropertyValue(stationUnit, SclEdition.PCM_61850_SCL_EDITION_PROPERTY);
                 if (!string.IsNullOrEmpty(sclVersion))
