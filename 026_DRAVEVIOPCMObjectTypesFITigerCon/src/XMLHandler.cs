@@ -371,7 +371,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
                 //Bug fix 80899-To support '!' operator in xml file
                 if (xpathStr.Contains("!"))
-                    xpathStr = xpathStr.Replace("!", "NOT");
+                    xpathStr = xpathStr.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
 
                 //Spinning to the first node and getting the values
                 return doc.DocumentElement.SelectNodes(xpathStr, pMnger);
@@ -453,7 +453,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
                 //Bug fix 80899-To support '!' operator in xml file
                 if (xpathStr.Contains("!"))
-                    xpathStr = xpathStr.Replace("!", "NOT");
+                    xpathStr = xpathStr.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
 
                 //Spinning to the first node and getting the values
                 return xDoc.DocumentElement.SelectNodes(xpathStr, pMnger);
