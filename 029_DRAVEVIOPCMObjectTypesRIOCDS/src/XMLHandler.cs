@@ -328,10 +328,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 					}
 					xPath1 = string.Join(xPathDelimiter, (string[])sTemp.ToArray(typeof(string)), 0, wk.Length);
 				}
-				// Every '!' is replaced, including one inside "!=" or in literals, so "a!=1"
-				// becomes "aNOT=1".
+				// "!=" is kept; any other '!' becomes the XPath not function.
 				if (xPath1.Contains("!"))
-					xPath1 = xPath1.Replace("!","NOT");
+					xPath1 = xPath1.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
 				return xmlDoc.DocumentElement.SelectNodes(xPath1, namespaceManager);
 				
 			}
@@ -407,7 +406,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 					xPath1 = string.Join(xPathDelimiter, (string[])sTemp.ToArray(typeof(string)), 0, wk.Length);
 				}
 				if (xPath1.Contains("!"))
-					xPath1 = xPath1.Replace("!", "NOT");
+					xPath1 = xPath1.Replace("!=", "\u0001").Replace("!", "not").Replace("\u0001", "!=");
 				return xDoc.DocumentElement.SelectNodes(xPath1, namespaceManager);
 
 			}
