@@ -116,6 +116,17 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void EventTimeToUtcInsideDaylightSavingWindowThatSpansNewYear()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            int year = DateTime.Now.Year;
+            // Summer time from 1 October to 1 April (southern hemisphere), zone offset 600 minutes.
+            var dst = new object[] { 600, "2:0", "1.10.", 60, "3:0", "1.4.", 0, 0, 0, 0, true }.Select(v => new PCMParameterDescription("p", v)).ToArray();
+            Assert.Equal(new DateTime(year, 1, 2, 3, 0, 0), EventDispatcherUtils.ConvertToUTC(ied, dst, new Version(6, 1), new DateTime(year, 1, 2, 14, 0, 0)));
+            Assert.Equal(new DateTime(year, 7, 1, 4, 0, 0), EventDispatcherUtils.ConvertToUTC(ied, dst, new Version(6, 1), new DateTime(year, 7, 1, 14, 0, 0)));
+        }
+
+        [Fact]
         public void CmtMappingsMigratedByRulesAndRenamesUnmappedModbusTakenOutOfUse()
         {
             var ied = TigerProject.NewIed(OrderCode);
