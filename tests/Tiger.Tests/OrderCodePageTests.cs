@@ -65,6 +65,23 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void ConfigurationSelectionKeepsChosenTypeWhenThePageIsEnteredAgain()
+        {
+            var ied = NewIed();
+            var page = new ConfigurationSelectionPage(ied, new HelpProvider());
+            using (var frame = new ConfigurationWizardFrame(page.wizardPageConfigurationSelection, new WizardPage()))
+            {
+                page.ParentWizard = frame;
+                frame.Show();
+                page.rdbEmptyConfig.Checked = true;
+                frame.wizardControl.NextButton.PerformClick();
+                frame.wizardControl.BackButton.PerformClick();
+                Assert.True(page.rdbEmptyConfig.Checked);
+                Assert.Equal("Empty", ied.Dso.GetPropertyValue("ConfType", "TIGER_CONFEX"));
+            }
+        }
+
+        [Fact]
         public void Com600OffersFactoryConfigurationOnly()
         {
             var page = new ConfigurationSelectionPage(NewIed("COM600 SP"), new HelpProvider());
