@@ -632,10 +632,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                 }
                 catch
                 {
-                    // If no underscore remains, Substring throws on -1 and the catch leaves the
-                    // strings unchanged; a name made only of digits and underscores then keeps the
-                    // loop running.
+                    // If no underscore remains, Substring throws on -1; the loop stops with the
+                    // part found so far.
                     new PCMToolMessage("Problematic category encountered in typedata.", Category.WARNING);
+                    break;
                 }
             }
             return modFuncName;
