@@ -58,10 +58,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 XmlNode temp = null;
                 XmlNode dToi = null;
 
-                // Throws IndexOutOfRange when the signal text has fewer than three dot-separated
-                // parts, so every signal under an LN must carry a full reference. doiName is not
-                // used further.
-                string doiName = signalNode.InnerText.Split('.')[2];
+                // The third dot-separated part of the signal text, or an empty string when there
+                // is none. doiName is not used further.
+                string doiName = signalNode.InnerText.Split('.').Length > 2 ? signalNode.InnerText.Split('.')[2] : string.Empty;
                 // Stops at the first DOI that GetSignalName accepts. temp then holds the matched
                 // DOI, or the last DOI seen when nothing matched.
                 foreach (XmlNode child in lnNode.ChildNodes)
