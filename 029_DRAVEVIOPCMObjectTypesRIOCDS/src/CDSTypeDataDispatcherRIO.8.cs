@@ -153,19 +153,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                     {
                         PCMToolMessage m = new PCMToolMessage(string.Format("AddProtocolFunctions : {0}", ex.Message), Category.Info);
                     }
-                    // The LN node must have a desc attribute. Its absence throws here, outside any
-                    // try.
-                    if (!String.IsNullOrEmpty(resManager.GetString(lnNode.Attributes["desc"].Value)))
+                    // A missing desc attribute on the LN node leaves the description empty.
+                    if (lnNode.Attributes["desc"] != null)
                     {
-                        _fnBlockDescription = resManager.GetString(lnNode.Attributes["desc"].Value);
-                    }
-                    else if (!string.IsNullOrEmpty(resManager.GetString(lnNode.Attributes["desc"].Value.ToLowerInvariant())))
-                    {
-                        _fnBlockDescription = resManager.GetString(lnNode.Attributes["desc"].Value.ToLowerInvariant());
-                    }
-                    else
-                    {
-                        _fnBlockDescription = lnNode.Attributes["desc"].Value;
+                        if (!String.IsNullOrEmpty(resManager.GetString(lnNode.Attributes["desc"].Value)))
+                        {
+                            _fnBlockDescription = resManager.GetString(lnNode.Attributes["desc"].Value);
+                        }
+                        else if (!string.IsNullOrEmpty(resManager.GetString(lnNode.Attributes["desc"].Value.ToLowerInvariant())))
+                        {
+                            _fnBlockDescription = resManager.GetString(lnNode.Attributes["desc"].Value.ToLowerInvariant());
+                        }
+                        else
+                        {
+                            _fnBlockDescription = lnNode.Attributes["desc"].Value;
+                        }
                     }
                 }
 
@@ -345,7 +347,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                         dataObjDesc = "";
                         // The DO description defaults to empty. An empty string finds no resource,
                         // so the name falls back to the mapping string.
-                        if (lnNode.SelectSingleNode(xpathFunc) != null && lnNode.SelectSingleNode(xpathFunc).Attributes["desc"] != null)
+                        if (lnNode.SelectSingleNode(xpathFunc) != null && lnNode.SelectSingleNode(xpathFunc).Attributes != null && lnNode.SelectSingleNode(xpathFunc).Attributes["desc"] != null)
                         {
                             dataObjDesc = lnNode.SelectSingleNode(xpathFunc).Attributes["desc"].Value;
                         }
