@@ -41,6 +41,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers
         private const string HelpFilePath = "Documents";
         private const string HelpFileName = "IED Configuration Wizard REx615.chm";
         private readonly Dictionary<string, IViewModel> viewModels = new Dictionary<string, IViewModel>();
+        private readonly object viewModelsLock = new object();
         private ITigerWizardPage[] wizardPages;
         private bool isConfigSelPagePossible;
         private bool isEditionSelPagePossible;
@@ -49,32 +50,37 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers
         private event HandleWizardTrailerButtons wizardTrailerButtonHandler;
         /// <summary>
         /// Handlers added or removed here are forwarded to every view model that reports button
-        /// status, so a handler subscribed before CreateViewModels finishes reaches only the models
-        /// present at that moment.
+        /// status; view models added later receive the handlers attached at that time.
         /// </summary>
         public event HandleWizardTrailerButtons WizardTrailerButtonHandler
         {
             add
             {
-                wizardTrailerButtonHandler += value;
-                foreach (KeyValuePair<string, IViewModel> viewModel in viewModels)
+                lock (viewModelsLock)
                 {
-                    IUpdateWizardButtonStatus buttonStatus = viewModel.Value as IUpdateWizardButtonStatus;
-                    if (buttonStatus != null)
+                    wizardTrailerButtonHandler += value;
+                    foreach (KeyValuePair<string, IViewModel> viewModel in viewModels)
                     {
-                        buttonStatus.WizardTrailerButtonHandler += value;
+                        IUpdateWizardButtonStatus buttonStatus = viewModel.Value as IUpdateWizardButtonStatus;
+                        if (buttonStatus != null)
+                        {
+                            buttonStatus.WizardTrailerButtonHandler += value;
+                        }
                     }
                 }
             }
             remove
             {
-                wizardTrailerButtonHandler -= value;
-                foreach (KeyValuePair<string, IViewModel> viewModel in viewModels)
+                lock (viewModelsLock)
                 {
-                    IUpdateWizardButtonStatus buttonStatus = viewModel.Value as IUpdateWizardButtonStatus;
-                    if (buttonStatus != null)
+                    wizardTrailerButtonHandler -= value;
+                    foreach (KeyValuePair<string, IViewModel> viewModel in viewModels)
                     {
-                        buttonStatus.WizardTrailerButtonHandler -= value;
+                        IUpdateWizardButtonStatus buttonStatus = viewModel.Value as IUpdateWizardButtonStatus;
+                        if (buttonStatus != null)
+                        {
+                            buttonStatus.WizardTrailerButtonHandler -= value;
+                        }
                     }
                 }
             }
@@ -149,16 +155,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers
 
             // View model creation may still be running or may have failed; without this guard the
             // lookup below would throw for a page whose model was never added.
-            if (!isViewModelCreated && !viewModels.ContainsKey(pageId))
+            IViewModel viewModel;
+            lock (viewModelsLock)
             {
-                Log.Error(iedNso, "Failed to add control to wizard page {0}.", pageId);
-                return;
-            }
+                if (!isViewModelCreated && !viewModels.ContainsKey(pageId))
+                {
+                    Log.Error(iedNso, "Failed to add control to wizard page {0}.", pageId);
+                    return;
+                }
 
-            // Throws if the page's model is missing, which can only happen when creation succeeded
-            // for the key check but the key is absent, or when creation failed partway after the
-            // key was added.
-            IViewModel viewModel = viewModels[pageId];
+                // Throws if the page's model is missing, which can only happen when creation succeeded
+                // for the key check but the key is absent, or when creation failed partway after the
+                // key was added.
+                viewModel = viewModels[pageId];
+            }
             switch (pageId)
             {
                 case "OrderCodePage":
@@ -510,6 +520,25 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers
             }
         }
 
+        /// <summary>
+        /// Adds a view model and attaches the button handlers already subscribed.
+        /// </summary>
+        private void AddViewModel(string pageId, IViewModel viewModel)
+        {
+            lock (viewModelsLock)
+            {
+                viewModels.Add(pageId, viewModel);
+                IUpdateWizardButtonStatus buttonStatus = viewModel as IUpdateWizardButtonStatus;
+                if (buttonStatus != null && wizardTrailerButtonHandler != null)
+                {
+                    foreach (HandleWizardTrailerButtons handler in wizardTrailerButtonHandler.GetInvocationList())
+                    {
+                        buttonStatus.WizardTrailerButtonHandler += handler;
+                    }
+                }
+            }
+        }
+
         private bool CreateViewModels()
         {
             // On failure, models added before the exception stay in the dictionary, so a partial
@@ -521,19 +550,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.WizardHandlers
                 ILicenseModel model = LicenseModelFactory.GetModel(GetIEDProperty(iedNso));
                 IRuleHandler[] ruleHandlers = RuleHandlerFactory.FetchRuleHandlers(iedNso);
                 OptionSelectionViewModel orderCodePageViewModel = new OptionSelectionViewModel(model) { RuleHandlers = ruleHandlers };
-                viewModels.Add("OrderCodePage", orderCodePageViewModel);
+                AddViewModel("OrderCodePage", orderCodePageViewModel);
 
                 // Configuration selection
                 var configurationSelectionViewModel = new ConfigurationSelectionViewModel { IsStandardConfig = true };
-                viewModels.Add("ConfigurationSelectionPage", configurationSelectionViewModel);
+                AddViewModel("ConfigurationSelectionPage", configurationSelectionViewModel);
 
                 //Edition Selection
                 var editionSelectionViewModel = new EditionSelectionViewModel { EditionOptions = EditionSelectionHelper.GetEditionOptions(), IsEnabled = true, SelectedEdition = Dyn_WizardUITexts.Edition_1 };
-                viewModels.Add("EditionSelectionPage", editionSelectionViewModel);
+                AddViewModel("EditionSelectionPage", editionSelectionViewModel);
 
                 // Summary page
                 WizardSelectionSummaryViewModel summaryPageViewModel = new WizardSelectionSummaryViewModel { IEDType = iedType };
-                viewModels.Add("WizardSummaryPage", summaryPageViewModel);
+                AddViewModel("WizardSummaryPage", summaryPageViewModel);
                 success = true;
             }
             catch (Exception exception)
