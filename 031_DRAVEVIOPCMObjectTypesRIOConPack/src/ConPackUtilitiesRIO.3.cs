@@ -405,7 +405,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
         /// FB.part2.&lt;direction&gt;&lt;pin number&gt;, and an empty string is returned when the
         /// block is not found.
         /// </summary>
-        private string doStuff(XmlDocument xTargetDoc, ref string sourceOrTarget, string fnName, Dictionary<string, string> lnfdMappings, char[] separator, string direction)
+        private string ResolveSignalToFunctionBlock(XmlDocument xTargetDoc, ref string sourceOrTarget, string fnName, Dictionary<string, string> lnfdMappings, char[] separator, string direction)
         {
             string pinNum = "";
             string pinName;
@@ -499,14 +499,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
 
                 fn = oExtRefObject.SourceSignal.LDInst + "." + oExtRefObject.SourceSignal.Prefix + oExtRefObject.SourceSignal.LNClass + oExtRefObject.SourceSignal.LNInst;
-                // doStuff may rewrite src and dst into pin-numbered form before they are written
+                // ResolveSignalToFunctionBlock may rewrite src and dst into pin-numbered form before they are written
                 // to the OP.
-                fbSrc = doStuff(xTargetDoc, ref src, fn, lnfdMappings, separator, "O");
+                fbSrc = ResolveSignalToFunctionBlock(xTargetDoc, ref src, fn, lnfdMappings, separator, "O");
 
                 if (oExtRefObject.TargetSignal != null)
                 {
                     fn = oExtRefObject.TargetSignal.LDInst + "." + oExtRefObject.TargetSignal.Prefix + oExtRefObject.TargetSignal.LNClass + oExtRefObject.TargetSignal.LNInst;
-                    fbDst = doStuff(xTargetDoc, ref dst, fn, lnfdMappings, separator, "I");
+                    fbDst = ResolveSignalToFunctionBlock(xTargetDoc, ref dst, fn, lnfdMappings, separator, "I");
                 }
 
 

@@ -207,10 +207,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 if (exfr.SourceSignal.IEDName != exfr.TargetSignal.IEDName)
                     clnstr = exfr.SourceSignal.IEDName + clnstr;
                 string loadLdLn = exfr.SourceSignal.LDInst + "." + exfr.SourceSignal.Prefix + exfr.SourceSignal.LNClass + exfr.SourceSignal.LNInst;
-                string pmLdLn = doStuff(xdoc, ref clnstr, loadLdLn, lnfdMappings, seperator, "O");
+                string pmLdLn = ResolveSignalToFunctionBlock(xdoc, ref clnstr, loadLdLn, lnfdMappings, seperator, "O");
 
                 loadLdLn = exfr.TargetSignal.LDInst + "." + exfr.TargetSignal.Prefix + exfr.TargetSignal.LNClass + exfr.TargetSignal.LNInst;
-                string chrgPmLdLn = doStuff(xdoc, ref dlnstr, loadLdLn, lnfdMappings, seperator, "I");
+                string chrgPmLdLn = ResolveSignalToFunctionBlock(xdoc, ref dlnstr, loadLdLn, lnfdMappings, seperator, "I");
 
                 // A path seen as a source is removed from the target list. Each path then sits in
                 // at most one list, with source taking priority.
