@@ -13,7 +13,7 @@ using System.Reflection;
 using System.Resources;
 using PCMInterfaces=DRAVEVIO.PCM.PCMInterfaces;
 using PCMConfigurationWizard = DRAVEVIO.PCM.PCMConfigurationWizard;
-using http = System.Threading.SynchronizationContext;
+using System.Threading;
 using Utility = DRAVEVIO.PCM.Utility;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using CommServer=DRAVEVIO.PCM.Communication;
@@ -42,7 +42,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         /// <remarks>The values populated are the defalt values. The values could however 
         /// change depending on the previous selections done by the user. This has been taken care
         /// for via a seperate method.</remarks>
-        private void PopulateOrderCodeControls(ref string orderCode, http uiThreadContext)
+        private void PopulateOrderCodeControls(ref string orderCode, SynchronizationContext uiThreadContext)
         {
             try
             {
