@@ -66,9 +66,9 @@ namespace PST
             // id. With childCount 3, the stack holds 0,1,2,3, and the first condition in document
             // order gets id 3. The 0 stays on the stack unused.
             this.childStack.Push(0);
-            for (int index1 = 0; index1 < childCount; ++index1)
+            for (int childIndex = 0; childIndex < childCount; ++childIndex)
             {
-                arrayList.Add(index1 + 1);
+                arrayList.Add(childIndex + 1);
                 ++this.counter;
                 this.childStack.Push(this.counter);
             }
@@ -200,52 +200,52 @@ namespace PST
             // Keys run from Count-1 down to 0, and a child's id is always larger than its
             // parent's. So leaves and inner nodes are reduced to bools before their parents read
             // them. This assumes the keys are exactly 0..Count-1.
-            for (int index1 = this.complexConditionTable.Count - 1; index1 > -1; --index1)
+            for (int index = this.complexConditionTable.Count - 1; index > -1; --index)
             {
-                Hashtable hashtable1 = (Hashtable)this.complexConditionTable[index1];
+                Hashtable conditionNode = (Hashtable)this.complexConditionTable[index];
                 // Leaf entries already hold a bool and are skipped. Evaluated entries are
                 // overwritten with their bool result.
-                if (hashtable1["Condition"].GetType() != typeof(bool))
+                if (conditionNode["Condition"].GetType() != typeof(bool))
                 {
-                    bool flag1 = false;
+                    bool result = false;
                     // OR with no children is false, AND with no children is true, and NOT with no
                     // children is false. An unknown operator also gives false.
-                    if (hashtable1["Condition"].ToString().Equals("OR"))
+                    if (conditionNode["Condition"].ToString().Equals("OR"))
                     {
-                        bool flag2 = false;
-                        foreach (object childNode in (ArrayList)hashtable1["ChildNodes"])
+                        bool childResult = false;
+                        foreach (object childNode in (ArrayList)conditionNode["ChildNodes"])
                         {
                             if ((bool)((Hashtable)this.complexConditionTable[childNode])["Condition"])
-                                flag2 = true;
+                                childResult = true;
                         }
-                        flag1 = flag2;
+                        result = childResult;
                     }
-                    else if (hashtable1["Condition"].ToString().Equals("AND"))
+                    else if (conditionNode["Condition"].ToString().Equals("AND"))
                     {
-                        bool flag2 = true;
-                        foreach (object childNode in (ArrayList)hashtable1["ChildNodes"])
+                        bool childResult = true;
+                        foreach (object childNode in (ArrayList)conditionNode["ChildNodes"])
                         {
                             if (!(bool)((Hashtable)this.complexConditionTable[childNode])["Condition"])
-                                flag2 = false;
+                                childResult = false;
                         }
-                        flag1 = flag2;
+                        result = childResult;
                     }
-                    else if (hashtable1["Condition"].ToString().Equals("NOT"))
+                    else if (conditionNode["Condition"].ToString().Equals("NOT"))
                     {
-                        bool flag2 = false;
+                        bool childResult = false;
                         // A NOT with more than one child throws here.
-                        if (((ArrayList)hashtable1["ChildNodes"]).Count > 1)
+                        if (((ArrayList)conditionNode["ChildNodes"]).Count > 1)
                             throw new Exception("NOT operator can't have more than 1 child.");
-                        foreach (object childNode in (ArrayList)hashtable1["ChildNodes"])
+                        foreach (object childNode in (ArrayList)conditionNode["ChildNodes"])
                         {
                             if (!(bool)((Hashtable)this.complexConditionTable[childNode])["Condition"])
-                                flag2 = true;
+                                childResult = true;
                             if ((bool)((Hashtable)this.complexConditionTable[childNode])["Condition"])
-                                flag2 = false;
+                                childResult = false;
                         }
-                        flag1 = flag2;
+                        result = childResult;
                     }
-                    hashtable1["Condition"] = flag1;
+                    conditionNode["Condition"] = result;
                 }
             }
             return Convert.ToBoolean(((Hashtable)this.complexConditionTable[0])["Condition"]);
@@ -344,10 +344,10 @@ namespace PST
                 case "BWAND":
                     try
                     {
-                        byte num1 = Convert.ToByte(parameterValue1);
-                        byte num2 = Convert.ToByte(parameterValue2);
-                        long num3 = (long)num1 & (long)num2;
-                        return num3 > 0L;
+                        byte value = Convert.ToByte(parameterValue1);
+                        byte mask = Convert.ToByte(parameterValue2);
+                        long masked = (long)value & (long)mask;
+                        return masked > 0L;
                     }
                     catch
                     {
