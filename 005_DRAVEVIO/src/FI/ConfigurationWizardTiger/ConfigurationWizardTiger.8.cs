@@ -18,7 +18,7 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Interfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 
 
-using PCMG = DRAVEVIO.PCM.PCMInterfaces;
+using PCMInterfaces = DRAVEVIO.PCM.PCMInterfaces;
 using SclEdition = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.SclEdition;
 
 using DRAVEVIO.FI.ANSICatalogNumberPage;
@@ -222,7 +222,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             }
         }
 
-        private bool IsConfigSelectionPage(PCMG.IPCMNavigatorStructureObject nso)
+        private bool IsConfigSelectionPage(PCMInterfaces.IPCMNavigatorStructureObject nso)
         {
             bool is_config_selection_page = false;
             // This walks up the parents until it reaches the IED object. Reaching the root without
@@ -278,7 +278,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             var uiThreadContext = SynchronizationContext.Current;
             Thread thread = new Thread(delegate()
             {
-                var ums = nso.Kernel.GetServiceTool(PCMG.PCMInterfaceConstants.UMSID) as PCMG.IPCMUserManagement;
+                var ums = nso.Kernel.GetServiceTool(PCMInterfaces.PCMInterfaceConstants.UMSID) as PCMInterfaces.IPCMUserManagement;
                 Thread.CurrentThread.CurrentCulture = ums.GetCurrentCulture();
                 Thread.CurrentThread.CurrentUICulture = ums.GetCurrentCulture();
                 Thread.CurrentThread.IsBackground = true;
@@ -308,7 +308,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     this.parentWizard.EnableCancelButton = Crownwood.DotNetMagic.Controls.Status.Yes;
                 }
             });
-            var userManagement = nso.Kernel.GetServiceTool("UMS") as PCMG.IPCMUserManagement;
+            var userManagement = nso.Kernel.GetServiceTool("UMS") as PCMInterfaces.IPCMUserManagement;
             thread.Name = "Configuration Wizard Worker";
             // As a background thread it does not keep the process alive when the wizard closes.
             thread.IsBackground = true;
@@ -323,7 +323,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
         }
 
-        public bool ReadOrderCode(PCMG.IPCMNavigatorStructureObject nso,
+        public bool ReadOrderCode(PCMInterfaces.IPCMNavigatorStructureObject nso,
                      out string t_OrderCode,
                      out string t_ProductTypeCode,
                      out string t_IED_version,
@@ -354,10 +354,10 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             // offline.
             if (is_online == true)
             {
-                List<PCMG.Communication.PCMParameterDescription> parameters;
+                List<PCMInterfaces.Communication.PCMParameterDescription> parameters;
                 List<string> parameterNames;
 
-                parameters = new List<PCMG.Communication.PCMParameterDescription>();
+                parameters = new List<PCMInterfaces.Communication.PCMParameterDescription>();
                 parameterNames = new List<string>();
 
                 SclEdition.Scl61850Editions iedEdition = nso.GetSclEdition(SclEdition.Of.IED);
@@ -462,7 +462,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
 
                     // The list is emptied so that the next read refills it, with the order code
                     // again at index 0.
-                    parameters = new List<PCMG.Communication.PCMParameterDescription>();
+                    parameters = new List<PCMInterfaces.Communication.PCMParameterDescription>();
                 }
 
                 // A read that succeeds but returns no parameters is treated as failure.
@@ -497,10 +497,10 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         }
 
         private bool ReadOrderCodeParameters(
-            PCMG.IPCMNavigatorStructureObject nso,
+            PCMInterfaces.IPCMNavigatorStructureObject nso,
             CommunicationHelper commHelper,
             System.Collections.Generic.List<string> parameterNames,
-            System.Collections.Generic.List<PCMG.Communication.PCMParameterDescription> parameters)
+            System.Collections.Generic.List<PCMInterfaces.Communication.PCMParameterDescription> parameters)
         {
             bool result = true;
             try
@@ -528,8 +528,8 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         }
 
         private bool ParseOrderCodeParameters(
-            PCMG.IPCMNavigatorStructureObject nso,
-            List<PCMG.Communication.PCMParameterDescription> parameters,
+            PCMInterfaces.IPCMNavigatorStructureObject nso,
+            List<PCMInterfaces.Communication.PCMParameterDescription> parameters,
             ref string t_OrderCode,
             ref string t_IED_version,
             ref string t_ProductTypeCode,
