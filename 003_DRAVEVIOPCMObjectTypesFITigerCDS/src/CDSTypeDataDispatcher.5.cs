@@ -7,7 +7,6 @@ using System.Xml.XPath;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.Utility.Exceptions;
 
-using PCMInterface = DRAVEVIO.PCM.PCMInterfaces;
 using Connection   = DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using CDS          = DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;

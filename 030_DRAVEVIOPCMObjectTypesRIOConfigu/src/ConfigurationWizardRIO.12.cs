@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using DRAVEVIO.PCM;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.PCMInterfaces;
-using Ifc = DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 using System.Threading;
 

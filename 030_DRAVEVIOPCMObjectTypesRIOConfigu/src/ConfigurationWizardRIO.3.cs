@@ -27,7 +27,6 @@ using System.Linq;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard 
 {
-    using COMM_Report = DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject;
     public partial class ConfigurationWizardRIO : Crownwood.DotNetMagic.Forms.WizardDialog
                                                  ,PCMConfigurationWizard.IPCMConfigurationWizard
                                                  ,DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.IProgressReportingDispatcher

@@ -18,7 +18,6 @@ using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 
 
 
-using Conpack = DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {

@@ -15,7 +15,6 @@ using System.Data;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
-    using SignalGoID = System.String;
 
     public partial class ConPackUtilitiesRIO : ProgressReportingDispatcher, IDisposable
     {

@@ -19,7 +19,6 @@ using System.Net.NetworkInformation;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using System.Data;
 using DRAVEVIO.PCM.Utility.Logging;
-using IPs = System.Net;
 
 #endregion
 
