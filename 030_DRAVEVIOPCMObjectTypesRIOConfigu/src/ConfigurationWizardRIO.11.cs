@@ -33,7 +33,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
         /// <summary>
         /// Handles the OrderCodeGenerate function
         /// </summary>
-#if CW11_ORDERCODEGENERATE // another product version's generation over a serial device API (IEDToolConnector, product_info_code, ...) that is not in the code; nothing calls it: CW.15 holds the Generate handler
+#if SERIAL_ORDERCODEGENERATE // another product version's generation over a serial device API (IEDToolConnector, product_info_code, ...) that is not in the code; nothing calls it: btnOrderCodeGenerate_Click is the Generate handler
         void OrderCodeGenerate(bool showConnPackProgressBar) {
             // Set true only once the device is reached on the online path.
             _isOnlineOrderCode = false;

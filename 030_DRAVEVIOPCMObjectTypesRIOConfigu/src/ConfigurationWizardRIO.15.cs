@@ -29,7 +29,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         private void btnOrderCodeGenerate_Click(object sender, EventArgs e)
         {
             bool result = true;
-            // Locals of the operation, as the other version of this handler declares them (CW.11).
+            // Locals of the operation, as the other version of this handler declares them (OrderCodeGenerate).
             var tempFileLocation = string.Empty;
             var temp_FileLocation = string.Empty;
             var commHelper = new CommunicationHelper(nso);
