@@ -1,5 +1,3 @@
-#define RIO9
-
 using System;
 using System.ComponentModel;
 using System.Security.Principal;
