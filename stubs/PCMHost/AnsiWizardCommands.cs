@@ -1,4 +1,4 @@
-// PCMHost commands for the ANSI catalog-number wizards (002).
+// PCMHost commands for the ANSI catalog-number wizards (ANSICatalogNumber).
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-ansi-wizard", "<IED type> <choice per field and option, in order> ...   002 ANSI order-code pages offline (xvfb-run -a): Generate")]
+        [Command("tiger-ansi-wizard", "<IED type> <choice per field and option, in order> ...   ANSI order-code pages offline (xvfb-run -a): Generate")]
         static void TigerAnsiWizard(string[] args)
         {
             var ied = NewAnsiIed(Arg(args, 0, "IED type"));
@@ -44,7 +44,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-generation", "<design file> [order code]   005 FunctionGenerationHelp's steps after the licence check (which refuses every code), from behind it: the design as its configuration result names it, the tools populated, the SLD read into the display, the configuration data stored")]
+        [Command("tiger-generation", "<design file> [order code]   FunctionGenerationHelp's steps after the licence check (which refuses every code), from behind it: the design as its configuration result names it, the tools populated, the SLD read into the display, the configuration data stored")]
         static void TigerGeneration(string[] args)
         {
             var ied = TigerProject.NewIed(args.Length > 1 ? args[1] : "HBFAAAAANBE1BAN1XE");
@@ -92,7 +92,7 @@ namespace PCMHost
             return signal != null ? signal.FBlock.Name + "." + signal.Name : channel != null ? channel.HWModule.Name + "." + channel.Name : o.ToString();
         }
 
-        [Command("tiger-ansi-wizard-legacy", "<IED type> <catalog number>   002 older ANSI wizard (xvfb-run -a): number typed, the host's Next writes it")]
+        [Command("tiger-ansi-wizard-legacy", "<IED type> <catalog number>   older ANSI wizard (xvfb-run -a): number typed, the host's Next writes it")]
         static void TigerAnsiWizardLegacy(string[] args)
         {
             var ied = NewAnsiIed(Arg(args, 0, "IED type"));

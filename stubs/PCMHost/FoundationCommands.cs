@@ -1,5 +1,5 @@
-// PCMHost commands for the small foundation parts (007 TimeStamp, 035 RIO property descriptor, 011 PST,
-// 012 REF615R property descriptor, 017 GDE tools, 027 progress dialog).
+// PCMHost commands for the small foundation parts (TimeStamp, RIO property descriptor, PST,
+// REF615R property descriptor, GDE tools, progress dialog).
 using System;
 using System.Globalization;
 using System.ComponentModel;
@@ -42,7 +42,7 @@ namespace PCMHost
         }
     
 
-        [Command("pst-menu", "<commonSA xml>   011 PST: parameter menu of the function the file describes")]
+        [Command("pst-menu", "<commonSA xml>   PST: parameter menu of the function the file describes")]
         static void PstMenu(string[] args)
         {
             var doc = new XmlDocument();
@@ -56,7 +56,7 @@ namespace PCMHost
             foreach (IParameterMenu m in menu.Menus) PrintMenu(m, indent + "  ");
         }
 
-        [Command("pst-parameters", "<commonSA xml> [name=value ...]   011 PST: type data of each commonSA:Parameter, cases resolved on the values")]
+        [Command("pst-parameters", "<commonSA xml> [name=value ...]   PST: type data of each commonSA:Parameter, cases resolved on the values")]
         static void PstParameters(string[] args)
         {
             var doc = new XmlDocument();
@@ -76,7 +76,7 @@ namespace PCMHost
                 catch (Exception e) { Console.WriteLine(p.GetAttribute("name") + ": error: " + e.Message); }
         }
 
-        [Command("tiger-versions", "<revision> [data version]   012 Tiger descriptor (the Tiger object type's, found by its [PropertyDescriptor] mark): versions of a revision")]
+        [Command("tiger-versions", "<revision> [data version]   Tiger descriptor (the Tiger object type's, found by its [PropertyDescriptor] mark): versions of a revision")]
         static void TigerVersions(string[] args)
         {
             var d = NewIed("IED1", "REF615R").HostIed(new Tiger.ObjectTypeTiger()).GetDescriptor();
@@ -87,14 +87,14 @@ namespace PCMHost
             if (args.Length > 1) Console.WriteLine("Data version of " + args[1] + ": " + d.GetDataVersion(args[1]));
         }
 
-        [Command("gde-property-types", "<type name> ...   017 GDEv2Tools: widget property type of each name")]
+        [Command("gde-property-types", "<type name> ...   GDEv2Tools: widget property type of each name")]
         static void GdePropertyTypes(string[] args)
         {
             Arg(args, 0, "type name");
             foreach (string name in args) Console.WriteLine(name + " -> " + GDEv2Tools.StringToPropertyType(name));
         }
 
-        [Command("progress", "<status text> <percentage> ...   027 ProgressViewModel: dialog state while an operation reports these values")]
+        [Command("progress", "<status text> <percentage> ...   ProgressViewModel: dialog state while an operation reports these values")]
         static void Progress(string[] args)
         {
             var closeRequested = new ManualResetEventSlim();
@@ -107,7 +107,7 @@ namespace PCMHost
             vm.CloseCommand.Execute(null);
         }
 
-        /// <summary>The caller's long-running job that 027's dialog tracks: reports the given percentages, then completes.</summary>
+        /// <summary>The caller's long-running job that the progress dialog tracks: reports the given percentages, then completes.</summary>
         class StepsOperation : IProgressOperation
         {
             readonly int[] steps;

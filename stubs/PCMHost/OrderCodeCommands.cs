@@ -1,4 +1,4 @@
-// PCMHost commands for the order-code model and pages (025, 006, 019, 002).
+// PCMHost commands for the order-code model and pages (ANSICatalogNumber, CustomizedOrderCodePages, REx611OrderCodePage).
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,7 +13,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("ordercode-check", "<IED type> <order code>   025: check an ANSI order code; relay, options, LN list")]
+        [Command("ordercode-check", "<IED type> <order code>   ANSICatalogNumber: check an ANSI order code; relay, options, LN list")]
         static void OrderCodeCheck(string[] args)
         {
             var options = new ComboBoxOptionManager(new GroupBox());
@@ -33,7 +33,7 @@ namespace PCMHost
             }
         }
 
-        [Command("ordercode-615", "<digit>=<code> ...   006 REx615 order-code page: digits chosen, events the page raises")]
+        [Command("ordercode-615", "<digit>=<code> ...   REx615 order-code page: digits chosen, events the page raises")]
         static void OrderCode615(string[] args)
         {
             using (var page = new REx615OrderCodePage(NewTigerIed("IED1", "REF615"), new HelpProvider()))
@@ -54,7 +54,7 @@ namespace PCMHost
             }
         }
 
-        [Command("ordercode-configtype", "<Factory|Empty|Example> [product identity code]   006 configuration-selection page: TIGER_CONFEX/ConfType")]
+        [Command("ordercode-configtype", "<Factory|Empty|Example> [product identity code]   configuration-selection page: TIGER_CONFEX/ConfType")]
         static void OrderCodeConfigType(string[] args)
         {
             var ied = NewTigerIed("IED1", "REF615");
@@ -72,7 +72,7 @@ namespace PCMHost
             }
         }
 
-        [Command("ordercode-611", "[code of each digit ...]   019 REx611 order-code page: digits from <ProductType>.xml, typed codes described")]
+        [Command("ordercode-611", "[code of each digit ...]   REx611 order-code page: digits from <ProductType>.xml, typed codes described")]
         static void OrderCode611(string[] args)
         {
             using (var page = new REx611OrderCodePage(NewTigerIed("IED1", "REF615"), new HelpProvider()))

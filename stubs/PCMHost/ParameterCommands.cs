@@ -1,4 +1,4 @@
-// PCMHost commands for 024: the Tiger parameter reader (menus and type data from the IED's SCL file) and the
+// PCMHost commands for ParameterDispatcher: the Tiger parameter reader (menus and type data from the IED's SCL file) and the
 // parameter dispatcher (read and write jobs against the IED).
 using System;
 using System.Linq;
@@ -14,7 +14,7 @@ namespace PCMHost
     {
         const string TigerOrderCode = "HBFAAAAANBE1BAN1XE";
 
-        [Command("tiger-parameter-menu", "<scl file> [order code]   024: parameter menu and type data of each function, setting group type data")]
+        [Command("tiger-parameter-menu", "<scl file> [order code]   ParameterReader: parameter menu and type data of each function, setting group type data")]
         static void TigerParameterMenu(string[] args)
         {
             var ied = TigerProject.NewIed(Arg(args, 0, "scl file"), args.Length > 1 ? args[1] : TigerOrderCode);
@@ -37,7 +37,7 @@ namespace PCMHost
             Console.WriteLine("Setting groups: active " + sg.ActiveSettingGroupParameter + ", number " + sg.NumberOfSettingGroupParameter);
         }
     
-        [Command("tiger-parameter-session", "<device file> <scl file> [order code] [name=value ...]   024 ParameterDispatcher: session, read job of all parameters (_SG_n too), write job, read back, active setting group")]
+        [Command("tiger-parameter-session", "<device file> <scl file> [order code] [name=value ...]   ParameterDispatcher: session, read job of all parameters (_SG_n too), write job, read back, active setting group")]
         static void TigerParameterSession(string[] args)
         {
             int values = args.Length > 2 && !args[2].Contains("=") ? 3 : 2;   // the order code's 18th character gives the setting groups

@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO utilities library (031): file locations of a RIO IED, order code and versions, SCL
+// PCMHost commands for the RIO utilities library (ConPackUtilitiesRIO): file locations of a RIO IED, order code and versions, SCL
 // file editing. The IED is a RIO600 object of the package's object type ObjectTypeRIO; its files live in the project folder
 // (<PCMDataLocation>/FIConPackImportedCID/RIO600/...) unless the package ships them.
 using System;
@@ -23,7 +23,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("rio-file-locations", "<order code> [stored device file]   031 J1: AD, device and configuration file of a RIO IED")]
+        [Command("rio-file-locations", "<order code> [stored device file]   ConPackUtilitiesRIO: AD, device and configuration file of a RIO IED")]
         static void RioFileLocations(string[] args)
         {
             var ied = NewRioIed("RIO1", Arg(args, 0, "order code"));
@@ -35,7 +35,7 @@ namespace PCMHost
             Console.WriteLine("configuration file: " + ConPackUtilitiesRIO.GetConfigurationFilePath(ied));
         }
 
-        [Command("rio-ordercode", "<order code>   031 J2: order code fields, IED version and order code version of a RIO IED")]
+        [Command("rio-ordercode", "<order code>   OrderNumber: order code fields, IED version and order code version of a RIO IED")]
         static void RioOrderCode(string[] args)
         {
             string code = Arg(args, 0, "order code");
@@ -60,7 +60,7 @@ namespace PCMHost
             return index >= 0 && index < list.Count ? ((OrderDisplayValuePair)list[index]).Name : "-";
         }
 
-        [Command("rio-scl-edit", "<SCL file> <IED name> <new IED name> <new IP> [FD=block ...]   031 J5: rename, set IP, split datasets, signals file")]
+        [Command("rio-scl-edit", "<SCL file> <IED name> <new IED name> <new IP> [FD=block ...]   ConPackUtilitiesRIO: rename, set IP, split datasets, signals file")]
         static void RioSclEdit(string[] args)
         {
             string source = Arg(args, 0, "SCL file"), name = Arg(args, 1, "IED name"), newName = Arg(args, 2, "new IED name"), ip = Arg(args, 3, "new IP");

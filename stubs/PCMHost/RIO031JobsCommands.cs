@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO utilities jobs of 031 that need the configuration data, the device or a dialog. The IED is
+// PCMHost commands for the RIO utilities jobs (ConPackUtilitiesRIO) that need the configuration data, the device or a dialog. The IED is
 // a RIO600 object (object type ObjectTypeRIO) in a project Substation1 > Bay > IED, with the host's configuration data
 // server, SCL handler and reporting service registered in its kernel.
 using System;
@@ -40,7 +40,7 @@ namespace PCMHost
 
         const string RioCode = "---AA-LAGBA-CA-------------------------";
 
-        [Command("rio-export-zip", "<export folder> <file> ...   031 J12: the IED's configuration files zipped per substation, then unzipped")]
+        [Command("rio-export-zip", "<export folder> <file> ...   ConPackUtilitiesRIO: the IED's configuration files zipped per substation, then unzipped")]
         static void RioExportZip(string[] args)
         {
             string export = Path.GetFullPath(Arg(args, 0, "export folder"));
@@ -56,7 +56,7 @@ namespace PCMHost
                 Console.WriteLine(zip + ": " + file.Substring(unzipped.Length + 1) + " (" + new FileInfo(file).Length + " bytes)");
         }
 
-        [Command("rio-import-export", "<SCL file> <exported file>   031 J12: ImportFile then ExportFile of a switchgear IED through the host's SCL handler")]
+        [Command("rio-import-export", "<SCL file> <exported file>   ConPackUtilitiesRIO: ImportFile then ExportFile of a switchgear IED through the host's SCL handler")]
         static void RioImportExport(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -71,7 +71,7 @@ namespace PCMHost
             Console.WriteLine("exported IED: " + (string)exported.Attribute("name") + ", type " + (string)exported.Attribute("type"));
         }
 
-        [Command("rio-modbus-report", "<type data file> <csv|pdf> <report file> <module>=<position> ...   031 J13: Modbus point list")]
+        [Command("rio-modbus-report", "<type data file> <csv|pdf> <report file> <module>=<position> ...   MBSReportFactory: Modbus point list")]
         static void RioModbusReport(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -107,7 +107,7 @@ namespace PCMHost
             return ftp;
         }
 
-        [Command("rio-device", "<device file> <HWCompos.xml> <RioConf.xml> [pcm] [name[=value] ...]   031 J7: online check, parameters, files over FTP (own client, or the host's with pcm)")]
+        [Command("rio-device", "<device file> <HWCompos.xml> <RioConf.xml> [pcm] [name[=value] ...]   CommunicationHelper: online check, parameters, files over FTP (own client, or the host's with pcm)")]
         static void RioDevice(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -145,7 +145,7 @@ namespace PCMHost
             return (T)form.Controls.Find(name, true).Single();
         }
 
-        [Command("rio-mismatch", "<project file> <device file> [project|device]   031 J10 (xvfb-run -a): GOOSE/SMV subscriptions of project and device compared; the chosen side is kept")]
+        [Command("rio-mismatch", "<project file> <device file> [project|device]   ConfigurationMismatchDialog (xvfb-run -a): GOOSE/SMV subscriptions of project and device compared; the chosen side is kept")]
         static void RioMismatch(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -184,7 +184,7 @@ namespace PCMHost
             return timer;
         }
 
-        [Command("rio-set-ip", "<device file> <device folder>   031 J9 (xvfb-run -a): IEDIPSetter reads the device's RioConf_Backup.xml, the IP is set to the device's second address")]
+        [Command("rio-set-ip", "<device file> <device folder>   (xvfb-run -a): IEDIPSetter reads the device's RioConf_Backup.xml, the IP is set to the device's second address")]
         static void RioSetIp(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -206,7 +206,7 @@ namespace PCMHost
                     System.Xml.Linq.XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP").Select(e => e.Value))));
             }
         }
-        [Command("rio-rename", "<device file> <device folder> <new name>   031 J8 (xvfb-run -a): IEDNameSetter reads the device's name, a custom name is written to the device")]
+        [Command("rio-rename", "<device file> <device folder> <new name>   (xvfb-run -a): IEDNameSetter reads the device's name, a custom name is written to the device")]
         static void RioRename(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -248,7 +248,7 @@ namespace PCMHost
             return block;
         }
 
-        [Command("rio-goose", "<project file> <device file>   031 J6: GOOSE subscriptions read, taken over from the device file, removed from and added back to the configuration data")]
+        [Command("rio-goose", "<project file> <device file>   ConPackUtilitiesRIO: GOOSE subscriptions read, taken over from the device file, removed from and added back to the configuration data")]
         static void RioGoose(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);
@@ -265,7 +265,7 @@ namespace PCMHost
             utils.AddGOOSEConnections(ied, removed);
             Console.WriteLine("added back; GOOSERCV_BIN1.IN connected: " + block.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External)[0].IsConnected());
         }
-        /// <summary>The host's RIO type data in the configuration data server: housing RIO600, logic blocks AND and OR (signals named by pin, as 029 names logic signals).</summary>
+        /// <summary>The host's RIO type data in the configuration data server: housing RIO600, logic blocks AND and OR (signals named by pin, as CDSTypeDataDispatcherRIO names logic signals).</summary>
         public static void AddRioTypes(ConfigurationDataServer cds)
         {
             cds.TypeSystem.AddHousingType(new CdsType("RIO600", "RIO600"));
@@ -293,7 +293,7 @@ namespace PCMHost
             }
         }
 
-        [Command("rio-logic", "<SCL file> <written file>   031 J3: the tACT logic of the file into the configuration data, written back as logics and as ExtRefs, the written file read again (also as pre-configuration)")]
+        [Command("rio-logic", "<SCL file> <written file>   ConPackUtilitiesRIO: the tACT logic of the file into the configuration data, written back as logics and as ExtRefs, the written file read again (also as pre-configuration)")]
         static void RioLogic(string[] args)
         {
             string written = Path.GetFullPath(Arg(args, 1, "written file"));
@@ -314,7 +314,7 @@ namespace PCMHost
             foreach (var e in System.Xml.Linq.XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == parent).SelectMany(l => l.Elements()))
                 Console.WriteLine(file + ": " + e.Name.LocalName + " " + string.Join(" ", e.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name.LocalName + "=" + a.Value)));
         }
-        /// <summary>J3's read of a file into a new IED's configuration data (ReadConfigurationFromtACTToCDS, or PopulateCDSWithPreConfiguration
+        /// <summary>The read of a file into a new IED's configuration data (ReadConfigurationFromtACTToCDS, or PopulateCDSWithPreConfiguration
         /// with the file's CALLs as block names); prints the blocks and their connections; copies the file to copyTo.</summary>
         static CdsIED ReadLogic(NavigatorStructureObject ied, string path, string copyTo, bool preConfiguration)
         {
@@ -338,7 +338,7 @@ namespace PCMHost
                 File.Copy(file, copyTo, true);
             return model;
         }
-        [Command("rio-composition", "<SCL file> [+function|-function ...]   031 J4: after J3's read, functions created/removed for a composition update (UpdateFunctionsUsingCUT)")]
+        [Command("rio-composition", "<SCL file> [+function|-function ...]   ConPackUtilitiesRIO: after rio-logic's read, functions created/removed for a composition update (UpdateFunctionsUsingCUT)")]
         static void RioComposition(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);

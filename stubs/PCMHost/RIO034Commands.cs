@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO object type (034 ObjectTypeRIO), the class the host creates first for a RIO600 IED: its
+// PCMHost commands for the RIO object type (ObjectTypeRIO), the class the host creates first for a RIO600 IED: its
 // descriptor and tools, verbs, structure hooks, parameter type data, localization and the dispatchers it hands out.
 // The IED is a RIO600 of a project of its own whose object type is ObjectTypeRIO, created and initialised as the host
 // does (run under xvfb-run -a: the type's import helper holds a file dialog).
@@ -47,7 +47,7 @@ namespace PCMHost
             ied.SetPropertyValue("ConfigFileName", typeof(string), name);
         }
 
-        [Command("rio-object-type", "<order code>   034 J1 (xvfb-run -a): ObjectTypeRIO's descriptor and the tools it offers by IED version")]
+        [Command("rio-object-type", "<order code>   (xvfb-run -a): ObjectTypeRIO's descriptor and the tools it offers by IED version")]
         static void RioObjectType(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -61,7 +61,7 @@ namespace PCMHost
             Console.WriteLine("IED version " + DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities.ConPackUtilitiesRIO.GetIEDVersion(ied) + ", tools: " + string.Join(", ", type.GetObjectTools(ied)));
         }
 
-        [Command("rio-verbs", "<order code> [product family] [debug] [export]   034 J2 (xvfb-run -a): ObjectTypeRIO's verbs of the IED")]
+        [Command("rio-verbs", "<order code> [product family] [debug] [export]   (xvfb-run -a): ObjectTypeRIO's verbs of the IED")]
         static void RioVerbs(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -72,7 +72,7 @@ namespace PCMHost
                 Console.WriteLine(verb.Text + (verb.Checked ? " (checked)" : ""));
         }
 
-        [Command("rio-property-change", "<order code> <property> <old value> <new value>   034 J5 (xvfb-run -a): PropertyChange hook, the value stored")]
+        [Command("rio-property-change", "<order code> <property> <old value> <new value>   ObjectTypeRIO (xvfb-run -a): PropertyChange hook, the value stored")]
         static void RioPropertyChange(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -87,7 +87,7 @@ namespace PCMHost
             Console.WriteLine(property + ": " + ied.Dso.GetPropertyValue(property));
         }
 
-        [Command("rio-parameter-types", "<AD file> <function>   034 J7 (xvfb-run -a): parameter type data and menu of a function of the IED's design")]
+        [Command("rio-parameter-types", "<AD file> <function>   ObjectTypeRIO (xvfb-run -a): parameter type data and menu of a function of the IED's design")]
         static void RioParameterTypes(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -105,7 +105,7 @@ namespace PCMHost
             else PrintMenu(menu, "");
         }
 
-        [Command("rio-localization", "<culture> <IEC|ANSI|IEC61850> <name> ...   034 J8 (xvfb-run -a): cultures, texts and event descriptions of the package")]
+        [Command("rio-localization", "<culture> <IEC|ANSI|IEC61850> <name> ...   ObjectTypeRIO (xvfb-run -a): cultures, texts and event descriptions of the package")]
         static void RioLocalization(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -119,7 +119,7 @@ namespace PCMHost
             Console.WriteLine("event descriptions: " + string.Join(", ", descriptions.Keys.Cast<string>().OrderBy(k => k)));
         }
 
-        [Command("rio-health", "<IP or \"\"> [export]   034 J9 (xvfb-run -a): connection status and health of the IED (ping of its IP)")]
+        [Command("rio-health", "<IP or \"\"> [export]   ObjectTypeRIO (xvfb-run -a): connection status and health of the IED (ping of its IP)")]
         static void RioHealth(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -138,7 +138,7 @@ namespace PCMHost
             public PCMToolType Type { get { return PCMToolType.Object; } }
         }
 
-        [Command("rio-project-open", "<AD file> <function> <tool>   034 J11 (xvfb-run -a): project opened; the tool stores the IED's configuration")]
+        [Command("rio-project-open", "<AD file> <function> <tool>   ObjectTypeRIO (xvfb-run -a): project opened; the tool stores the IED's configuration")]
         static void RioProjectOpen(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -162,7 +162,7 @@ namespace PCMHost
                 + "; stores " + cds.StoreCount[ied.GuidValue] + ", modification time recorded: " + ied.Dso.HasProperty("LastModification"));
         }
 
-        [Command("rio-brokers", "<order code> [PCM frame version]   034 J13 (xvfb-run -a): the dispatchers ObjectTypeRIO hands out for the IED")]
+        [Command("rio-brokers", "<order code> [PCM frame version]   (xvfb-run -a): the dispatchers ObjectTypeRIO hands out for the IED")]
         static void RioBrokers(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -203,7 +203,7 @@ namespace PCMHost
             return timer;
         }
 
-        [Command("rio-export-window", "<export folder>   034 J3 (xvfb-run -a): verb 'export configuration files': devices of the project, same type checkable, folder, OK")]
+        [Command("rio-export-window", "<export folder>   ObjectTypeRIO (xvfb-run -a): verb 'export configuration files': devices of the project, same type checkable, folder, OK")]
         static void RioExportWindow(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -243,7 +243,7 @@ namespace PCMHost
             }
         }
 
-        [Command("rio-modbus-verb", "<csv file> <module>=<position> ...   034 J3 (xvfb-run -a): verb 'Modbus point list': CSV chosen, file named, OK")]
+        [Command("rio-modbus-verb", "<csv file> <module>=<position> ...   ObjectTypeRIO (xvfb-run -a): verb 'Modbus point list': CSV chosen, file named, OK")]
         static void RioModbusVerb(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -262,7 +262,7 @@ namespace PCMHost
             if (File.Exists(report)) Console.Write(File.ReadAllText(report));
         }
 
-        [Command("rio-wizard-cancel", "<order code> [composition]   034 J4/J5 (xvfb-run -a): a new IED (ObjectCreate) or composition update opens the wizard; Cancel")]
+        [Command("rio-wizard-cancel", "<order code> [composition]   ObjectTypeRIO (xvfb-run -a): a new IED (ObjectCreate) or composition update opens the wizard; Cancel")]
         static void RioWizardCancel(string[] args)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
@@ -292,7 +292,7 @@ namespace PCMHost
             Console.WriteLine("IED in the project: " + (ied.Kernel.Navigator.ActiveStructure.GetObject(ied.GuidValue) != null));
         }
 
-        [Command("rio-import", "<SCL file>   034 J6 (xvfb-run -a): the wizard's import of the IED's configuration through the host's SCL handler")]
+        [Command("rio-import", "<SCL file>   ObjectTypeRIO (xvfb-run -a): the wizard's import of the IED's configuration through the host's SCL handler")]
         static void RioImport(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);

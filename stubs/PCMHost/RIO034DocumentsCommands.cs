@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO object type's (034 ObjectTypeRIO) documentation: the document verbs the host shows for an
+// PCMHost commands for the RIO object type's (ObjectTypeRIO) documentation: the document verbs the host shows for an
 // IED, found in the package's Documents folder (plain placeholder manuals and label print program in RIO/Package); and
 // its memory handling: the host releases an IED's type data references; the debug-mode verbs that load and save the
 // IED's ACT layout (their file dialog driven as a user would).
@@ -18,7 +18,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-documents", "<order code>   034 J10 (xvfb-run -a): ObjectTypeRIO's document verbs of the IED (manuals, label printing)")]
+        [Command("rio-documents", "<order code>   (xvfb-run -a): ObjectTypeRIO's document verbs of the IED (manuals, label printing)")]
         static void RioDocuments(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -26,7 +26,7 @@ namespace PCMHost
                 Console.WriteLine(verb.Text + ": " + verb.Path.Replace(PackagesFolder, "<packages>"));
         }
 
-        [Command("rio-memory", "<AD file> <function>   034 J12 (xvfb-run -a): the host releases the IED's type data (PaDS, then CDS): parameter type data read again")]
+        [Command("rio-memory", "<AD file> <function>   ObjectTypeRIO (xvfb-run -a): the host releases the IED's type data (PaDS, then CDS): parameter type data read again")]
         static void RioMemory(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);
@@ -44,7 +44,7 @@ namespace PCMHost
             Console.WriteLine("CDS released, read again: " + !ReferenceEquals(second[0], broker.GetParameters(function)[0]));
         }
 
-        [Command("rio-act-layout-verbs", "<layout file> <saved file> <AND|OR> ...   034 J3 (xvfb-run -a): debug verbs: the ACT editor's layout saved, then the layout file loaded")]
+        [Command("rio-act-layout-verbs", "<layout file> <saved file> <AND|OR> ...   ObjectTypeRIO (xvfb-run -a): debug verbs: the ACT editor's layout saved, then the layout file loaded")]
         static void RioActLayoutVerbs(string[] args)
         {
             var ied = NewRioTypedIed(RioCode);

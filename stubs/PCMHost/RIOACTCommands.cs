@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO ACT dispatcher (028) the host's application configuration tool uses for a RIO600 IED:
+// PCMHost commands for the RIO ACT dispatcher (ACTDispatcher) the host's application configuration tool uses for a RIO600 IED:
 // the graphical layout written and read back, signal values monitored online. The IED has no AD file of its own
 // (none stored, none named): the code makes it from the package's design for its order code.
 using System;
@@ -41,7 +41,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("rio-act-layout", "<layout file> local|<device file>   028 ACTDispatcher: ACT layout written to the IED's folder (local-disk mode) or to the device and read back")]
+        [Command("rio-act-layout", "<layout file> local|<device file>   ACTDispatcher: ACT layout written to the IED's folder (local-disk mode) or to the device and read back")]
         static void RioActLayout(string[] args)
         {
             var ied = NewRioIedWithoutAD();
@@ -58,7 +58,7 @@ namespace PCMHost
             }
             using (var ftp = AttachRioDevice(ied, args[1]))
             {
-                // The layout goes to the device as the Reference data of a common write/read (039 keeps the user and the state on the IED).
+                // The layout goes to the device as the Reference data of a common write/read (TransactionDispatcherRIO keeps the user and the state on the IED).
                 new ConPackUtilitiesRIO().SaveIedUserPassword(ied, "PD_IEDValue", "CRWUsername", "CRWPassword", ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
                 ConPackUtilitiesRIO.SetCRWOngoing(ied, true);
                 string onDevice = Path.Combine(ftp.Root, "RIO_ACTLayout.xml");
@@ -69,7 +69,7 @@ namespace PCMHost
             }
         }
 
-        [Command("rio-act-monitor", "<device file> <channel address> ...   028 ACTDispatcher: hardware channels monitored online (first poll after 6 s)")]
+        [Command("rio-act-monitor", "<device file> <channel address> ...   ACTDispatcher: hardware channels monitored online (first poll after 6 s)")]
         static void RioActMonitor(string[] args)
         {
             var ied = NewRioIedWithoutAD();

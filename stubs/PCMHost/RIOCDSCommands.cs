@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO CDS type data and CDS dispatcher (029): the type system the host's configuration data
+// PCMHost commands for the RIO CDS type data and CDS dispatcher (CDSTypeDataDispatcherRIO, CDSDispatcherRIO): the type system the host's configuration data
 // server gets for a RIO600 IED (built from the package's ACT type files and the IED's AD file), and the dispatcher's
 // reads from the IED. The IED is a RIO600 object in a project of its own (Substation1 > Station1 > Bay1 > RIO1).
 using System;
@@ -34,7 +34,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("rio-cds-typedata", "<AD file> [ConPack revision]   029 CDS type data from ObjectTypeRIO (CDSTypeDataDispatcherRIO_v6), InitializeTypeData: function block, hardware module and housing types of the IED")]
+        [Command("rio-cds-typedata", "<AD file> [ConPack revision]   CDS type data from ObjectTypeRIO (CDSTypeDataDispatcherRIO_v6), InitializeTypeData: function block, hardware module and housing types of the IED")]
         static void RioCdsTypeData(string[] args)
         {
             var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));
@@ -51,7 +51,7 @@ namespace PCMHost
             Console.WriteLine("housings " + typeData.HousingTypes.Count + ", displays " + typeData.DisplayTypes.Count + ", device types " + string.Join(",", typeData.DeviceTypeEnums.Enums.Select(e => e.Value)));
         }
 
-        [Command("rio-cds-read", "<AD file> [online <device file> <device's configuration file>]   029 CDSDispatcherRIO from ObjectTypeRIO: read the application and the display configuration of an IED that is offline, or online from the device")]
+        [Command("rio-cds-read", "<AD file> [online <device file> <device's configuration file>]   CDSDispatcherRIO from ObjectTypeRIO: read the application and the display configuration of an IED that is offline, or online from the device")]
         static void RioCdsRead(string[] args)
         {
             var ied = NewRioIedWithDesign(Arg(args, 0, "AD file"));

@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO dispatchers (036–039) the host gets for a RIO600 IED: signal matrix capability, parameter
+// PCMHost commands for the RIO dispatchers the host gets for a RIO600 IED: signal matrix capability, parameter
 // read, common read/write transaction, SCL type data. The IED is a RIO600 object of a project of its own; its object type
 // ObjectTypeRIO hands out the dispatchers.
 using System;
@@ -25,7 +25,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-smt-grids", "<order code>   038 SMTCapabilityRIO: signal matrix grids of the IED version (ACT/RIO_IEDCapability.xml)")]
+        [Command("rio-smt-grids", "<order code>   SMTCapabilityRIO: signal matrix grids of the IED version (ACT/RIO_IEDCapability.xml)")]
         static void RioSmtGrids(string[] args)
         {
             var ied = NewRioTypedIed(Arg(args, 0, "order code"));
@@ -36,7 +36,7 @@ namespace PCMHost
                     + (grid is IPCMSMTGridSettings_V2 ? ", more GOOSE connections: " + ((IPCMSMTGridSettings_V2)grid).IsGooseGridSupportMoreConnections : ""));
         }
     
-        [Command("rio-transaction-read", "<order code> [online <device file> <device folder> [write <SCL file> <layout file>]]   039 TransactionDispatcherRIO: common read of an IED that is offline (refused, also in debug mode), or online: common read (or write) as the host runs it")]
+        [Command("rio-transaction-read", "<order code> [online <device file> <device folder> [write <SCL file> <layout file>]]   TransactionDispatcherRIO: common read of an IED that is offline (refused, also in debug mode), or online: common read (or write) as the host runs it")]
         static void RioTransactionRead(string[] args)
         {
             bool online = args.Length > 1 && args[1] == "online", write = args.Length > 4 && args[4] == "write";
@@ -82,7 +82,7 @@ namespace PCMHost
                         if (job == ConfigurationDataType.SCL && !write)
                             Console.WriteLine("SCL read: " + string.Join(", ", XDocument.Load(scl.ReadIEDSCL(ied).FullName).Descendants().Where(e => e.Name.LocalName == "ConnectedAP")
                                 .Select(e => (string)e.Attribute("iedName") + " " + string.Join(" ", e.Descendants().Where(p => p.Name.LocalName == "P").Select(p => (string)p.Attribute("type") + "=" + p.Value)))));
-                        // The host's CDS writes the IED's application through the object type's configuration dispatcher (029).
+                        // The host's CDS writes the IED's application through the object type's configuration dispatcher (CDSDispatcherRIO).
                         if (job == ConfigurationDataType.Application && write)
                         {
                             var model = ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).GetIED(ied);
@@ -104,7 +104,7 @@ namespace PCMHost
             }
         }
 
-        [Command("rio-parameter-read", "<order code> [online <device file> <device folder>] <parameter>[=<value>] ...   036 ParameterDispatcherRIO: read job of an IED that is offline (stopped), or online: written, then read")]
+        [Command("rio-parameter-read", "<order code> [online <device file> <device folder>] <parameter>[=<value>] ...   ParameterDispatcherRIO: read job of an IED that is offline (stopped), or online: written, then read")]
         static void RioParameterRead(string[] args)
         {
             bool online = args.Length > 1 && args[1] == "online";
@@ -146,7 +146,7 @@ namespace PCMHost
                 return done.WaitOne(180000);
         }
 
-        [Command("rio-scl-lntype", "<SCL file> <LN type>   037 SCLTypeDataRIO.GetLNTypeSCL: the LN type with the DO, DA and enum types it uses")]
+        [Command("rio-scl-lntype", "<SCL file> <LN type>   SCLTypeDataRIO.GetLNTypeSCL: the LN type with the DO, DA and enum types it uses")]
         static void RioSclLNType(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);

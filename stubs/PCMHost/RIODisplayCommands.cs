@@ -1,4 +1,4 @@
-// PCMHost command for the RIO utilities display job of 031 (J11): the single-line diagram of an SCL file (Substation +
+// PCMHost command for the RIO utilities display job (ConPackUtilitiesRIO): the single-line diagram of an SCL file (Substation +
 // esld: elements) into the IED's LHMI display in the configuration data, written back to a copy of the file and read again.
 using System;
 using System.IO;
@@ -44,7 +44,7 @@ namespace PCMHost
                     + string.Concat(node.Links.Select(l => " -> " + l.Destination.Name)));
         }
 
-        [Command("rio-display", "<SCL file> <written file>   031 J11: the file's single-line diagram into the IED's display, written back to a copy (CRW) and read again")]
+        [Command("rio-display", "<SCL file> <written file>   ConPackUtilitiesRIO: the file's single-line diagram into the IED's display, written back to a copy (CRW) and read again")]
         static void RioDisplay(string[] args)
         {
             var ied = NewRioProjectIed("RIO1", RioCode);

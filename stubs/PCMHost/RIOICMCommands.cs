@@ -1,4 +1,4 @@
-// PCMHost command for the RIO ICM dispatcher (033): the host's IED configuration migration run on a RIO600 IED of the
+// PCMHost command for the RIO ICM dispatcher: the host's IED configuration migration run on a RIO600 IED of the
 // in-memory project, handed out by ObjectTypeRIO's ICM broker, one IIEDConfigurationMigration member after the other.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-icm", "<order code> <SCL file of the IED> [module order code ...]   033 ICM: IED versions offered, the IED migrated to the first, module order codes after it")]
+        [Command("rio-icm", "<order code> <SCL file of the IED> [module order code ...]   ICM: IED versions offered, the IED migrated to the first, module order codes after it")]
         static void RioIcm(string[] args)
         {
             var kernel = new PCMKernel(Path.Combine(Path.GetTempPath(), "PCMData_" + Guid.NewGuid().ToString("N")));

@@ -1,4 +1,4 @@
-// PCMHost commands for the RIO configuration wizard (030) and its application-type page (032), run as the host runs
+// PCMHost commands for the RIO configuration wizard (ConfigurationWizardRIO) and its application-type page (CustomizedOrderCodePages), run as the host runs
 // them: the pages sit in the host's wizard frame, which raises their Enter and its Back/Next/Finish.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("rio-wizard", "<order code> [online|offline] [application type] [device file] [device's file ...] [composition=<order code>]   030 (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish; composition=: then the composition update of the IED to the second order code, to Finish")]
+        [Command("rio-wizard", "<order code> [online|offline] [application type] [device file] [device's file ...] [composition=<order code>]   ConfigurationWizardRIO (xvfb-run -a): the RIO configuration wizard as the host runs it, Next through its pages to Finish; composition=: then the composition update of the IED to the second order code, to Finish")]
         static void RioWizard(string[] args)
         {
             string composition = args.FirstOrDefault(a => a.StartsWith("composition="));
@@ -126,7 +126,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("rio-apptype", "<order code> [slot=application type ...]   032 (xvfb-run -a): application type of each SCM slot, Next on the wizard")]
+        [Command("rio-apptype", "<order code> [slot=application type ...]   CustomizedOrderCodePages (xvfb-run -a): application type of each SCM slot, Next on the wizard")]
         static void RioApplicationType(string[] args)
         {
             var ied = NewRioIed("RIO1", Arg(args, 0, "order code"));

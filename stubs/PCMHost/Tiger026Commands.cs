@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger utilities library (026): SCL reader, function design merge, signature check,
+// PCMHost commands for the Tiger utilities library (ConPackUtilities): SCL reader, function design merge, signature check,
 // LHMI display copy, dialogs, parameter addresses, SCL cleanup and SCL validation.
 using System;
 using System.Collections;
@@ -40,7 +40,7 @@ namespace PCMHost
 
         static int Count(XmlDocument d, string localName) { return d.GetElementsByTagName(localName, "*").Count; }
 
-        [Command("tiger-scl-reader", "<scl file>   026 SclReader: logical devices, ACT blocks, commonSA functions and groups")]
+        [Command("tiger-scl-reader", "<scl file>   SclReader: logical devices, ACT blocks, commonSA functions and groups")]
         static void TigerSclReader(string[] args)
         {
             var reader = new SclReader(Arg(args, 0, "scl file"));
@@ -50,7 +50,7 @@ namespace PCMHost
             Console.WriteLine("FunctionGroup: " + string.Join(", ", reader.FindCommonSaFunctionGroups().Select(d => d.DocumentElement.FirstChild.InnerText)));
         }
 
-        [Command("tiger-merge-function-designs", "<scl file> <output file>   026 FunctionDesignUtils.MergeFunctionDesigns")]
+        [Command("tiger-merge-function-designs", "<scl file> <output file>   FunctionDesignUtils.MergeFunctionDesigns")]
         static void TigerMergeFunctionDesigns(string[] args)
         {
             FunctionDesignUtils.MergeFunctionDesigns(Arg(args, 0, "scl file"), Arg(args, 1, "output file"));
@@ -60,7 +60,7 @@ namespace PCMHost
                 Console.WriteLine(f.DocumentElement.FirstChild.InnerText + ": parameters " + Count(f, "Parameter") + ", menus " + Count(f, "Menu"));
         }
 
-        [Command("tiger-signature", "<xml file>   026 FileSignature: signature present and valid")]
+        [Command("tiger-signature", "<xml file>   FileSignature: signature present and valid")]
         static void TigerSignature(string[] args)
         {
             string file = Arg(args, 0, "xml file");
@@ -68,7 +68,7 @@ namespace PCMHost
             Console.WriteLine("signature valid: " + FileSignature.IsSignatureValid(file));
         }
 
-        [Command("tiger-display-copy", "<nodes>   026 Display.CopyIDisplayPages: copies a page with a chain of linked nodes")]
+        [Command("tiger-display-copy", "<nodes>   Display.CopyIDisplayPages: copies a page with a chain of linked nodes")]
         static void TigerDisplayCopy(string[] args)
         {
             int nodes = int.Parse(Arg(args, 0, "nodes"));
@@ -90,7 +90,7 @@ namespace PCMHost
                     string.Join(", ", node.Links.Select(l => l.Destination.TabOrder + (container.Nodes.Contains(l.Destination) ? " (original!)" : ""))));
         }
 
-        [Command("tiger-dialogs", "<title> <csv file>   026 DlgList and PasswordDialog shown (needs a display)")]
+        [Command("tiger-dialogs", "<title> <csv file>   DlgList and PasswordDialog shown (needs a display)")]
         static void TigerDialogs(string[] args)
         {
             var lines = File.ReadAllLines(Arg(args, 1, "csv file")).Where(l => l.Length > 0).Select(l => l.Split(';')).ToList();
@@ -105,7 +105,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-parameter-names", "<edition 1|2> <order code>   026 ParameterNamesFactory: parameter addresses of the IED")]
+        [Command("tiger-parameter-names", "<edition 1|2> <order code>   ParameterNamesFactory: parameter addresses of the IED")]
         static void TigerParameterNames(string[] args)
         {
             var edition = Arg(args, 0, "edition") == "2" ? SclEdition.Scl61850Editions.Edition2 : SclEdition.Scl61850Editions.Edition1;
@@ -116,7 +116,7 @@ namespace PCMHost
             catch (MemberAccessException e) { Console.WriteLine(e.Message); }
         }
 
-        [Command("tiger-scl-cleanup", "<scl file> <output file> <order code>   026 SclFileCleanupUtil.RemoveUnusedEntries")]
+        [Command("tiger-scl-cleanup", "<scl file> <output file> <order code>   SclFileCleanupUtil.RemoveUnusedEntries")]
         static void TigerSclCleanup(string[] args)
         {
             string output = Arg(args, 1, "output file");
@@ -130,7 +130,7 @@ namespace PCMHost
                 Console.WriteLine(name + ": " + Count(before, name) + " -> " + Count(after, name));
         }
 
-        [Command("tiger-scl-validate", "<cid file> <LN@FD~LN@FD...> <FB:FD>...   026 SclValidator.SclMissingLnInstances")]
+        [Command("tiger-scl-validate", "<cid file> <LN@FD~LN@FD...> <FB:FD>...   SclValidator.SclMissingLnInstances")]
         static void TigerSclValidate(string[] args)
         {
             var ied = NewTigerIed("HBFAAAAANBE1BAN1XE", SclEdition.Scl61850Editions.Edition1);
@@ -145,7 +145,7 @@ namespace PCMHost
             Console.WriteLine("missing: " + missing + (missing ? "\n" + message : ""));
         }
 
-        [Command("tiger-load-check", "<package|host> <order code> <FD>...   026 CheckConfiguration.CalculateAET(_v2): CPU load of the IED's functions")]
+        [Command("tiger-load-check", "<package|host> <order code> <FD>...   CheckConfiguration.CalculateAET(_v2): CPU load of the IED's functions")]
         static void TigerLoadCheck(string[] args)
         {
             bool host = Arg(args, 0, "package|host") == "host";

@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger CDS, SCL and SMT dispatchers (003, 021, 020), created through the Tiger IED's object type.
+// PCMHost commands for the Tiger CDS, SCL and SMT dispatchers, created through the Tiger IED's object type.
 using System;
 using System.IO;
 using System.Linq;
@@ -29,7 +29,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("tiger-cds-typedata", "<AD file> [PCM frame version]   003 CDS type data: function block types with signals, hardware modules, display/housing/node types of the IED")]
+        [Command("tiger-cds-typedata", "<AD file> [PCM frame version]   CDS type data: function block types with signals, hardware modules, display/housing/node types of the IED")]
         static void TigerCdsTypeData(string[] args)
         {
             var ied = NewTigerIedWithDesign(Arg(args, 0, "AD file"));
@@ -55,7 +55,7 @@ namespace PCMHost
                 + "; Substation " + d.GetElementsByTagName("Substation", "*").Count + ", DataTypeTemplates " + d.GetElementsByTagName("DataTypeTemplates", "*").Count;
         }
 
-        [Command("tiger-scl-read", "<SCL file>   021 SCLDispatcher.ReadIEDSCL (offline): the IED's configuration file as PCM gets it from the device")]
+        [Command("tiger-scl-read", "<SCL file>   SCLDispatcher.ReadIEDSCL (offline): the IED's configuration file as PCM gets it from the device")]
         static void TigerSclRead(string[] args)
         {
             var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
@@ -65,7 +65,7 @@ namespace PCMHost
             Console.WriteLine(file == null ? "no file" : file.FullName + "\n" + SclSummary(file.FullName));
         }
 
-        [Command("tiger-scl-write", "<SCL file>   021 SCLDispatcher.WriteIEDSCL (offline): the file PCM hands over, made into the device's file")]
+        [Command("tiger-scl-write", "<SCL file>   SCLDispatcher.WriteIEDSCL (offline): the file PCM hands over, made into the device's file")]
         static void TigerSclWrite(string[] args)
         {
             var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
@@ -78,7 +78,7 @@ namespace PCMHost
             Console.WriteLine(written + "\n" + SclSummary(written));
         }
 
-        [Command("tiger-scl-dataset-lns", "<SCL file> <function, e.g. LD0.PHLPTOC1>   021 SCLTypeData.GetDataSetLNDefinitions: access points, LDs, LNs, data sets of the function")]
+        [Command("tiger-scl-dataset-lns", "<SCL file> <function, e.g. LD0.PHLPTOC1>   SCLTypeData.GetDataSetLNDefinitions: access points, LDs, LNs, data sets of the function")]
         static void TigerSclDataSetLns(string[] args)
         {
             var ied = NewTigerIedWithDesign(Arg(args, 0, "SCL file"));
@@ -93,7 +93,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-smt-grids", "<order code> [PCM frame version]   020 SMT capability: grids of the IED version (ACT/Tiger_IEDCapability.xml), SCL capability")]
+        [Command("tiger-smt-grids", "<order code> [PCM frame version]   SMT capability: grids of the IED version (ACT/Tiger_IEDCapability.xml), SCL capability")]
         static void TigerSmtGrids(string[] args)
         {
             var ied = NewTigerIed(Arg(args, 0, "order code"), SclEdition.Scl61850Editions.Edition2);

@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger device communication (026 CommunicationHelper, MMSHelper, FTP clients, FTPMode)
+// PCMHost commands for the Tiger device communication (CommunicationHelper, MMSHelper, FTP clients, FTPMode)
 // against the device stand-in: parameters from a device file, FTP from a served temp folder on this machine.
 using System;
 using System.Collections;
@@ -48,7 +48,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("tiger-parameters", "<device.txt> [name=value ...]   online check, session, write, read back (026 CommunicationHelper)")]
+        [Command("tiger-parameters", "<device.txt> [name=value ...]   online check, session, write, read back (CommunicationHelper)")]
         static void TigerParameters(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"));
@@ -65,7 +65,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-settings", "<device.txt>   reserve setting rights, commit, nominal unit mode (026)")]
+        [Command("tiger-settings", "<device.txt>   reserve setting rights, commit, nominal unit mode (CommunicationHelper)")]
         static void TigerSettings(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"));
@@ -81,7 +81,7 @@ namespace PCMHost
                 Console.WriteLine("device " + line.Split('=')[0].Trim() + " = " + IedDevice.Of(ied)[line.Split('=')[0].Trim()]);
         }
 
-        [Command("tiger-reboot", "<device.txt> <seconds>   reboot the IED and wait for it (026)")]
+        [Command("tiger-reboot", "<device.txt> <seconds>   reboot the IED and wait for it (CommunicationHelper)")]
         static void TigerReboot(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"));

@@ -1,4 +1,4 @@
-// PCMHost command for the Tiger configuration wizard of 005 (ConfigWizard: ConfigWizardTiger, WizardHandler_IEC_615).
+// PCMHost command for the Tiger configuration wizard (ConfigWizard: ConfigWizardTiger, WizardHandler_IEC_615).
 using System;
 using System.Collections;
 using System.IO;
@@ -26,7 +26,7 @@ namespace PCMHost
             return ied;
         }
 
-        [Command("tiger-config-wizard", "<order code> | online <device.txt> <device SCL>   005 ConfigWizardTiger (xvfb-run -a): the host's frame takes the wizard (its WPF pages fail under Mono); then WizardHandler_IEC_615 with its page models, page by page: order code typed (offline) or read from the device (online), Next (configuration generated through LicenseCode), summary")]
+        [Command("tiger-config-wizard", "<order code> | online <device.txt> <device SCL>   ConfigWizardTiger (xvfb-run -a): the host's frame takes the wizard (its WPF pages fail under Mono); then WizardHandler_IEC_615 with its page models, page by page: order code typed (offline) or read from the device (online), Next (configuration generated through LicenseCode), summary")]
         static void TigerConfigWizard(string[] args)
         {
             var ied = NewWizardIed();

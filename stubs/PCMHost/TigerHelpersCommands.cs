@@ -1,5 +1,5 @@
-// PCMHost commands for the Tiger dispatcher helpers: 001 ACT dispatcher (composite function blocks, graphical layout, online monitoring), 004 CMT protocol
-// instance, 008 event dispatcher utilities, 009 ICM protocol mapping migration, 022 LCT dispatcher broker.
+// PCMHost commands for the Tiger dispatcher helpers: ACT dispatcher (composite function blocks, graphical layout, online monitoring), CMT protocol
+// instance, event dispatcher utilities, ICM protocol mapping migration, LCT dispatcher broker.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,7 +28,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-act-cfb", "<PCM frame version>   001 ACTDispatcher_V2: composite function blocks supported")]
+        [Command("tiger-act-cfb", "<PCM frame version>   ACTDispatcher_V2: composite function blocks supported")]
         static void TigerActCfb(string[] args)
         {
             var ied = TigerProject.NewIed(TigerOrderCode);
@@ -37,7 +37,7 @@ namespace PCMHost
             Console.WriteLine(dispatcher == null ? "no ACT dispatcher: " + PCMToolMessage.Log.Last().Message : "IsCompositeFunctionblockSupported: " + dispatcher.IsCompositeFunctionblockSupported);
         }
 
-        [Command("tiger-act-layout", "<device.txt> <layout file>   001 ACTDispatcher: ACT layout written to the device (C:\\ACTLayout.xml) and read back")]
+        [Command("tiger-act-layout", "<device.txt> <layout file>   ACTDispatcher: ACT layout written to the device (C:\\ACTLayout.xml) and read back")]
         static void TigerActLayout(string[] args)
         {
             var layout = new XmlDocument();
@@ -56,7 +56,7 @@ namespace PCMHost
             Directory.Delete(temp, true);
         }
 
-        [Command("tiger-act-monitor", "<device.txt> <channel address> ...   001 ACTDispatcher: hardware channels monitored online (first poll after 6 s)")]
+        [Command("tiger-act-monitor", "<device.txt> <channel address> ...   ACTDispatcher: hardware channels monitored online (first poll after 6 s)")]
         static void TigerActMonitor(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"), "127.0.0.1", TigerProject.NewIed(TigerOrderCode));
@@ -74,7 +74,7 @@ namespace PCMHost
             act.StopMonitoring();
         }
 
-        [Command("tiger-cmt-instance", "<DNP30|IEC101_104|IEC103|MODBUS> [short address id] [instance id]   004 CommProtocolInstance")]
+        [Command("tiger-cmt-instance", "<DNP30|IEC101_104|IEC103|MODBUS> [short address id] [instance id]   CommProtocolInstance")]
         static void TigerCmtInstance(string[] args)
         {
             var protocol = (CMTProtocolEnum)Enum.Parse(typeof(CMTProtocolEnum), Arg(args, 0, "protocol"));
@@ -85,7 +85,7 @@ namespace PCMHost
         /// <summary>The message texts the (missing) Tiger event dispatcher hands to its utilities.</summary>
         internal static ResourceManager EventDispatcherMessages { get { return new ResourceManager("EventDispatcher.Dyn_EventDispatcher", typeof(ConPackUtilities).Assembly); } }
 
-        [Command("tiger-event-signal", "<AD file> <signal name>   008 EventDispatcherUtils: type data of the IED, signal guid, alarm, technical key")]
+        [Command("tiger-event-signal", "<AD file> <signal name>   EventDispatcherUtils: type data of the IED, signal guid, alarm, technical key")]
         static void TigerEventSignal(string[] args)
         {
             var ied = TigerProject.NewIed(TigerOrderCode);
@@ -105,14 +105,14 @@ namespace PCMHost
             if (File.Exists(adFile)) File.Copy(adFile, path, true); else File.Delete(path);
         }
 
-        [Command("tiger-event-phases", "<10 characters of 0/1>   008 EventDispatcherUtils.ParsePhasesIEC/ANSI")]
+        [Command("tiger-event-phases", "<10 characters of 0/1>   EventDispatcherUtils.ParsePhasesIEC/ANSI")]
         static void TigerEventPhases(string[] args)
         {
             string phases = Arg(args, 0, "phases");
             Console.WriteLine("IEC: " + EventDispatcherUtils.ParsePhasesIEC(phases) + "; ANSI: " + EventDispatcherUtils.ParsePhasesANSI(phases));
         }
 
-        [Command("tiger-event-utc", "<IED version> <local time> <DST parameter values...>   008 EventDispatcherUtils.ConvertToUTC")]
+        [Command("tiger-event-utc", "<IED version> <local time> <DST parameter values...>   EventDispatcherUtils.ConvertToUTC")]
         static void TigerEventUtc(string[] args)
         {
             var ied = TigerProject.NewIed(TigerOrderCode);
@@ -121,7 +121,7 @@ namespace PCMHost
             Console.WriteLine("UTC " + utc.ToString("yyyy-MM-dd HH:mm:ss"));
         }
 
-        [Command("tiger-cmt-migrate", "<old SCL> <new SCL> <mapping rules> <output> [original IED version]   009 CMTHandler: protocol mappings of the old IED moved to the new")]
+        [Command("tiger-cmt-migrate", "<old SCL> <new SCL> <mapping rules> <output> [original IED version]   CMTHandler: protocol mappings of the old IED moved to the new")]
         static void TigerCmtMigrate(string[] args)
         {
             var ied = TigerProject.NewIed(TigerOrderCode);
@@ -135,7 +135,7 @@ namespace PCMHost
                 Console.WriteLine(e.Parent.Attribute("name")?.Value + "." + e.Attribute("name")?.Value + ": " + e.Attribute("sAddr").Value);
         }
 
-        [Command("tiger-lct", "   022 LCTDispatcherBroker: the LCT dispatcher the Tiger object type hands out")]
+        [Command("tiger-lct", "   LCTDispatcherBroker: the LCT dispatcher the Tiger object type hands out")]
         static void TigerLct(string[] args)
         {
             var broker = (ILCTDispatcherBroker)TigerProject.NewIed(TigerOrderCode).PCMObjectType;

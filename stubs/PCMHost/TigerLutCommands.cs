@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger XHMI event filtering tool's model (015) and the Tiger LUT dispatcher (010).
+// PCMHost commands for the Tiger XHMI event filtering tool's model (XhmiEventFilteringTool) and the Tiger LUT dispatcher (LUTDispatcherTiger).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,7 @@ namespace PCMHost
         // Own class: lambdas over package types stay out of Program's closure class, which Main loads before the packages resolve.
         static class TigerLutCommands
         {
-            [Command("tiger-eft-storage", "[<event>=<Visible|Hidden> ...] [legacy:<event>=<true|false>,... ...]   015 DataStorage/ConnPackEventContainer: visibility saved to the IED, loaded back")]
+            [Command("tiger-eft-storage", "[<event>=<Visible|Hidden> ...] [legacy:<event>=<true|false>,... ...]   DataStorage/ConnPackEventContainer: visibility saved to the IED, loaded back")]
             static void TigerEftStorage(string[] args)
             {
                 var ied = TigerProject.NewIed(TigerOrderCode);
@@ -40,7 +40,7 @@ namespace PCMHost
                 Console.WriteLine("loaded: " + string.Join(", ", loaded.Events.Select(e => e.Id + "=" + (e.IsVisible ? "Visible" : "Hidden"))));
             }
 
-            [Command("tiger-lut-hw-restore", "<in|out>:<channel>[=<signal>] ...   010 HWConnectionConfiguration: a module's channel wiring copied, the module replaced, the wiring restored")]
+            [Command("tiger-lut-hw-restore", "<in|out>:<channel>[=<signal>] ...   HWConnectionConfiguration: a module's channel wiring copied, the module replaced, the wiring restored")]
             static void TigerLutHwRestore(string[] args)
             {
                 var channels = args.Select(a => a.Split(':', '=')).ToList();
@@ -71,7 +71,7 @@ namespace PCMHost
                         Console.WriteLine("  " + replacement.Name + "." + channel.Name + (direction == Direction.Input ? " -> " : " <- ") + string.Join(", ", channel.GetTargetObjects().Concat(channel.GetSourceObjects()).Select(o => "FB1." + ((ICDSObject)o).Name).DefaultIfEmpty("(none)")));
             }
 
-            [Command("tiger-lut-wizard", "<offline|device file> [<main code> [<options code>]]   010 WizardHandler_IEC_640 (xvfb-run -a): composition code defaults, the code chosen, the hardware update on leaving the option page, the summary")]
+            [Command("tiger-lut-wizard", "<offline|device file> [<main code> [<options code>]]   WizardHandler_IEC_640 (xvfb-run -a): composition code defaults, the code chosen, the hardware update on leaving the option page, the summary")]
             static void TigerLutWizard(string[] args)
             {
                 var ied = TigerProject.NewIed(TigerOrderCode);

@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger signal monitoring helper (013 XMLHandling): the module/channel/signal tree the
+// PCMHost commands for the Tiger signal monitoring helper (XMLHandling): the module/channel/signal tree the
 // signal monitoring tool gets for an IED, from its application design and the monitoring filter file.
 using System;
 using System.Collections;
@@ -12,7 +12,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-signal-monitoring", "<AD file> <filter file> <function names, comma separated>   013 XMLHandling: monitored IO data and GOOSE inputs")]
+        [Command("tiger-signal-monitoring", "<AD file> <filter file> <function names, comma separated>   XMLHandling: monitored IO data and GOOSE inputs")]
         static void TigerSignalMonitoring(string[] args)
         {
             var ied = TigerProject.NewIed(TigerOrderCode);

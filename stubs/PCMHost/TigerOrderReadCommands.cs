@@ -1,4 +1,4 @@
-// PCMHost command for the Tiger wizard's online order-code read (005 OrderCodeReadHelper) against the device stand-in:
+// PCMHost command for the Tiger wizard's online order-code read (OrderCodeReadHelper) against the device stand-in:
 // the device SCL served over FTP from a temp folder on this machine, the order code parameters from the device file.
 using System;
 using System.IO;

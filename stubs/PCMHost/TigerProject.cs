@@ -3,8 +3,8 @@
 // and a function object per commonSA function of the IED's SCL file, and that file installed where the package looks
 // for the IED's output SCL; the host's parameter data server holds the functions' parameters; the IED's device is
 // filled from a device file; a parameter dispatcher job is started and waited for as the host's tool does.
-// The CDS loaded with the IED's CDS type data for its display (002 GDE).
-// For the 640 wizard handler (010): hardware module types and a module wired to a function in the CDS, and the
+// The CDS loaded with the IED's CDS type data for its display (GDEDispatcher).
+// For the 640 wizard handler (WizardHandler_IEC_640): hardware module types and a module wired to a function in the CDS, and the
 // handler's page view models made without its WPF views.
 using System;
 using System.Collections.Generic;
@@ -153,7 +153,7 @@ namespace PCMHost
         }
 
         /// <summary>
-        /// The host's CDS for a Tiger IED as it loads the CDS type data the IED's object type hands out (003 over the IED's
+        /// The host's CDS for a Tiger IED as it loads the CDS type data the IED's object type hands out (CDSTypeDataDispatcher over the IED's
         /// design): the display type (the IED's LHMI display) and a block per function block type of the design, with its
         /// output signals; the display node types (symbols) are the host's own.
         /// </summary>

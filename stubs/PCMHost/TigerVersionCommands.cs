@@ -1,4 +1,4 @@
-// PCMHost command for the Tiger order-code version (026): the version list of the IED type's product type file read as the
+// PCMHost command for the Tiger order-code version (OrderNumber): the version list of the IED type's product type file read as the
 // wizards read it (OrderNumber.Init_OrderCodeData), then the unit mode set nominal on the device stand-in (and a reboot).
 using System;
 using System.IO;
@@ -12,7 +12,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-nominal", "<device.txt> [reboot seconds]   026: order code version of the IED's code, nominal unit mode written (and reboot)")]
+        [Command("tiger-nominal", "<device.txt> [reboot seconds]   order code version of the IED's code, nominal unit mode written (and reboot)")]
         static void TigerNominal(string[] args)
         {
             var ied = DeviceIed(Arg(args, 0, "device file"));

@@ -1,4 +1,4 @@
-// PCMHost command for the older Tiger configuration wizard (005 ConfigurationWizardTiger), run as the host runs it:
+// PCMHost command for the older Tiger configuration wizard (ConfigurationWizardTiger), run as the host runs it:
 // its pages in the host's wizard frame, which raises their Enter and its Back/Next/Finish.
 using System;
 using System.IO;
@@ -12,7 +12,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-wizard-classic", "<IED type> <choice per field and option, in order> ...   005 (xvfb-run -a): the older Tiger configuration wizard offline, Next through its pages")]
+        [Command("tiger-wizard-classic", "<IED type> <choice per field and option, in order> ...   ConfigurationWizardTiger (xvfb-run -a): the older Tiger configuration wizard offline, Next through its pages")]
         static void TigerWizardClassic(string[] args)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());

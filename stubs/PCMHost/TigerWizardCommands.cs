@@ -1,4 +1,4 @@
-// PCMHost commands for the Tiger configuration wizard (005) and the Tiger update tool (014).
+// PCMHost commands for the Tiger configuration wizard (ConfigurationWizardTiger) and the Tiger update tool (UpdateTool).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace PCMHost
 {
     public static partial class Program
     {
-        [Command("tiger-update-nic", "<interface description>   014 NICView (xvfb-run -a): interfaces offered, the one chosen, its IPv4 address")]
+        [Command("tiger-update-nic", "<interface description>   NICView (xvfb-run -a): interfaces offered, the one chosen, its IPv4 address")]
         static void TigerUpdateNic(string[] args)
         {
             string wanted = Arg(args, 0, "interface description");
@@ -34,7 +34,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-ordercode-rules", "<group>=<option> ...   005 RuleHandlerFactory/RuleHandler: rule groups of the package's REF615R_4.0.xml checked")]
+        [Command("tiger-ordercode-rules", "<group>=<option> ...   RuleHandlerFactory/RuleHandler: rule groups of the package's REF615R_4.0.xml checked")]
         static void TigerOrderCodeRules(string[] args)
         {
             var selected = args.Select(a => a.Split('=')).ToDictionary(a => a[0], a => a[1]);
@@ -47,7 +47,7 @@ namespace PCMHost
             }
         }
 
-        [Command("tiger-replacement-id", "<order code> <hardware type id>   005 PreConfigurationDispatcher_v2: id from the package's ACT/HWModuleTypes.xml")]
+        [Command("tiger-replacement-id", "<order code> <hardware type id>   PreConfigurationDispatcher_v2: id from the package's ACT/HWModuleTypes.xml")]
         static void TigerReplacementId(string[] args)
         {
             var ied = NewTigerIed(Arg(args, 0, "order code"), SclEdition.Scl61850Editions.Edition2);
@@ -55,7 +55,7 @@ namespace PCMHost
             Console.WriteLine(dispatcher.GetReplacementId(ied, new Guid(Arg(args, 1, "hardware type id")), args[0]));
         }
 
-        [Command("tiger-license-rules", "<order code> <group>:<position>:<option>,... ... [<group>.<option>><group>.<option>=invalid|valid|hidden|visible ...]   005 LicenseViewModelHandler: options chosen by the order code, rules (of the first option, when the second is chosen) applied group by group")]
+        [Command("tiger-license-rules", "<order code> <group>:<position>:<option>,... ... [<group>.<option>><group>.<option>=invalid|valid|hidden|visible ...]   LicenseViewModelHandler: options chosen by the order code, rules (of the first option, when the second is chosen) applied group by group")]
         static void TigerLicenseRules(string[] args)
         {
             TigerWizardLicense.Run(args);

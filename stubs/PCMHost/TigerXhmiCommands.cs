@@ -1,4 +1,4 @@
-// PCMHost command for the Tiger XHMI event filtering dispatcher (016): the host's XHMI event filtering tool reads the
+// PCMHost command for the Tiger XHMI event filtering dispatcher (XhmiEventFilteringDispatcher): the host's XHMI event filtering tool reads the
 // event visibility from the IED (FTP device stand-in), writes the user's changes and commits them to the IED.
 using System;
 using System.Collections.Generic;
@@ -38,7 +38,7 @@ namespace PCMHost
 
     public static partial class Program
     {
-        [Command("tiger-xhmi-filter", "<hmi.xml> [<event>=<Visible|Hidden> ...]   016 XhmiEventFilteringDispatcher: read from the IED, write, commit (upload)")]
+        [Command("tiger-xhmi-filter", "<hmi.xml> [<event>=<Visible|Hidden> ...]   XhmiEventFilteringDispatcher: read from the IED, write, commit (upload)")]
         static void TigerXhmiFilter(string[] args)
         {
             string hmi = Arg(args, 0, "hmi.xml"), temp = Path.Combine(Path.GetTempPath(), "PCMHost-" + Guid.NewGuid().ToString("N"));
