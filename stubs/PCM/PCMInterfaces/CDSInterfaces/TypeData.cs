@@ -165,7 +165,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
         DoNotUseForMonitoringAndControl = 1 << 26, CPSAvailable = 1 << 27, CPSRelated = 1 << 28,
         FlexObjectBrowse = 1 << 29, SettingData = 1 << 30, ToolVisibleData = 0x80000000,
         WebServices = 1 << 9,
-        // the RIO CDS type data bits (029)
+        // the RIO CDS type data bits (CDSTypeDataDispatcherRIO)
         Read = 1L << 32, Force = 1L << 33, Unforce = 1L << 34, Select = 1L << 35, Size = 1L << 36, Command = 1L << 37,
         SVG = 1L << 38, Json = 1L << 39, OptionAll = Read | Force | Unforce | Select | Size | Command | SVG | Json,
         RuntimeAdmin = 1L << 40, Configuration = 1L << 41, HWIndependent = 1L << 42, AllModes = RuntimeAdmin | Configuration | HWIndependent,
@@ -267,7 +267,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     }
 
     /// <summary>Visibility bits of a signal. A display node's signal has the bit the package's CDS type data gives the
-    /// signals of its display node types (003: VISIBILITY_SPECTOOL).</summary>
+    /// signals of its display node types (CDSTypeDataDispatcher: VISIBILITY_SPECTOOL).</summary>
     public static class SignalVisibility
     {
         public const PCMDataVisibility DisplayNode = PCMDataVisibility.VISIBILITY_SPECTOOL;
@@ -299,9 +299,9 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData
     public enum PCMLockType { }
 
     /// <summary>Logic type of a function block type. The packages name one host value by several spellings (the
-    /// type data sets one, the readers test another): these are aliases. A block that is no gate or timer (029's
-    /// Unknown, Undefined and Generic, 003's NoLogicType, Other and -1, read as NONE, none, TYPE_NONE, Default,
-    /// NO_LOGIC, Application) is -1, as 031 tests it; NOT, NEG, NEGATION, LOGICALNEG and NotGate name the inverter.
+    /// type data sets one, the readers test another): these are aliases. A block that is no gate or timer (CDSTypeDataDispatcherRIO's
+    /// Unknown, Undefined and Generic, TigerCDSFunctionUtility's NoLogicType, Other and -1, read as NONE, none, TYPE_NONE, Default,
+    /// NO_LOGIC, Application) is -1, as ConPackUtilitiesRIO tests it; NOT, NEG, NEGATION, LOGICALNEG and NotGate name the inverter.
     /// Declared in ascending (unsigned) order so that ToString gives the name the tACT file and the gate lookups use
     /// (AND, OR, NOT, DELAY, XOR, NONE).</summary>
     public enum LogicType
