@@ -13,7 +13,7 @@ using DRAVEVIO.PCM.Utility.Logging;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
-    /// Members the CDS, SCL and SMT dispatchers (003, 021, 020) call, ported from ConPackUtilitiesRIO
+    /// Members the CDS, SCL and SMT dispatchers call, ported from ConPackUtilitiesRIO
     /// where it has them (file locations, conversion functions, signal resolution, client references).
     /// </summary>
     public partial class ConPackUtilities

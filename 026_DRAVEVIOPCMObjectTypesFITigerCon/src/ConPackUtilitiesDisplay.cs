@@ -22,7 +22,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     /// <summary>
     /// The single-line diagram of an SCL file (Substation with its DRAVEVIO SLD privates) read into the IED's
     /// LHMI display: ported from the RIO counterpart ConPackUtilitiesRIO (ReadDisplayConfigurationFromFile and
-    /// the members it calls), as the first commit keeps near-copies per package. GDEDispatcher calls it.
+    /// the members it calls), as the packages keep near-copies of each other. GDEDispatcher calls it.
     /// </summary>
     public partial class ConPackUtilities
     {

@@ -12,7 +12,7 @@ using DRAVEVIO.PCM.Utility.Logging;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
-    /// Members the Tiger dispatcher helpers (008 events, 013 signal monitoring, 016 XHMI event
+    /// Members the Tiger dispatcher helpers (events, signal monitoring, XHMI event
     /// filtering) call; ported from ConPackUtilitiesRIO where it has them.
     /// </summary>
     public partial class ConPackUtilities

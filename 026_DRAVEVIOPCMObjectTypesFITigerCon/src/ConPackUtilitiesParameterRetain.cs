@@ -11,7 +11,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
     /// Keeps the IED's text (string) parameters across a reboot that loads a new HMI
-    /// configuration (016 XhmiEventFilteringDispatcher.Commit): the writable string parameters
+    /// configuration (XhmiEventFilteringDispatcher.Commit): the writable string parameters
     /// named in the IED's SCL file are read before the reboot and written back after it.
     /// </summary>
     public partial class ConPackUtilities

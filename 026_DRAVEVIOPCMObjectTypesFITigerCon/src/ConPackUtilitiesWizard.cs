@@ -4,7 +4,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
-    /// What the configuration wizard (005 ConfigurationWizardTiger) uses of ConPackUtilities beyond the other pieces:
+    /// What the configuration wizard (ConfigurationWizardTiger) uses of ConPackUtilities beyond the other pieces:
     /// its progress (as ConPackUtilitiesRIO, a progress reporting dispatcher) and the order options it keeps in the
     /// IED's "TigerOrderOptions" table (read back by GetMandatoryFunctionsFromPDS and GetLNFDMappingsFromPDS).
     /// </summary>

@@ -16,8 +16,8 @@ using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils.Extensions;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
-    /// The order code model of the configuration wizard (005 ConfigurationWizardTiger), ported from the RIO
-    /// OrderNumber (031): option and description lists per field read from the product type's order code file,
+    /// The order code model of the configuration wizard (ConfigurationWizardTiger), ported from the RIO
+    /// OrderNumber: option and description lists per field read from the product type's order code file,
     /// the selected option per field, field and rule checks, dependent options and the configuration of an order
     /// code. The Tiger code has the 615 layout: Mounting, Standard, MainApp, FunctionalApp, AIO (2), BIO (2),
     /// CommSerial, CommEthernet, CommProtocol, Language, FrontPanel, Option_1, Option_2, PowerSupply, Version (2).

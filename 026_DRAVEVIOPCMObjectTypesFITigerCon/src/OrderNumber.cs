@@ -1,8 +1,8 @@
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 {
     /// <summary>
-    /// The Tiger order code model: its field kinds here, the code in OrderNumber.2.cs, the per-field option
-    /// lists, rules and configuration lookup of the configuration wizard in OrderNumber.Wizard.cs.
+    /// The Tiger order code model: its field kinds, the code (Get, Set, Init_OrderCodeData, Xml_ReadOrderCode_Versions), and the per-field option
+    /// lists, rules and configuration lookup of the configuration wizard.
     /// </summary>
     public partial class OrderNumber
     {

@@ -3,7 +3,7 @@ using DRAVEVIO.PCM.PCMInterfaces;
 
 namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
 {
-    /// <summary>Members the RIO configuration wizard (030) calls.</summary>
+    /// <summary>Members the RIO configuration wizard (ConfigurationWizardRIO) calls.</summary>
     public partial class ConPackUtilitiesRIO
     {
         /// <summary>The wizard's edits are not undoable: the host's undo list of the object is dropped (the host stand-in keeps none).</summary>

@@ -9,7 +9,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.Utils
         public const string PCM_61850_SCL_EDITION_PROPERTY = "SclVersion";
 
         /// <summary>
-        /// The SCL edition of the configuration on the IED, read over its communication dispatcher (002); false when
+        /// The SCL edition of the configuration on the IED, read over its communication dispatcher (CommunicationDispatcher); false when
         /// it can't be read (as the RIO SclEdition.ReadIedSclEdition).
         /// </summary>
         public static bool ReadIedSclEdition(DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject nso, out Scl61850Editions iedSclEdition)

@@ -13,7 +13,7 @@ using DRAVEVIO.PCM.Utility.Logging;
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CommunicationDispatcher.Connectivity
 {
     /// <summary>
-    /// File transfer and reboot through the package's CommunicationHelper (026): the configuration file is read from
+    /// File transfer and reboot through the package's CommunicationHelper (ConPackUtilities): the configuration file is read from
     /// and written to the IED over FTP; the helper's absolute progress is passed on as increments.
     /// </summary>
     public partial class CommunicationDispatcher : IFileTransferClient
