@@ -15,7 +15,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO CDS type data (029) built from the package's ACT type files and the IED's AD file; the CDS dispatcher.</summary>
+    /// <summary>The RIO CDS type data (CDSTypeDataDispatcherRIO) built from the package's ACT type files and the IED's AD file; the CDS dispatcher.</summary>
     public class CDSTypeDataRIOTests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOCds_" + Guid.NewGuid().ToString("N"));

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>031 jobs on the configuration data, the device and dialogs (J3, J4, J6–J13).</summary>
+    /// <summary>ConPackUtilitiesRIO jobs on the configuration data, the device and dialogs.</summary>
     public class ConPackUtilitiesRIOJobsTests
     {
         const string Code = "---AA-LAGBA-CA-------------------------";
@@ -285,7 +285,7 @@ namespace RIO.Tests
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
         }
         /// <summary>The host's type data (housing RIO600, blocks AND and OR, signals named by pin) and the tACT logic of logic.cid (or of the given file)
-        /// read into the IED's CDS model (J3), or taken as its pre-configuration with the file's CALLs as block names.</summary>
+        /// read into the IED's CDS model, or taken as its pre-configuration with the file's CALLs as block names.</summary>
         ConfigurationDataServer ReadLogic(NavigatorStructureObject ied, string source = null, bool preConfiguration = false)
         {
             var cds = (ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer");

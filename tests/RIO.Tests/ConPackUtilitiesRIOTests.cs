@@ -11,7 +11,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>031 jobs: file locations (J1), order code and versions (J2), SCL file editing (J5).</summary>
+    /// <summary>ConPackUtilitiesRIO jobs: file locations, order code and versions, SCL file editing.</summary>
     public class ConPackUtilitiesRIOTests
     {
         const string Code = "---AA-LAGBA-CA-------------------------";

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO configuration wizard (030) and its application-type page (032), in the host's wizard frame.</summary>
+    /// <summary>The RIO configuration wizard (ConfigurationWizardRIO) and its application-type page (CustomizedOrderCodePages), in the host's wizard frame.</summary>
     public class ConfigurationWizardRIOTests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOWizard_" + Guid.NewGuid().ToString("N"));

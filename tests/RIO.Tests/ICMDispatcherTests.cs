@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO ICM dispatcher (033): an IED of version 1.7 migrated to 1.8 as the host's migration tool runs it
+    /// <summary>The RIO ICM dispatcher: an IED of version 1.7 migrated to 1.8 as the host's migration tool runs it
     /// (the dispatcher handed out by ObjectTypeRIO).</summary>
     public class ICMDispatcherTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>034 ObjectTypeRIO's debug-mode verbs (J3): the ACT editor's layout saved to a file and a layout file loaded,
+    /// <summary>ObjectTypeRIO's debug-mode verbs: the ACT editor's layout saved to a file and a layout file loaded,
     /// the file named in the verb's file dialog.</summary>
     public class ObjectTypeRIODebugVerbsTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>034 ObjectTypeRIO's document verbs (J10): manuals and label printing from the package's Documents folder.</summary>
+    /// <summary>ObjectTypeRIO's document verbs: manuals and label printing from the package's Documents folder.</summary>
     public class ObjectTypeRIODocumentsTests
     {
         [Fact]

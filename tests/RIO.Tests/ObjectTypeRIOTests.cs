@@ -18,8 +18,8 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>034 ObjectTypeRIO as the host uses it: descriptor and tools (J1), verbs (J2), structure hooks (J5),
-    /// parameter type data (J7), localization (J8) and the dispatchers it hands out (J13).</summary>
+    /// <summary>ObjectTypeRIO as the host uses it: descriptor and tools, verbs, structure hooks,
+    /// parameter type data, localization and the dispatchers it hands out.</summary>
     public class ObjectTypeRIOTests
     {
         const string Code18 = "---AA-LAGBA-CA-------------------------", Code16 = "---AA-LAEBA-CA-------------------------";
@@ -106,7 +106,7 @@ namespace RIO.Tests
         [Fact]
         public void ModuleChangedByACompositionUpdateIsReadAgainOnceThenCached()
         {
-            // Slip 1 (notes H §6): the list holds module names; the entry was removed under "<func>+<category>", so it
+            // The list holds module names; the entry was once removed under "<func>+<category>", so it
             // stayed and every call re-read the design.
             var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
             var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);

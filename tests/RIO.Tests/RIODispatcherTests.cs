@@ -19,7 +19,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO dispatchers: SMT capability (038), SCL type data (037), transaction (039), parameters (036).</summary>
+    /// <summary>The RIO dispatchers: SMT capability (SMTCapabilityRIO), SCL type data (SCLTypeDataRIO), transaction (TransactionDispatcherRIO), parameters (ParameterDispatcherRIO).</summary>
     public class RIODispatcherTests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIODisp_" + Guid.NewGuid().ToString("N"));

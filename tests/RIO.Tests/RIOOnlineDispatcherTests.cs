@@ -22,7 +22,7 @@ using Xunit;
 
 namespace RIO.Tests
 {
-    /// <summary>The RIO dispatchers against the device: ACT layout and monitoring (028), parameters (036), common read (039).</summary>
+    /// <summary>The RIO dispatchers against the device: ACT layout and monitoring (ACTDispatcher), parameters (ParameterDispatcherRIO), common read (TransactionDispatcherRIO).</summary>
     public class RIOOnlineDispatcherTests
     {
         const string Code = "---AA-LAGBA-CA-------------------------";

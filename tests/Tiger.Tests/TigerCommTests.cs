@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Tiger.Tests
 {
-    /// <summary>026 CommunicationHelper against the device stand-in (parameters in memory, FTP served on this machine).</summary>
+    /// <summary>CommunicationHelper against the device stand-in (parameters in memory, FTP served on this machine).</summary>
     [Collection("TigerComm")]
     public class TigerCommTests : IDisposable
     {

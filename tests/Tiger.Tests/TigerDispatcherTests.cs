@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tiger.Tests
 {
-    /// <summary>The CDS, SCL and SMT dispatchers (003, 021, 020) as the Tiger IED's object type hands them out.</summary>
+    /// <summary>The CDS, SCL and SMT dispatchers as the Tiger IED's object type hands them out.</summary>
     public class TigerDispatcherTests
     {
         static NavigatorStructureObject NewIed(string orderCode)
