@@ -486,7 +486,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
 
             // One tick is 100 ns, so dividing by 10000 gives milliseconds; 25,000,000 ticks is
             // 2500 ms.
-            time = (time - st.Ticks) / (int)10000;
+            time = (time - st.Ticks) / 10000;
             new DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage("Finished collecting hardware blocks. Took time " + time + "ms.", DRAVEVIO.PCM.Utility.Logging.Category.Info, "CDSTypeDataDispatcherTiger", nso.Caption);
 			
             // return the registered classes (hwModules)

@@ -135,7 +135,7 @@ namespace DRCommDispatcherTiger
 			}
 			set
 			{
-				if (value >= (decimal) 0 && value <= (decimal) (59.999999))
+				if (value >= 0 && value <= (decimal) (59.999999))
 				{
 					seconds = value;
 				}

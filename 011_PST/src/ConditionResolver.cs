@@ -346,7 +346,7 @@ namespace PST
                     {
                         byte value = Convert.ToByte(parameterValue1);
                         byte mask = Convert.ToByte(parameterValue2);
-                        long masked = (long)value & (long)mask;
+                        long masked = value & mask;
                         return masked > 0L;
                     }
                     catch

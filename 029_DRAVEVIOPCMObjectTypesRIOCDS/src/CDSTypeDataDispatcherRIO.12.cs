@@ -53,7 +53,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
         /// <summary>
         /// Starts at zero. The GOOSE code treats a grid visibility of 8 as a received GOOSE signal.
         /// </summary>
-        private int _gridVisibility = (int)0;
+        private int _gridVisibility = 0;
         private int signalTypeCounter = 0;
         private string iedName = "";
         private string _connpackVersion = "";

@@ -665,7 +665,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
                 // type itself resolves to 1.
                 allowedDataTypes = new int[2] { dataType, signalQuantity == Quantity.Logical ? 1 : 4 };
             }
-            return (int)dataType;
+            return dataType;
         }
 
         /// <summary>
