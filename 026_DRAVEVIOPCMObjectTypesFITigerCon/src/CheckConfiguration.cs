@@ -106,7 +106,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
       // Percentage uses totalTime only, without margins. Example: 700 / 800 * 100 = 87.5, rounded
       // to 88 (Math.Round rounds half to even). A zero limit makes the double division give
       // infinity or NaN instead of throwing.
-      double percentage = Math.Round(((double)totalTime / (double)validation) * 100);
+      double percentage = Math.Round(((double)totalTime / validation) * 100);
       // A true return value means the check failed or could not run; false means the load fits,
       // possibly only without margin.
       if (totalTime > validation)
@@ -211,7 +211,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         retVal = true;
         return retVal;
       }
-      double percentage = Math.Round(((double)totalTime / (double)estimationResults.hwLimit) * 100);
+      double percentage = Math.Round(((double)totalTime / estimationResults.hwLimit) * 100);
       estimationResults.percentage = percentage;
       if (totalTime > estimationResults.hwLimit)
       {
@@ -403,7 +403,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         retVal = true;
         return retVal;
       }
-      double percentage = Math.Round(((double)totalTime / (double)validation) * 100);
+      double percentage = Math.Round(((double)totalTime / validation) * 100);
       // Only totalTime is judged here; maxLoad is computed but not compared. Example with limit
       // 800: 840 or more (800 * 1.05) warns, 800 to 839 gives the margin message, below 800
       // passes.
@@ -580,7 +580,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         retVal = true;
         return retVal;
       }
-      double percentage = Math.Round(((double)totalTime / (double)estimationResults.hwLimit) * 100);
+      double percentage = Math.Round(((double)totalTime / estimationResults.hwLimit) * 100);
       estimationResults.percentage = percentage;
       // Same 5% band as CalculateAET_v2: 3 at or above 105% of the limit, 2 from 100% up to that,
       // 1 below 100%.
