@@ -225,7 +225,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                                 if (_hwModuleTypeEnums == null) _fnBlockType = GetHwModuleTypeEnums().GetIndex(BlockName);
                                 else _fnBlockType = _hwModuleTypeEnums.GetIndex(BlockName);
                                 
-                                if (hwModuleTypeDic.ContainsKey(_fnBlockType)) hwModuleType = (string) hwModuleTypeDic[_fnBlockType];
+                                if (hwModuleTypeDic.ContainsKey(_fnBlockType)) hwModuleType = hwModuleTypeDic[_fnBlockType];
                             }
                         }
 						catch (Exception ex)

@@ -200,7 +200,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.CDS
                 HousingType ht = new HousingType(front, rear, contiguous, noOfSlots, type, description, name,
                     this, typeId, "", false);
 
-                string[] hwIndexValues = ((string)housingType.Attributes["SupportedHW"].Value).Split(',');
+                string[] hwIndexValues = housingType.Attributes["SupportedHW"].Value.Split(',');
                 // The hardware module enum list is reread from HWModuleTypes.xml for every
                 // housing. Each reread also clears and refills hwModuleTypeDic.
                 hwTypeList = GetHwModuleTypeEnums();

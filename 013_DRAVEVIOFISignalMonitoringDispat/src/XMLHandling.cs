@@ -149,7 +149,7 @@ namespace DRAVEVIO.FI.SignalMonitoringDispatcher
                                 iOmeasurements.Add(node.InnerText);
                                 foreach (XmlNode signal in function.SelectNodes("commonSA:Parameters/commonSA:Parameter/commonSA:Values[@dataCategory = 'IOData']", xmlNamespaceManager))
                                 {
-                                    XmlNode measurementValue = (XmlNode)signal;
+                                    XmlNode measurementValue = signal;
 
                                     // Functions with the same Name text are merged into one
                                     // module. Only the first one's NodeID is kept as the module

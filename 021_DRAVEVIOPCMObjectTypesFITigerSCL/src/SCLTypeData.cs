@@ -915,7 +915,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                 XmlElement xeSclIED = (XmlElement)xnl[0];
                 // ancestor-or-self yields SCL and then IED in document order. Each is imported
                 // shallow, which gives a bare SCL/IED chain with attributes and no children.
-                xnl = (XmlNodeList)xeSclIED.SelectNodes("ancestor-or-self::*");
+                xnl = xeSclIED.SelectNodes("ancestor-or-self::*");
                 // Append element container of services
                 XmlNode node = null;
                 foreach (XmlNode xn in xnl)
@@ -1691,7 +1691,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL
                 XmlElement xeSclIED = (XmlElement)xnl[0];
                 // The ancestors of LNodeType are SCL and DataTypeTemplates. They are rebuilt
                 // shallow so that only the needed types are added below.
-                xnl = (XmlNodeList)xeSclIED.SelectNodes("ancestor::*");                
+                xnl = xeSclIED.SelectNodes("ancestor::*");                
                 XmlNode node = null;
                 foreach (XmlNode xn in xnl)
                 {

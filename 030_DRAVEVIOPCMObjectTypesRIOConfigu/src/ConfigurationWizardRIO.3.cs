@@ -459,7 +459,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             {
                 Image img = Image.FromFile(Path.Combine(ConPackDir, "FI IED Common", "Configuration Wizard", "dravevio_logo.gif"));
                 // The logo is scaled to a fixed 64 × 32 thumbnail.
-                parentWizard.Picture = (Image)img.GetThumbnailImage(64, 32, null, IntPtr.Zero);
+                parentWizard.Picture = img.GetThumbnailImage(64, 32, null, IntPtr.Zero);
             }
             catch
             {
@@ -482,7 +482,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 // parentWizard.Picture must be set at this point. Any failure, including a missing
                 // file, falls back to the logo.
                 Size rect = parentWizard.Picture.Size;
-                parentWizard.Picture = (Image)img.GetThumbnailImage(rect.Width, rect.Height, null, IntPtr.Zero);
+                parentWizard.Picture = img.GetThumbnailImage(rect.Width, rect.Height, null, IntPtr.Zero);
             }
             catch
             {

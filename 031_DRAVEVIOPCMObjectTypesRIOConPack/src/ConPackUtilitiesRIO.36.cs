@@ -124,7 +124,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
           System.Xml.XmlTextWriter writer;
           // The document is written back to the same file it was loaded from, in UTF-8.
           writer = new System.Xml.XmlTextWriter(sclFile, System.Text.Encoding.UTF8);
-          xdoc_scl.WriteContentTo((System.Xml.XmlWriter) writer);
+          xdoc_scl.WriteContentTo(writer);
           writer.Flush();
           writer.Close();
 

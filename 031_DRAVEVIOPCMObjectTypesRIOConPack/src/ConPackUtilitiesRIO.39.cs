@@ -465,7 +465,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities {
                         // several, the winding element itself is used, and it usually has no
                         // connectivityNode.
                         if (xntl.Count == 1)
-                            xnt = (System.Xml.XmlNode)xntl[0].CloneNode(true);
+                            xnt = xntl[0].CloneNode(true);
                     }
                     // Reset for every child, because the via loop below moves DisplayNode1 along
                     // the chain of via points.
