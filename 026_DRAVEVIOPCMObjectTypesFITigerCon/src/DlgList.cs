@@ -51,7 +51,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 numArray[index] = (int) graphics.MeasureString(vsHeaders[index], this.Font).Width + 10;
                 // Width is the wider of the heading and the widest cell, plus 10 pixels of
                 // padding. For example, a 40 px heading with a 75 px widest cell gives 85.
-                numArray[index] = (int) Math.Max((float) numArray[index], this.MaxWidth(ref alItems, index, graphics, this.Font) + 10f);
+                numArray[index] = (int) Math.Max(numArray[index], this.MaxWidth(ref alItems, index, graphics, this.Font) + 10f);
                 // The last column takes whatever form width is left, so the table reaches the
                 // right edge. For example, a 300 px form with 180 px of earlier columns makes it
                 // at least 120.
@@ -102,7 +102,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     text = text + ";" + listViewItem.SubItems[index].Text;
                 text += "\r\n";
             }
-            Clipboard.SetDataObject((object) text);
+            Clipboard.SetDataObject(text);
         }
     }
 }

@@ -409,7 +409,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             int intIndex = 0;
             // Reads the stored order code, not the fields. A null property value throws here,
             // outside the try.
-            string strOrderCode =((object) nso.Dso.GetPropertyValue("OrderCode")).ToString();
+            string strOrderCode =nso.Dso.GetPropertyValue("OrderCode").ToString();
             string strValue = string.Empty;
             ComboBox.ObjectCollection cmbCollection = ctrl.Items;
             try

@@ -518,7 +518,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                                                 {
                                                         if (!stopParameterJob)
                                                         {
-                                                            desc.Value = (object)Convert.ToString(paramDic[desc.Name]);                                                         
+                                                            desc.Value = Convert.ToString(paramDic[desc.Name]);                                                         
                                                             if (ParameterJobStatusEvent != null)
                                                                 ParameterJobStatusEvent(ParameterJobStatus.Progress, descriptionList, ++count, descriptionList.Length);
                                                             desc.Status = ParameterJobStatus.Progress;
@@ -743,7 +743,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
                 // advance the progress count.
                 if (!parameterData.Equals(string.Empty, StringComparison.InvariantCultureIgnoreCase) && !stopParameterJob)
                 {
-                    parameter.Value = (object)parameterData;
+                    parameter.Value = parameterData;
                     if (ParameterJobStatusEvent != null)
                         ParameterJobStatusEvent(ParameterJobStatus.Progress, description, ++index, description.Length);
                     parameter.Status = ParameterJobStatus.Progress;

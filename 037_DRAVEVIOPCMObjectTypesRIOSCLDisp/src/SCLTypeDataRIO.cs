@@ -1220,7 +1220,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
 
             // The runtime class name is compared with "Signal", ignoring case. A subclass or a
             // proxy with another name is treated as having no logic.
-            if ((string.Compare(((Object)signal).GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0))
+            if ((string.Compare(signal.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0))
             {
 
                 //  if we had the LogicType in the output signals in GOOSE generic (like iGenericOR ) (is it the case? yes case for generic or available)
@@ -1319,7 +1319,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
                 foreach (IConnectableObject lObj in LogicObjects)
                 {
 
-                    if (string.Compare(((Object)lObj).GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
+                    if (string.Compare(lObj.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
 
                         datsetName = ((ICDSTypeDescriptor)((ISignal)lObj).GetTypeDescriptor()).InternalTypeName;

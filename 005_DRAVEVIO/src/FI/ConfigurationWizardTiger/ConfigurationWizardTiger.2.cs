@@ -102,9 +102,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             bool _isOrderCodeAvailable = true;
             // An existing non-empty OrderCode on the object is passed to OrderCodePageInit and
             // enables Next straight away.
-            if (nso.Dso.HasProperty("OrderCode") && ((object)nso.Dso.GetPropertyValue("OrderCode")).ToString() != "")
+            if (nso.Dso.HasProperty("OrderCode") && nso.Dso.GetPropertyValue("OrderCode").ToString() != "")
             {
-                _tempToolPath = ((object)nso.Dso.GetPropertyValue("OrderCode")).ToString();
+                _tempToolPath = nso.Dso.GetPropertyValue("OrderCode").ToString();
                 _isOrderCodeAvailable = false;
                 parentWizard.EnableNextButton = Status.Yes;
             }
@@ -223,20 +223,20 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             this.SetWizardControlHelp(helpProvider1.HelpNamespace, helpProvider1.GetHelpNavigator(FinishPage), helpProvider1.GetHelpKeyword(FinishPage));
 
             // IED Type
-            if (((object)iedNso.Dso.GetPropertyValue("IEDType")).ToString() != string.Empty)
+            if (iedNso.Dso.GetPropertyValue("IEDType").ToString() != string.Empty)
             {  
-                txt_IED_Type.Text = " " + ((object)iedNso.Dso.GetPropertyValue("IEDType")).ToString();
+                txt_IED_Type.Text = " " + iedNso.Dso.GetPropertyValue("IEDType").ToString();
             }
 
             // Product Version
-            if (iedNso.Dso.HasProperty("ProductVersion") && ((object)iedNso.Dso.GetPropertyValue("ProductVersion")).ToString() != string.Empty)
+            if (iedNso.Dso.HasProperty("ProductVersion") && iedNso.Dso.GetPropertyValue("ProductVersion").ToString() != string.Empty)
             {
                 lbl_IED_Version.Text = Dyn_WizardUITexts.lbl_ProductVersion_Text;
-                txt_IED_Version.Text = " " + ((object)iedNso.Dso.GetPropertyValue("ProductVersion")).ToString();
+                txt_IED_Version.Text = " " + iedNso.Dso.GetPropertyValue("ProductVersion").ToString();
             }
-            else if (iedNso.Dso.HasProperty("IEDVersion") && ((object)iedNso.Dso.GetPropertyValue("IEDVersion")).ToString() != string.Empty)
+            else if (iedNso.Dso.HasProperty("IEDVersion") && iedNso.Dso.GetPropertyValue("IEDVersion").ToString() != string.Empty)
             {
-                txt_IED_Version.Text = " " + ((object)iedNso.Dso.GetPropertyValue("IEDVersion")).ToString();
+                txt_IED_Version.Text = " " + iedNso.Dso.GetPropertyValue("IEDVersion").ToString();
             }
 
             // IP Address
@@ -249,9 +249,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             }
 
             // Order Number
-            if (((object)iedNso.Dso.GetPropertyValue("OrderCode")).ToString() != string.Empty)
+            if (iedNso.Dso.GetPropertyValue("OrderCode").ToString() != string.Empty)
             {
-                txt_OrderNumber.Text = " " + ((object)iedNso.Dso.GetPropertyValue("OrderCode")).ToString();
+                txt_OrderNumber.Text = " " + iedNso.Dso.GetPropertyValue("OrderCode").ToString();
             }
 
             // From the configuration selection flow, Back is disabled and _FromFinishPage records
@@ -318,7 +318,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     sclFileName = ConPackUtilities.OrderNumber.GetProdTypeCodeConfigurationFileName(nso, ref osc);
 
                     string deviceName = "";
-                    if (iedNso.Dso.HasProperty("IEDType")) deviceName = ((object)iedNso.Dso.GetPropertyValue("IEDType")).ToString();
+                    if (iedNso.Dso.HasProperty("IEDType")) deviceName = iedNso.Dso.GetPropertyValue("IEDType").ToString();
 
                     if (deviceName == "RED615")
                     {
