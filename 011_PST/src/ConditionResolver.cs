@@ -88,10 +88,8 @@ namespace PST
         {
             try
             {
-                string parameterName1 = param;
                 // Parameters are recorded as dependencies even when the later lookup fails.
-                this.AddParameterToDependencyTable(parameterName1, "Value");
-                string operatorString = oper;
+                this.AddParameterToDependencyTable(param, "Value");
                 double parameterValue1 = 0.0;
                 // Without a data server no simple condition can hold.
                 if (this.parameterDataServer == null)
@@ -101,14 +99,14 @@ namespace PST
                     IEditedParameter editedParameter;
                     try
                     {
-                        editedParameter = this.parameterDataServer.GetEditedParameter(nso, parameterName1);
+                        editedParameter = this.parameterDataServer.GetEditedParameter(nso, param);
                     }
                     catch
                     {
                         // If the lookup on this node throws, the parameter is searched in function
                         // blocks under the enclosing IED. If no IED is found, the null passed on
                         // throws, and the outer catch returns false.
-                        editedParameter = this.GetDepencyEditedParameter(this.GetParentIEDNso(nso), parameterName1);
+                        editedParameter = this.GetDepencyEditedParameter(this.GetParentIEDNso(nso), param);
                     }
                     parameterValue1 = Convert.ToDouble(editedParameter.GetValue().ToString(), this.provider);
                 }
@@ -117,11 +115,11 @@ namespace PST
                     IParameter parameter;
                     try
                     {
-                        parameter = this.parameterDataServer.GetParameter(nso, parameterName1);
+                        parameter = this.parameterDataServer.GetParameter(nso, param);
                     }
                     catch
                     {
-                        parameter = this.GetDepencyParameter(this.GetParentIEDNso(nso), parameterName1);
+                        parameter = this.GetDepencyParameter(this.GetParentIEDNso(nso), param);
                     }
                     parameterValue1 = Convert.ToDouble(parameter.GetValue().ToString(), this.provider);
                 }
@@ -135,42 +133,41 @@ namespace PST
                 }
                 catch
                 {
-                    string parameterName2 = refParam;
-                    this.AddParameterToDependencyTable(parameterName2, refAttr);
+                    this.AddParameterToDependencyTable(refParam, refAttr);
                     switch (refAttr)
                     {
                         case "min":
                             if (this.accountEditedParameters)
                             {
-                                double minimumValue = this.parameterDataServer.GetEditedParameter(nso, parameterName2).TypeData.MinimumValue;
+                                double minimumValue = this.parameterDataServer.GetEditedParameter(nso, refParam).TypeData.MinimumValue;
                                 parameterValue2 = Convert.ToDouble(minimumValue.ToString(), this.provider);
                                 break;
                             }
-                            double minimumValue1 = this.parameterDataServer.GetParameter(nso, parameterName2).TypeData.MinimumValue;
+                            double minimumValue1 = this.parameterDataServer.GetParameter(nso, refParam).TypeData.MinimumValue;
                             parameterValue2 = Convert.ToDouble(minimumValue1.ToString(), this.provider);
                             break;
                         case "max":
                             if (this.accountEditedParameters)
                             {
-                                double maximumValue = this.parameterDataServer.GetEditedParameter(nso, parameterName2).TypeData.MaximumValue;
+                                double maximumValue = this.parameterDataServer.GetEditedParameter(nso, refParam).TypeData.MaximumValue;
                                 parameterValue2 = Convert.ToDouble(maximumValue.ToString(), this.provider);
                                 break;
                             }
-                            parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetParameter(nso, parameterName2).TypeData.MaximumValue.ToString(), this.provider);
+                            parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetParameter(nso, refParam).TypeData.MaximumValue.ToString(), this.provider);
                             break;
                         default:
                             if (this.accountEditedParameters)
                             {
-                                parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetEditedParameter(nso, parameterName2).GetValue().ToString(), this.provider);
+                                parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetEditedParameter(nso, refParam).GetValue().ToString(), this.provider);
                                 break;
                             }
-                            parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetParameter(nso, parameterName2).GetValue().ToString(), this.provider);
+                            parameterValue2 = Convert.ToDouble(this.parameterDataServer.GetParameter(nso, refParam).GetValue().ToString(), this.provider);
                             break;
                     }
                 }
                 // Counts only conditions that got far enough to be compared.
                 ++this.condsDone;
-                return ConditionResolver.ConditionExecutor(parameterValue1, operatorString, parameterValue2);
+                return ConditionResolver.ConditionExecutor(parameterValue1, oper, parameterValue2);
             }
             catch
             {
