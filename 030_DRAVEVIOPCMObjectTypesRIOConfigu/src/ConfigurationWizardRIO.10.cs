@@ -164,7 +164,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             // Valid means exactly 39 characters with no '-' at index 9. Null or empty returns
             // false before indexing.
-            if ((orderCode.Length == 39) && (!orderCode[9].ToString().Equals("-", StringComparison.InvariantCultureIgnoreCase)))
+            if ((orderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH) && (!orderCode[9].ToString().Equals("-", StringComparison.InvariantCultureIgnoreCase)))
             {
                 return true;
             }
@@ -904,7 +904,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
              lstrSplittedOrderCode = ConPackUtilitiesRIO.OrderNumber.splitOrderCode(ref t_OrderCode);
              // splitOrderCode takes the code by ref and may change it, so the length is checked on
              // the value after the call.
-             if ((t_OrderCode.Length == 39)&& ConPackUtilitiesRIO.OrderNumber.CheckFieldValidity(lstrSplittedOrderCode))
+             if ((t_OrderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)&& ConPackUtilitiesRIO.OrderNumber.CheckFieldValidity(lstrSplittedOrderCode))
              {
                  return true;
              }

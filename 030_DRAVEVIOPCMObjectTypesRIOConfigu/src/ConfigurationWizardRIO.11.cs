@@ -873,7 +873,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
         private void SetOrderNumberToFields(String OrderNumberStr) {
             // Shorter codes cannot fill all combos and are rejected with a warning, leaving the
             // fields unchanged.
-            if (OrderNumberStr.Length >= 39) {
+            if (OrderNumberStr.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH) {
                 ConPackUtilitiesRIO.OrderNumber.Set(OrderNumberStr);
                 SetOrderNumberToComboBoxes();
             } else {
@@ -887,7 +887,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard {
         /// </summary>
         /// <param name="OrderNumberStr">String containing the Order Number
         private void SetOrderNumberToFields(String OrderNumberStr, System.Threading.SynchronizationContext uiThreadContext) {
-            if (OrderNumberStr.Length >= 39) {
+            if (OrderNumberStr.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH) {
                 ConPackUtilitiesRIO.OrderNumber.Set(OrderNumberStr);
                 SetOrderNumberToComboBoxes(uiThreadContext);
             } else {

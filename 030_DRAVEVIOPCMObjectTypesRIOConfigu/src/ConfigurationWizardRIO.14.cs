@@ -753,7 +753,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
         private void SetOrderCodeProperty()
         {
             var orderCode = GetOrderCodeFromFields();
-            if (orderCode.Length == 39)
+            if (orderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 ConPackUtilitiesRIO.SetOrderCodePropertyValue(nso, orderCode);
                 ConPackUtilitiesRIO.OrderNumber.Set(orderCode);

@@ -290,11 +290,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                 uiThreadContext.Send(o => parentWizard.AdvWizard.BoldStart = orderCodePage.Index, null);
                                 // These trim and pad steps are overwritten by DefaultOrderCode on
                                 // the next line, so the fields always get the default code.
-                                if (t_OrderCode.Length >= 39)
+                                if (t_OrderCode.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
                                 {
-                                    t_OrderCode = t_OrderCode.Substring(0, 39);
+                                    t_OrderCode = t_OrderCode.Substring(0, ConPackUtilitiesRIO.ORDER_CODE_LENGTH);
                                 }
-                                t_OrderCode = t_OrderCode.PadRight(39, ' ');
+                                t_OrderCode = t_OrderCode.PadRight(ConPackUtilitiesRIO.ORDER_CODE_LENGTH, ' ');
                                 t_OrderCode = DefaultOrderCode;
                                 if (parentWizard != null)
                                 {
@@ -369,11 +369,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                                 helpProvider1.SetHelpKeyword(orderCodePage, ConfigurationWizardRIO.resourceManager.GetString("OrderCodePage.Offline.help"));
                                 ControlUtils.SafeInvoke(btnOrderCodeGenerate, () => this.btnOrderCodeGenerate.Visible = false, false);
                                 uiThreadContext.Send(o => parentWizard.AdvWizard.BoldStart = orderCodePage.Index, null);
-                                if (t_OrderCode.Length >= 39)
+                                if (t_OrderCode.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
                                 {
-                                    t_OrderCode = t_OrderCode.Substring(0, 39);
+                                    t_OrderCode = t_OrderCode.Substring(0, ConPackUtilitiesRIO.ORDER_CODE_LENGTH);
                                 }
-                                t_OrderCode = t_OrderCode.PadRight(39, ' ');
+                                t_OrderCode = t_OrderCode.PadRight(ConPackUtilitiesRIO.ORDER_CODE_LENGTH, ' ');
                                 t_OrderCode = DefaultOrderCode;
 
                                 if (parentWizard != null)
@@ -517,7 +517,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                     string orderCodeCfgfrm = GetOrderCodeFromFields(uiThreadContext);
                     // Only a full 39-character code from the fields is stored. Otherwise the
                     // previously set OrderNumber is used for the lookup.
-                    if (orderCodeCfgfrm.Length == 39)
+                    if (orderCodeCfgfrm.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
                     {
                         ConPackUtilitiesRIO.SetOrderCodePropertyValue(nso, orderCodeCfgfrm);
                         ConPackUtilitiesRIO.OrderNumber.Set(orderCodeCfgfrm);

@@ -391,7 +391,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
 
             }
 
-            if (t_default_order_code.Length >= 39)
+            if (t_default_order_code.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 // Character 8 of a full 39-character order code is taken as the order code
                 // version. Shorter codes fall back to the default code from the XML, which must
@@ -511,7 +511,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             ConPackUtilitiesRIO.OrderNumber = new OrderNumber();// need to create new object because not able to use same object after reset
             // The version is taken here only for an exact 39-character code, so that a version
             // left from another node is replaced before the XML is processed.
-            if (tDefaultOrderCode.Length == 39)
+            if (tDefaultOrderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 OrderCodeVersion = tDefaultOrderCode[8].ToString();
                 ConPackUtilitiesRIO.OrderCodeVersion = OrderCodeVersion; //overriding obsolete orderCodeVersion if it belong to different node.
@@ -530,7 +530,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             }
             // In offline mode the fields are disabled while the code is pushed into the combo
             // boxes, then enabled again so the user can edit it.
-            if (tDefaultOrderCode.Length == 39 && onlinePathSelected==false)
+            if (tDefaultOrderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH && onlinePathSelected==false)
             {
                 DisableOrderNumberFields();
                 ConPackUtilitiesRIO.OrderNumber.Set(tDefaultOrderCode);
@@ -546,7 +546,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                 // In online mode the fields stay disabled because the code comes from the device.
                 // Without a full code, or when clearing is requested, the combos are emptied
                 // instead.
-                if (tDefaultOrderCode.Length == 39 && clearControls==false)
+                if (tDefaultOrderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH && clearControls==false)
                 {
                     ConPackUtilitiesRIO.OrderNumber.Set(tDefaultOrderCode);
                     SetOrderNumberToComboBoxes();

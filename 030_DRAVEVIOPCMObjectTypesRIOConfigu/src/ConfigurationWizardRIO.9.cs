@@ -660,7 +660,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
                     // characters long. For a 39-character code, Substring(8, 1) returns the ninth
                     // character. For an empty or differently sized code,
                     // currentCommModFromOrderCode stays empty.
-                    if (!currentCommMod.Equals(string.Empty, StringComparison.InvariantCultureIgnoreCase) && currentCommMod.Length == 39)
+                    if (!currentCommMod.Equals(string.Empty, StringComparison.InvariantCultureIgnoreCase) && currentCommMod.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
                     {
                         currentCommModFromOrderCode = currentCommMod.Substring(8, 1);
                     }

@@ -694,13 +694,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             // A missing or too short order code is replaced by the RIO600 default. For other
             // product types it stays short, and InitHardwareSoftwareOption later fails on it and
             // only logs the failure.
-            if (sOrderCode.Length < 39)
+            if (sOrderCode.Length < ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 if (sProdType == "RIO600") sOrderCode = "---AA-LAG------------------------------";
                 var m = new PCMToolMessage("Init_OrderCodeData default: " + sProdType, Category.Exception);
             }
 
-            if (sOrderCode.Length >= 39)
+            if (sOrderCode.Length >= ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 // The sixth character selects the loading mode. "A" loads every listed product
                 // type, any other value loads only the first.

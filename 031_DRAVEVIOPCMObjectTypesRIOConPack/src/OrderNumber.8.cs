@@ -647,7 +647,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             string commModule = "B";
             // Only a 39-character order code carries its own communication module letter, at index
             // 8. Every other length falls back to "B".
-            if (t_OrderCode.Length == 39)
+            if (t_OrderCode.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 commModule = t_OrderCode[8].ToString();
             }

@@ -205,7 +205,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             // module, then positions 1 to 10. Each group holds the main option, then the hardware
             // revision, then the software revision, one character each. The main character of
             // Position n sits at offset 6 + 3n, so Position5 starts at 21.
-            if (OrderNumber.Length == 39)
+            if (OrderNumber.Length == ConPackUtilitiesRIO.ORDER_CODE_LENGTH)
             {
                 // The raw input is cached as given. Characters that match no option still become
                 // index -1 below, so a later Get can return a different string, with "-" in those
