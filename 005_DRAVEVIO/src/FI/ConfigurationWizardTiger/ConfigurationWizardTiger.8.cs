@@ -137,7 +137,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             bool retval;
             if (this.nso.PCMObjectType.Name.EndsWith(IED_611_SERIES))
             {
-                if (t_OrderCode.Length == 18)
+                if (t_OrderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH)
                 {
                     // On the 611 series, the fields sit at positions 6 to 17 of the 18-character
                     // code, and the version takes the last two characters (16-17). This layout has
@@ -160,7 +160,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             }
             else
             {
-                if (t_OrderCode.Length == 18)
+                if (t_OrderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH)
                 {
                     // On other IEDs the fields start at position 0. AIO (4-5), BIO (6-7) and
                     // Version (16-17) are two characters each, and every other field is one.
@@ -419,7 +419,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     string t_version1 = string.Empty;
                     // The version is the last two characters of an 18-character code. For any
                     // other length it stays empty.
-                    if(t_OrderCode.Length == 18)
+                    if(t_OrderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH)
                     {
                         t_version1 = t_OrderCode.Substring(16, 2);
                     }

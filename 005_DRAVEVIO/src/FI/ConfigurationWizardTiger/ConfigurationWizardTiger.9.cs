@@ -116,9 +116,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     // A 611 code must be exactly 18 characters. Any other length silently falls
                     // back to the default code with no message. The else branch therefore only
                     // sees 18 character codes, and only then is IsValidOrderCodeFor611 consulted.
-                    if (nso.PCMObjectType.Name.Contains(IED_611_SERIES) && orderString.Length != 18)
+                    if (nso.PCMObjectType.Name.Contains(IED_611_SERIES) && orderString.Length != ConPackUtilities.ORDER_CODE_LENGTH)
                         SetOrderNumberToFields(DefaultOrderCode);
-                    else if (nso.PCMObjectType.Name.Contains(IED_611_SERIES) && orderString.Length >= 18 &&  !IsValidOrderCodeFor611())
+                    else if (nso.PCMObjectType.Name.Contains(IED_611_SERIES) && orderString.Length >= ConPackUtilities.ORDER_CODE_LENGTH &&  !IsValidOrderCodeFor611())
                     {
                         MessageBox.Show(this, Dyn_WizardUITexts.invalidNumber,
                                     string.Format(Dyn_WizardUITexts.objectTypeWizard, iedType), MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -273,7 +273,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             // The order of the steps matters. OrderNumber.Set must run first, because the combo
             // indexes read afterwards come from the OrderNumber state it updates. The text boxes
             // are filled from the string directly.
-            if (!(OrderNumberStr.Length < 18))
+            if (!(OrderNumberStr.Length < ConPackUtilities.ORDER_CODE_LENGTH))
             {
                     // Update Order Number Info
                     DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities.OrderNumber.Set(OrderNumberStr);

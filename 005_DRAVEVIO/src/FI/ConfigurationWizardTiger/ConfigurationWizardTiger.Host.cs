@@ -407,7 +407,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         /// <summary>The 611 page holds a valid, complete order code.</summary>
         private bool isPageCompleted()
         {
-            return rex611OrderCodePage != null && GetOrderNumberFromFields().Length == 18 && IsValidOrderCodeFor611();
+            return rex611OrderCodePage != null && GetOrderNumberFromFields().Length == ConPackUtilities.ORDER_CODE_LENGTH && IsValidOrderCodeFor611();
         }
 
         /// <summary>Every field of the order code page is valid and the code passes the rules.</summary>
@@ -458,7 +458,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         private void ProcessXML(string orderCode)
         {
             ConPackUtilities.OrderNumber.Init_OrderCodeData(nso);
-            if (orderCode.Length >= 18)
+            if (orderCode.Length >= ConPackUtilities.ORDER_CODE_LENGTH)
                 ConPackUtilities.OrderNumber.Set(orderCode);
             OrderCodeVersion = ConPackUtilities.GetOrderCodeVersion(nso);
             PopulateOrderCodeControls();
@@ -490,7 +490,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         private void ReadOrderCodeOnline()
         {
             string orderCode, productTypeCode, iedVersion, productVersion;
-            if (ReadOrderCode(nso, out orderCode, out productTypeCode, out iedVersion, out productVersion) && orderCode.Length >= 18)
+            if (ReadOrderCode(nso, out orderCode, out productTypeCode, out iedVersion, out productVersion) && orderCode.Length >= ConPackUtilities.ORDER_CODE_LENGTH)
             {
                 nso.Dso.SetPropertyValue("OrderCode", orderCode);
                 SetOrderNumberToFields(orderCode);
