@@ -612,7 +612,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
       // Characters 0-1 and 16-17 of the order code form the four-character key; the order code
       // must be at least 18 characters long or Substring throws.
       string baseType = ((string)nso.Dso.GetPropertyValue("OrderCode")).Substring(0, 2);
-      string pfunType = ((string)nso.Dso.GetPropertyValue("OrderCode")).Substring(16, 2);
+      string pfunType = ((string)nso.Dso.GetPropertyValue("OrderCode")).Substring(ConPackUtilities.VER_INFO_LOC, 2);
       string orderCodeWithoutLangPkg = baseType + pfunType;
 
       List<string> notSupported = new List<string>() {

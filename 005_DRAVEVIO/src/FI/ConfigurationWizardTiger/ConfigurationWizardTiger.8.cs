@@ -153,7 +153,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     CheckFieldValidity(OrderNumber.FieldType.inputOption_1, t_OrderCode[13].ToString()) &&
                     CheckFieldValidity(OrderNumber.FieldType.inputOption_2, t_OrderCode[14].ToString()) &&
                     CheckFieldValidity(OrderNumber.FieldType.inputPowerSupply, t_OrderCode[15].ToString()) &&
-                    CheckFieldValidity(OrderNumber.FieldType.inputVersion, t_OrderCode.Substring(16, 2));
+                    CheckFieldValidity(OrderNumber.FieldType.inputVersion, t_OrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2));
                     if (retval == true)
                         return true;
                 }
@@ -180,7 +180,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                         CheckFieldValidity(OrderNumber.FieldType.inputOption_1, t_OrderCode[13].ToString()) &&
                         CheckFieldValidity(OrderNumber.FieldType.inputOption_2, t_OrderCode[14].ToString()) &&
                         CheckFieldValidity(OrderNumber.FieldType.inputPowerSupply, t_OrderCode[15].ToString()) &&
-                        CheckFieldValidity(OrderNumber.FieldType.inputVersion, t_OrderCode.Substring(16, 2)))
+                        CheckFieldValidity(OrderNumber.FieldType.inputVersion, t_OrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2)))
                     {
                         return true;
                     }
@@ -421,7 +421,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     // other length it stays empty.
                     if(t_OrderCode.Length == ConPackUtilities.ORDER_CODE_LENGTH)
                     {
-                        t_version1 = t_OrderCode.Substring(16, 2);
+                        t_version1 = t_OrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2);
                     }
 
                     //Set the OrderCode property value for particular IED
@@ -550,7 +550,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     // 18-character layout supplies the version at 16-17.
                     t_OrderCode = parameters[0].Value.ToString().Trim();
                     t_IED_version = parameters[1].Value.ToString().Trim();
-                    string t_version = t_OrderCode.Substring(16, 2);
+                    string t_version = t_OrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2);
                     OrderCodeVersionInfo version = ConPackUtilities.GetOrderCodeVersionInfo(nso, t_version);
                     // The meaning of the third parameter depends on the version. At 6.1 or above
                     // it is the product version, and below 2.0 it is the product type code.
@@ -581,7 +581,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                 {
                     t_OrderCode = parameters[0].Value.ToString().Trim();
                     t_IED_version = parameters[1].Value.ToString().Trim();
-                    string t_version = t_OrderCode.Substring(16, 2);
+                    string t_version = t_OrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2);
                     OrderCodeVersionInfo version = ConPackUtilities.GetOrderCodeVersionInfo(nso, t_version);
                     if (parameters.Count > 2)
                     {

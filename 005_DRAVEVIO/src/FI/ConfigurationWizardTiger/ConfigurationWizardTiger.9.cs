@@ -489,7 +489,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                 FocusAndSetText(txtPowerSupply, OrderNumberStr [15].ToString() );
                 // Substring(16, 2) needs at least 18 characters. This is guaranteed by the length
                 // check in SetOrderNumberToFields.
-                FocusAndSetText(txtVersion, OrderNumberStr.Substring(16, 2));
+                FocusAndSetText(txtVersion, OrderNumberStr.Substring(ConPackUtilities.VER_INFO_LOC, 2));
             }
             else
             {
@@ -507,7 +507,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                 FocusAndSetText(txtOption_1, OrderNumberStr[13].ToString());
                 FocusAndSetText(txtOption_2, OrderNumberStr[14].ToString());
                 FocusAndSetText(txtPowerSupply, OrderNumberStr[15].ToString());
-                FocusAndSetText(txtVersion, OrderNumberStr.Substring(16, 2));
+                FocusAndSetText(txtVersion, OrderNumberStr.Substring(ConPackUtilities.VER_INFO_LOC, 2));
             }
         }
 

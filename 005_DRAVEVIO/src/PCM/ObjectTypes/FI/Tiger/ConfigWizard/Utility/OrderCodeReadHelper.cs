@@ -501,7 +501,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConfigWizard.Utility
                 string readIedType = string.Empty;
                 if (readOrderCode.Length == OrderCodeLength)
                 {
-                    readIedType = readOrderCode.Substring(16, 2);
+                    readIedType = readOrderCode.Substring(ConPackUtilities.VER_INFO_LOC, 2);
                 }
                 if(this.nso.Dso.HasProperty("OrderCode"))
                     this.nso.Dso.SetPropertyValue("OrderCode", readOrderCode);
