@@ -33,7 +33,7 @@ namespace RIO.Tests
             ied.AssignObjectType(new DRAVEVIO.PCM.ObjectTypes.RIO.ObjectTypeRIO());
             string design = Path.Combine(kernel.PCMDataLocation, "FIConPackImportedCID", "RIO600", "Application Designs", "1.8", "rio_ad.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(design));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "029", "rio_ad.xml"), design);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "CDS", "rio_ad.xml"), design);
             ied.SetPropertyValue("ConfigFileName", typeof(string), "rio_ad.xml");
             return ied;
         }
@@ -100,7 +100,7 @@ namespace RIO.Tests
             using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
             {
                 // The device's configuration (C:\RioConf_Backup.xml) holds the tACT logic AND.1 -> OR.1.
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "031", "logic.cid"), Path.Combine(ftp.Root, "RioConf_Backup.xml"));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConPackUtilities", "logic.cid"), Path.Combine(ftp.Root, "RioConf_Backup.xml"));
                 ied.Dso.SetPropertyValue("IP", ftp.Address);
                 CdsIED model = cds.GetIED(ied);
                 var dispatcher = ((IPCMCDSDispatcherBroker)ied.PCMObjectType).GetPCMConfigurationDispatcher(ied);

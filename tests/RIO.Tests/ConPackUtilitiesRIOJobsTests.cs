@@ -28,7 +28,7 @@ namespace RIO.Tests
         const string Code = "---AA-LAGBA-CA-------------------------";
         readonly string temp = Path.Combine(Path.GetTempPath(), "RIOJobs_" + Guid.NewGuid().ToString("N"));
 
-        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "031", name); }
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConPackUtilities", name); }
 
         /// <summary>A RIO600 IED in a project Substation1 > Bay > IED with the host's services.</summary>
         NavigatorStructureObject NewIed(string name = "RIO1")
@@ -70,7 +70,7 @@ namespace RIO.Tests
             string exported = Path.Combine(temp, "exported.cid");
             Directory.CreateDirectory(temp);
             int logged = PCMToolMessage.Log.Count;
-            Assert.True(ConPackUtilitiesRIO.ImportFile(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7.cid"), false));
+            Assert.True(ConPackUtilitiesRIO.ImportFile(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7.cid"), false));
             Assert.True(ConPackUtilitiesRIO.ExportFile(ied, exported, false));
             // The options come from the host's SCLHandlerCommon assembly; without it both log an error and fall back.
             Assert.DoesNotContain(PCMToolMessage.Log.Skip(logged), m => m.Category == Category.Error);

@@ -146,7 +146,7 @@ namespace RIO.Tests
             IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
             using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
             {
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "030", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConfigurationWizard", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
                 ied.Dso.SetPropertyValue("IP", ftp.Address);
                 int finishPage;
                 CdsIED model = RunWizardOfNewIed(ied, "Online", out finishPage);

@@ -36,7 +36,7 @@ namespace RIO.Tests
             ied.AssignObjectType(new ObjectTypeRIO());
             foreach (string module in new[] { "LD0.DIM1", "LD0.BIO1", "LD0.AIM1" })
                 cds.TypeSystem.AddHardwareModuleType(new CdsType(module, module) { VariantName = module.Substring(4, 3) });
-            sds.Load(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "033", "RIO1.cid"), "RIO1");
+            sds.Load(ied, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ICM", "RIO1.cid"), "RIO1");
             CdsIED model = cds.GetIED(ied);
             model.AddApplication("Application");
             model.AddHardwareModule("DIM", 2, (CdsType)cds.TypeSystem.LookupHwModTypeDescriptor("LD0.DIM1")).ModuleIdentifier = "LD0.DIM1";

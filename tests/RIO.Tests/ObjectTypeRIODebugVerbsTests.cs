@@ -47,7 +47,7 @@ namespace RIO.Tests
             using (ObjectTypeRIOTests.WhenShown<Form>(dialog => AcceptFileDialog(dialog, saved)))
                 verbs[verbs.Count - 1].PerformClick(ied);
             Assert.Contains("<Call name=\"AND.2\"", File.ReadAllText(saved));
-            using (ObjectTypeRIOTests.WhenShown<Form>(dialog => AcceptFileDialog(dialog, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "ACTLayout.xml"))))
+            using (ObjectTypeRIOTests.WhenShown<Form>(dialog => AcceptFileDialog(dialog, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "ACTLayout.xml"))))
                 verbs[verbs.Count - 2].PerformClick(ied);
             Assert.Equal("Logic", editor.WorkSheets.Single().Name);
             Assert.Equal(new[] { "AND.1 100,50", "OR.1 300,50", "AND.2 120,80" }, editor.WorkSheets[0].Pages.SelectMany(p => p.Blocks).Select(b => b.CdsFunctionBlock.Name + "." + b.CdsFunctionBlock.InstanceNumber + " " + b.X + "," + b.Y));

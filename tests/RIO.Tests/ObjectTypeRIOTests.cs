@@ -92,7 +92,7 @@ namespace RIO.Tests
         [Fact]
         public void ParameterTypeDataAndMenuOfAFunctionComeFromTheDesignPerSettingGroup()
         {
-            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7_AD.xml"));
             var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
             function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
             var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
@@ -108,7 +108,7 @@ namespace RIO.Tests
         {
             // The list holds module names; the entry was once removed under "<func>+<category>", so it
             // stayed and every call re-read the design.
-            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7_AD.xml"));
             var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
             function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
             var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
@@ -129,7 +129,7 @@ namespace RIO.Tests
         [Fact]
         public void ProjectOpenSetsTheConnPackRevisionAndAStoreByIcmDropsTheCachedParameters()
         {
-            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7_AD.xml"));
             ied.Dso.SetPropertyValue("ConPackRevision", "1.6");
             ((IPCMProjectHooks)ied.PCMObjectType).ProjectOpen("", "P", "", HookPhase.POST);
             Assert.Equal("1.8", ied.Dso.GetPropertyValue("ConPackRevision"));
@@ -146,7 +146,7 @@ namespace RIO.Tests
         [Fact]
         public void HostsPaDSMemoryHandlingDropsTheCachedParameters()
         {
-            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7_AD.xml"));
+            var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7_AD.xml"));
             var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
             function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");
             var broker = (IPCMParameterTypeDataBroker)ied.PCMObjectType;
@@ -257,7 +257,7 @@ namespace RIO.Tests
             ied.Dso.SetPropertyValue("RevisionRIO", "G");
             ied.Dso.SetPropertyValue("IP", "127.0.0.1");
             string file = Path.Combine(temp, "RIO7.cid"), exported = Path.Combine(temp, "exported.cid");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "034", "RIO7.cid"), file);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7.cid"), file);
             ((IPCMConfigurationWizardBroker)ied.PCMObjectType).ImportConfigurationFromWizard(ied, file);
             ((IPCMSCLHandler)ied.Kernel.GetToolDescriptorInstance("SCLHandler")).ExportSCL(ied, exported);
             Assert.Equal(new[] { "LD0" }, System.Xml.Linq.XDocument.Load(exported).Descendants().Where(e => e.Name.LocalName == "AccessPoint").Select(e => (string)e.Attribute("name")));

@@ -69,8 +69,8 @@ namespace RIO.Tests
         {
             var ied = NewIed();
             var layout = new XmlDocument();
-            layout.Load(Data("028", "RIO_ACTLayout.xml"));
-            using (var ftp = AttachDevice(ied, "028"))
+            layout.Load(Data("ACT", "RIO_ACTLayout.xml"));
+            using (var ftp = AttachDevice(ied, "ACT"))
             {
                 new ConPackUtilitiesRIO().SaveIedUserPassword(ied, "PD_IEDValue", "CRWUsername", "CRWPassword", ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
                 ConPackUtilitiesRIO.SetCRWOngoing(ied, true);
@@ -94,7 +94,7 @@ namespace RIO.Tests
             module.Signals.Add(new CdsType("Ind1", "LD0.DIGGIO1.Ind1.stVal") { Visibility = SignalTypeVisibility.InsertableSignal });
             ((ConfigurationDataServer)ied.Kernel.GetServiceTool("ConfigurationDataServer")).TypeSystem.AddHardwareModuleType(module);
             var signal = new ACTSignal("Ind1", new ACTBlock(UserAction.None, module.TypeObjectId, 0, 0, "BIO1", 1, "BIO", Guid.NewGuid(), "", true), module.Signals[0].TypeObjectId, 0);
-            using (AttachDevice(ied, "028"))
+            using (AttachDevice(ied, "ACT"))
             {
                 var act = ((IPCMACTDispatcherBroker)ied.PCMObjectType).GetPCMACTDispatcher(ied);
                 var polled = new ManualResetEvent(false);
@@ -111,7 +111,7 @@ namespace RIO.Tests
         {
             var ied = NewIed("---AA-LAGCA-BA-------------------------");
             ConPackUtilitiesRIO.GetADFilePath(ied);
-            using (AttachDevice(ied, "036", "HWCompos.xml", "IOParams_Backup.xml", "RioConf_Backup.xml"))
+            using (AttachDevice(ied, "ParameterDispatcher", "HWCompos.xml", "IOParams_Backup.xml", "RioConf_Backup.xml"))
             {
                 var dispatcher = (IPCMParameterDispatcher_v11)((IPCMParameterDispatcherBrokerWithIedNso)ied.PCMObjectType).GetParameterDispatcher(ied);
                 var done = new ManualResetEvent(false);
@@ -134,7 +134,7 @@ namespace RIO.Tests
             ied.Kernel.AddToolDescriptorInstance("ACTMain", new ACTTool());
             ied.Kernel.ActiveStructureType = DataStructureType.IEDParameterDataHierarchy;
             ConPackUtilitiesRIO.GetADFilePath(ied);
-            using (AttachDevice(ied, "036", "HWCompos.xml", "RioConf.xml", "RioConf_Backup.xml", "RIO_ACTLayout.xml"))
+            using (AttachDevice(ied, "ParameterDispatcher", "HWCompos.xml", "RioConf.xml", "RioConf_Backup.xml", "RIO_ACTLayout.xml"))
             {
                 var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
                 var jobs = crw.BeginReadTransaction(ied);
@@ -160,7 +160,7 @@ namespace RIO.Tests
             ied.Kernel.ActiveStructureType = DataStructureType.IEDParameterDataHierarchy;
             ied.Kernel.PCMFrameVersion = new Version(2, 9);
             ConPackUtilitiesRIO.GetADFilePath(ied);
-            using (var ftp = AttachDevice(ied, "036", "HWCompos.xml", "IOParams_Backup.xml", "RioConf.xml", "RioConf_Backup.xml"))
+            using (var ftp = AttachDevice(ied, "ParameterDispatcher", "HWCompos.xml", "IOParams_Backup.xml", "RioConf.xml", "RioConf_Backup.xml"))
             {
                 // The device's parameter file tells its own address (the write takes it as the IED's address after the reboot).
                 var io = XDocument.Load(Path.Combine(ftp.Root, "IOParams_Backup.xml"));
@@ -169,7 +169,7 @@ namespace RIO.Tests
                 var crw = ((IPCMTransactionDispatcherBroker)ied.PCMObjectType).GetTransactionDispatcher(ied);
                 Assert.Equal(new[] { ConfigurationDataType.SCL, ConfigurationDataType.Reference, ConfigurationDataType.Application, ConfigurationDataType.CDS }, crw.BeginWriteTransaction(ied));
                 // The IED's SCL as the host exports it: with the IED's own address.
-                var scl = XDocument.Load(Data("036", "RioConf.xml"));
+                var scl = XDocument.Load(Data("ParameterDispatcher", "RioConf.xml"));
                 foreach (var ip in scl.Descendants().Where(e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP")) ip.Value = ftp.Address;
                 scl.Save(Path.Combine(temp, "RIO1_export.xml"));
                 ((ISCLDispatcherBroker)ied.PCMObjectType).GetDispatcher().WriteIEDSCL(ied, new FileInfo(Path.Combine(temp, "RIO1_export.xml")));

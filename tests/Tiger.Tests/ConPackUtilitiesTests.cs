@@ -19,7 +19,7 @@ namespace Tiger.Tests
 {
     public class ConPackUtilitiesTests
     {
-        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "026", name); }
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConPackUtilities", name); }
 
         static string Copy(string name)
         {

@@ -45,8 +45,8 @@ namespace Tiger.Tests
             return ied;
         }
 
-        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "003", name); }
-        static string SclData(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "021", name); }
+        static string Data(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "CDS", name); }
+        static string SclData(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "SCL", name); }
 
         static XmlDocument Load(string file) { var d = new XmlDocument(); d.Load(file); return d; }
 
