@@ -106,8 +106,8 @@ namespace RIO.Tests
         [Fact]
         public void ModuleChangedByACompositionUpdateIsReadAgainOnceThenCached()
         {
-            // The list holds module names; the entry was once removed under "<func>+<category>", so it
-            // stayed and every call re-read the design.
+            // The list holds module names, so the entry is removed by the module's name, not by
+            // "<func>+<category>"; otherwise it stays and every call re-reads the design.
             var ied = NewIed(Code18, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ObjectTypeRIO", "RIO7_AD.xml"));
             var function = new NavigatorStructureObject(ied.Kernel, "BIO1", DataStructureObjectType.Function, ied);
             function.Dso.SetPropertyValue("FunctionID", "BIO1+Settings");

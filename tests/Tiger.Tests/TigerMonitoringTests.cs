@@ -34,7 +34,7 @@ namespace Tiger.Tests
             Assert.Equal(new[] { "0 False False", "1 True True" }, binary.SignalPredefinedStates.Select(s => s.ID + " " + s.Description + " " + s.BlinkingLED));
             Assert.Equal(new object[] { "mA", 7, 2, ChannelType.Analog }, new object[] { analog.Unit, analog.NumberOfDigits, analog.NumberOfDigitsAfterComma, module.Channels[1].Type });
 
-            // A function named exactly as a valid name with one "_" (it was once skipped).
+            // A function named exactly as a valid name with one "_" is not skipped.
             var exact = new XMLHandling(ad);
             exact.XmlFiltering(Data("monitoring.xml"));
             Assert.Single(exact.GetModules("REF615R", new List<string> { "XGGIO_Monitoring" }, ref forceHash, out count, new Dictionary<string, ChannelType>(), ied));
