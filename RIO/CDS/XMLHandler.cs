@@ -39,6 +39,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 			}
 			XmlReaderSettings settings = new XmlReaderSettings();
 			settings.CloseInput = true;
+			settings.ConformanceLevel = ConformanceLevel.Fragment;
 			settings.IgnoreComments = true;
 			XmlParserContext context = new XmlParserContext(null, null, null, XmlSpace.None);
 			// The string is parsed as element content, so a fragment may have several top-level
@@ -48,10 +49,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 			reader.XmlResolver = null;
 			XmlReader m_xmlReader =XmlReader.Create(reader, settings);
 
-			// A single segment reads the attribute at the reader's start position, before any Read
-			// call has moved it onto an element.
+			// A single segment reads the attribute of the first element.
 			if( wk.Length == 1)
 			{
+				m_xmlReader.MoveToContent();
 				elementValue = m_xmlReader.GetAttribute(attrName);
 				m_xmlReader.Close();
 				return elementValue;
@@ -97,6 +98,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 			
 			XmlReaderSettings settings = new XmlReaderSettings();
 			settings.CloseInput = true;
+			settings.ConformanceLevel = ConformanceLevel.Fragment;
 			settings.IgnoreComments = true;
 			XmlParserContext context = new XmlParserContext(null, null, null, XmlSpace.None);
 			XmlTextReader reader = new XmlTextReader(xmlFrag, XmlNodeType.Element, context);
@@ -109,8 +111,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 					if (wk.Length == 1)
 					{
 						// Value of an element node is empty; the text lies in its child text node,
-						// so a one-segment path returns "".
-						elementValue = m_xmlReader.Value;
+						// so it is read from the element itself.
+						elementValue = m_xmlReader.ReadElementContentAsString();
 						break;
 					}
 					xPath1 = string.Join(xPathDelimiter, wk, 1, wk.Length - 1);
@@ -163,9 +165,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.Load(fileLocation);
 			node = xmlDoc.SelectSingleNode(xPath);
-			// Throws a null reference error when nothing matches; for an element node Value is
-			// null.
-			retVal = node.Value;
+			// Stays "" when nothing matches; for an element node Value is null.
+			if (node != null)
+				retVal = node.Value;
 			xmlDoc = null;
 			return retVal;
 		}

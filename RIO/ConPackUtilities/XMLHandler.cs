@@ -39,16 +39,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
             XmlReaderSettings ximSet = new XmlReaderSettings();
             ximSet.CloseInput = true;
+            ximSet.ConformanceLevel = ConformanceLevel.Fragment;
             ximSet.IgnoreComments = true;
             XmlParserContext ctx = new XmlParserContext(null, null, null, XmlSpace.None);
             // Parsing as XmlNodeType.Element lets a bare fragment with several top-level elements
             // be read without a single root.
             XmlTextReader txtReader = new XmlTextReader(xmlFrag, XmlNodeType.Element, ctx);
             XmlReader xmlIM = XmlReader.Create(txtReader, ximSet);
-            // With a one-part path such as "@id", the attribute is read from the reader before any
-            // Read call, so it returns null rather than the first element's attribute.
+            // With a one-part path such as "@id", the attribute is read from the first element.
             if (path.Length == 1)
             {
+                xmlIM.MoveToContent();
                 returnValue = xmlIM.GetAttribute(attribute);
                 xmlIM.Close();
                 return returnValue;
@@ -91,6 +92,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             path = xPath.Split(delimiter);
             XmlReaderSettings ximSet = new XmlReaderSettings();
             ximSet.CloseInput = true;
+            ximSet.ConformanceLevel = ConformanceLevel.Fragment;
             ximSet.IgnoreComments = true;
             XmlParserContext ctx = new XmlParserContext(null, null, null, XmlSpace.None);
             XmlTextReader txtReader = new XmlTextReader(xmlFrag, XmlNodeType.Element, ctx);
@@ -158,10 +160,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             XmlNode node;
             XmlDocument doc = new XmlDocument();
             doc.Load(fileLocation);
-            // Throws NullReferenceException when nothing matches, because node is used without a
-            // check.
+            // The value stays "" when nothing matches.
             node = doc.SelectSingleNode(xPath);
-            retVal = node.Value;
+            if (node != null)
+                retVal = node.Value;
             doc = null;
             return retVal;
         }

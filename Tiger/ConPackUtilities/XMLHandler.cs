@@ -47,6 +47,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             // The reader owns the input, so closing xReader also closes xmlMsg.
             readerSettings.CloseInput = true;
+            readerSettings.ConformanceLevel = ConformanceLevel.Fragment;
             readerSettings.IgnoreComments = true;
 
             XmlParserContext context =
@@ -61,10 +62,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             XmlReader xReader = XmlReader.Create(xmlMsg, readerSettings);
 
 
-            // A single segment reads the attribute at once, without calling Read first, and closes
-            // the reader before returning.
+            // A single segment reads the attribute of the first element, and closes the reader
+            // before returning.
             if (pArray.Length == 1)
             {
+                xReader.MoveToContent();
                 AttributeValue = xReader.GetAttribute(AttributeName);
                 xReader.Close();
                 return AttributeValue;
@@ -123,6 +125,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             //Bug fix 84680 -Last character is missed while reading the XML.
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.CloseInput = true;
+            readerSettings.ConformanceLevel = ConformanceLevel.Fragment;
             readerSettings.IgnoreComments = true;
 
             XmlParserContext context =
@@ -138,10 +141,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             {
                 if (string.Compare(xReader.Name, pArray[0], StringComparison.InvariantCulture) == 0)
                 {
-                    // A one-segment path returns the reader's Value on the matched node.
+                    // A one-segment path returns the text content of the matched element.
                     if (pArray.Length == 1)
                     {
-                        value = xReader.Value;
+                        value = xReader.ReadElementContentAsString();
                         break;
                     }
 
@@ -195,9 +198,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             doc.XmlResolver = null;
             doc.Load(fileLocation);
             // Only the first node is read. The XPath is used as given, with no default-namespace
-            // prefix added.
+            // prefix added. The value stays "" when no node matches.
             XmlNode xmlNode = doc.SelectSingleNode(xPath);
-            value = xmlNode.Value;
+            if (xmlNode != null)
+                value = xmlNode.Value;
             doc = null;
             return value;
         }

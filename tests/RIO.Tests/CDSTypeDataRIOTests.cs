@@ -108,5 +108,16 @@ namespace RIO.Tests
                 Assert.Equal(new[] { "AND.1", "OR.1" }, model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Select(f => f.Name + "." + f.InstanceNumber));
             }
         }
+
+        [Fact]
+        public void CdsXmlHandlerReadsRootAttributeAndElementTextAndGivesEmptyForNoMatch()
+        {
+            Assert.Equal("RIO600", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetAttributeValue("<IED type=\"RIO600\"><LD inst=\"LD0\"/></IED>", "@type"));
+            Assert.Equal("Feeder 1", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetElementValue("<Bay><Name>Feeder 1</Name></Bay>", "Name"));
+            string file = Path.Combine(temp, "ied.xml");
+            Directory.CreateDirectory(temp);
+            File.WriteAllText(file, "<IED type=\"RIO600\"/>");
+            Assert.Equal("", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetFirstXPathValue(file, "/IED/@name"));
+        }
     }
 }

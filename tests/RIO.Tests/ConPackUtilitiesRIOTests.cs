@@ -129,5 +129,15 @@ namespace RIO.Tests
             Assert.False(new ConPackUtilitiesRIO().ChangeIPAddressInSCL(ied, file, "192.0.2.17"));
             Assert.Equal(before, File.ReadAllText(file));
         }
+
+        [Fact]
+        public void XmlHandlerReadsRootAttributeAndElementTextAndGivesEmptyForNoMatch()
+        {
+            Assert.Equal("RIO600", XMLHandler.GetAttributeValue("<IED type=\"RIO600\"><LD inst=\"LD0\"/></IED>", "@type"));
+            Assert.Equal("Feeder 1", XMLHandler.GetElementValue("<Bay><Name>Feeder 1</Name></Bay>", "Name"));
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<IED type=\"RIO600\"/>");
+            Assert.Equal("", XMLHandler.GetFirstXPathValue(file, "/IED/@name"));
+        }
     }
 }

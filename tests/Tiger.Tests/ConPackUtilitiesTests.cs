@@ -184,5 +184,15 @@ namespace Tiger.Tests
             Assert.False(CheckConfiguration.CalculateAET_v2(ied, out results));
             Assert.Equal(43, results.percentage);
         }
+
+        [Fact]
+        public void XmlHandlerReadsRootAttributeAndElementTextAndGivesEmptyForNoMatch()
+        {
+            Assert.Equal("REF615", XMLHandler.GetAttributeValue("<IED type=\"REF615\"><LD inst=\"LD0\"/></IED>", "@type"));
+            Assert.Equal("Feeder 1", XMLHandler.GetElementValue("<Bay><Name>Feeder 1</Name></Bay>", "Name"));
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<IED type=\"REF615\"/>");
+            Assert.Equal("", XMLHandler.GetFirstXPathValue(file, "/IED/@name"));
+        }
     }
 }
