@@ -1403,8 +1403,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ICM
                 iedVersion = iedNso.Dso.GetPropertyValue("IedVersionBeforeMigration", "TIGER_CONF").ToString();
             }
             // The stored text is parsed as a Version, so it must hold at least a major and minor
-            // number, e.g. "5.1".
-            return new Version(iedVersion);
+            // number, e.g. "5.1". With no stored text the version is 0.0.
+            return string.IsNullOrEmpty(iedVersion) ? new Version() : new Version(iedVersion);
         }
 
         /// <summary>

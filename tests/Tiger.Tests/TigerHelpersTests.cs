@@ -143,6 +143,21 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void CmtMappingsMigratedForIedWithoutSavedOriginalVersion()
+        {
+            var ied = TigerProject.NewIed(OrderCode);
+            Directory.CreateDirectory(Path.GetDirectoryName(CMTHandler.GetCidFilePath(ied)));
+            CMTHandler.CacheProtocolMappingSignalIds(ied);
+            var translation = CMTHandler.SignalNameTranslation(ied, new Dictionary<Guid, Guid>());
+            string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
+            File.Copy(Data("cmt-new.cid"), output);
+            new CMTHandler().HandleCMTMappings(ied, Data("cmt-old.cid"), output, Data("cmt-rules.xml"), translation);
+            // No original version saved: the rename from 5.0 is not applied, Ind1 still takes its old address.
+            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,-5", "MBS:2,DA10,R,0,-5" },
+                XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value));
+        }
+
+        [Fact]
         public void DnpRuleMatchesWithoutFieldCount()
         {
             var rule = new MappingObject("DNP.x", "DNP:2,AI01,a,b");
