@@ -381,9 +381,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                                 if (!Directory.Exists(Path.GetDirectoryName(adPath)))
                                     Directory.CreateDirectory(Path.GetDirectoryName(adPath));
                                 File.Copy(sclFileName, adPath);
-                                ConPackUtilities.SetADFilePath(nso, adPath);
-                                sclFileName = adPath;
                             }
+                            ConPackUtilities.SetADFilePath(nso, adPath);
+                            sclFileName = adPath;
                             l_ProductTypeCodeFunctions = ConPackUtilities.OrderNumber.GetFunctionListFromAd(sclFileName);
                         }
                         else if (tmpOrderCodeVersion != "")
