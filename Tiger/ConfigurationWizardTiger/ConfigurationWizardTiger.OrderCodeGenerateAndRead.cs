@@ -265,7 +265,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
             if (this.parentWizard != null)
             {
                 // Next, Cancel and Generate are disabled for the duration of the run. The worker
-                // thread enables them again at the end.
+                // thread has them enabled again, on the UI thread, at the end.
                 parentWizard.EnableNextButton = Crownwood.DotNetMagic.Controls.Status.No;
                 parentWizard.EnableCancelButton = Crownwood.DotNetMagic.Controls.Status.No;
                 EnableOrDisableGenerateButton611(false);
@@ -295,18 +295,22 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     }
                     result = false;
                 }, null);
-                // When generation and progress bar is finished, enable next/cancel buttons
-                if (this.parentWizard != null)
+                // When generation and progress bar is finished, enable next/cancel buttons (on the UI thread, as the
+                // generation ran)
+                uiThreadContext.Send(state =>
                 {
-                    // RED615 and the 611 series re-enable through the 611 helper, and all other
-                    // types use the RED615 helper.
-                    if (this.iedType == "RED615" || iedType.Contains(IED_611_SERIES))
-                        EnableOrDisableGenerateButton611(isPageCompleted() && result);
-                    else
-                        EnableOrDisableGenerateButtonRED615(isRED615PageCompleted() && result);
-                    this.parentWizard.EnableNextButton = Crownwood.DotNetMagic.Controls.Status.Yes;
-                    this.parentWizard.EnableCancelButton = Crownwood.DotNetMagic.Controls.Status.Yes;
-                }
+                    if (this.parentWizard != null)
+                    {
+                        // RED615 and the 611 series re-enable through the 611 helper, and all other
+                        // types use the RED615 helper.
+                        if (this.iedType == "RED615" || iedType.Contains(IED_611_SERIES))
+                            EnableOrDisableGenerateButton611(isPageCompleted() && result);
+                        else
+                            EnableOrDisableGenerateButtonRED615(isRED615PageCompleted() && result);
+                        this.parentWizard.EnableNextButton = Crownwood.DotNetMagic.Controls.Status.Yes;
+                        this.parentWizard.EnableCancelButton = Crownwood.DotNetMagic.Controls.Status.Yes;
+                    }
+                }, null);
             });
             var userManagement = nso.Kernel.GetServiceTool("UMS") as PCMInterfaces.IPCMUserManagement;
             thread.Name = "Configuration Wizard Worker";

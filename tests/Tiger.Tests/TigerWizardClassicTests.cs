@@ -85,6 +85,35 @@ namespace Tiger.Tests
             }
         }
 
+        [Fact]
+        public void GenerateEnablesTheFramesButtonsOnTheUiThread()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var ied = PCMHost.TigerProject.NewIed("HBFAAE1C");   // a catalog number without a configuration
+            ied.Kernel.AddServiceTool("UMS", new UserManagement());
+            var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
+            using (var frame = new ThreadRecordingFrame(wizard, ied))
+            {
+                frame.Show();
+                typeof(DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger).GetMethod("btnOrderCodeGenerate_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(wizard, new object[] { null, EventArgs.Empty });
+                for (int tick = 0; tick < 100 && frame.EnableNextButton != Crownwood.DotNetMagic.Controls.Status.Yes; tick++, Thread.Sleep(20)) Application.DoEvents();
+                Assert.Equal(Crownwood.DotNetMagic.Controls.Status.Yes, frame.EnableNextButton);
+                Assert.All(frame.NextButtonThreads, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
+            }
+        }
+
+        /// <summary>The host's frame, noting the thread of each change of its Next button.</summary>
+        class ThreadRecordingFrame : DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard, DRAVEVIO.PCM.PCMConfigurationWizard.IPCMConfigurationWizardControl
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<int> NextButtonThreads = new System.Collections.Concurrent.ConcurrentQueue<int>();
+            public ThreadRecordingFrame(DRAVEVIO.PCM.PCMConfigurationWizard.IPCMConfigurationWizard wizard, DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject nso) : base(wizard, nso) { }
+            public new Crownwood.DotNetMagic.Controls.Status EnableNextButton
+            {
+                get { return base.EnableNextButton; }
+                set { NextButtonThreads.Enqueue(Thread.CurrentThread.ManagedThreadId); base.EnableNextButton = value; }
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
         {
             foreach (Control c in parent.Controls)
