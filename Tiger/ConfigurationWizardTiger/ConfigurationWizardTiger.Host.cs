@@ -490,6 +490,9 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
         private void ReadOrderCodeOnline()
         {
             string orderCode, productTypeCode, iedVersion, productVersion;
+            // ReadOrderCode reports one progress step at its end.
+            totalStepsInOperation = 1;
+            currentStepInOperation = 0;
             if (ReadOrderCode(nso, out orderCode, out productTypeCode, out iedVersion, out productVersion) && orderCode.Length >= ConPackUtilities.ORDER_CODE_LENGTH)
             {
                 nso.Dso.SetPropertyValue("OrderCode", orderCode);

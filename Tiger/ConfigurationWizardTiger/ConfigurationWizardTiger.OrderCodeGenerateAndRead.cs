@@ -479,6 +479,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                 }
                 else
                 {
+                    readSucc = false;
                     MessageBox.Show(Dyn_WizardUITexts.readingOrderCodeFailed, String.Format(Dyn_WizardUITexts.readingOrderCodeCaption, iedType),
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     ResetTypeDataAndSclEdition(pcmEdition, iedEdition);

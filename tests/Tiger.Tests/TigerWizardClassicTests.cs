@@ -86,6 +86,38 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void OnlineReadOfTheOrderCodeFailsWhenTheDeviceDoesNotAnswerItsParameters()
+        {
+            // An edition 1 device that is online and has its order code but not the software revision read with it.
+            var ied = PCMHost.TigerProject.NewIed(string.Empty);
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.PCM);
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.IED);
+            ied.Kernel.AddServiceTool("UMS", new UserManagement());
+            ConPackUtilities.OrderCodeVersion = "E";   // the version of the IED type's revision, as the host opens it
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
+            DRAVEVIO.PCM.Device.IedDevice.Attach(ied)["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFHAEAGNBA1BNN11E";
+            var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
+            using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                var messages = new System.Collections.Generic.List<string>();
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                // The order code page's online read: the failure is shown, the code is not taken into the fields.
+                typeof(DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger).GetMethod("ReadOrderCodeOnline", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(wizard, null);
+                Assert.Equal(new[] { DRAVEVIO.FI.ConfigurationWizardTiger.Dyn_WizardUITexts.readingOrderCodeFailed }, messages);
+                Assert.Equal("", ConPackUtilities.OrderNumber.Get());
+            }
+        }
+
+        [Fact]
         public void GenerateEnablesTheFramesButtonsOnTheUiThread()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
