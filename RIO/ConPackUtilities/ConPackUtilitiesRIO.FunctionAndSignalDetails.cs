@@ -77,13 +77,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
             else
             {
-                // With no saved entry for this function, the block keeps its current visibility.
+                // With no saved entry for this function, only the clearing above changes the
+                // block's visibility.
                 finalFBVisibility = fb.Visibility;
             }
 
-            // The result is the saved visibility when one exists, otherwise the block's own
-            // visibility.
-            return finalFBVisibility;
+            // The result is the block's visibility with GOOSE and SMV cleared or taken from the
+            // saved visibility as above.
+            return fbVisibility;
         }
         #endregion
 
@@ -167,7 +168,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 // the user may have changed.
                 if (signalsDetails[0].Count > 0)
                 {                  
-                    foreach (ISignal s in fb.GetSignals(Direction.Out))
+                    foreach (ISignal s in fb.GetSignals(Direction.In))
                     {
                         //SignalType Name is taken as unique Id                        
                         if (signalsDetails[0].ContainsKey(s.GetTypeDescriptor().InternalTypeName))
@@ -178,7 +179,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 }
                 if (signalsDetails[1].Count > 0)
                 {                    
-                    foreach (ISignal s in fb.GetSignals(Direction.In))
+                    foreach (ISignal s in fb.GetSignals(Direction.Out))
                     {
                         //SignalType Name is taken as unique Id
                         if (signalsDetails[1].ContainsKey(s.GetTypeDescriptor().InternalTypeName))
