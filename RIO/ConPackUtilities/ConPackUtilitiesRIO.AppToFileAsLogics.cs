@@ -366,7 +366,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             else
             {
                 // The walk goes on through the connected outputs of the gate's block to the signals
-                // they feed; unconnected outputs and null target lists are skipped.
+                // they feed; unconnected outputs and null target lists are skipped. Each branch
+                // starts from the condition and negation the gate was reached with.
+                string gateCond = cond;
+                bool gateNegation = negation;
                 foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Output))
                 {
                     if (sigTemp.IsConnected())
@@ -377,6 +380,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                         }
                         foreach (IConnectableObject tgtObj in sigTemp.GetTargetObjects())
                         {
+                            cond = gateCond;
+                            negation = gateNegation;
                             if (String.Compare(tgtObj.GetType().Name, "Signal", StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
                                 // A NOT gate only flips negation. Any other gate replaces cond

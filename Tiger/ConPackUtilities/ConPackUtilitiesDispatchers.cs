@@ -328,12 +328,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 conditionList[sig].Add(cond);
                 return;
             }
+            // Each branch starts from the condition and negation the gate was reached with.
+            string gateCond = cond;
+            bool gateNegation = negation;
             foreach (ISignal sigTemp in sig.FBlock.GetSignals(Direction.Output))
             {
                 if (!sigTemp.IsConnected() || sigTemp.GetTargetObjects() == null)
                     continue;
                 foreach (IConnectableObject tgtObj in sigTemp.GetTargetObjects())
                 {
+                    cond = gateCond;
+                    negation = gateNegation;
                     ISignal tgtSignal = tgtObj as ISignal;
                     if (tgtSignal == null)
                         continue;

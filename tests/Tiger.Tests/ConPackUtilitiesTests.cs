@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -183,6 +184,31 @@ namespace Tiger.Tests
             Assert.Equal(40, results.percentage);
             Assert.False(CheckConfiguration.CalculateAET_v2(ied, out results));
             Assert.Equal(43, results.percentage);
+        }
+
+        [Fact]
+        public void EachBranchBehindAGateKeepsItsOwnCondition()
+        {
+            Func<string, LogicType, CdsFunctionBlock> block = (name, logic) =>
+            {
+                var type = new CdsType(name, name, false, logic);
+                type.Signals.Add(new CdsType("IN", "IN") { Direction = Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = Direction.Output });
+                return new CdsFunctionBlock(type);
+            };
+            CdsFunctionBlock and = block("AND", LogicType.AND), not = block("NOT", LogicType.NOT), first = block("T1", LogicType.Default), second = block("T2", LogicType.Default);
+            and.GetSignals(Direction.Output)[0].Connect(not.GetSignals(Direction.Input)[0]);
+            and.GetSignals(Direction.Output)[0].Connect(second.GetSignals(Direction.Input)[0]);
+            not.GetSignals(Direction.Output)[0].Connect(first.GetSignals(Direction.Input)[0]);
+            var targets = new List<IConnectableObject>();
+            var conditions = new Dictionary<IConnectableObject, List<string>>();
+            var path = new List<ISignal>();
+            var conversions = new List<string>();
+            string cond = "AND";
+            bool negation = false;
+            new ConPackUtilities().ResolveTargetSignal(and.GetSignals(Direction.Input)[0], ref targets, ref cond, ref negation, ref conditions, ref path, ref conversions);
+            Assert.Equal(new[] { "!AND" }, conditions[first.GetSignals(Direction.Input)[0]]);
+            Assert.Equal(new[] { "AND" }, conditions[second.GetSignals(Direction.Input)[0]]);
         }
     }
 }
