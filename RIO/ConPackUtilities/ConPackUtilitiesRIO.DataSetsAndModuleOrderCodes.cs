@@ -703,14 +703,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                             {
                                                 // A channel target is recorded as
                                                 // "type_moduleIdentifier" and a signal target as
-                                                // "type_instanceNumber". AddGOOSEConnections matches
-                                                // those exact forms. Other target kinds are
+                                                // "type_instanceNumber.signalType". AddGOOSEConnections
+                                                // matches those exact forms. Other target kinds are
                                                 // disconnected without being recorded.
                                                 removedConnections[dataAtt].Add(((connectionObject[j] as IChannel).GetTypeDescriptor().InternalTypeName) + "_" + (connectionObject[j] as IChannel).HWModule.ModuleIdentifier);
                                             }
                                             else if (connectionObject[j] is ISignal)
                                             {
-                                                removedConnections[dataAtt].Add((((connectionObject[j] as ISignal).FBlock.GetTypeDescriptor().InternalTypeName) + "_" + ((connectionObject[j] as ISignal).FBlock.InstanceNumber)));
+                                                removedConnections[dataAtt].Add((((connectionObject[j] as ISignal).FBlock.GetTypeDescriptor().InternalTypeName) + "_" + ((connectionObject[j] as ISignal).FBlock.InstanceNumber)) + "." + (connectionObject[j] as ISignal).GetTypeDescriptor().InternalTypeName);
                                             }
                                             ((IConnectableObject)goReceiveDA).Disconnect(connectionObject[j]);
                                         }
@@ -787,11 +787,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                                 {
                                                     foreach (ISignal signals in fb.GetSignals(DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData.Direction.External))
                                                     {
-                                                        // The match is made on the function block alone, so
-                                                        // every external signal of a matching block is
-                                                        // connected, not only the one that was originally
-                                                        // connected.
-                                                        if (connToRetain.Contains((fb.GetTypeDescriptor().InternalTypeName + "_" + fb.InstanceNumber)))
+                                                        // A recorded signal is matched as "type_instanceNumber.signalType".
+                                                        // A block named alone ("type_instanceNumber", as the
+                                                        // migration names a GOOSE receive block) has every
+                                                        // external signal connected.
+                                                        if (connToRetain.Contains((fb.GetTypeDescriptor().InternalTypeName + "_" + fb.InstanceNumber)) || connToRetain.Contains(fb.GetTypeDescriptor().InternalTypeName + "_" + fb.InstanceNumber + "." + signals.GetTypeDescriptor().InternalTypeName))
                                                         {
                                                             iConnectables.Add(signals as IConnectableObject);
                                                         }

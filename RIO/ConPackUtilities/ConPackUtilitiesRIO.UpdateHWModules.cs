@@ -283,11 +283,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                                     {
                                                         // A signal target is matched by "<FB
                                                         // type>.<instance>". It is stored as "<FB
-                                                        // type>_<instance>". The '_' form is how the target
-                                                        // is found again after the modules are rebuilt.
+                                                        // type>_<instance>.<signal type>". The '_' form is how
+                                                        // the target is found again after the modules are rebuilt.
                                                         if ((((targetSignals[k] as ISignal)).FBlock.GetTypeDescriptor().InternalTypeName + "." + (targetSignals[k] as ISignal).FBlock.InstanceNumber).Equals(lstModModuleRemovedList[i], StringComparison.InvariantCultureIgnoreCase))
                                                         {
-                                                            gooseInputName[gooseInputName_device].Add(((targetSignals[k] as ISignal).FBlock.GetTypeDescriptor().InternalTypeName) + "_" + ((targetSignals[k] as ISignal).FBlock.InstanceNumber));
+                                                            gooseInputName[gooseInputName_device].Add(((targetSignals[k] as ISignal).FBlock.GetTypeDescriptor().InternalTypeName) + "_" + ((targetSignals[k] as ISignal).FBlock.InstanceNumber) + "." + (targetSignals[k] as ISignal).GetTypeDescriptor().InternalTypeName);
                                                             (gooseDA as IConnectableObject).Disconnect(targetSignals[k]);
                                                         }
                                                     }
