@@ -119,7 +119,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
             }
 
             //short circuiting - This is to avoid FTP_Bug
-            if ((string.Compare(iedIPAddress, string.Empty, StringComparison.InvariantCultureIgnoreCase) != 0) && (string.Compare(iedIPAddress, ipTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0))
+            // The files are written when the address, the subnet mask or the gateway changed.
+            if ((string.Compare(iedIPAddress, string.Empty, StringComparison.InvariantCultureIgnoreCase) != 0) && ((string.Compare(iedIPAddress, ipTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0) ||
+                (string.Compare(iedSubNet, smTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0) || (string.Compare(iedDefaultGateway, dgTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0)))
             {
                 newIP = this.ipTextBox.Text;
 
@@ -180,9 +182,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                             {
                                 projectKeyIDName = iedNso.Dso.GetPropertyValue("NewIPaddress").ToString();
                                 // The local configuration file is rewritten only when the
-                                // requested address differs from the active one. This is the same
-                                // file uploaded below.
-                                if (string.Compare(ActiveIP, projectKeyIDName, StringComparison.InvariantCultureIgnoreCase) != 0)
+                                // requested address differs from the active one, or the subnet
+                                // mask or gateway changed. This is the same file uploaded below.
+                                if (string.Compare(ActiveIP, projectKeyIDName, StringComparison.InvariantCultureIgnoreCase) != 0 ||
+                                    (string.Compare(iedSubNet, smTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0) || (string.Compare(iedDefaultGateway, dgTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0))
                                 {
                                     conpackUtilities.ChangeIPAddressInSCL(iedNso, tempConfFileLocation, projectKeyIDName);
                                 }
