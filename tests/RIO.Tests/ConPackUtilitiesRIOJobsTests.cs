@@ -234,6 +234,25 @@ namespace RIO.Tests
             }
         }
         [Fact]
+        public void IpSetterWritesANewSubnetMaskWhenTheAddressIsKept()
+        {
+            var ied = NewIed();
+            using (var ftp = AttachDevice(ied, "RioConf_Backup.xml", "IOParams_Backup.xml", "HWCompos.xml"))
+            using (AnswerMessageBoxes(DialogResult.OK))
+            {
+                string backup = Path.Combine(ftp.Root, "RioConf_Backup.xml");
+                File.WriteAllText(backup, File.ReadAllText(backup).Replace("127.0.0.99", ftp.Address));
+                var dialog = new IEDIPSetter();
+                Assert.True(dialog.initialize(ied, false));
+                Assert.Equal(DialogResult.OK, ShowAndDrive(dialog, f =>
+                {
+                    Find<TextBox>(f, "smTextBox").Text = "255.255.0.0";
+                    Find<Button>(f, "okButton").PerformClick();
+                }));
+                Assert.Contains(XDocument.Load(Path.Combine(ftp.Root, "RioConf.xml")).Descendants(), e => e.Name.LocalName == "P" && (string)e.Attribute("type") == "IP-SUBNET" && e.Value == "255.255.0.0");
+            }
+        }
+        [Fact]
         public void NameSetterWritesACustomNameToTheDeviceAndTheProject()
         {
             var ied = NewIed();
@@ -271,7 +290,8 @@ namespace RIO.Tests
             model.HousingObject = new CdsHousing();
             var type = new CdsType("GOOSERCV_BIN", "GOOSERCV_BIN");
             type.Signals.Add(new CdsType("IN", "IN") { Direction = Direction.External });
-            ISignal input = model.AddApplication("RIO600").AddTask("T").AddPOU("P").AddFunctionBlock("GOOSERCV_BIN1", type).GetSignals(Direction.External).Single();
+            type.Signals.Add(new CdsType("IN2", "IN2") { Direction = Direction.External });
+            ISignal input = model.AddApplication("RIO600").AddTask("T").AddPOU("P").AddFunctionBlock("GOOSERCV_BIN1", type).GetSignals(Direction.External).First();
             var sds = new SCLDataServer();
             ied.Kernel.AddServiceTool("SCLDataServer", sds);
             sds.Load(ied, project, "RIO1");
@@ -279,7 +299,7 @@ namespace RIO.Tests
             attribute.Connect(input);
 
             var removed = utils.RemoveGOOSEConnections(ied);
-            Assert.Equal(new[] { "GOOSERCV_BIN_1" }, removed["IED3_LD0.GGIO2.Ind1.stVal"]);
+            Assert.Equal(new[] { "GOOSERCV_BIN_1.IN" }, removed["IED3_LD0.GGIO2.Ind1.stVal"]);
             Assert.False(input.IsConnected());
             utils.AddGOOSEConnections(ied, removed);
             Assert.Equal(new IConnectableObject[] { input }, attribute.GetTargetObjects());
@@ -403,6 +423,45 @@ namespace RIO.Tests
             CdsIED model = ReadLogic(ied, null, true).GetIED(ied);
             var blocks = model.GetFunctions(model.Applications.Single()).ToDictionary(b => b.Name);
             Assert.Equal(blocks["OR"].GetSignals(Direction.Input).Single(), blocks["AND"].GetSignals(Direction.Output).Single().GetTargetObjects().Single());
+        }
+
+        [Fact]
+        public void SavedSignalDetailsAndGooseVisibilityOfAFunctionAreTakenFromTheFile()
+        {
+            var ied = NewIed();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
+            File.WriteAllText(file, File.ReadAllText(Data("logic.cid")).Replace("<tACT:CALL Name=\"AND.1\" ExecOrder=\"3\" />",
+                "<tACT:CALL Name=\"AND.1\" ExecOrder=\"3\" Visibility=\"80\"><tACT:INCALL Name=\"1\" UserDefinedName=\"Start\" /></tACT:CALL>"));
+            CdsIED model = ReadLogic(ied, file).GetIED(ied);
+            IFunctionBlock and = model.GetFunctions(model.Applications.Single()).Single(b => b.Name == "AND");
+            Assert.Equal(new[] { "Start", "OUT" }, new[] { and.GetSignals(Direction.Input).Single().Name, and.GetSignals(Direction.Output).Single().Name });
+            // GOOSE comes from the saved visibility; the block's other visibility bits stay its own.
+            Assert.Equal(PCMDataVisibility.GOOSE, and.Visibility);
+        }
+
+        [Fact]
+        public void EachBranchBehindAGateKeepsItsOwnCondition()
+        {
+            Func<string, LogicType, CdsFunctionBlock> block = (name, logic) =>
+            {
+                var type = new CdsType(name, name, false, logic);
+                type.Signals.Add(new CdsType("IN", "IN") { Direction = Direction.Input });
+                type.Signals.Add(new CdsType("OUT", "OUT") { Direction = Direction.Output });
+                return new CdsFunctionBlock(type);
+            };
+            CdsFunctionBlock and = block("AND", LogicType.AND), not = block("NOT", LogicType.NOT), first = block("T1", LogicType.Default), second = block("T2", LogicType.Default);
+            and.GetSignals(Direction.Output)[0].Connect(not.GetSignals(Direction.Input)[0]);
+            and.GetSignals(Direction.Output)[0].Connect(second.GetSignals(Direction.Input)[0]);
+            not.GetSignals(Direction.Output)[0].Connect(first.GetSignals(Direction.Input)[0]);
+            var targets = new List<IConnectableObject>();
+            var conditions = new Dictionary<IConnectableObject, List<string>>();
+            var path = new List<ISignal>();
+            var conversions = new List<string>();
+            string cond = "AND";
+            bool negation = false;
+            new ConPackUtilitiesRIO().ResolveTargetSignal(and.GetSignals(Direction.Input)[0], ref targets, ref cond, ref negation, ref conditions, ref path, ref conversions);
+            Assert.Equal(new[] { "!AND" }, conditions[first.GetSignals(Direction.Input)[0]]);
+            Assert.Equal(new[] { "AND" }, conditions[second.GetSignals(Direction.Input)[0]]);
         }
 
         [Fact]
