@@ -41,6 +41,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard
             Version IEDversion = new Version(1, 0);
             try
             {
+                if (!File.Exists(tempFileLocation))
+                {
+                    conpackUtilities.DownloadHWComposFile(nso, out tempFileLocation);
+                }
                 xDoc = new XmlDocument();
                 xDoc.PreserveWhitespace = false;
                 xDoc.Load(tempFileLocation);

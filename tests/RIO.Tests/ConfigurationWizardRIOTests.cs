@@ -155,5 +155,25 @@ namespace RIO.Tests
                 Assert.Equal(10, model.Housing.HardwareModules.Length);
             }
         }
+
+        [Fact]
+        public void ModuleCheckDownloadsTheCompositionFileFromTheDeviceWhenItIsNotThereYet()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
+            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO())
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConfigurationWizard", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
+                ied.Dso.SetPropertyValue("IP", ftp.Address);
+                ConPackUtilitiesRIO.OrderNumber = new OrderNumber();
+                ConPackUtilitiesRIO.OrderNumber.Init_OrderCodeData(ied);
+                // The point limits of configuration G in RIO600_1.8.xml, as the wizard's pages set them
+                wizard.MAX_POINTS = wizard.SINGLE_PSM_LIMITED_POINT = 200;
+                Assert.True(wizard.CheckModulesInIED(ied, Path.Combine(temp, "HWCompos.xml")));
+            }
+        }
     }
 }
