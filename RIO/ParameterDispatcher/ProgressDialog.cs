@@ -93,11 +93,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
 				lock(this)
 				{
 					m_bPaused = value;
-					if (this.InvokeRequired)
-						this.Invoke(new Action<bool>(v => this.Visible = v), !value);
-					else
-						this.Visible = !value;
 				}
+				if (this.InvokeRequired)
+					this.Invoke(new Action<bool>(v => this.Visible = v), !value);
+				else
+					this.Visible = !value;
 			}
 		}
 
@@ -275,6 +275,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.TopMost = true;
 			this.UseWaitCursor = true;
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormClosingEventHandler);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 

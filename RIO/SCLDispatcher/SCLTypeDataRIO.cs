@@ -2234,8 +2234,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
                 foreach (XmlNode node in selectedNodes)
                 {
 
-                    // ldNode is still null here when no FCDA and no DOI was found. This line then
-                    // throws if any SettingControl exists.
+                    if (ldNode == null)
+                    {
+
+                        ldeviceNode.AppendChild(outDoc.ImportNode(node.ParentNode, false));
+
+                        ldNode = ldeviceNode.LastChild;
+
+                    }
+
                     ldNode.AppendChild(outDoc.ImportNode(node, true));
 
                 }
@@ -2380,13 +2387,15 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
             else
             {
 
-                // When no LDevice is found, the empty outDoc overwrites the input FunctionSCL
-                // file, and that file is returned.
+                // When no LDevice is found, nothing is written and the input FunctionSCL file is
+                // returned unchanged.
                 OutFile = FunctionSCL.FullName;
 
                 PCMToolMessage pcmExc = new PCMToolMessage(resourceManager.GetString("missingLDevice"), Category.Error);
 
                 pcmExc = null;
+
+                return FunctionSCL;
 
             }
 

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using DRAVEVIO.PCM.Data.EnumTypes;
@@ -73,6 +76,73 @@ namespace RIO.Tests
             var ap = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetDataSetLNDefinitions(ied, function).Single();
             Assert.True(ap.IsClock);
             Assert.False(ap.IsRouter);
+        }
+
+        [Fact]
+        public void LnInstanceSclOfABlockWithoutItsLDeviceLeavesTheFunctionFileAsItWas()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid"));
+            var tempFolders = new List<string>();
+            Directory.CreateDirectory(temp);
+            string functionFile = Path.Combine(temp, "function.cid");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid"), functionFile);
+            var function = new CdsPOU(null).AddFunctionBlock("LD1.DIGGIO1", new CdsType("LD1.DIGGIO1", "LD1.DIGGIO1"));
+            FileInfo file = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetLNInstanceValSCL(ied, function, new FileInfo(functionFile));
+            Assert.Equal(functionFile, file.FullName);
+            Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid")), File.ReadAllText(functionFile));
+        }
+
+        [Fact]
+        public void LnInstanceSclTakesTheSettingControlOfAnLn0WithoutDataSetOrDoiOfTheBlock()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            var doc = new XmlDocument();
+            doc.LoadXml(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid")).Replace("<DOI name=\"Health\" />", "<SettingControl numOfSGs=\"1\" />"));
+            var tempFolders = new List<string>();
+            var function = new CdsPOU(null).AddFunctionBlock("LD0.XGGIO9", new CdsType("LD0.XGGIO9", "LD0.XGGIO9"));
+            FileInfo file = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetLNInstanceValSCL(ied, function, new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid")));
+            Assert.Equal(new[] { "SettingControl" }, XDocument.Load(file.FullName).Descendants().Where(e => e.Name.LocalName == "LN0").Elements().Select(e => e.Name.LocalName));
+        }
+
+        static readonly Type ProgressDialogType = typeof(ParameterDispatcherRIO).Assembly.GetType("DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher.ProgressDialog");
+
+        [Fact]
+        public void ProgressDialogPausedByAWorkerWhileItsTimerTicksIsHidden()
+        {
+            bool hidden = false;
+            var ui = new Thread(() =>
+            {
+                using (var dialog = (Form)Activator.CreateInstance(ProgressDialogType, "Rebooting", "Please wait"))
+                {
+                    dialog.Show();
+                    var worker = new Thread(() => ProgressDialogType.GetProperty("Paused").SetValue(dialog, true)) { IsBackground = true };
+                    worker.Start();
+                    Thread.Sleep(500);
+                    // The timer's tick comes while the worker sets Paused.
+                    ProgressDialogType.GetMethod("TickEventHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                    while (worker.IsAlive) Application.DoEvents();
+                    hidden = !dialog.Visible;
+                }
+            }) { IsBackground = true };
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(20)));
+            Assert.True(hidden);
+        }
+
+        [Fact]
+        public void ProgressDialogClosesOnlyOnceItIsDone()
+        {
+            using (var dialog = (Form)Activator.CreateInstance(ProgressDialogType, "Rebooting", "Please wait"))
+            {
+                dialog.Show();
+                dialog.Close();
+                Assert.False(dialog.IsDisposed);
+                ProgressDialogType.GetMethod("ShowDone").Invoke(dialog, null);
+                dialog.Close();
+                Assert.True(dialog.IsDisposed);
+            }
         }
 
         [Fact]
