@@ -238,10 +238,13 @@ namespace RIO.Tests
         {
             var ied = NewIed();
             using (var ftp = AttachDevice(ied, "RioConf_Backup.xml", "IOParams_Backup.xml", "HWCompos.xml"))
+            using (var kept = FtpDeviceServer.Start(ftp.Root, ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
             using (AnswerMessageBoxes(DialogResult.OK))
             {
+                // The device answers on an address past 127.0.0.1, which the SCL address edit skips.
+                ied.Dso.SetPropertyValue("IP", kept.Address);
                 string backup = Path.Combine(ftp.Root, "RioConf_Backup.xml");
-                File.WriteAllText(backup, File.ReadAllText(backup).Replace("127.0.0.99", ftp.Address));
+                File.WriteAllText(backup, File.ReadAllText(backup).Replace("127.0.0.99", kept.Address));
                 var dialog = new IEDIPSetter();
                 Assert.True(dialog.initialize(ied, false));
                 Assert.Equal(DialogResult.OK, ShowAndDrive(dialog, f =>
