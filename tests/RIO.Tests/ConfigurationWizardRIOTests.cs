@@ -137,17 +137,23 @@ namespace RIO.Tests
             Assert.Equal(10, model.ApplicationList.SelectMany(a => model.GetFunctions(a)).Count());
         }
 
+        FtpDeviceServer AttachDevice(NavigatorStructureObject ied)
+        {
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
+            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
+            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
+            var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConfigurationWizard", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
+            ied.Dso.SetPropertyValue("IP", ftp.Address);
+            return ftp;
+        }
+
         [Fact]
         public void WizardOfANewIedOnlineTakesTheOrderCodeOfTheDevice()
         {
             var ied = NewIed("---AA-LAGBA-CA-------------------------");
-            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
-            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
-            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
-            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (var ftp = AttachDevice(ied))
             {
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConfigurationWizard", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
-                ied.Dso.SetPropertyValue("IP", ftp.Address);
                 int finishPage;
                 CdsIED model = RunWizardOfNewIed(ied, "Online", out finishPage);
                 Assert.Equal(4, finishPage);
@@ -160,14 +166,9 @@ namespace RIO.Tests
         public void ModuleCheckDownloadsTheCompositionFileFromTheDeviceWhenItIsNotThereYet()
         {
             var ied = NewIed("---AA-LAGBA-CA-------------------------");
-            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.Protocol);
-            ied.Kernel.AddServiceTool("CommunicationManager", new CommunicationManager());
-            IedDevice.Attach(ied).Status = DRAVEVIO.PCM.PCMInterfaces.Communication.IEDStatus.Ready;
-            using (var ftp = FtpDeviceServer.Start(Path.Combine(temp, "device"), ConPackUtilitiesRIO.FTP_USER_NAME, ConPackUtilitiesRIO.FTP_PASSWORD))
+            using (var ftp = AttachDevice(ied))
             using (var wizard = new DRAVEVIO.PCM.ObjectTypes.RIO.ConfigurationWizard.ConfigurationWizardRIO())
             {
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ConfigurationWizard", "HWCompos.xml"), Path.Combine(ftp.Root, "HWCompos.xml"));
-                ied.Dso.SetPropertyValue("IP", ftp.Address);
                 ConPackUtilitiesRIO.OrderNumber = new OrderNumber();
                 ConPackUtilitiesRIO.OrderNumber.Init_OrderCodeData(ied);
                 // The point limits of configuration G in RIO600_1.8.xml, as the wizard's pages set them

@@ -131,30 +131,27 @@ namespace Tiger.Tests
         {
             var ied = TigerProject.NewIed(OrderCode);
             CMTHandler.SaveOriginalIedVersionInfo(ied, "5.0");
+            // Ind2 was Ind3 before 5.0 (the package's CMT/CmtMigration.xml); Ind4 has no old mapping.
+            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,1750", "MBS:2,DA10,R,0,-5" }, MigratedCmtAddresses(ied));
+        }
+
+        static IEnumerable<string> MigratedCmtAddresses(NavigatorStructureObject ied)
+        {
             Directory.CreateDirectory(Path.GetDirectoryName(CMTHandler.GetCidFilePath(ied)));
             CMTHandler.CacheProtocolMappingSignalIds(ied);
             var translation = CMTHandler.SignalNameTranslation(ied, new Dictionary<Guid, Guid>());
             string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
             File.Copy(Data("cmt-new.cid"), output);
             new CMTHandler().HandleCMTMappings(ied, Data("cmt-old.cid"), output, Data("cmt-rules.xml"), translation);
-            // Ind2 was Ind3 before 5.0 (the package's CMT/CmtMigration.xml); Ind4 has no old mapping.
-            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,1750", "MBS:2,DA10,R,0,-5" },
-                XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value));
+            return XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value);
         }
 
         [Fact]
         public void CmtMappingsMigratedForIedWithoutSavedOriginalVersion()
         {
             var ied = TigerProject.NewIed(OrderCode);
-            Directory.CreateDirectory(Path.GetDirectoryName(CMTHandler.GetCidFilePath(ied)));
-            CMTHandler.CacheProtocolMappingSignalIds(ied);
-            var translation = CMTHandler.SignalNameTranslation(ied, new Dictionary<Guid, Guid>());
-            string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cid");
-            File.Copy(Data("cmt-new.cid"), output);
-            new CMTHandler().HandleCMTMappings(ied, Data("cmt-old.cid"), output, Data("cmt-rules.xml"), translation);
             // No original version saved: the rename from 5.0 is not applied, Ind1 still takes its old address.
-            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,-5", "MBS:2,DA10,R,0,-5" },
-                XDocument.Load(output).Descendants().Where(e => e.Attribute("sAddr") != null).Select(e => e.Attribute("sAddr").Value));
+            Assert.Equal(new[] { "MBS:2,DA02,R,0,1702,1", "MBS:2,DA10,R,0,-5", "MBS:2,DA10,R,0,-5" }, MigratedCmtAddresses(ied));
         }
 
         [Fact]
