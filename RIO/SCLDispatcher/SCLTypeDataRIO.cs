@@ -2959,9 +2959,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.SCLDispatcher
         foreach (XmlNode node in selNodes)
         {
 
-            // The LNodeType is not checked against any list, so calling this twice for one id
-            // copies it twice.
-            xn_DataTypeTemplates.AppendChild(res_doc.ImportNode(node, true));
+            // The LNodeType is copied only if the output does not hold it yet, so two LNs of one
+            // type give one template.
+            if (XMLHandler.GetXPathNodes(res_doc, xPath).Count == 0)
+
+                xn_DataTypeTemplates.AppendChild(res_doc.ImportNode(node, true));
 
 
 

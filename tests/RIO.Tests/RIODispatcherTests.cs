@@ -106,6 +106,21 @@ namespace RIO.Tests
             Assert.Equal(new[] { "SettingControl" }, XDocument.Load(file.FullName).Descendants().Where(e => e.Name.LocalName == "LN0").Elements().Select(e => e.Name.LocalName));
         }
 
+        [Fact]
+        public void LnInstanceSclCopiesAnLnTypeSharedByTwoLnsOnce()
+        {
+            var ied = NewIed("---AA-LAGBA-CA-------------------------");
+            var doc = new XmlDocument();
+            doc.LoadXml(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid")).Replace("<LN lnClass=\"LPHD\"", "<LN prefix=\"DI\" lnClass=\"GGIO\" inst=\"2\" lnType=\"GGIO_T\" /><LN lnClass=\"LPHD\""));
+            var tempFolders = new List<string>();
+            Directory.CreateDirectory(temp);
+            string functionFile = Path.Combine(temp, "function.cid");
+            doc.Save(functionFile);
+            var function = new CdsPOU(null).AddFunctionBlock("LD0.DIGGIO1", new CdsType("LD0.DIGGIO1", "LD0.DIGGIO1"));
+            FileInfo file = new SCLTypeDataRIO(ied, ref tempFolders, doc, doc).GetLNInstanceValSCL(ied, function, new FileInfo(functionFile));
+            Assert.Equal(new[] { "LLN0_T", "GGIO_T", "LPHD_T" }, XDocument.Load(file.FullName).Descendants().Where(e => e.Name.LocalName == "LNodeType").Select(e => (string)e.Attribute("id")));
+        }
+
         static readonly Type ProgressDialogType = typeof(ParameterDispatcherRIO).Assembly.GetType("DRAVEVIO.PCM.ObjectTypes.RIO.ParameterDispatcher.ProgressDialog");
 
         [Fact]
