@@ -192,24 +192,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                 strTempLocalVar = "^" + System.Text.RegularExpressions.Regex.Escape(can_value.Trim().Substring(order_number_partionA, order_number_partionB)).Replace("\\#", ".?") + "$";
                 System.Text.RegularExpressions.Regex regVarVal2 = new System.Text.RegularExpressions.Regex(strTempLocalVar);
 
-                // Here a product counts as not matching only when both slices fail.
-                if (!regVarVal1.IsMatch(t_String_Ln.Trim().Substring(0, order_number_partionA)))
+                // Here a product counts as not matching when either slice fails.
+                if (!regVarVal1.IsMatch(t_String_Ln.Trim().Substring(0, order_number_partionA)) || !regVarVal2.IsMatch(t_String_Ln.Trim().Substring(order_number_partionA, order_number_partionB)))
                 {
-                    if (!regVarVal2.IsMatch(t_String_Ln.Trim().Substring(order_number_partionA, order_number_partionB)))
+                    string xpathModule = "/xml/PRODUCT[@name='" + can_value + "']/MODULE/@name";
+                    XmlNodeList xl_Module = t_ConfModulesFile.SelectNodes(xpathModule);
+                    foreach (XmlNode node_mods in xl_Module)
                     {
-                        string xpathModule = "/xml/PRODUCT[@name='" + can_value + "']/MODULE/@name";
-                        XmlNodeList xl_Module = t_ConfModulesFile.SelectNodes(xpathModule);
-                        foreach (XmlNode node_mods in xl_Module)
+                        xpathModule = "/xml/MODULE[@name='" + node_mods.Value + "']/LN";
+                        XmlNodeList xl_LN = t_ConfModulesFile.SelectNodes(xpathModule);
+                        foreach (XmlNode node_lns in xl_LN)
                         {
-                            xpathModule = "/xml/MODULE[@name='" + node_mods.Value + "']/LN";
-                            XmlNodeList xl_LN = t_ConfModulesFile.SelectNodes(xpathModule);
-                            foreach (XmlNode node_lns in xl_LN)
-                            {
-                                string t = node_lns.Attributes["name"].Value.ToString();
-                                // Logical nodes already selected from a matching product are never
-                                // reported as negative, and each one is listed once.
-                                if (!li_selectedLN.Contains(t) && !l_ln_negative.Contains(t)) l_ln_negative.Add(t);
-                            }
+                            string t = node_lns.Attributes["name"].Value.ToString();
+                            // Logical nodes already selected from a matching product are never
+                            // reported as negative, and each one is listed once.
+                            if (!li_selectedLN.Contains(t) && !l_ln_negative.Contains(t)) l_ln_negative.Add(t);
                         }
                     }
                 }

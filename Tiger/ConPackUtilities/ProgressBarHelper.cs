@@ -10,8 +10,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     {
         private ProgressBar pBar = new ProgressBar();
 
-        public void Initialize()
+        public void Initialize(Control parent)
         {
+            parent.Controls.Add(pBar);
             pBar.Visible = true;
             pBar.Minimum = 0;
             pBar.Maximum = 100;

@@ -75,6 +75,24 @@ namespace RIO.Tests
         }
 
         [Fact]
+        public void ProductWithOnlyOneSliceOfTheOrderCodeMatchingGivesItsLogicalNodesAsNotMatching()
+        {
+            var ied = NewRioIed("RIO1", Code);
+            ConPackUtilitiesRIO.OrderNumber = new OrderNumber();
+            ConPackUtilitiesRIO.OrderNumber.Init_OrderCodeData(ied);
+            OrderNumber on = ConPackUtilitiesRIO.OrderNumber;
+            string products = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "Application Designs", "1.8", "RIO01_products.xml");
+            List<Dictionary<string, string>> dos, das;
+            List<string> negative, fds;
+            Dictionary<string, string> mapping;
+            Assert.Equal(new List<string> { "LD0.BIO1", "LD0.AIM1" }, on.GetFunctionListFromModulesFile(products, ref on, out dos, out das, out negative, out fds, out mapping));
+            // ---AA-LA#CA-BA---...: the second slice matches the code, the first does not.
+            Assert.Contains("LD0.PSMGGIO1", negative);
+            // ---AA-LAGGA-CA-GA-...: neither slice matches.
+            Assert.Contains("LD0.SCMCV1", negative);
+        }
+
+        [Fact]
         public void ShortOrderCodeGivesTheDefaultCodeAndTheCodesMessage()
         {
             var ied = NewRioIed("RIO1", "---AA-LAX");
@@ -128,6 +146,16 @@ namespace RIO.Tests
             string before = File.ReadAllText(file);
             Assert.False(new ConPackUtilitiesRIO().ChangeIPAddressInSCL(ied, file, "192.0.2.17"));
             Assert.Equal(before, File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void ProgressBarIsShownOnItsParentAndStepped()
+        {
+            var form = new System.Windows.Forms.Form();
+            var bar = new ProgressBarHelper();
+            bar.Initialize(form);
+            bar.MakeStep();
+            Assert.Equal(1, form.Controls.OfType<System.Windows.Forms.ProgressBar>().Single().Value);
         }
 
         [Fact]
