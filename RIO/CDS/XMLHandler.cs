@@ -234,7 +234,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 						{
 							sTemp.Add(s);
 						}
-						else if (s.StartsWith("*"))
+						else if (s.StartsWith("*") || s.StartsWith(".") || s.StartsWith("text()") || s.StartsWith("node()"))
 						{
 							sTemp.Add(s);
 						}
@@ -319,7 +319,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 						{
 							sTemp.Add(s);
 						}
-						else if (s.StartsWith("*"))
+						else if (s.StartsWith("*") || s.StartsWith(".") || s.StartsWith("text()") || s.StartsWith("node()"))
 						{
 							sTemp.Add(s);
 						}
@@ -396,7 +396,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.CDS
 						{
 							sTemp.Add(s);
 						}
-						else if (s.StartsWith("*"))
+						else if (s.StartsWith("*") || s.StartsWith(".") || s.StartsWith("text()") || s.StartsWith("node()"))
 						{
 							sTemp.Add(s);
 						}

@@ -269,13 +269,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
                     foreach (string curStr in eachXPathArr)
                     {
-                        // Empty segments keep the "/" and "//" structure. Attributes and wildcards
-                        // are not prefixed. "//a/@b" becomes "//local:a/@b".
+                        // Empty segments keep the "/" and "//" structure. Attributes, wildcards, node
+                        // tests and "."/".." steps are not prefixed. "//a/@b" becomes "//local:a/@b".
                         if (string.IsNullOrEmpty(curStr))
                             finalXPathArr.Add(curStr);
                         else if (curStr.StartsWith("@"))
                             finalXPathArr.Add(curStr);
-                        else if (curStr.StartsWith("*"))
+                        else if (curStr.StartsWith("*") || curStr.StartsWith(".") || curStr.StartsWith("text()") || curStr.StartsWith("node()"))
                             finalXPathArr.Add(curStr);
                         else
                             finalXPathArr.Add(colonString + curStr);
@@ -363,7 +363,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                             finalXPathArr.Add(curStr);
                         else if (curStr.StartsWith("@"))
                             finalXPathArr.Add(curStr);
-                        else if (curStr.StartsWith("*"))
+                        else if (curStr.StartsWith("*") || curStr.StartsWith(".") || curStr.StartsWith("text()") || curStr.StartsWith("node()"))
                             finalXPathArr.Add(curStr);
                         else
                             finalXPathArr.Add(colonString + curStr);
@@ -445,7 +445,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                             finalXPathArr.Add(curStr);
                         else if (curStr.StartsWith("@"))
                             finalXPathArr.Add(curStr);
-                        else if (curStr.StartsWith("*"))
+                        else if (curStr.StartsWith("*") || curStr.StartsWith(".") || curStr.StartsWith("text()") || curStr.StartsWith("node()"))
                             finalXPathArr.Add(curStr);
                         else
                             finalXPathArr.Add(colonString + curStr);

@@ -475,7 +475,7 @@ namespace DRAVEVIO.FI.ConfigurationWizardTiger
                     // Called with (pcmEdition, iedEdition), this sets the IED edition to
                     // iedEdition when the two differ.
                     ResetTypeDataAndSclEdition(pcmEdition, iedEdition);
-                    ParseOrderCodeParameters(nso, parameters, ref t_OrderCode, ref t_IED_version, ref t_ProductTypeCode, ref t_ProductVersion);
+                    readSucc = ParseOrderCodeParameters(nso, parameters, ref t_OrderCode, ref t_IED_version, ref t_ProductTypeCode, ref t_ProductVersion);
                 }
                 else
                 {

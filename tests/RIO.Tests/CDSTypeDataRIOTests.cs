@@ -119,5 +119,18 @@ namespace RIO.Tests
             File.WriteAllText(file, "<IED type=\"RIO600\"/>");
             Assert.Equal("", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetFirstXPathValue(file, "/IED/@name"));
         }
+
+        [Fact]
+        public void CdsXmlHandlerLeavesTextParentAndSelfStepsUnprefixedUnderADefaultNamespace()
+        {
+            string file = Path.Combine(temp, "scl.xml");
+            Directory.CreateDirectory(temp);
+            File.WriteAllText(file, "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\"><IED name=\"IED1\"><Text>Feeder 1</Text></IED></SCL>");
+            Assert.Equal(new[] { "Feeder 1" }, DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetXPathValues(file, "/SCL/IED/Text/text()"));
+            Assert.Equal("IED1", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetXPathNodes(file, "/SCL/IED/Text/..")[0].Attributes["name"].Value);
+            var doc = new System.Xml.XmlDocument();
+            doc.Load(file);
+            Assert.Equal("IED1", DRAVEVIO.PCM.ObjectTypes.RIO.CDS.XMLHandler.GetXPathNodes(doc, "/SCL/IED/.")[0].Attributes["name"].Value);
+        }
     }
 }

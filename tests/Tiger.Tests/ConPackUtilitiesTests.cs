@@ -197,6 +197,18 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void XmlHandlerLeavesTextParentAndSelfStepsUnprefixedUnderADefaultNamespace()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\"><IED name=\"IED1\"><Text>Feeder 1</Text></IED></SCL>");
+            Assert.Equal(new[] { "Feeder 1" }, XMLHandler.GetXPathValues(file, "/SCL/IED/Text/text()"));
+            Assert.Equal("IED1", XMLHandler.GetXPathNodes(file, "/SCL/IED/Text/..")[0].Attributes["name"].Value);
+            var doc = new XmlDocument();
+            doc.Load(file);
+            Assert.Equal("IED1", XMLHandler.GetXPathNodes(doc, "/SCL/IED/.")[0].Attributes["name"].Value);
+        }
+
+        [Fact]
         public void EachBranchBehindAGateKeepsItsOwnCondition()
         {
             Func<string, LogicType, CdsFunctionBlock> block = (name, logic) =>

@@ -118,6 +118,29 @@ namespace Tiger.Tests
         }
 
         [Fact]
+        public void OnlineReadOfTheOrderCodeFailsWhenTheDeviceAnswersAShortOrderCode()
+        {
+            // An edition 1 device that answers its order code, two characters short, and its software revision.
+            var ied = PCMHost.TigerProject.NewIed(string.Empty);
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.PCM);
+            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.IED);
+            ied.Kernel.AddServiceTool("UMS", new UserManagement());
+            ConPackUtilities.OrderCodeVersion = "E";
+            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
+            var device = DRAVEVIO.PCM.Device.IedDevice.Attach(ied);
+            device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFHAEAGNBA1BNN1";
+            device["LD0.LPHD1.PhyNam.swRev"] = "1.0";
+            var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
+            using (new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
+            {
+                // The one progress step of the read, as the order code page sets it.
+                typeof(DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger).GetField("totalStepsInOperation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wizard, 1);
+                string orderCode, productTypeCode, iedVersion, productVersion;
+                Assert.False(wizard.ReadOrderCode(ied, out orderCode, out productTypeCode, out iedVersion, out productVersion));
+            }
+        }
+
+        [Fact]
         public void GenerateEnablesTheFramesButtonsOnTheUiThread()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());

@@ -612,8 +612,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
             {
                 Log.Debug(iedNso, e, "Failed to migrate the hardware configuration.");
                 // Rollback removes the old cards not yet processed and creates new modules for the
-                // mappings not yet processed. The temporary copies stay in the housing on this
-                // path.
+                // mappings not yet processed. The temporary copies are taken out of the housing as
+                // on success.
                 foreach (var hwModuleToBeRemove in hwModulesToRemove)
                 {
                     rootIed.Housing.RemoveHardwareModule(hwModuleToBeRemove);
@@ -622,6 +622,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LUTDispatcherTiger.Utility
                 foreach (var hwModuleToBeCreated in hwModulesToRecreate)
                 {
                     CreateNewHwModule(rootIed, hwModuleToBeCreated);
+                }
+
+                foreach (var hwConfiguration in changedHwModulesCopy.Values)
+                {
+                    rootIed.Housing.RemoveHardwareModule(hwConfiguration.HWModule);
                 }
                 return false;
             }
