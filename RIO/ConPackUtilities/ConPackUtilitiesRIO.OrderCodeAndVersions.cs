@@ -1051,9 +1051,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                        
 
                     }
-                    // The original data set is always removed, even when no matching blocks
-                    // existed and its entries were not moved elsewhere.
-                    dataSetitem.ParentNode.RemoveChild(dataSetitem); 
+                    // A BinaryDS, HealthDS or AnalogDS is always removed, even when no matching
+                    // blocks existed and its entries were not moved elsewhere. Other data sets stay.
+                    if (dataSetitem.Attributes["name"].Value.Contains("BinaryDS") || dataSetitem.Attributes["name"].Value.Contains("HealthDS") || dataSetitem.Attributes["name"].Value.Contains("AnalogDS"))
+                        dataSetitem.ParentNode.RemoveChild(dataSetitem); 
                 }
 
                 // The file is saved only on success, so a failed split leaves the file on disk as

@@ -249,10 +249,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 // them.
                                 if (dataSets.Count == 0 && healthElements == null)
                                 {
-                                    healthElements = from fcdaEntry in valuesSelected
+                                    healthElements = (from fcdaEntry in valuesSelected
                                                      where fcdaEntry.Attribute("lnClass").Value.Equals("LPHD")
                                                      || fcdaEntry.Attribute("lnClass").Value.Equals("LLN0")
-                                                     select fcdaEntry;
+                                                     select fcdaEntry).ToList();
                                 }
 
                                 // Health FCDAs go only into a new BinaryDs_1, and only when no
@@ -540,10 +540,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.RIO.ConPackUtilities
                                 // dictionary. Otherwise healthElements stays null.
                                 if (newDataSets.Count == 0 && healthElements == null)
                                 {
-                                    healthElements = from fcdaEntry in valuesSelected
+                                    healthElements = (from fcdaEntry in valuesSelected
                                                      where fcdaEntry.Attribute("lnClass").Value.Equals("LPHD")
                                                      || fcdaEntry.Attribute("lnClass").Value.Equals("LLN0")
-                                                     select fcdaEntry;
+                                                     select fcdaEntry).ToList();
                                 }
 
                                 if (newDS.Contains("BinaryDs_") && bdsCount == 0 && healthElements != null)

@@ -511,5 +511,34 @@ namespace RIO.Tests
             Assert.True(new ConPackUtilitiesRIO().WriteGdeToSclFile(ied, written));
             Assert.Equal(File.ReadAllText(Data("display.cid")), File.ReadAllText(written));
         }
+
+        [Fact]
+        public void DefaultBinaryDataSetTakesTheHealthEntriesOfTheFirstRulesSource()
+        {
+            var ied = NewIed();
+            ied.SetPropertyValue("ConfigFileName", typeof(string), "RIO1.cid"); // not in the package: the project's copy
+            string file = ConPackUtilitiesRIO.GetConfigurationFilePath(ied);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "RIO1.cid"), file);
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "DataSetRules.xml"), "<DataSetRules><Version No=\"1.8\"><Modules><Module type=\"LD0.BIO\">" +
+                "<Rule TypeDataDS=\"TD_Binary\" ConfigDS=\"StatusDs_\" MaxModulesPerDS=\"4\" AllowOtherData=\"true\" /><Rule TypeDataDS=\"TD_Analog\" ConfigDS=\"AnalogDs_\" MaxModulesPerDS=\"4\" AllowOtherData=\"true\" /></Module></Modules></Version></DataSetRules>");
+            new DataSetSplitter { CurrentIEDVersion = "1.8" }.SplitDataSets(ied, new Dictionary<string, string> { { "LD0.DIGGIO1", "LD0.BIO1" } }, file, file, "RIO1");
+            XElement binary = XDocument.Load(file).Descendants().Single(e => e.Name.LocalName == "DataSet" && (string)e.Attribute("name") == "BinaryDs_1");
+            Assert.Equal(new[] { "LPHD1" }, binary.Elements().Select(f => (string)f.Attribute("lnClass") + (string)f.Attribute("lnInst")));
+        }
+
+        [Fact]
+        public void SplitByModulesKeepsADataSetOfAnotherName()
+        {
+            var ied = NewIed();
+            Directory.CreateDirectory(temp);
+            string file = Path.Combine(temp, "split.cid");
+            File.WriteAllText(file, "<SCL xmlns=\"http://www.iec.ch/61850/2003/SCL\"><IED name=\"RIO1\"><AccessPoint name=\"S1\"><Server><LDevice inst=\"LD0\"><LN0 lnClass=\"LLN0\" inst=\"\" lnType=\"LLN0_T\">" +
+                "<DataSet name=\"GooseDs\"><FCDA ldInst=\"LD0\" prefix=\"DIM\" lnClass=\"GGIO\" lnInst=\"1\" doName=\"Ind2\" fc=\"ST\" /></DataSet>" +
+                "<DataSet name=\"BinaryDS\"><FCDA ldInst=\"LD0\" prefix=\"DIM\" lnClass=\"GGIO\" lnInst=\"1\" doName=\"Ind1\" fc=\"ST\" /></DataSet></LN0></LDevice></Server></AccessPoint></IED></SCL>");
+            new ConPackUtilitiesRIO().SplitDSsByModules(ied, file, new List<string> { "LD0.DIMGGIO1" });
+            var dataSets = XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == "DataSet");
+            Assert.Equal(new[] { "GooseDs.Ind2", "BinaryDS.Ind1" }, dataSets.Select(d => (string)d.Attribute("name") + "." + string.Join(",", d.Elements().Select(f => (string)f.Attribute("doName")))));
+        }
     }
 }
