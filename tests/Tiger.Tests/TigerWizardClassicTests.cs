@@ -85,17 +85,25 @@ namespace Tiger.Tests
             }
         }
 
-        [Fact]
-        public void OnlineReadOfTheOrderCodeFailsWhenTheDeviceDoesNotAnswerItsParameters()
+        // An online edition 1 IED of the IED type's revision E, as the host opens it, and the device that answers for it.
+        private static NavigatorStructureObject OnlineEdition1Ied(out DRAVEVIO.PCM.Device.IedDevice device)
         {
-            // An edition 1 device that is online and has its order code but not the software revision read with it.
             var ied = PCMHost.TigerProject.NewIed(string.Empty);
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.PCM);
             ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.IED);
             ied.Kernel.AddServiceTool("UMS", new UserManagement());
-            ConPackUtilities.OrderCodeVersion = "E";   // the version of the IED type's revision, as the host opens it
+            ConPackUtilities.OrderCodeVersion = "E";
             ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
-            DRAVEVIO.PCM.Device.IedDevice.Attach(ied)["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFHAEAGNBA1BNN11E";
+            device = DRAVEVIO.PCM.Device.IedDevice.Attach(ied);
+            return ied;
+        }
+
+        [Fact]
+        public void OnlineReadOfTheOrderCodeFailsWhenTheDeviceDoesNotAnswerItsParameters()
+        {
+            // An edition 1 device that is online and has its order code but not the software revision read with it.
+            var ied = OnlineEdition1Ied(out var device);
+            device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFHAEAGNBA1BNN11E";
             var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
             using (var frame = new DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard(wizard, ied))
             using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -121,13 +129,7 @@ namespace Tiger.Tests
         public void OnlineReadOfTheOrderCodeFailsWhenTheDeviceAnswersAShortOrderCode()
         {
             // An edition 1 device that answers its order code, two characters short, and its software revision.
-            var ied = PCMHost.TigerProject.NewIed(string.Empty);
-            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.PCM);
-            ied.SetSclEdition(SclEdition.Scl61850Editions.Edition1, SclEdition.Of.IED);
-            ied.Kernel.AddServiceTool("UMS", new UserManagement());
-            ConPackUtilities.OrderCodeVersion = "E";
-            ied.Dso.DataStructureTypeCollection.Add(DataStructureType.CommDomain);
-            var device = DRAVEVIO.PCM.Device.IedDevice.Attach(ied);
+            var ied = OnlineEdition1Ied(out var device);
             device["LD0.LPHD1.PhyNam.eOrdNum"] = "HBFHAEAGNBA1BNN1";
             device["LD0.LPHD1.PhyNam.swRev"] = "1.0";
             var wizard = new DRAVEVIO.FI.ConfigurationWizardTiger.ConfigurationWizardTiger();
